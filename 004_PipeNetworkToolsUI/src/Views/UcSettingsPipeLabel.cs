@@ -1,0 +1,18 @@
+namespace PipeNetworkTools.UI.Views
+{
+    #region - - - - - Using Directives - - - - -
+    using System.Windows.Controls;
+    #endregion
+
+
+    public partial class UcSettingsPipeLabel : UserControl
+    {
+        /// <summary>
+        /// The XAML holds only an empty grid, so this view shows no controls.
+        /// </summary>
+        public UcSettingsPipeLabel()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

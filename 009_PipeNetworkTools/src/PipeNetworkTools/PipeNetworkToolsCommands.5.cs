@@ -1,0 +1,673 @@
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.Colors;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Runtime;
+using PipeNetworkTools.UI.ViewModels;
+using PipeNetworkTools.UI.Views;
+using PipeNetworkToolsCore.Classes;
+using PipeNetworkToolsCore.Objects;
+using PipeNetworkToolsCore.PaletteSets;
+using MELMEVEX_AppCoreResources.Core;
+using MELMEVEX_AppCoreResources.Localization;
+using MELMEVEX_AppCoreResources.UI;
+using RaldaTia.Localization;
+using LorroRen.Interfaces;
+using LorroRen.Interfaces.Collections;
+using LorroRen.Interfaces.Labels;
+using Settings;
+using Settings.Enums;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Controls;
+
+namespace PipeNetworkTools
+{
+    public partial class PipeNetworkToolsCommands : IExtensionApplication
+    {
+        [CommandMethod("MELMEVEX_FeatureLineFromPipes")]
+        public static void FeatureLineFromPipesCommand()
+        {
+            if (appDataObject == null)
+            {
+                appDataObject = new PipeNetworkToolsApp();
+            }
+
+            if (RaldaTia.Modules.Globals.FlexAppProgram.GetLicense(ref appDataObject.appData))
+            {
+                Document acDoc = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
+                Editor acDocEd = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;
+                Database acCurDb = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
+
+                SettingsCollection settings = appDataObject.ReadSettings();
+                if (settings == null)
+                {
+                    UiUtility.ShowMessageBoxError(appDataObject.appData.AppName, Translation.Error_ReadingSettings,
+                        string.Format(Translation.Error_ReadingSettings_Resolution, appDataObject.settingsFileName));
+                    return;
+                }
+
+                SettingsGeneral settingsGen = (SettingsGeneral)settings.GetSettingsByType(typeof(SettingsGeneral));
+                SettingsFeatureLineFromPipes settingsFLFP = (SettingsFeatureLineFromPipes)settings.GetSettingsByType(typeof(SettingsFeatureLineFromPipes));
+                SettingsGlobals settingsGlobals = (SettingsGlobals)settings.GetSettingsByType(typeof(SettingsGlobals));
+
+                if (settingsFLFP == null)
+                {
+                    settingsFLFP = new SettingsFeatureLineFromPipes();
+                    settings.ReplaceSettings(settingsFLFP);
+                }
+
+                using (Transaction tr = (Transaction)acDoc.TransactionManager.StartTransaction())
+                {
+                    // These reads discard their values. They only touch the global settings before
+                    // the transaction continues.
+                    _ = settingsGlobals.PromptForSelectionMode;
+                    _ = settingsGlobals.PromptSelectionMode;
+                    _ = settingsGlobals.PromptForSelectionFiltering;
+                    _ = settingsGlobals.SelectionFiltering;
+
+                    settingsGen.Keyword = settingsFLFP.Keyword;
+                    settingsGen.FilterKey = settingsFLFP.FilterKey;
+                    // An empty keyword or filter key saved for this command falls back to the
+                    // global selection settings. A saved non-empty value always wins over the
+                    // globals.
+                    if (settingsGen.Keyword == "" || settingsGen.FilterKey == "")
+                    {
+                        if (settingsGen.Keyword == "")
+                        {
+                            if (settingsGlobals.PromptForSelectionMode)
+                            {
+                                settingsGen.Keyword = settingsGlobals.PromptSelectionMode.ToString();
+                            }
+                            else
+                            {
+                                // With no prompt for selection mode, selection defaults to the
+                                // network keyword.
+                                settingsGen.Keyword = RaldaTia.Localization.Keywords.KeywordNetwork;
+                            }
+                        }
+
+                        if (settingsGen.FilterKey == "")
+                        {
+                            if (settingsGlobals.PromptForSelectionFiltering)
+                            {
+                                if (settingsGlobals.SelectionFiltering == YesNo.Yes)
+                                {
+                                    settingsGen.FilterKey = RaldaTia.Localization.Keywords.KeywordYes;
+                                }
+                                else
+                                {
+                                    settingsGen.FilterKey = RaldaTia.Localization.Keywords.KeywordNo;
+                                }
+                            }
+                            else
+                            {
+                                // When filtering is never prompted, the filter is off whatever
+                                // SelectionFiltering holds.
+                                settingsGen.FilterKey = RaldaTia.Localization.Keywords.KeywordNo;
+                            }
+                        }
+                    }
+
+                    SelectionHelperData selData = new SelectionHelperData();
+                    selData.myDwg = acDoc;
+                    selData.myEd = acDocEd;
+                    selData.kwordname = settingsGen.Keyword;
+                    selData.fwordname = settingsGen.FilterKey;
+                    selData.pipeOnly = false;
+                    selData.structureOnly = false;
+                    selData.pipeOrStructure = true;
+                    selData.inclSettings = true;
+                    selData.settingsTab = (int)SettingsTabType.FeatureLineFromPipes;
+                    selData.inclNetworkKeyword = true;
+                    selData.singleNetworkSelection = true;
+                    selData.inclMultiple = false;
+                    selData.inclFilter = settingsGlobals.PromptForSelectionFiltering;
+                    selData.inclAlignments = true;
+                    selData.SettingsType = settingsFLFP.GetType();
+                    selData.settingsCollection = settings;
+
+                    ObjectIdCollection acObjIdColl = SelectionHelper.PrimarySelectionHelper(ref selData);
+
+                    // The selection helper can change the keyword and filter through ref selData.
+                    // They are copied back before the null check so the user's last choice is kept
+                    // even on cancel.
+                    settingsGen.Keyword = selData.kwordname;
+                    settingsGen.FilterKey = selData.fwordname;
+                    settingsFLFP.Keyword = settingsGen.Keyword;
+                    settingsFLFP.FilterKey = settingsGen.FilterKey;
+
+                    // A null selection means nothing was picked or the prompt was cancelled. The
+                    // transaction is aborted and the command returns here, so settings are not
+                    // saved on this path.
+                    if (acObjIdColl == null)
+                    {
+                        tr.Abort();
+                        return;
+                    }
+
+                    bool createASolids = true;
+                    bool joinFL = true;
+                    // Selecting a whole network turns off the joined solid path and asks whether
+                    // to trim at structures. Any answer other than an explicit No, including a
+                    // cancelled prompt, keeps joinFL true.
+                    if (settingsGen.Keyword == RaldaTia.Localization.Keywords.KeywordNetwork)
+                    {
+                        createASolids = false;
+                        string promptString = Environment.NewLine + RaldaTia.Localization.PromptStrings.PromptTrimFeatureLineInsideStructure;
+                        PromptKeywordOptions keywordOptions2 = new PromptKeywordOptions("")
+                        {
+                            Message = promptString
+                        };
+                        keywordOptions2.Keywords.Add(RaldaTia.Localization.Keywords.KeywordYes);
+                        keywordOptions2.Keywords.Add(RaldaTia.Localization.Keywords.KeywordNo);
+
+                        // Check and set default value
+                        if (GenSelectionPrompts.CheckKeyWordListForValue(keywordOptions2.Keywords, RaldaTia.Localization.Keywords.KeywordYes))
+                        {
+                            keywordOptions2.Keywords.Default = RaldaTia.Localization.Keywords.KeywordYes;
+                        }
+                        else
+                        {
+                            // Fallback for when the Yes keyword is not in the list: the first
+                            // keyword added becomes the default.
+                            keywordOptions2.Keywords.Default = keywordOptions2.Keywords[0].DisplayName;
+                        }
+                        keywordOptions2.AllowNone = false;
+
+                        PromptResult getTrimFLkeyword = acDoc.Editor.GetKeywords(keywordOptions2);
+
+                        if (getTrimFLkeyword.Status == PromptStatus.OK && getTrimFLkeyword.StringResult == RaldaTia.Localization.Keywords.KeywordNo)
+                        {
+                            joinFL = false;
+                        }
+                    }
+
+                    SettingsFeatureLineFromPipes settingsFLPP = (SettingsFeatureLineFromPipes)settings.GetSettingsByType(typeof(SettingsFeatureLineFromPipes));
+                    // When set to follow the globals, the global pipe alignment mode overrides
+                    // this command's elevation mode before feature lines are built.
+                    if (settingsFLPP.AlignModeUseGlobals)
+                    {
+                        settingsFLPP.ElevationMode = settingsGlobals.AlignPipesMode;
+                    }
+                    ObjectIdCollection acObjIdCollFL = GenFeatureLines.CreateFeatureLinesOfParts(acObjIdColl, settingsFLPP, joinFL);
+
+                    if (createASolids)
+                    {
+                        ObjectId acObjIdJoinedFL = ExcavationSurfaceRevision.joinFeatureLines(acObjIdCollFL, appDataObject.appData);
+
+                        // A null id means the join produced nothing, so the separate feature lines
+                        // are kept for the 3D polyline step.
+                        if (acObjIdJoinedFL != ObjectId.Null)
+                        {
+                            acObjIdCollFL.Clear();
+                            acObjIdCollFL.Add(acObjIdJoinedFL);
+                        }
+                    }
+
+                    if (settingsFLFP.CreateAs3DPoly)
+                    {
+                        foreach (ObjectId acObjId in acObjIdCollFL)
+                        {
+                            GenFeatureLines.Create3DPolyFromFeatureLine(acObjId, settingsFLFP.Poly3DLayer, true);
+                        }
+                    }
+
+                    // Close transaction.
+                    GenACADFunctions.UnhighlightAllEntities(tr);
+                    tr.Commit();
+                }
+
+                settingsFLFP.Keyword = settingsGen.Keyword;
+                settingsFLFP.FilterKey = settingsGen.FilterKey;
+                // Keyword and filter are stored back on the command's settings and saved with the
+                // general settings, so the next run starts from this run's choices.
+                settings.ReplaceSettings(new SettingsBase[] { settingsFLFP, settingsGen });
+
+                GenSettingsFunctions.SaveSettings(appDataObject.appData, settings);
+            }
+        }
+
+        /// <summary>
+        /// Has no CommandMethod attribute, so it is not registered as a command from this
+        /// declaration. Its settings flow mirrors FeatureLineFromPipesCommand.
+        /// </summary>
+        public static void FindReplacePartNameDescriptionsCommand()
+        {
+            if (appDataObject == null)
+            {
+                appDataObject = new PipeNetworkToolsApp();
+            }
+
+            if (RaldaTia.Modules.Globals.FlexAppProgram.GetLicense(ref appDataObject.appData))
+            {
+                Document acDoc = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
+                Editor acDocEd = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor;
+                Database acCurDb = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
+
+                SettingsCollection settings = appDataObject.ReadSettings();
+                if (settings == null)
+                {
+                    UiUtility.ShowMessageBoxError(appDataObject.appData.AppName, Translation.Error_ReadingSettings,
+                        string.Format(Translation.Error_ReadingSettings_Resolution, appDataObject.settingsFileName));
+                    return;
+                }
+
+                SettingsGeneral settingsGen = (SettingsGeneral)settings.GetSettingsByType(typeof(SettingsGeneral));
+                SettingsFindReplaceNameDesc settingsFRND = (SettingsFindReplaceNameDesc)settings.GetSettingsByType(typeof(SettingsFindReplaceNameDesc));
+                SettingsGlobals settingsGlobals = (SettingsGlobals)settings.GetSettingsByType(typeof(SettingsGlobals));
+
+                if (settingsFRND == null)
+                {
+                    settingsFRND = new SettingsFindReplaceNameDesc();
+                    settings.ReplaceSettings(settingsFRND);
+                }
+
+                settingsGen.Keyword = settingsFRND.Keyword;
+                settingsGen.FilterKey = settingsFRND.FilterKey;
+                if (settingsGen.Keyword == "" || settingsGen.FilterKey == "")
+                {
+                    if (settingsGen.Keyword == "")
+                    {
+                        if (settingsGlobals.PromptForSelectionMode)
+                        {
+                            settingsGen.Keyword = settingsGlobals.PromptSelectionMode.ToString();
+                        }
+                        else
+                        {
+                            settingsGen.Keyword = RaldaTia.Localization.Keywords.KeywordNetwork;
+                        }
+                    }
+
+                    if (settingsGen.FilterKey == "")
+                    {
+                        if (settingsGlobals.PromptForSelectionFiltering)
+                        {
+                            if (settingsGlobals.SelectionFiltering == YesNo.Yes)
+                            {
+                                settingsGen.FilterKey = RaldaTia.Localization.Keywords.KeywordYes;
+                            }
+                            else
+                            {
+                                settingsGen.FilterKey = RaldaTia.Localization.Keywords.KeywordNo;
+                            }
+                        }
+                        else
+                        {
+                            settingsGen.FilterKey = RaldaTia.Localization.Keywords.KeywordNo;
+                        }
+                    }
+                }
+
+                using (Transaction tr = (Transaction)acDoc.TransactionManager.StartTransaction())
+                {
+                    // The view model takes the settings by ref, so the dialog may replace the
+                    // collection that is saved below.
+                    VmFindReplacePartNameDescription vm = new VmFindReplacePartNameDescription(appDataObject.appData, ref settings);
+                    vm.MenuVisibility = false;
+                    Dlg_Container window = new Dlg_Container(new UcFindReplacePartNameDescription(vm), vm);
+#pragma warning disable CS0618 // Type or member is obsolete
+                    Autodesk.AutoCAD.ApplicationServices.Application.ShowModalWindow(Autodesk.AutoCAD.ApplicationServices.Application.MainWindow.Handle, window, true);
+#pragma warning restore CS0618 // Type or member is obsolete
+                    // The dialog result is read but not used. Whatever the dialog returns, the
+                    // transaction is committed.
+                    window.DialogResult.GetValueOrDefault();
+                    // Close transaction.
+                    tr.Commit();
+                }
+                settingsFRND.Keyword = settingsGen.Keyword;
+                settingsFRND.FilterKey = settingsGen.FilterKey;
+                settings.ReplaceSettings(new SettingsBase[] { settingsFRND, settingsGen });
+
+                GenSettingsFunctions.SaveSettings(appDataObject.appData, settings);
+            }
+        }
+
+
+
+        [CommandMethod("MELMEVEX_PnptHelp", CommandFlags.NoUndoMarker)]
+        public static void AppCodeHelp()
+        {
+
+            if (appDataObject == null)
+            {
+                appDataObject = new PipeNetworkToolsApp();
+            }
+
+            if (RaldaTia.Modules.Globals.FlexAppProgram.GetLicense(ref appDataObject.appData))
+            {
+                // The help page is looked up relative to the assembly. It sits in a Resources
+                // folder two directory levels above the folder that holds the DLL.
+                Uri helpFileUri = GetHelpFileLocation();
+                string helpFileLoc = helpFileUri.LocalPath;
+                if (!File.Exists(helpFileLoc))
+                {
+                    UiUtility.ShowMessageBoxError("Error", "Unable to locate the help file", helpFileLoc);
+                    return;
+                }
+
+                Autodesk.AutoCAD.ApplicationServices.Application.InvokeHelp(helpFileLoc, string.Empty);
+            }
+        }
+
+        public static Uri GetHelpFileLocation()
+        {
+            var location = Assembly.GetExecutingAssembly().Location;
+            var directory = Path.GetDirectoryName(location);
+
+            var openDir = Directory.GetParent(directory);
+            // Directory.GetParent returns null at a drive root, so an assembly stored fewer than
+            // two levels deep would throw here.
+            var commandDir = Directory.GetParent(openDir.FullName);
+
+            var helpFile = Path.Combine(commandDir.FullName, "Resources", "WelvaRen.html");
+            var uri = new Uri(helpFile);
+            return uri;
+        }
+
+        [CommandMethod("MELMEVEX_ImportCrossingLabelStyles")]
+        public static void ImportCrossingLabelStylesCommand()
+        {
+            if (appDataObject == null)
+            {
+                appDataObject = new PipeNetworkToolsApp();
+            }
+
+            if (!RaldaTia.Modules.Globals.FlexAppProgram.GetLicense(ref appDataObject.appData)) return;
+
+            System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
+            openFileDialog1.Title = UIStrings.WindowTitleImportCrossingLabels;
+            openFileDialog1.InitialDirectory = Path.GetDirectoryName(AutoCAD.Active.Document.Name);
+            openFileDialog1.Filter = UIStrings.FileSelectionFilterXMLFiles;
+            // FilterIndex is 1-based, so 2 selects the second pair in the filter string.
+            openFileDialog1.FilterIndex = 2;
+            openFileDialog1.RestoreDirectory = true;
+            // A file with the default export name next to the drawing is preselected, so the usual
+            // export-then-import round trip needs no browsing.
+            if (File.Exists(Path.Combine(openFileDialog1.InitialDirectory, "ExportCrossingLabelStyles.xml")))
+            {
+                openFileDialog1.FileName = Path.Combine(openFileDialog1.InitialDirectory, "ExportCrossingLabelStyles.xml");
+            }
+            if (openFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                using (StreamReader sr = new StreamReader(openFileDialog1.FileName))
+                {
+                    AutoCAD.Active.WriteMessage($"{Environment.NewLine}Importing Crossing Label Styles.");
+                    try
+                    {
+                        int existingStyles = CysaVia.StylesCollections.CrossingLabelStylesCollection.Count;
+                        System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(CysaVia.CrossingLabelStylesCollection));
+                        // The deserialized file replaces the whole style collection; it does not
+                        // merge into it. If the root does not match, the "as" cast gives null and
+                        // the following Count throws. That exception is caught below, but the
+                        // collection is then already null.
+                        CysaVia.StylesCollections.CrossingLabelStylesCollection = x.Deserialize(sr) as CysaVia.CrossingLabelStylesCollection;
+                        int newStyles = CysaVia.StylesCollections.CrossingLabelStylesCollection.Count;
+                        // The import count is the difference in collection size. A file with the
+                        // same number of styles or fewer reports that no new styles were imported,
+                        // even when every style in it differs.
+                        if (newStyles > existingStyles)
+                        {
+                            AutoCAD.Active.WriteMessage($"{Environment.NewLine}Imported {newStyles - existingStyles} styles.");
+                        }
+                        else
+                        {
+                            AutoCAD.Active.WriteMessage($"{Environment.NewLine}No new styles were imported.");
+                        }
+                    }
+                    catch (System.Exception e)
+                    {
+                        Console.WriteLine(e.Message);
+                        Console.WriteLine(e.InnerException);
+                    }
+                }
+            }
+        }
+
+        [CommandMethod("MELMEVEX_ImportCrossingTableStyles")]
+        public static void ImportCrossingTableStylesCommand()
+        {
+            if (appDataObject == null)
+            {
+                appDataObject = new PipeNetworkToolsApp();
+            }
+
+            if (!RaldaTia.Modules.Globals.FlexAppProgram.GetLicense(ref appDataObject.appData)) return;
+
+            System.Windows.Forms.OpenFileDialog openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
+            openFileDialog1.Title = UIStrings.WindowTitleImportTableLabels;
+            openFileDialog1.InitialDirectory = Path.GetDirectoryName(AutoCAD.Active.Document.Name);
+            openFileDialog1.Filter = UIStrings.FileSelectionFilterXMLFiles;
+            openFileDialog1.FilterIndex = 2;
+            openFileDialog1.RestoreDirectory = true;
+            if (File.Exists(Path.Combine(openFileDialog1.InitialDirectory, "ExportTableStyles.xml")))
+            {
+                openFileDialog1.FileName = Path.Combine(openFileDialog1.InitialDirectory, "ExportTableStyles.xml");
+            }
+            if (openFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                using (StreamReader sr = new StreamReader(openFileDialog1.FileName))
+                {
+                    AutoCAD.Active.WriteMessage($"{Environment.NewLine}Importing Crossing Table Styles.");
+                    try
+                    {
+                        int existingStyles = CysaVia.StylesCollections.CrossingTableStylesCollection.Count;
+                        System.Xml.Serialization.XmlSerializer x = new System.Xml.Serialization.XmlSerializer(typeof(CysaVia.CrossingTableStylesCollection));
+                        // As with label styles, the table style collection is replaced wholesale
+                        // by the file's contents, and a root that does not match leaves it null.
+                        CysaVia.StylesCollections.CrossingTableStylesCollection = x.Deserialize(sr) as CysaVia.CrossingTableStylesCollection;
+                        int newStyles = CysaVia.StylesCollections.CrossingTableStylesCollection.Count;
+                        if (newStyles > existingStyles)
+                        {
+                            AutoCAD.Active.WriteMessage($"{Environment.NewLine}Imported {newStyles - existingStyles} table styles.");
+                        }
+                        else
+                        {
+                            AutoCAD.Active.WriteMessage($"{Environment.NewLine}No new table styles were imported.");
+                        }
+                    }
+                    catch (System.Exception e)
+                    {
+                        Console.WriteLine(e.Message);
+                        Console.WriteLine(e.InnerException);
+                    }
+                }
+            }
+        }
+
+        [CommandMethod("MELMEVEX_RemovePipeCrossingLabels")]
+        public void RemovePipeCrossingLabelsCommand()
+        {
+            // appDataObject is not created here as the static commands do, so this relies on an
+            // earlier command or load having set it.
+            if (RaldaTia.Modules.Globals.FlexAppProgram.GetLicense(ref appDataObject.appData))
+            {
+                var crossings = CysaVia.CysaVia.CrossingsCollection;
+
+                int cnt = 0;
+                if (crossings.Count > 0)
+                {
+                    int totalLabelCount = 0;
+                    foreach (PipeCrossing crossing in crossings)
+                    {
+                        totalLabelCount += crossing.CrossingLabels.Count;
+                    }
+
+                    if (totalLabelCount > 0)
+                    {
+                        var dialogResult = UiUtility.ShowMessageBoxQuestion(appDataObject.appData.AppName,
+                            string.Format(RaldaTia.Localization.PromptStrings.PromptRemovingAllCrossingLabelsConfirm, totalLabelCount));
+                        if (dialogResult == MelmevexMessageBox.MelmevexMessageBoxResults.Yes)
+                        {
+                            AutoCAD.UsingTransactionCommit(AutoCAD.Active.Database, tr =>
+                            {
+                                foreach (PipeCrossing crossing in crossings)
+                                {
+                                    // Counts down from the last index because each pass removes
+                                    // the label from CrossingLabels; counting up would skip the
+                                    // label that shifts into the removed slot.
+                                    for (int i = crossing.CrossingLabels.Count; i > 0; i--)
+                                    {
+                                        var drawing = RaldaTia.Modules.Globals.Drawing as PipeNetworkToolsCore.Objects.Drawing;
+                                        var lblCrossing = crossing.CrossingLabels[i - 1];
+                                        // The label is recorded in RemovedCrossingLabels, keyed by
+                                        // its ObjectId, before it is erased, so the entry is made
+                                        // while the label object still holds its id. Add on a
+                                        // keyed collection of this kind usually throws on a
+                                        // duplicate key, which would stop the loop part way.
+                                        drawing.UserData.RemovedCrossingLabels.Add(((PipeNetworkToolsCore.Objects.Labels.CrossingLabel)lblCrossing).ObjectId, lblCrossing);
+                                        lblCrossing.Erase();
+                                        // Removing the label from the crossing's own list keeps
+                                        // totals and later passes from counting an erased label.
+                                        // Together with the descending index this empties
+                                        // CrossingLabels for every crossing.
+                                        crossing.CrossingLabels.Remove(lblCrossing);
+                                        cnt++;
+                                    }
+                                }
+                            });
+
+                            if (cnt > 0)
+                            {
+                                AutoCAD.Active.WriteMessage($"{Environment.NewLine}" + string.Format(cnt == 1 ? RaldaTia.Localization.MessageStrings.MessageCrossingLabelsErasedSingle :
+                                    RaldaTia.Localization.MessageStrings.MessageCrossingLabelsErasedMultiple, cnt));
+                            }
+
+                            // The changed collection is assigned back and its cache invalidated
+                            // before the palette refreshes, so the palette reads the reduced label
+                            // counts and not cached ones.
+                            CysaVia.CysaVia.CrossingsCollection = crossings;
+                            CysaVia.CysaVia.CrossingsCollection.InvalidateCache();
+                            PaletteSetPipeNetworkTools.UpdateCrossingPalette();
+                        }
+                        else
+                        {
+                            AutoCAD.Active.WriteMessage($"{Environment.NewLine}" + RaldaTia.Localization.StringResources.CommandCancelled);
+                        }
+                    }
+                    else
+                    {
+                        AutoCAD.Active.WriteMessage($"{Environment.NewLine}" + RaldaTia.Localization.MessageStrings.MessageCrossingNoLabelsInDrawing);
+                    }
+                }
+                else
+                {
+                    AutoCAD.Active.WriteMessage($"{Environment.NewLine}" + RaldaTia.Localization.MessageStrings.MessageCrossingNoneDefined);
+                }
+            }
+        }
+
+        [CommandMethod("MELMEVEX_CrossingLabelsTable", CommandFlags.UsePickSet)]
+        public void CrossingsLabelTableCommand()
+        {
+            if (RaldaTia.Modules.Globals.FlexAppProgram.GetLicense(ref appDataObject.appData))
+            {
+                SettingsCrossingPipeLabel settings = ((PipeNetworkToolsCore.Objects.Drawing)RaldaTia.Modules.Globals.Drawing).SettingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeLabel)) as SettingsCrossingPipeLabel;
+                SettingsCrossingPipeTable tsSettings = ((PipeNetworkToolsCore.Objects.Drawing)RaldaTia.Modules.Globals.Drawing).SettingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeTable)) as SettingsCrossingPipeTable;
+
+                // Drawing-level settings are preferred. Only when either one is missing are both
+                // reloaded from the settings file, so the pair always comes from the same source.
+                if (settings == null || tsSettings == null)
+                {
+                    if (appDataObject == null)
+                    {
+                        appDataObject = new PipeNetworkToolsApp();
+                    }
+
+                    SettingsCollection settingsCollection = appDataObject.ReadSettings();
+                    settings = (SettingsCrossingPipeLabel)settingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeLabel));
+                    tsSettings = (SettingsCrossingPipeTable)settingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeTable));
+                }
+
+                // The main app's XDATA is upgraded before labels are read, so crossings made by an
+                // older XDATA layout are read in the current form.
+                GenPipeNetworkFunctions.UpgradeXDATAMainApp(appDataObject.appData);
+
+
+                AutoCAD.UsingTransactionCommit(AutoCAD.Active.Database, tr =>
+                {
+                    var crossingCollection = CysaVia.CysaVia.CrossingsCollection;
+                    foreach (PipeCrossing crossing in crossingCollection)
+                    {
+                        foreach (var label in crossing.CrossingLabels)
+                        {
+                            if (label.LabelStyleId == ObjectId.Null)
+                            {
+                                // A label with no style gets the style from the crossing table
+                                // settings. tsSettings is used here even when it was loaded from
+                                // the settings file instead of the drawing.
+                                label.LabelStyleId = tsSettings.CrossingLabels.LabelStyle;
+                            }
+                        }
+                    }
+                });
+                // settingsCollection is declared only inside the null branch above, so this line
+                // cannot see it. The two settings go back into a collection and are saved after
+                // the transaction that assigns default label styles.
+                settingsCollection.ReplaceSettings(new SettingsBase[] { tsSettings, settings });
+                GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCollection);
+            }
+        }
+
+        [CommandMethod("MELMEVEX_CrossingLabelsPalette", CommandFlags.NoUndoMarker | CommandFlags.NoActionRecording)]
+        public void ShowCrossingLabelsPalette()
+        {
+            // Undo recording is off only while the palette is shown, matching NoUndoMarker, so
+            // showing the palette adds no undo step. It is switched back on even when the licence
+            // check fails.
+            AutoCAD.Active.Database.DisableUndoRecording(true);
+            if (RaldaTia.Modules.Globals.FlexAppProgram.GetLicense(ref appDataObject.appData))
+            {
+                PaletteSetPipeNetworkTools.ShowPNTPalette(appDataObject.SlopeCatalogPath);
+                PaletteSetPipeNetworkTools.ChangeCrossingLabelPaletteVisibility(true);
+            }
+            AutoCAD.Active.Database.DisableUndoRecording(false);
+        }
+
+        [CommandMethod("MELMEVEX_CrossingLabelsEditor")]
+        public void CrossingLabelsEditorCommand()
+        {
+            if (RaldaTia.Modules.Globals.FlexAppProgram.GetLicense(ref appDataObject.appData))
+            {
+                var settingsCollection = ((PipeNetworkToolsCore.Objects.Drawing)RaldaTia.Modules.Globals.Drawing).SettingsCollection;
+                var settings = new Settings.SettingsBase[]
+                {
+                    settingsCollection.GetSettingsByType(typeof(Settings.SettingsGlobals)),
+                    settingsCollection.GetSettingsByType(typeof(Settings.SettingsCrossingPipeLabel)),
+                };
+
+                var crossingList = new List<IPipeCrossing>();
+                foreach (ICollectible item in CysaVia.CysaVia.CrossingsCollection)
+                {
+                    var crossing = (IPipeCrossing)item;
+                    // Crossings with no labels are left out, so the editor lists only crossings
+                    // that have something to edit.
+                    if (crossing.CrossingLabels.Count > 0)
+                    {
+                        crossingList.Add(crossing);
+                    }
+                }
+
+                var view = new Dlg_Container(new UcPipeCrossingLabels(new VmPipeCrossings(crossingList, settings)));
+
+                bool? dialogResult = view.ShowDialog();
+                if (dialogResult == true)
+                {
+                    foreach (PipeCrossing crossing in crossingList)
+                    {
+                        // Only crossings the dialog changed, either the crossing itself or any of
+                        // its labels, are written back. Unchanged ones are skipped.
+                        if (crossing.IsModified || crossing.CrossingLabels.Any(x => x.IsModified))
+                        {
+                            CysaVia.CysaVia.CrossingsCollection.Update(crossing);
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

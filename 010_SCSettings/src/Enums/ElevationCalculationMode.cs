@@ -1,0 +1,15 @@
+namespace SCSettings.Enums
+{
+    public enum ElevationCalculationMode
+    {
+        Slope,
+
+        Elevation,
+
+        Cover,
+
+        AutodeskConnectionPoint,
+
+        NearestStructure,
+    }
+}

@@ -1,0 +1,11 @@
+namespace SCSettings.Enums
+{
+    public enum EndStructureElevationMode
+    {
+        Slope,
+        Cover,
+        Elevation,
+        AutodeskConnectionPoint,
+        NearestStructure
+    }
+}

@@ -1,0 +1,13 @@
+namespace SCSettings.Enums
+{
+    public enum EvaluatorStatus
+    {
+        None,
+        True,
+        False,
+        SyntaxError,
+        InvalidVariables,
+        EvaluationError,
+        UnknownError
+    }
+}

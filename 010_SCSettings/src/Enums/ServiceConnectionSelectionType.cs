@@ -1,0 +1,13 @@
+namespace SCSettings.Enums
+{
+    public enum ServiceConnectionSelectionType
+    {
+        ByNetwork,
+
+        ByPolylineLayer,
+
+        ByPolylineSelection,
+
+        ByPipeSelection
+    }
+}

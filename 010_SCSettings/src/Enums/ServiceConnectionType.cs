@@ -1,0 +1,16 @@
+namespace SCSettings.Enums
+{
+    public enum ServiceConnectionType
+    {
+        /// <summary>
+        /// First value, so an unset template type reads as None.
+        /// </summary>
+        None,
+
+        Slope,
+
+        Elevation,
+
+        Custom
+    }
+}

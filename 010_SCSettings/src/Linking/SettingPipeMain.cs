@@ -1,0 +1,10 @@
+namespace SCSettings.Linking
+{
+    /// <summary>
+    /// Holds no members beyond the base class.
+    /// </summary>
+    class SettingPipeMain : SettingsSCBase
+    {
+        
+    }
+}

@@ -1,0 +1,25 @@
+using Autodesk.AutoCAD.Geometry;
+using ZalteVia.Preview;
+
+namespace RenvaLia.Extensions.VmServiceConnections
+{
+    public static class VmPoint2dExtensions
+    {
+        /// <summary>
+        /// The point is placed at Z = 0.
+        /// </summary>
+        public static Point3d ToPoint3d(this VmPoint2d vmPoint2d)
+        {
+            var point3d = new Point3d(vmPoint2d.X, vmPoint2d.Y, 0);
+
+            return point3d;
+        }
+
+        public static Point2d ToPoint2d(this VmPoint2d vmPoint2d)
+        {
+            var point2d = new Point2d(vmPoint2d.X, vmPoint2d.Y);
+
+            return point2d;
+        }
+    }
+}

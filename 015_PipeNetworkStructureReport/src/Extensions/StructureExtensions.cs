@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.Civil.DatabaseServices;
+using PipeNetworkStructureReport.StructureReport;
+using PipeNetworkStructureReport.Utilities;
+using System;
+using Autodesk.AutoCAD.DatabaseServices;
+
+namespace PipeNetworkStructureReport.Extensions
+{
+    public static class StructureExtensions
+    {
+        public static List<Pipe> GetPipes(this Structure structure)
+        {
+            var pipes = new List<Pipe>();
+            for (var i = 0; i < structure.ConnectedPipesCount; i++)
+            {
+                // Connected entries that are not pipes are skipped.
+                if (!(structure.get_ConnectedPipe(i).GetObject(OpenMode.ForRead) is Pipe pipe))
+                    continue;
+
+                pipes.Add(pipe);
+            }
+
+            return pipes;
+        }
+
+        public static object GetProperty(this Structure structure, string propertyName)
+        {
+            switch (propertyName)
+            {
+                case "Easting":
+                    return structure.Position.X;
+                case "Northing":
+                    return structure.Position.Y;
+                // One wall thickness is added, not two.
+                case "OuterDiameterOrWidth":
+                    return structure.InnerDiameterOrWidth + structure.WallThickness;
+                case "OuterLength":
+                    return structure.InnerLength + structure.WallThickness;
+            }
+
+            // Other names are read by reflection; a missing property gives null.
+            try
+            {
+                var type = structure.GetType();
+                var propInfo = structure.GetType().GetProperty(propertyName);
+                if (propInfo == null)
+                    return null;
+
+                return propInfo.GetValue(structure, null);
+            }
+            catch (Exception)
+            {
+                ReportWriter.WriteMessage("Unable to get property: " + propertyName);
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Builds a closed rectangle in plan around the structure, rotated with it; isInside leaves
+        /// out the wall thickness.
+        /// </summary>
+        public static Polyline GetOutline(this Structure structure, bool isInside)
+        {
+            switch (structure.PartType)
+            {
+                case PartType.StructJunction:
+                {
+                    var extraWall = isInside ? 0 : structure.WallThickness;
+                    var angle = structure.Rotation;
+                    // Walks around the box: first from the center out half the width along the
+                    // rotation, then turning 90 degrees after each side.
+                    var navPoint = structure.Location.GetPolarPoint(structure.InnerDiameterOrWidth / 2 + extraWall, angle);
+                    angle += Math.PI / 2;
+                    // The walk reaches the first corner; that point becomes the first vertex.
+                    var northWallPoint = navPoint.GetPolarPoint(structure.InnerLength / 2 + extraWall, angle);
+                    angle += Math.PI / 2;
+                    var nawPoint = northWallPoint.GetPolarPoint(structure.InnerDiameterOrWidth + extraWall * 2, angle);
+                    angle += Math.PI / 2;
+                    // Full sides include the wall on both faces, e.g. inner length 4 and wall 0.5
+                    // give 5.
+                    var wallPoint = nawPoint.GetPolarPoint(structure.InnerLength + extraWall * 2, angle);
+                    angle += Math.PI / 2;
+                    // The fourth corner; the polyline closes back to the first.
+                    var sawPoint = wallPoint.GetPolarPoint(structure.InnerDiameterOrWidth + extraWall * 2, angle);
+
+                    var polyline = new Polyline();
+                    polyline.AddVertexAt(0, new Point2d(northWallPoint.X, northWallPoint.Y), 0, 0, 0);
+                    polyline.AddVertexAt(1, new Point2d(nawPoint.X, nawPoint.Y), 0, 0, 0);
+                    polyline.AddVertexAt(2, new Point2d(wallPoint.X, wallPoint.Y), 0, 0, 0);
+                    polyline.AddVertexAt(3, new Point2d(sawPoint.X, sawPoint.Y), 0, 0, 0);
+                    polyline.Closed = true;
+                    return polyline;
+                }
+
+                case PartType.StructInletOutlet:
+                {
+                    var angle = structure.Rotation;
+                    // Headwall outline uses the base width and overall length, with no wall added.
+                    var northPt = structure.Location.GetPolarPoint(structure.HeadwallBaseWidth / 2, angle);
+                    angle += Math.PI / 2;
+                    var navPoint = northPt.GetPolarPoint(structure.Length / 2, angle);
+                    angle += Math.PI / 2;
+                    var nawPoint = navPoint.GetPolarPoint(structure.HeadwallBaseWidth, angle);
+                    angle += Math.PI / 2;
+                    var wallPoint = nawPoint.GetPolarPoint(structure.Length, angle);
+                    angle += Math.PI / 2;
+                    var sawPoint = wallPoint.GetPolarPoint(structure.HeadwallBaseWidth, angle);
+
+                    var polyline = new Polyline();
+                    polyline.AddVertexAt(0, new Point2d(navPoint.X, navPoint.Y), 0, 0, 0);
+                    polyline.AddVertexAt(1, new Point2d(nawPoint.X, nawPoint.Y), 0, 0, 0);
+                    polyline.AddVertexAt(2, new Point2d(wallPoint.X, wallPoint.Y), 0, 0, 0);
+                    polyline.AddVertexAt(3, new Point2d(sawPoint.X, sawPoint.Y), 0, 0, 0);
+                    polyline.Closed = true;
+                    return polyline;
+                }
+            }
+
+            // Other part types fall back to an axis-aligned box from the geometric extents, which
+            // ignores rotation.
+            Utils.WriteMessage($"Unsupported structure part type '{structure.PartType}'. Using geometric extents.");
+
+            var outlinePolyline = new Polyline();
+            outlinePolyline.AddVertexAt(0, new Point2d(structure.GeometricExtents.MinPoint.X, structure.GeometricExtents.MinPoint.Y), 0, 0, 0);
+            outlinePolyline.AddVertexAt(1, new Point2d(structure.GeometricExtents.MinPoint.X, structure.GeometricExtents.MaxPoint.Y), 0, 0, 0);
+            outlinePolyline.AddVertexAt(2, new Point2d(structure.GeometricExtents.MaxPoint.X, structure.GeometricExtents.MaxPoint.Y), 0, 0, 0);
+            outlinePolyline.AddVertexAt(3, new Point2d(structure.GeometricExtents.MaxPoint.X, structure.GeometricExtents.MinPoint.Y), 0, 0, 0);
+
+            outlinePolyline.Closed = true;
+            return outlinePolyline;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using PipeNetworkStructureReport.StructureReport.UI.ViewModels;
+using PipeNetworkStructureReport.Utilities.Selection;
+using System.Windows.Controls;
+
+namespace PipeNetworkStructureReport.StructureReport.UI.Views
+{
+    public partial class StructuresUserControl : UserControl
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML layout.
+        /// </summary>
+        public StructuresUserControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
