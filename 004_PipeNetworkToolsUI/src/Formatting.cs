@@ -1,5 +1,5 @@
 using Autodesk.Civil.DatabaseServices;
-using PipeNetworkTools.Settings;
+using Enums = Settings.Enums;
 using RaldaTia.Localization;
 
 namespace PipeNetworkTools.UI

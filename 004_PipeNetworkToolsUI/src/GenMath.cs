@@ -8,10 +8,8 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using Autodesk.AutoCAD.GraphicsSystem;
 
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-using Aec = Autodesk.Aec.ApplicationServices;
 using Civil = Autodesk.Civil.ApplicationServices;
 
 namespace PipeNetworkTools.UI

@@ -14,7 +14,6 @@ using Surface = Autodesk.Civil.DatabaseServices.Surface;
 using AlignMode = Settings.Enums.AlignMode;
 using RaldaTia.Localization;
 using Autodesk.AutoCAD.Internal;
-using PipeNetworkTools.UI.PipeSettings;
 using Settings;
 
 namespace PipeNetworkTools.UI

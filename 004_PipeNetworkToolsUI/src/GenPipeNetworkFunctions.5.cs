@@ -4,11 +4,10 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.Civil.ApplicationServices;
 using Autodesk.Civil.DatabaseServices;
 using Autodesk.Civil.Settings;
-using PipeNetworkTools.Settings.Enums;
+using Settings.Enums;
 using System;
 using System.IO;
 using Autodesk.AutoCAD.Geometry;
-using PipeNetworkTools.RTForms;
 
 namespace PipeNetworkTools.UI
 {

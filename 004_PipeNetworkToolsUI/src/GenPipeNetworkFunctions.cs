@@ -11,7 +11,7 @@ using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Civil;
 using System.Security.Policy;
-using PipeNetworkTools.UI.Settings;
+using Settings;
 
 namespace PipeNetworkTools.UI
 {

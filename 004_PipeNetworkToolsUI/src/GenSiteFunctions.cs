@@ -1,7 +1,7 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Civil.ApplicationServices;
 using Autodesk.Civil.DatabaseServices;
-using MELMEVEX_AppCoreResources.Localization;
+using UIStrings = RaldaTia.Localization.UIStrings;
 using System;
 using System.Collections.Generic;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;

@@ -5,7 +5,9 @@ namespace Pipe_Network_Structure_Report_Settings
         None,
         Network,
         Pipe,
-        Structure
+        Structure,
+        Block,
+        Report
     }
     /// <summary>
     /// None is last, so it is value 2 rather than the zero default; a field left unset deserialises
@@ -15,13 +17,16 @@ namespace Pipe_Network_Structure_Report_Settings
     {
         In,
         Out,
-        None
+        None,
+        Other
     }
 
     public enum PipeAtWall
     {
         None,
         Inside,
-        Outside
+        Outside,
+        OutsideWall = Outside,
+        Centerline
     }
 }

@@ -1,4 +1,3 @@
-using CysaVia.DataCollections;
 using LorroRen.Interfaces.Collections;
 
 namespace CysaVia

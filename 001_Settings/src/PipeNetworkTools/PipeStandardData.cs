@@ -18,10 +18,13 @@ namespace PipeNetworkTools
             Unknown = -1,
             Circular = 0,
             Rectangular = 1,
-            Ellipse = 2
+            Ellipse = 2,
+            Circleular = Circular, Circle = Circular, Rectangle = Rectangular, Elliptical = Ellipse,
+            // Egg-shaped pipes: a catalogue shape of their own.
+            Eliptical = 3
         }
         
-        public enum MeasUnitType { Inch, Millimeters};
+        public enum MeasUnitType { Inch, Millimeters, Imperial = Inch, inch = Inch, Metric = Millimeters, mm = Millimeters };
 
         [XmlAttribute]
         public int ID { get { return this.privateID; } set { privateID = value; } }

@@ -7,7 +7,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Autodesk.AutoCAD.DatabaseServices;
 using RaldaTia.Localization;
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 using static Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace PipeNetworkTools

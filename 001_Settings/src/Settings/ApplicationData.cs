@@ -13,7 +13,7 @@ namespace Settings
     /// </summary>
     public abstract class ApplicationData : Autodesk.AutoCAD.Runtime.IExtensionApplication
     {
-        public FlexLicense.FlexAppData appData = new FlexAppData("Base Settings", "SETT");
+        public FlexLicense.FlexAppData appData = new PipeNetworkFlexAppData("Base Settings", "SETT", false, "0.0.0.0");
         public int jobNum = 0;
         public string featVer = Assembly.GetExecutingAssembly().GetName().Version.ToString();
         public static string debugLogPath;

@@ -223,7 +223,7 @@ namespace Settings
             }
         }
 
-        public static string FormatCommandName(string name)
+        public static string FormatCommandName(this string name)
         {
             // Replaces the "{0}" and "{1}" placeholders with spaces, e.g. "Pipe{0}Tools" becomes
             // "Pipe Tools".

@@ -1,4 +1,3 @@
-using PipeNetworkTools.UI.Helpers;
 using RaldaTia.Localization;
 using LorroRen.Interfaces.Styles;
 using System.Collections.ObjectModel;

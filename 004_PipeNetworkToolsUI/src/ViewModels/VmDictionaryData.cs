@@ -1,5 +1,3 @@
-using PipeNetworkTools.Logging;
-using PipeNetworkTools.Serialization.Classes;
 using PipeNetworkTools.UI.Interfaces;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,7 +1,6 @@
 using MELMEVEX_AppCoreResources.Core;
 using FenviLia.Enums;
 using LorroRen.Interfaces;
-using LorroRen.Interfaces.AppData;
 using System;
 using System.IO;
 using System.Windows;

@@ -1,9 +1,6 @@
-using PipeNetworkTools.Settings;
-using MELMEVEX_AppCoreResources.Colors;
+using Settings;
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.Localization;
-using LorroRen.Interfaces.AppData;
-using LorroRen.Interfaces.Plugins;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -218,7 +215,7 @@ namespace PipeNetworkTools.UI.ViewModels
       // dereferenced here.
       this.WindowTitle = _appData.AppName + " | " + _settingsFindReplaceNameDesc.CommandName;
       this.CommandName = _settingsFindReplaceNameDesc.CommandName;
-      this.WindowIconPath = Ui.AppLogo;
+      this.WindowIconPath = Graphics.Ui.AppLogo;
     }
     ICommand _findAndReplaceCommand;
     public ICommand CommandSelect

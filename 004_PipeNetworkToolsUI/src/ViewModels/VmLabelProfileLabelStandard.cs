@@ -8,9 +8,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Civil.ApplicationServices;
-using Autodesk.Civil.ProfileGraph;
 using Autodesk.Civil.Settings;
-using DatabaseOperations;
 
 namespace PipeNetworkTools.UI.ViewModels
 {

@@ -1,8 +1,6 @@
-using AppLogger;
 using Autodesk.Civil.DatabaseServices;
 using FlexLicense;
 using PipeNetworkTools.Objects;
-using PipeNetworkTools.UI.Utils;
 using PipeNetworkTools.UI.Views;
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Localization;

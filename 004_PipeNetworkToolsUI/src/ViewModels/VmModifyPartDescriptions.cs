@@ -1,7 +1,7 @@
 using System.Windows.Input;
 using FlexLicense;
 using MELMEVEX_AppCoreResources.Core;
-using PipeNetworkTools.Settings;
+using Settings;
 using PipeNetworkTools.Graphics;
 using PipeNetworkTools.UI.Views;
 using System.Windows;

@@ -2,10 +2,9 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.Civil.DatabaseServices;
 using FlexLicense;
 using PipeNetworkTools.Graphics;
-using PipeNetworkTools.UI.Settings;
+using Settings;
 using MELMEVEX_AppCoreResources.Core;
 using FenviLia;
-using RaldaTia.EnumsAndIDs;
 using RaldaTia.Localization;
 using System;
 using System.Collections.ObjectModel;
@@ -386,7 +385,7 @@ namespace PipeNetworkTools.UI.ViewModels
             PopulateLists();
 
             WindowIconPath = Ui.AppLogo;
-            CommandIconPath = Commands.ModifyPartStyles;
+            CommandIconPath = Graphics.Commands.ModifyPartStyles;
         }
         #endregion constructors
 

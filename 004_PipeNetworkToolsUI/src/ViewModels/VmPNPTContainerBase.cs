@@ -1,19 +1,12 @@
 using System.Windows;
 using System.Windows.Input;
-using MigrationResources.Com.Galterio.Resources;
-using MigrationResources.Localization;
-using MigrationResources.Modules;
-using MigrationResources.Com.Galterio.Fileops;
 using PipeNetworkTools.Graphics;
 using RaldaTia.Modules;
-using MELMEVEX_PipeNetworkSettings.Modules;
 using System.Diagnostics;
 using Autodesk.AutoCAD.DatabaseServices;
-using MELMEVEX_PipeNetworkSettings.Settings;
 using MELMEVEX_AppCoreResources.Core;
 
 
-using Settings = MELMEVEX_PipeNetworkSettings;
 using FlexLicense;
 
 

@@ -6,8 +6,8 @@ using Autodesk.Civil.ApplicationServices;
 using Autodesk.Civil.Settings;
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Localization;
-using MELMEVEX_PipeNetworkSettings.GlobalSettings;
-using MELMEVEX_PipeNetworkSettings.Settings;
+using Settings.Enums;
+using Settings;
 using RaldaTia.Modules;
 
 namespace PipeNetworkTools.UI.ViewModels

@@ -1,14 +1,13 @@
 using Autodesk.AutoCAD.ApplicationServices;
 
-using PipeNetworkTools.Settings;
+using Settings;
 using PipeNetworkTools.UI.Views;
 
 using MELMEVEX_AppCoreResources.Core;
-using MELMEVEX_AppCoreResources.Events;
 using MELMEVEX_AppCoreResources.Localization;
 
 using RaldaTia.Localization;
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 
 using LorroRen.Interfaces;
 using LorroRen.Interfaces.Collections;

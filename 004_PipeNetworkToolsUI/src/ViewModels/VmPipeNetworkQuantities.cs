@@ -9,7 +9,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.UI;
-using MELMEVEX_AppCoreResources.Util;
 
 using RaldaTia.Localization;
 using RaldaTia.Modules;

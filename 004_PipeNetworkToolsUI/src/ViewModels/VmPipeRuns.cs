@@ -1,13 +1,6 @@
-using MigrationResources.Com.Galterio.Resources;
-using MigrationResources.Localization;
-using MigrationResources.Modules;
 using PipeNetworkTools.Graphics;
-using PipeNetworkTools.Modules;
 using RaldaTia.Modules;
-using MELMEVEX_PipeNetworkSettings.Commands.FindPipeRuns;
-using MELMEVEX_PipeNetworkSettings.Enums;
-using MELMEVEX_PipeNetworkSettings.Modules;
-using MELMEVEX_PipeNetworkSettings.Settings.SubSettings.Display.Slope;
+using Settings.Enums;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -16,8 +9,7 @@ using System.Windows;
 
 
 using FlexLicense;
-using Settings = MELMEVEX_PipeNetworkSettings;
-using SlopeModeEnum = MELMEVEX_PipeNetworkSettings.Enums.SlopeMode;
+using SlopeModeEnum = Settings.Enums.SlopeMode;
 
 namespace PipeNetworkTools.UI.ViewModels
 {

@@ -8,7 +8,7 @@ using MELMEVEX_AppCoreResources.Localization;
 using MELMEVEX_AppCoreResources.UI;
 using RaldaTia.Localization;
 using RaldaTia.Modules;
-using MELMEVEX_PipeNetworkSettings.Settings;
+using Settings;
 
 namespace PipeNetworkTools.UI.ViewModels
 {
@@ -272,7 +272,7 @@ namespace PipeNetworkTools.UI.ViewModels
             this.HelpVisibility = true;
             this.WindowIconPath = Ui.AppLogo;
 
-            this.CommandIconPath = Commands.RenameParts;
+            this.CommandIconPath = Graphics.Commands.RenameParts;
         }
 
         #endregion

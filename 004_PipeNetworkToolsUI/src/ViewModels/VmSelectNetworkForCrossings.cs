@@ -5,7 +5,7 @@ using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.Localization;
 using MELMEVEX_AppCoreResources.UI;
 using FlexLicense;
-using MELMEVEX_PipeNetworkSettings.Settings;
+using Settings;
 using PipeNetworkTools.UI.Views;
 
 namespace PipeNetworkTools.UI.ViewModels

@@ -9,7 +9,7 @@ using MELMEVEX_AppCoreResources.Localization;
 using MELMEVEX_AppCoreResources.UI;
 using RaldaTia.Localization;
 using RaldaTia.Modules;
-using MELMEVEX_PipeNetworkSettings.Settings;
+using Settings;
 using Window = System.Windows.Window;
 
 namespace PipeNetworkTools.UI.ViewModels

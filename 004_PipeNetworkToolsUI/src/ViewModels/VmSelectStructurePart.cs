@@ -107,7 +107,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 // The "none" entry always sits at index 0, which the Selected...Name getters rely
                 // on as their default.
                 var oc = new ObservableCollection<ListItem>();
-                oc.Add(new ListItem(MELMEVEX_AppCoreResources.Localization.UIStrings.FilterListItemNone, String.Empty, 20, 20, String.Empty));
+                oc.Add(new ListItem(RaldaTia.Localization.UIStrings.FilterListItemNone, String.Empty, 20, 20, String.Empty));
 
                 foreach (var item in GenC3DFunctions.GetStructureRuleSetNames(false))
                 {
@@ -121,7 +121,7 @@ namespace PipeNetworkTools.UI.ViewModels
             get
             {
                 var oc = new ObservableCollection<ListItem>();
-                oc.Add(new ListItem(MELMEVEX_AppCoreResources.Localization.UIStrings.FilterListItemNone, String.Empty, 20, 20, String.Empty));
+                oc.Add(new ListItem(RaldaTia.Localization.UIStrings.FilterListItemNone, String.Empty, 20, 20, String.Empty));
 
                 foreach (var item in GenAlignmentFunctions.GetListOfAlignmentsInDwg(false))
                 {
@@ -137,7 +137,7 @@ namespace PipeNetworkTools.UI.ViewModels
             get
             {
                 var oc = new ObservableCollection<ListItem>();
-                oc.Add(new ListItem(MELMEVEX_AppCoreResources.Localization.UIStrings.FilterListItemNone, String.Empty, 20, 20, String.Empty));
+                oc.Add(new ListItem(RaldaTia.Localization.UIStrings.FilterListItemNone, String.Empty, 20, 20, String.Empty));
 
                 foreach (var item in GenSurfaceFunctions.GetListOfSurfacesInDwg(false))
                 {

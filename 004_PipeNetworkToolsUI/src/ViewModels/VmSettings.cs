@@ -2,7 +2,6 @@ using AcColor = Autodesk.AutoCAD.Colors.Color;
 using Autodesk.AutoCAD.Colors;
 
 using Settings.Enums;
-using Settings.Interfaces;
 
 using System;
 using System.Windows.Forms;
@@ -13,13 +12,11 @@ using System.IO;
 using PipeNetworkTools.UI.Views;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using MELMEVEX_AppCoreResources.UI;
-using PipeNetworkTools.Resources;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using System.Reflection;
 using RaldaTia.Modules;
 using FlexLicense;
-using Settings.Interfaces.Collections;
 using System.Collections.ObjectModel;
 using MELMEVEX_AppCoreResources.Core;
 using Microsoft.Win32;

@@ -1,13 +1,7 @@
 using PipeNetworkTools.Graphics;
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.UI;
-using RaldaTia.BaseSettings;
 using RaldaTia.Localization;
-using RaldaTia.ModifyC3D;
-using RaldaTia.Resources.Messages;
-using MELMEVEX_PipeNetworkSettings.SettingOptions;
-using MELMEVEX_PipeNetworkSettings.UserSettings;
-using MELMEVEX_PipeNetworkTools.ViewModel;
 using Settings;
 using Settings.Enums;
 using System.Collections.ObjectModel;
@@ -16,7 +10,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using MCSD = PipeNetworkTools.Graphics.MiscConstants.SettingsDialog;
 using MelmevexMessageBoxResults = MELMEVEX_AppCoreResources.Core.MelmevexMessageBox.MelmevexMessageBoxResults;
 using MelmevexMessageBoxImages = MELMEVEX_AppCoreResources.Core.MelmevexMessageBox.MelmevexMessageBoxImages;
 

@@ -12,12 +12,9 @@ using PipeNetworkTools.UI.Views;
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.UI;
 using CysaVia;
-using RaldaTia.Commands;
-using RaldaTia.Commands.Interface;
 using RaldaTia.Localization;
 using RaldaTia.Modules;
-using RaldaTia.Modules.DataTransfer;
-using MELMEVEX_PipeNetworkSettings.Settings;
+using Settings;
 using LorroRen.Interfaces.Collections;
 using LorroRen.Interfaces.Styles;
 using BelteRix;
@@ -26,7 +23,6 @@ using Autodesk.AutoCAD.ApplicationServices.Core;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 using LorroRen.Interfaces.Labels;
-using RaldaTia.Helpers;
 
 namespace PipeNetworkTools.UI.ViewModels
 {

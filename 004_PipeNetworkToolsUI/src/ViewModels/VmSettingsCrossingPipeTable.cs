@@ -22,7 +22,6 @@ using CysaVia;
 
 using PipeNetworkTools.UI.Views;
 
-using Settings = MELMEVEX_PipeNetworkSettings.Core.Settings;
 
 namespace PipeNetworkTools.UI.ViewModels
 {

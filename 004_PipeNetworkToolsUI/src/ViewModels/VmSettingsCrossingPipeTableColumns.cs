@@ -1,4 +1,4 @@
-using PipeNetworkTools.Settings;
+using Settings;
 using RaldaTia.Localization;
 
 namespace PipeNetworkTools.UI.ViewModels

@@ -1,8 +1,7 @@
 using MELMEVEX_AppCoreResources.Core;
-using MELMEVEX_PipeNetworkSettings.Core;
-using MELMEVEX_PipeNetworkSettings.Core.Enums;
+using Settings;
+using Settings.Enums;
 
-using Settings = MELMEVEX_PipeNetworkSettings.Core.Settings;
 
 namespace PipeNetworkTools.UI.ViewModels
 {

@@ -4,8 +4,8 @@ using System.Collections.ObjectModel;
 using MELMEVEX_AppCoreResources.Core;
 
 using PipeNetworkTools.Graphics;
-using PipeNetworkTools.Settings;
-using PipeNetworkTools.Settings.Enums;
+using Settings;
+using Settings.Enums;
 
 using RaldaTia.Localization;
 

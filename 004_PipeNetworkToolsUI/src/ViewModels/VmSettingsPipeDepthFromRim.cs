@@ -3,8 +3,8 @@ using System.Windows;
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Localization;
 
-using PipeNetworkTools.Settings;
-using PipeNetworkTools.Settings.Enums;
+using Settings;
+using Settings.Enums;
 using PipeNetworkTools.Graphics;
 
 namespace PipeNetworkTools.UI.ViewModels

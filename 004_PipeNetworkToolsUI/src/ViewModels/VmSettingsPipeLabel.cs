@@ -1,8 +1,8 @@
 using System.Windows;
 using RaldaTia.Localization;
 
-using PipeNetworkTools.Settings;
-using PipeNetworkTools.Settings.Enums;
+using Settings;
+using Settings.Enums;
 using PipeNetworkTools.Graphics;
 using MELMEVEX_AppCoreResources.Core;
 

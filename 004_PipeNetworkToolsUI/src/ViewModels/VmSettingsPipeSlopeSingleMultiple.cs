@@ -6,8 +6,8 @@ using System.Windows.Input;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using FlexLicense;
 using RaldaTia.Modules;
-using PipeNetworkTools.Settings;
-using PipeNetworkTools.Settings.Enums;
+using Settings;
+using Settings.Enums;
 using RaldaTia.Localization;
 using MELMEVEX_AppCoreResources.Core;
 

@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 
-using PipeNetworkTools.Settings;
-using PipeNetworkTools.Settings.Enums;
+using Settings;
+using Settings.Enums;
 
 namespace PipeNetworkTools.UI.ViewModels
 {

@@ -1,4 +1,4 @@
-using MELMEVEX_PipeNetworkSettings.Settings;
+using Settings;
 using MELMEVEX_AppCoreResources.Core;
 using System.Windows.Input;
 using System.Windows;

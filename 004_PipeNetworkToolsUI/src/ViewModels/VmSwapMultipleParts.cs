@@ -5,9 +5,7 @@ using Autodesk.Civil.DatabaseServices;
 using Autodesk.Civil.DatabaseServices.Styles;
 
 using PipeNetworkTools.Graphics;
-using MELMEVEX_AppCoreResources.Resources;
 using RaldaTia.Localization;
-using PipeNetworkTools.Logic;
 using FlexLicense;
 
 using MELMEVEX_AppCoreResources.Core;
@@ -402,7 +400,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 CommandName = _settings.CommandName;
                 WindowTitle = _appData.AppName + " | " + Settings.CommandName;
             }
-            CommandIconPath = Commands.SwapMultipleParts;
+            CommandIconPath = Graphics.Commands.SwapMultipleParts;
 
             // Both tabs start hidden with alerts on, until selections and picked sizes change
             // them.

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Data;
 using LorroRen.Interfaces;
-using PipeNetworkTools.UI.Framework;
 using PipeNetworkTools.UI.Interfaces;
 
 namespace PipeNetworkTools.UI.ViewModels

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
-using GenACADFunctions = MELMEVEX_PipeNetworkSettings.GeneralACADFunc.GeneralACADFunctions;
 using PipeNetworkTools.UI.ViewModels;
 using Autodesk.AutoCAD.EditorInput;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;

@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.DatabaseServices.Filters;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Windows;
 using Autodesk.Civil.DatabaseServices;
@@ -8,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using GenACADFunctions = MELMEVEX_PipeNetworkSettings.GeneralACADFunc.GeneralACADFunctions;
 namespace PipeNetworkTools.UI.Views
 {
 	/// <summary>

@@ -1,4 +1,4 @@
-using MELMEVEX_AppCoreResources.Localization;
+using UIStrings = RaldaTia.Localization.UIStrings;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -18,12 +18,13 @@ using Autodesk.AutoCAD.Colors;
 using System.Windows;
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.UI;
-using RaldaTia.Modules.Globals;
-using PipeNetworkTools.Settings.Enums;
+using static RaldaTia.Modules.Globals;
+using Settings.Enums;
 using RaldaTia.Localization;
 using PipeNetworkTools.UI.Views;
 using PipeNetworkTools.UI.ViewModels;
-using PipeNetworkTools.Settings;
+using PipeNetworkTools.UI;
+using Settings;
 
 namespace PipeNetworkTools
 {
@@ -96,7 +97,7 @@ namespace PipeNetworkTools
                         dwgNewNet = null;
                         // ObjectId.Null comes back when nothing was picked; promptStatus then
                         // tells Enter (show the dialog) apart from Cancel (end the command).
-                        primaryObjId = GenSelectionPrompts.PromptPipeStructure(doc, Environment.NewLine + PromptStrings.PromptSelectInDestinationNetwork + " <" + PromptStrings.PromptEnterForDialog + ">: ", ref promptStatus);
+                        primaryObjId = GenSelectionPrompts.PromptPipeStructure(doc, Environment.NewLine + PromptStrings.PromptSelectInDestinationNetwork + " <" + PromptStrings.PromptEnterForDialog + ">: ", out promptStatus);
 
                         if (primaryObjId != ObjectId.Null)
                         {

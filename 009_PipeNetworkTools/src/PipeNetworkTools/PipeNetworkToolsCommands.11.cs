@@ -15,9 +15,10 @@ using Microsoft.Win32.SafeHandles;
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.UI;
 using RaldaTia.Localization;
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 using PipeNetworkTools.UI.Views;
 using PipeNetworkTools.UI.ViewModels;
+using PipeNetworkTools.UI;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
 

@@ -1,6 +1,6 @@
 using System;
 using Autodesk.AutoCAD.Runtime;
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Localization;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using System.Windows.Forms;
 using System.Linq;
 using Settings.Enums;
+using PipeNetworkTools.UI;
 
 namespace PipeNetworkTools
 {

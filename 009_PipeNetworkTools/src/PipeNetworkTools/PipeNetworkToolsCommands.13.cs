@@ -4,10 +4,11 @@ using Autodesk.AutoCAD.EditorInput;
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.Localization;
 using RaldaTia.Localization;
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 using Settings;
 using System.Collections.Generic;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using PipeNetworkTools.UI;
 
 namespace PipeNetworkTools
 {

@@ -2,10 +2,10 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
-using PipeNetworkTools.Commands;
 using PipeNetworkTools.Objects;
 using PipeNetworkTools.UI.ViewModels;
 using PipeNetworkTools.UI.Views;
+using PipeNetworkTools.UI;
 using PipeNetworkToolsCore.Objects;
 using PipeNetworkToolsCore.PaletteSets;
 using MELMEVEX_AppCoreResources.Core;
@@ -343,7 +343,7 @@ namespace PipeNetworkTools
                     GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCollection);
 
                     // Check if any errors exist in the log
-                    if (log.LogData.Any(l => l.LogLevel == LogLevel.Error3))
+                    if (log.LogData.Any(l => l.LogLevel == LogLevel.Error))
                     {
                         DialogHelper.ShowErrorLog(log);
                     }

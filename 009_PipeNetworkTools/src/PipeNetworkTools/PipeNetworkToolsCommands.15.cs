@@ -17,11 +17,9 @@ using Autodesk.Civil.DatabaseServices.Styles;
 
 using System.Windows.Forms;
 
-using PipeNetworkTools.Commands;
 
 using PipeNetworkToolsApplication = PipeNetworkTools.PipeNetworkToolsApp;
 
-using Settings = MELMEVEX_PipeNetworkSettings;
 
 using RaldaTia;
 using RaldaTia.Modules;
@@ -35,9 +33,7 @@ using PipeNetworkToolsCore.Objects;
 using PNTPaletteSet = PipeNetworkToolsCore.PaletteSets.PaletteSetPipeNetworkTools;
 
 using PipeNetworkTools.Objects;
-using PipeNetworkToolsAlignLabelsCommands = PipeNetworkTools.Commands.PipeNetworkToolsAlignLabels;
-using PipeNetworkToolsSelectCommands = PipeNetworkTools.Commands.PipeNetworkToolsSelect;
-using PipeNetworkToolsAnalyseCrossings = PipeNetworkTools.Commands.PipeNetworkToolsAnalyseCrossings;
+using PipeNetworkTools.UI;
 using System.Runtime.CompilerServices;
 using Autodesk.Windows;
 using MELMEVEX_AppCoreResources;

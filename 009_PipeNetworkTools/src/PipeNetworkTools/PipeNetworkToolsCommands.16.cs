@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.Civil.Settings;
 using Autodesk.Civil.DatabaseServices;
 using System.IO;
+using PipeNetworkTools.UI;
 
 namespace PipeNetworkTools
 {

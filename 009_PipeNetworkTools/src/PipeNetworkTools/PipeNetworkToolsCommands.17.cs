@@ -10,12 +10,13 @@ using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
 
 
 using PipeNetworkTools.Objects;
-using PipeNetworkTools.Settings;
+using PipeNetworkTools.UI;
+using Settings;
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.Localization;
 using MELMEVEX_AppCoreResources.UI;
 using RaldaTia.Localization;
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 
 
 

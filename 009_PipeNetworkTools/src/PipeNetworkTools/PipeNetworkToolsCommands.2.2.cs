@@ -1,10 +1,11 @@
 using System;
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.UI;
 using Autodesk.AutoCAD.Runtime;
 using PipeNetworkTools.UI.ViewModels;
 using PipeNetworkTools.UI.Views;
+using PipeNetworkTools.UI;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.DatabaseServices;

@@ -15,10 +15,10 @@ using FenviLia;
 
 using RaldaTia;
 using RaldaTia.Localization;
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 
-using MELMEVEX_PipeNetworkSettings;
-using MELMEVEX_PipeNetworkSettings.Settings;
+using Settings;
+using PipeNetworkTools.UI;
 
 namespace PipeNetworkTools
 {

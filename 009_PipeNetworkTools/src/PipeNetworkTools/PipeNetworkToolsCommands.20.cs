@@ -17,13 +17,14 @@ using LorroRen.Interfaces;
 using LorroRen.Interfaces.Collections;
 using LorroRen.Interfaces.Labels;
 using Exception = System.Exception;
-using Setting = PipeNetworkTools.Settings;
+using Setting = Settings;
 using UiUtility = MELMEVEX_AppCoreResources.Core.UiUtility;
 using FenviLia;
 using Autodesk.AutoCAD.Ribbon.Extensions;
 using MELMEVEX_AppCoreResources.Logging;
 using PipeNetworkToolsCore.Objects;
 using PipeNetworkTools.Objects;
+using PipeNetworkTools.UI;
 
 namespace PipeNetworkTools
 {

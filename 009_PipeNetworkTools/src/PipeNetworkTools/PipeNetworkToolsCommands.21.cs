@@ -4,29 +4,19 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Windows;
-using Autodesk.AutoCAD.Windows.ToolPalette;
-using Autodesk.Linework.DbObjects;
 using Autodesk.Windows;
 using PipeNetworkTools.Graphics;
-using PipeNetworkTools.JigsAndDynamicUserInput;
-using PipeNetworkTools.LabelStyles;
 using PipeNetworkTools.Objects;
-using PipeNetworkTools.Routines;
 using PipeNetworkTools.UI;
 using PipeNetworkToolsCore.Objects;
 using LanvoNo.Objects;
 using MELMEVEX_AppCoreResources.AdskVersionControl;
 using MELMEVEX_AppCoreResources.Core;
-using MELMEVEX_AppCoreResources.Objects;
 using PelriFen;
 using CysaVia;
 using FenviLia;
 using RaldaTia.Modules;
 using RaldaTia.Properties;
-using MELMEVEX_PipeNetworkSettings;
-using WelvaRen.Express_Tools;
-using WelvaRen.Panels;
-using LorroRen.Autodesk;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -34,15 +24,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using static PipeNetworkToolsUI.UserInterface;
 using Acad2 = Autodesk.AutoCAD.ApplicationServices.Application;
 using Applications = Autodesk.AutoCAD.ApplicationServices.Application;
-using Dimension = RaldaTia.Core.Dimension;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;
 using Exception = System.Exception;
 using Graphics = System.Drawing.Graphics;
 using Line = Autodesk.AutoCAD.DatabaseServices.Line;
-using Settings = MELMEVEX_PipeNetworkSettings.Settings;
 
 #endregion
 
@@ -291,10 +278,10 @@ namespace PipeNetworkTools
                     // The process is matched by file name without the extension. If the utility is
                     // already running, its window is brought forward instead of starting a second
                     // copy.
-                    Process[] h = Process.GetProcessesByName("MELMEVEX_NetworkBorrowLicenseUtility");
+                    Process[] h = System.Diagnostics.Process.GetProcessesByName("MELMEVEX_NetworkBorrowLicenseUtility");
                     if (h.Length == 0)
                     {
-                        Process process = Process.Start(filePath);
+                        Process process = System.Diagnostics.Process.Start(filePath);
                         // This blocks the command until the launched utility's message loop is
                         // idle. It throws if the utility has no GUI.
                         process.WaitForInputIdle();
@@ -335,10 +322,10 @@ namespace PipeNetworkTools
 
                 if (File.Exists(filePath))
                 {
-                    Process[] h = Process.GetProcessesByName("MELMEVEX_Flexera-NetworkWhoHas");
+                    Process[] h = System.Diagnostics.Process.GetProcessesByName("MELMEVEX_Flexera-NetworkWhoHas");
                     if (h.Length == 0)
                     {
-                        Process process = Process.Start(filePath);
+                        Process process = System.Diagnostics.Process.Start(filePath);
                         process.WaitForInputIdle();
 
                     }
@@ -378,10 +365,10 @@ namespace PipeNetworkTools
 
                 if (File.Exists(filePath))
                 {
-                    Process[] h = Process.GetProcessesByName("MELMEVEX_Flexera-StandaloneHostId");
+                    Process[] h = System.Diagnostics.Process.GetProcessesByName("MELMEVEX_Flexera-StandaloneHostId");
                     if (h.Length == 0)
                     {
-                        Process process = Process.Start(filePath);
+                        Process process = System.Diagnostics.Process.Start(filePath);
                         process.WaitForInputIdle();
 
                     }

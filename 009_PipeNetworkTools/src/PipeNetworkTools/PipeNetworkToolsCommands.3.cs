@@ -13,22 +13,21 @@ using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.Localization;
 using MELMEVEX_AppCoreResources.UI;
 using RaldaTia.Localization;
-using RaldaTia.Modules.Globals;
-using MELMEVEX_PipeNetworkSettings.Settings;
-using MELMEVEX_PipeNetworkSettings.Settings.Enums;
+using static RaldaTia.Modules.Globals;
+using Settings;
+using Settings.Enums;
 
 using CommandMethod = Autodesk.AutoCAD.Runtime.CommandMethodAttribute;
 using Colors = Autodesk.AutoCAD.Colors;
 using DialogResult = System.Windows.Forms.DialogResult;
 
-using DocumentManager = Autodesk.AutoCAD.ApplicationServices.DocumentManager;
 using Environment = System.Environment;
 using Exception = System.Exception;
 using File = System.IO.File;
 using KeyStrokes = System.Windows.Input.Keyboard;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using MelmevexMessageBox = MELMEVEX_AppCoreResources.Core.MelmevexMessageBox;
-using Settings = MELMEVEX_PipeNetworkSettings.Settings;
+using PipeNetworkTools.UI;
 
 namespace PipeNetworkTools
 {
@@ -54,7 +53,7 @@ namespace PipeNetworkTools
             Autodesk.AutoCAD.DatabaseServices.Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
             // A null collection means the settings file could not be read. The command stops and
             // names that file in the error.
-            MELMEVEX_PipeNetworkSettings.Settings.SettingsCollection settingsCol = appDataObject.ReadSettings(false, "");
+            Settings.SettingsCollection settingsCol = appDataObject.ReadSettings(false, "");
             if (settingsCol == null) {
                 MELMEVEX_AppCoreResources.Core.UiUtility.ShowMessageBoxError(appDataObject.appData.AppName, Translation.Error_ReadingSettings,
                     string.Format(Translation.Error_ReadingSettings_Resolution, appDataObject.settingsFileName), null);
@@ -62,13 +61,13 @@ namespace PipeNetworkTools
             }
 
             var settings = (SettingsGeneral)settingsCol.GetSettingsByType(typeof(SettingsGeneral));
-            MELMEVEX_PipeNetworkSettings.Settings.SettingsCreateProfileOfPipes settingsFunction = (MELMEVEX_PipeNetworkSettings.Settings.SettingsCreateProfileOfPipes)settingsCol.GetSettingsByType(typeof(MELMEVEX_PipeNetworkSettings.Settings.SettingsCreateProfileOfPipes));
+            Settings.SettingsCreateProfileOfPipes settingsFunction = (Settings.SettingsCreateProfileOfPipes)settingsCol.GetSettingsByType(typeof(Settings.SettingsCreateProfileOfPipes));
             var settingsGlobals = (SettingsGlobals)settingsCol.GetSettingsByType(typeof(SettingsGlobals));
 
             // A missing function section is replaced with defaults and put into the collection, so
             // later code can rely on it being non-null.
             if (settingsFunction == null) {
-                settingsFunction = new MELMEVEX_PipeNetworkSettings.Settings.SettingsCreateProfileOfPipes();
+                settingsFunction = new Settings.SettingsCreateProfileOfPipes();
                 settingsCol.ReplaceSettings(settingsFunction);
             }
 
@@ -439,7 +438,7 @@ namespace PipeNetworkTools
             // The updated function settings and general settings replace the stored ones before
             // the whole collection is written back.
             settingsCol.ReplaceSettings(settingsFunction, settings);
-            MELMEVEX_PipeNetworkSettings.Settings.GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCol);
+            Settings.GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCol);
         }
     }
 }

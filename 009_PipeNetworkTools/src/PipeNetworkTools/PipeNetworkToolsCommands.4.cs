@@ -11,11 +11,10 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.GraphicsInterface;
-using CysaVia.ViewStyleCollections;
-using PipeNetworkTools.Settings;
+using Settings;
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Localization;
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Pipe = Autodesk.Civil.DatabaseServices.Pipe;
 using Structure = Autodesk.Civil.DatabaseServices.Structure;
@@ -23,8 +22,8 @@ using TinSurface = Autodesk.Civil.DatabaseServices.TinSurface;
 using GridSurface = Autodesk.Civil.DatabaseServices.GridSurface;
 using MELMEVEX_AppCoreResources.Localization;
 using CysaVia;
-using RaldaTia.Forms.Dialog_Boxes.SelectProfile;
 using PipeNetworkToolsCore.Classes.AutoCAD;
+using PipeNetworkTools.UI;
 
 #endregion
 

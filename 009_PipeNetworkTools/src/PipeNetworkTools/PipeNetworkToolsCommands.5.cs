@@ -5,6 +5,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using PipeNetworkTools.UI.ViewModels;
 using PipeNetworkTools.UI.Views;
+using PipeNetworkTools.UI;
 using PipeNetworkToolsCore.Classes;
 using PipeNetworkToolsCore.Objects;
 using PipeNetworkToolsCore.PaletteSets;
@@ -233,9 +234,9 @@ namespace PipeNetworkTools
         }
 
         /// <summary>
-        /// Has no CommandMethod attribute, so it is not registered as a command from this
-        /// declaration. Its settings flow mirrors FeatureLineFromPipesCommand.
+        /// Its settings flow mirrors FeatureLineFromPipesCommand.
         /// </summary>
+        [CommandMethod("MELMEVEX_FindReplacePartNameDescriptions")]
         public static void FindReplacePartNameDescriptionsCommand()
         {
             if (appDataObject == null)

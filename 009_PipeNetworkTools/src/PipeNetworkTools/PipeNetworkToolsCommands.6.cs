@@ -11,19 +11,15 @@ using MELMEVEX_Core.ApiCaller;
 using MELMEVEX_Core.Modules;
 using System;
 using PipeNetworkTools.Objects;
+using PipeNetworkTools.UI;
 using Polyline = Autodesk.AutoCAD.DatabaseServices.Polyline;
 using MLeader = PipeNetworkToolsCore.Objects.MLeader;
-using PipeNetworkTools.Forms.Utilities;
 using LorroRen.Interfaces;
 using MELMEVEX_AppCoreResources.Api;
 
 using cad = Autodesk.AutoCAD.ApplicationServices.Application;
-using Xdt = MELMEVEX_Core.XData.Types;
 using Autodesk.AutoCAD.Runtime;
-using LorroRen.Structs;
-using PipeNetworkTools.Forms;
 using Settings;
-using RaldaTia.Classes;
 using LorroRen.Interfaces.Labels;
 using FenviLia;
 

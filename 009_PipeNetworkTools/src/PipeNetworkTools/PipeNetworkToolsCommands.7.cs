@@ -4,18 +4,14 @@ using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
-using PipeNetworkTools.Modules;
-using PipeNetworkTools.Modules.Globals;
-using PipeNetworkTools.Settings;
+using Settings;
 using MELMEVEX_AppCoreResources.Api;
-using MELMEVEX_AppCoreResources.Editors.UserTask;
 using MELMEVEX_Core.ApiCaller;
 using MELMEVEX_Core.Modules;
 using RaldaTia.Localization;
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 using MELMEVEX_AppCoreResources.Core;
-using WelvaRenCore.Modules.Base.Objects;
-using WelvaRenCore.Modules.Support.General;
+using PipeNetworkTools.UI;
 
 
 namespace PipeNetworkTools
@@ -90,7 +86,7 @@ namespace PipeNetworkTools
                         {
                             if (sglobals.PromptForSelectionFiltering)
                             {
-                                if (sglobals.SelectionFiltering == PipeNetworkTools.Settings.Enums.YesNo.Yes)
+                                if (sglobals.SelectionFiltering == Settings.Enums.YesNo.Yes)
                                     sg.FilterKey = Keywords.KeywordYes;
                                 else
                                     sg.FilterKey = Keywords.KeywordNo;
@@ -251,7 +247,7 @@ namespace PipeNetworkTools
                         {
                             if (sglobals.PromptForSelectionFiltering)
                             {
-                                if (sglobals.SelectionFiltering == PipeNetworkTools.Settings.Enums.YesNo.Yes)
+                                if (sglobals.SelectionFiltering == Settings.Enums.YesNo.Yes)
                                     sg.FilterKey = Keywords.KeywordYes;
                                 else
                                     sg.FilterKey = Keywords.KeywordNo;

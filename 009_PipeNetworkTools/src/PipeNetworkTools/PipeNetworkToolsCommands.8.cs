@@ -16,10 +16,10 @@ using cKeywords = RaldaTia.Localization.Keywords;
 using cMessages = RaldaTia.Localization.MessageStrings;
 using cPrompts = RaldaTia.Localization.PromptStrings;
 using cStrings = RaldaTia.Localization.StringResources;
-using cTypes = RaldaTia.Localization.Types;
 using Path = System.IO.Path;
 using _Window = System.Windows.Window;
 using AppCore = MELMEVEX_AppCoreResources.Localization;
+using PipeNetworkTools.UI;
 
 namespace PipeNetworkTools
 {

@@ -1,4 +1,4 @@
-using RaldaTia.Modules.Globals;
+using static RaldaTia.Modules.Globals;
 
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -16,6 +16,7 @@ using RaldaTia.Localization;
 
 using PipeNetworkTools.UI.ViewModels;
 using PipeNetworkTools.UI.Views;
+using PipeNetworkTools.UI;
 
 using System;
 using System.Windows.Controls;
@@ -348,7 +349,7 @@ namespace PipeNetworkTools
                 {
                     // The reference may be picked in plan or in a profile view. Profile-view parts
                     // are mapped to their plan part below.
-                    ObjectId selectedPipeStructId = GenSelectionPrompts.PromptPipeStructure(doc, Environment.NewLine + PromptStrings.PromptSelectRefPipeStructure + ": ", ref status);
+                    ObjectId selectedPipeStructId = GenSelectionPrompts.PromptPipeStructure(doc, Environment.NewLine + PromptStrings.PromptSelectRefPipeStructure + ": ", out status);
 
                     if (selectedPipeStructId != ObjectId.Null)
                     {

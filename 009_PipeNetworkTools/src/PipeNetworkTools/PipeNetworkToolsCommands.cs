@@ -13,6 +13,7 @@ using RaldaTia.Localization;
 using Settings;
 using Settings.Enums;
 using AcApp = Autodesk.AutoCAD.ApplicationServices.Application;
+using PipeNetworkTools.UI;
 
 namespace PipeNetworkTools
 {

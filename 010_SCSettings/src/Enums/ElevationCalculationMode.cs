@@ -11,5 +11,7 @@ namespace SCSettings.Enums
         AutodeskConnectionPoint,
 
         NearestStructure,
+
+        MainPipeCenterElevation,
     }
 }

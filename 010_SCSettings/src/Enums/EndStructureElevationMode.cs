@@ -6,6 +6,13 @@ namespace SCSettings.Enums
         Cover,
         Elevation,
         AutodeskConnectionPoint,
-        NearestStructure
+        NearestStructure,
+        SlopePercentage = Slope,
+        MinStructureCover = Cover,
+        Surface_Cover = Cover,
+        ElevationPoint = Elevation,
+        ExistingStructure = NearestStructure,
+        InvertOfMainPipe_Cover = 5,
+        OtherStructure_Cover = 6
     }
 }

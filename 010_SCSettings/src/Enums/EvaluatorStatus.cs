@@ -8,6 +8,10 @@ namespace SCSettings.Enums
         SyntaxError,
         InvalidVariables,
         EvaluationError,
-        UnknownError
+        UnknownError,
+        Success,
+        Failed,
+        InvalidExpression,
+        GenericError
     }
 }

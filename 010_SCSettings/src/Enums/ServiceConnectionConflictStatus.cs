@@ -16,6 +16,9 @@ namespace SCSettings.Enums
         ConflictGravity = 0b_0000_0001,
         ConflictPressure = 0b_0000_0010,
         ConflictFeatureLine = 0b_0000_0100,
-        ConflictPolyline3d = 0b_0000_1000
+        ConflictPolyline3d = 0b_0000_1000,
+        Gravity = ConflictGravity, GravityNetworkPart = ConflictGravity,
+        Pressure = ConflictPressure, PressureNetworkPart = ConflictPressure,
+        FeatureLine = ConflictFeatureLine, Polyline3d = ConflictPolyline3d, Polyline3D = ConflictPolyline3d
     }
 }

@@ -14,6 +14,9 @@ namespace SCSettings.Enums
 
         StructureEnd,
 
-        Pipe
+        Pipe,
+
+        Start = StructureStart, Main = StructureStart, Intermediate = StructureIntermediate,
+        Center = StructureIntermediate, End = StructureEnd
     }
 }

@@ -8,6 +8,9 @@ namespace SCSettings.Enums
 
         ByPolylineSelection,
 
-        ByPipeSelection
+        ByPipeSelection,
+
+        Network, NetworkBranches, LateralNetwork, AllPlines, AllDwg, Selection, SelectiveAreaFill,
+        ExternalReference, Unreferenced, Deep, Shallow
     }
 }

@@ -11,6 +11,10 @@ namespace SCSettings.Enums
 
         Elevation,
 
-        Custom
+        Custom,
+
+        SLOPE = Slope, ELEVATION = Elevation, ElevationPipe = Elevation, CUSTOM = Custom, CustomProfile = Custom,
+
+        InvalidService = 4
     }
 }

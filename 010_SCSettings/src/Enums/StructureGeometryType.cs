@@ -13,6 +13,10 @@ namespace SCSettings.Enums
         SlopeAndDeltaX,
         SlopeAndDeltaY,
         SlopeToSurface,
-        Intersection
+        Intersection,
+        Deflection_Angle_Distance = AngleAndDeltaX, Deflection_Angle_DeltaY = AngleAndDeltaY,
+        Distance_Angle_Deflection = AngleAndDistance, Deltas = DeltaXAndDeltaY, DeltaX_Slope = SlopeAndDeltaX,
+        DeltaY_Slope = SlopeAndDeltaY, Slope_To_Surface = SlopeToSurface,
+        Normal = 8, Line, HorizontalAngle, VerticalHorizontalAngle, IncrementalLine, AbsoluteLine, Surface, StaElevPoint
     }
 }

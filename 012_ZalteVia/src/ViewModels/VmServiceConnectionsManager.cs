@@ -1,6 +1,5 @@
 using PipeNetworkTools.Graphics;
 using MELMEVEX_AppCoreResources.Core;
-using MELMEVEX_AppCoreResources.ViewModels;
 using ObroTia.Abstractions.AutoCAD.DatabaseServices;
 using ObroTia.Alias;
 using ZalteVia.Services;
@@ -9,8 +8,6 @@ using ZalteVia.ViewModels.Settings;
 using ZalteVia.ViewModels.Settings.Templates;
 using System;
 using System.Collections.Generic;
-using SCSettings = SelleNorSettings.Settings;
-using SCSettingsEnums = SelleNorSettings.Settings.Enums;
 
 namespace ZalteVia.ViewModels
 {

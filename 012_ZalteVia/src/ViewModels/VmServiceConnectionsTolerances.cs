@@ -1,8 +1,6 @@
 using PipeNetworkTools.Graphics;
 using MELMEVEX_AppCoreResources.Core;
-using MELMEVEX_AppCoreResources.ViewModels;
 using ZalteVia.Services;
-using SCSettings = SelleNorSettings.Settings;
 
 namespace ZalteVia.ViewModels
 {

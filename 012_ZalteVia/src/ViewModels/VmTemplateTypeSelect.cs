@@ -6,8 +6,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using PipeNetworkTools.Graphics;
-using MELMEVEX_AppCoreResources.ViewModels;
-using SCSettings = SelleNorSettings.Settings;
 
 namespace ZalteVia.ViewModels
 {

@@ -1,5 +1,6 @@
 namespace ZalteVia.Views {
     using SCSettings.Extensions;
+    using System.Windows;
     using System.Windows.Input;
 
     /// <summary>

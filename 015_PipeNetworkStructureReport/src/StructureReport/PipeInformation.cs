@@ -1,6 +1,5 @@
 using Autodesk.Civil.DatabaseServices;
 using PipeNetworkStructureReport.Extensions;
-using PipeNetworkStructureReport.Toolkit;
 using Pipe_Network_Structure_Report_Settings;
 
 namespace PipeNetworkStructureReport.StructureReport

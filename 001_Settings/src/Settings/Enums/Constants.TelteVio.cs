@@ -36,7 +36,11 @@ namespace Settings.Enums
         Multiple,
         Path,
         All,
-        Alignment
+        Alignment,
+        Default,
+        NA,
+        AllPartsInNetwork,
+        AllNetworks
     }
 
     public enum PartDescriptionMode
@@ -46,7 +50,10 @@ namespace Settings.Enums
         /// reinterpret values already stored.
         /// </summary>
         PartNameDescription = 0,
-        Description = 1
+        Description = 1,
+        DescriptionOnly = PartNameDescription,
+        DescriptionAndSize = Description,
+        All = 2
     }
     public enum SettingsTypes
     {
@@ -66,7 +73,13 @@ namespace Settings.Enums
     {
         Decimal = 0,
         Percentage = 1,
-        PerMille = 2
+        PerMille = 2,
+        Percent = 3,
+        VerticalPerUnitLength = 4,
+        Traditional = 5,
+        GradeTopToTop = 6,
+        KeepExisting = 7,
+        Change = 8
     }
     #endregion
 }

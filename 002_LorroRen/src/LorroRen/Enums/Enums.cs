@@ -1,4 +1,3 @@
-using MELMEVEX_AppCoreResources.Extensions;
 using System;
 using System.Linq;
 

@@ -1,5 +1,5 @@
 using LorroRen.Enums;
-using LorroRen.Settings.Enums;
+using Settings.Enums;
 using System.Linq;
 
 namespace LorroRen.Interfaces

@@ -1,5 +1,5 @@
 using LorroRen.Interfaces.Labels;
-using LorroRen.Settings.Enums;
+using Settings.Enums;
 using System.Collections.ObjectModel;
 
 namespace LorroRen.Interfaces

@@ -6,6 +6,7 @@ using FlexLicense;
 using Settings;
 using PipeNetworkTools.UI;
 using RaldaTia;
+using Localization = RaldaTia.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.Civil;
 using Autodesk.Civil.DatabaseServices;
 using FlexLicense;
-using PipeNetworkTools.Settings;
+using Settings;
 using RaldaTia.Localization;
 using RaldaTia.Modules;
 using static PipeNetworkTools.UI.GenACADFunctions;

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Controls;
 
-using PipeNetworkTools.UI.Helpers;
 using Autodesk.Civil.DatabaseServices.Styles;
 
 namespace PipeNetworkTools.UI.ViewModels.ValidationRules

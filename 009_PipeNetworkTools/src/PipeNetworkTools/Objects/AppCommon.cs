@@ -1,5 +1,4 @@
 using MELMEVEX_AppCoreResources.Core;
-using MELMEVEX_AppCoreResources.XLocalization;
 using System;
 using System.Collections.Generic;
 using System.IO;

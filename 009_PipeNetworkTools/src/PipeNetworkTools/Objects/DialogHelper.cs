@@ -1,6 +1,6 @@
 using Autodesk.AutoCAD.Windows;
 using FlexLicense;
-using PipeNetworkTools.Settings;
+using Settings;
 using PipeNetworkTools.UI.ViewModels;
 using PipeNetworkTools.UI.Views;
 using MELMEVEX_AppCoreResources.UI;

@@ -11,6 +11,7 @@ using System.Windows.Forms.Integration;
 using MELMEVEX_AppCoreResources.Core;
 using PipeNetworkTools;
 using PipeNetworkTools.Objects;
+using AppCommon = PipeNetworkTools.Objects.AppCommon;
 
 namespace PipeNetworkToolsCore.PaletteSets
 {

@@ -4,12 +4,9 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.Civil.DatabaseServices;
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.UI;
-using RaldaTia.Graphics.Colors;
 using RaldaTia.Localization;
 using RenvaLia.Extensions.AutoCAD;
-using RenvaLia.Extensions.System;
 using RenvaLia.Utilities;
-using ObroTia.Graphics.Colors;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,7 +32,7 @@ namespace RenvaLia.Alias
 			PromptStatus status;
 			// Network names in networkNamesToRemove are hidden from the dialog list. A null list
 			// would throw here.
-			List<string> PipeNetworkNames = PipeNetworkTools.GenPipeNetworkFunctions.GetPipeNetworkNamesInDwg(false).Where(x => !networkNamesToRemove.Contains(x)).ToList();
+			List<string> PipeNetworkNames = PipeNetworkTools.UI.GenPipeNetworkFunctions.GetPipeNetworkNamesInDwg(false).Where(x => !networkNamesToRemove.Contains(x)).ToList();
 
 			VmEntitySelector vmEntitySelector = new VmEntitySelector(
 					PipeNetworkTools.PipeNetworkToolsCommands.appDataObject.appData.AppName,
@@ -74,7 +71,7 @@ namespace RenvaLia.Alias
 							// prompt repeats.
 							if (vmEntitySelector.SelectedEntityName != "")
 							{
-								ObjectId networkId = PipeNetworkTools.GenPipeNetworkFunctions.GetPipeNetworkIdByName(vmEntitySelector.SelectedEntityName);
+								ObjectId networkId = PipeNetworkTools.UI.GenPipeNetworkFunctions.GetPipeNetworkIdByName(vmEntitySelector.SelectedEntityName);
 								// A chosen name with no matching network is reported and returns
 								// Null rather than prompting again.
 								if (networkId.IsNull)

@@ -64,7 +64,7 @@ namespace RenvaLia.Alias
 						{
 							pipe.StartPoint = pipe.StartPoint.ToElev(startElev);
 							pipe.SetSlopeHoldStart(slope);
-							prevElevation = PipeNetworkTools.GenPipeNetworkFunctions.GetPipeEndElevation(
+							prevElevation = PipeNetworkTools.UI.GenPipeNetworkFunctions.GetPipeEndElevation(
 								pipe, elevationMode);
 							prevPt = pipe.EndPoint.ToPoint2d();
 						}
@@ -72,7 +72,7 @@ namespace RenvaLia.Alias
 						{
 							pipe.EndPoint = pipe.EndPoint.ToElev(startElev);
 							pipe.SetSlopeHoldEnd(slope);
-							prevElevation = PipeNetworkTools.GenPipeNetworkFunctions.GetPipeStartElevation(
+							prevElevation = PipeNetworkTools.UI.GenPipeNetworkFunctions.GetPipeStartElevation(
 								pipe, elevationMode);
 							prevPt = pipe.StartPoint.ToPoint2d();
 						}
@@ -94,7 +94,7 @@ namespace RenvaLia.Alias
 			double startElev,
 			double structureElevationDifference, out double endElev)
 		{
-			bool holdStart = PipeNetworkTools.GenPipeNetworkFunctions.HoldStart(prevPt,
+			bool holdStart = PipeNetworkTools.UI.GenPipeNetworkFunctions.HoldStart(prevPt,
 				pipe.StartPoint.ToPoint2d(), pipe.EndPoint.ToPoint2d());
 
 			// HoldStart decides which end faces prevPt, so the slope runs away from the previous
@@ -107,12 +107,12 @@ namespace RenvaLia.Alias
 				// gives 100.05 or 99.95.
 				if (slope >= 0)
 				{
-					startElevation = PipeNetworkTools.GenPipeNetworkFunctions.CalculatePipeInputElevation(
+					startElevation = PipeNetworkTools.UI.GenPipeNetworkFunctions.CalculatePipeInputElevation(
 							pipe, startElev, elevationMode) + structureElevationDifference;
 				}
 				else
 				{
-					startElevation = PipeNetworkTools.GenPipeNetworkFunctions.CalculatePipeInputElevation(
+					startElevation = PipeNetworkTools.UI.GenPipeNetworkFunctions.CalculatePipeInputElevation(
 						pipe, startElev, elevationMode) - structureElevationDifference;
 				}
 				pipe.StartPoint = pipe.StartPoint.ToElev(startElevation);
@@ -125,12 +125,12 @@ namespace RenvaLia.Alias
 				double startElevation = 0;
 				if (slope >= 0)
 				{
-					startElevation = PipeNetworkTools.GenPipeNetworkFunctions.CalculatePipeInputElevation(
+					startElevation = PipeNetworkTools.UI.GenPipeNetworkFunctions.CalculatePipeInputElevation(
 							pipe, startElev, elevationMode) + structureElevationDifference;
 				}
 				else
 				{
-					startElevation = PipeNetworkTools.GenPipeNetworkFunctions.CalculatePipeInputElevation(
+					startElevation = PipeNetworkTools.UI.GenPipeNetworkFunctions.CalculatePipeInputElevation(
 						pipe, startElev, elevationMode) - structureElevationDifference;
 				}
 				pipe.EndPoint = pipe.EndPoint.ToElev(startElevation);
@@ -160,7 +160,7 @@ namespace RenvaLia.Alias
 					}
 					else
 					{
-						double structDrop = Convert.ToDouble(PipeNetworkTools.GenPipeNetworkFunctions.XDATAGetStructureDrop(objectId, appData));
+						double structDrop = Convert.ToDouble(PipeNetworkTools.UI.GenPipeNetworkFunctions.XDATAGetStructureDrop(objectId, appData));
 						// An XData drop of 0 falls back to the current jump value. This uses the
 						// static set by SlopeAcrossPipesBySlope, so that method must run first.
 						return structDrop == 0 ? jumpValue : structDrop;
@@ -168,13 +168,13 @@ namespace RenvaLia.Alias
 				}
 				else
 				{
-					double drop = Convert.ToDouble(PipeNetworkTools.GenPipeNetworkFunctions.XDATAGetStructureDrop(objectId, appData));
+					double drop = Convert.ToDouble(PipeNetworkTools.UI.GenPipeNetworkFunctions.XDATAGetStructureDrop(objectId, appData));
 					return drop == 0 ? jumpValue : drop;
 				}
 			}
 			else
 			{
-				double drop = Convert.ToDouble(PipeNetworkTools.GenPipeNetworkFunctions.XDATAGetStructureDrop(objectId, appData));
+				double drop = Convert.ToDouble(PipeNetworkTools.UI.GenPipeNetworkFunctions.XDATAGetStructureDrop(objectId, appData));
 				return drop == 0 ? jumpValue : drop;
 			}
 		}

@@ -50,7 +50,7 @@ namespace RenvaLia.Command
 
             // Stops with a message when the drawing holds no pipe networks, since the window has
             // nothing to link.
-            if (PipeNetworkTools.GenPipeNetworkFunctions.CheckForPipeNetworks() == false)
+            if (PipeNetworkTools.UI.GenPipeNetworkFunctions.CheckForPipeNetworks() == false)
             {
                 Utils.WriteMessage(StringResources.NoPipeNetworksInDrawing);
                 return;
@@ -129,7 +129,7 @@ namespace RenvaLia.Command
                 return;
             }
 
-            if (PipeNetworkTools.GenPipeNetworkFunctions.CheckForPipeNetworks() == false)
+            if (PipeNetworkTools.UI.GenPipeNetworkFunctions.CheckForPipeNetworks() == false)
             {
                 Utils.WriteMessage(StringResources.NoPipeNetworksInDrawing);
                 return;
@@ -333,7 +333,7 @@ namespace RenvaLia.Command
                 return;
             }
 
-            if (PipeNetworkTools.GenPipeNetworkFunctions.CheckForPipeNetworks() == false)
+            if (PipeNetworkTools.UI.GenPipeNetworkFunctions.CheckForPipeNetworks() == false)
             {
                 Utils.WriteMessage(StringResources.NoPipeNetworksInDrawing);
                 return;

@@ -3,7 +3,6 @@ using PipeNetworkToolsServiceConnectionsCore.Adapters.AutoCAD.DatabaseServices;
 using RenvaLia.Alias;
 using RenvaLia.Extensions.Civil3D;
 using RenvaLia.Utilities;
-using MELMEVEX_AppCoreResources.Abstractions;
 using RaldaTia.Localization;
 using ObroTia.Abstractions.AutoCAD.DatabaseServices;
 using ObroTia.Alias;

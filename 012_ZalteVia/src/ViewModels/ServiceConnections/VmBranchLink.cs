@@ -3,7 +3,6 @@ using MELMEVEX_AppCoreResources.Core;
 using ObroTia.Abstractions.AutoCAD.DatabaseServices;
 using ZalteVia.Preview;
 using ZalteVia.ViewModels.Linking;
-using SCSettings = SelleNorSettings.Settings;
 using System;
 using System.Collections.ObjectModel;
 

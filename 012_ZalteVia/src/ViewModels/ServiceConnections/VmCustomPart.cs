@@ -3,7 +3,6 @@ using MELMEVEX_AppCoreResources.Core;
 using ObroTia.Abstractions.AutoCAD.DatabaseServices;
 using ZalteVia.ViewModels.Linking;
 using ZalteVia.ViewModels.Settings.Templates;
-using SCSettings = SelleNorSettings.Settings;
 using System;
 
 namespace ZalteVia.ViewModels.ServiceConnections

@@ -1,7 +1,5 @@
 using ObroTia.Abstractions.AutoCAD.DatabaseServices;
-using ZalteVia.Forms;
 using ZalteVia.ViewModels.Linking;
-using SCSettings = SelleNorSettings.Settings;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,7 +2,7 @@ using PipeNetworkTools.Graphics;
 using MELMEVEX_AppCoreResources.Core;
 using ObroTia.Abstractions.AutoCAD.DatabaseServices;
 using ObroTia.Alias;
-using SelleNorSettings.Extensions;
+using SCSettings.Extensions;
 using ZalteVia.Extensions;
 using ZalteVia.Services;
 using ZalteVia.ViewModels.Linking;

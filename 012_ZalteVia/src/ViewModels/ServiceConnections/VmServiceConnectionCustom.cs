@@ -4,7 +4,6 @@ using ZalteVia.Services;
 using ZalteVia.ViewModels.Settings;
 using ZalteVia.ViewModels.Settings.RuleSets;
 using ZalteVia.ViewModels.Settings.Templates;
-using SCSettings = SelleNorSettings.Settings;
 using System.Collections.Generic;
 using System.Linq;
 

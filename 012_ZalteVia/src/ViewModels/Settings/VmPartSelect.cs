@@ -3,7 +3,6 @@ using ObroTia.Alias;
 using ZalteVia.ViewModels.Settings.Templates;
 using System.Collections.ObjectModel;
 using System.Linq;
-using SCSettings = SelleNorSettings.Settings;
 
 namespace ZalteVia.ViewModels.Settings
 {

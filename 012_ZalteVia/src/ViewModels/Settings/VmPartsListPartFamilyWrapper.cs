@@ -2,7 +2,6 @@ using ObroTia.Abstractions.AutoCAD.DatabaseServices;
 using System.Collections.Generic;
 using System.Linq;
 using PipeNetworkTools.Graphics;
-using SCSettings = SelleNorSettings.Settings;
 
 namespace ZalteVia.ViewModels.Settings
 {

@@ -1,6 +1,5 @@
 using ObroTia.Abstractions.AutoCAD.DatabaseServices;
 using PipeNetworkTools.Graphics;
-using SCSettings = SelleNorSettings.Settings;
 
 namespace ZalteVia.ViewModels.Settings
 {

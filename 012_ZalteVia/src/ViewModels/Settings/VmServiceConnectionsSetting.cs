@@ -1,16 +1,11 @@
 using MELMEVEX_AppCoreResources.Core;
-using MELMEVEX_AppCoreResources.Localization;
+using UIStrings = RaldaTia.Localization.UIStrings;
 using ObroTia.Alias;
-using ObroTia.Enum;
-using ObroTia.Interfaces;
-using ObroTia.Models;
-using SelleNorSettings.Settings.Enums;
+using SCSettings.Enums;
 using ZalteVia.Extensions;
 using ZalteVia.theme;
 using ZalteVia.ViewModels.Settings.RuleSets;
 using ZalteVia.ViewModels.Settings.Templates;
-using ZalteVia.ViewModels.Settings.Models;
-using SCSettings = SelleNorSettings.Settings;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

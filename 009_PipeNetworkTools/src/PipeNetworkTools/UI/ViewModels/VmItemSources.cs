@@ -198,6 +198,19 @@ namespace PipeNetworkTools.UI.ViewModels
             }
         }
 
+        public static ObservableCollection<ListItem> MLeaderStyles
+        {
+            get
+            {
+                var items = new ObservableCollection<ListItem>();
+                foreach (var item in GenACADFunctions.GetMultiLeaderStyles())
+                {
+                    items.Add(new ListItem(item, Icons.Multileader, ""));
+                }
+                return items;
+            }
+        }
+
 
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using MELMEVEX_AppCoreResources.Core;
-using MELMEVEX_AppCoreResources.Graphics;
 using RaldaTia.Localization;
 using PipeNetworkTools.UI;
 
@@ -13,9 +12,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
 
-using PipeNetworkTools.Utilities;
 using PipeNetworkTools.Graphics;
-using TorraTra.Editors;
 using RaldaTia.Modules;
 using PipeNetworkTools.Objects;
 namespace PipeNetworkTools.UI.ViewModels

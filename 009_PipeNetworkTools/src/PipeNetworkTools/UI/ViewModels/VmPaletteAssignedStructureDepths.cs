@@ -20,7 +20,6 @@ using RaldaTia.Modules;
 using RaldaTia.Localization;
 
 using DialogHelper = PipeNetworkTools.Objects.DialogHelper;
-using ViewHelper = PipeNetworkTools.Objects.ViewHelper;
 
 using FlexLicense;
 

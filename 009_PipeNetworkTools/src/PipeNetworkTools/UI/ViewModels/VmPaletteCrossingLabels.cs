@@ -1,6 +1,6 @@
 using FlexLicense;
 using PipeNetworkTools.Objects;
-using PipeNetworkTools.Settings;
+using Settings;
 using PipeNetworkTools.UI.Extensions;
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Localization;

@@ -16,7 +16,6 @@ using RaldaTia.Modules;
 using RaldaTia.Localization;
 
 using DialogHelper = PipeNetworkTools.Objects.DialogHelper;
-using ViewHelper = PipeNetworkTools.Objects.ViewHelper;
 
 using FlexLicense;
 

@@ -4,8 +4,8 @@ using System.ComponentModel;
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Modules;
 using PipeNetworkToolsCore.Objects;
-using PipeNetworkTools.Settings;
-using PipeNetworkTools.Settings.Enums;
+using Settings;
+using Settings.Enums;
 using PipeNetworkTools.UI;
 
 using RaldaTia.Localization;

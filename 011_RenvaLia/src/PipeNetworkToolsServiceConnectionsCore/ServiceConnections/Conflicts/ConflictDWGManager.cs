@@ -1,5 +1,4 @@
 using Autodesk.AutoCAD.DatabaseServices;
-using PipeNetworkToolsServiceConnectionsCore.Jigs.BrokenMainPipe;
 using PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts.Elements;
 using RenvaLia;
 using System.Collections.Generic;

@@ -6,6 +6,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 using SCSettings;
 using SCSettings.Extensions;
+using Enums = SCSettings.Enums;
 
 namespace RenvaLia.Extensions.AutoCAD
 {

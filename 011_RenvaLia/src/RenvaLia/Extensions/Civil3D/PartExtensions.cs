@@ -147,9 +147,9 @@ namespace RenvaLia.Extensions.Civil3D
             // The tag text here reads "Upsteam", so a template must use that exact spelling to be
             // replaced.
             if (formattedName.Contains("<[Upsteam Structure Name]>"))
-                formattedName = formattedName.Replace("<[Upsteam Structure Name]>", PipeNetworkTools.GenPipeNetworkFunctions.GetPipeStructureName(part.ObjectId, true));
+                formattedName = formattedName.Replace("<[Upsteam Structure Name]>", PipeNetworkTools.UI.GenPipeNetworkFunctions.GetPipeStructureName(part.ObjectId, true));
             if (formattedName.Contains("<[Downstream Structure Name]>") && part is Pipe)
-                formattedName = formattedName.Replace("<[Downstream Structure Name]>", PipeNetworkTools.GenPipeNetworkFunctions.GetPipeStructureName(part.ObjectId, false));
+                formattedName = formattedName.Replace("<[Downstream Structure Name]>", PipeNetworkTools.UI.GenPipeNetworkFunctions.GetPipeStructureName(part.ObjectId, false));
 
             string padding = nameFormat.GetPadding();
 
@@ -161,8 +161,8 @@ namespace RenvaLia.Extensions.Civil3D
                 // The rename helper picks the number the part really got, trying up to 100 times
                 // from StartingNumber.
                 int counter = part is Pipe ?
-                    PipeNetworkTools.GenPipeNetworkFunctions.AttemptToRenamePipe(100, part.ObjectId, formattedName, nameFormat.StartingNumber, nameFormat.Increment, nameFormat.GetPadding(), ref errorMessage)
-                    : PipeNetworkTools.GenPipeNetworkFunctions.AttemptToRenameStructure(100, part.ObjectId, formattedName, nameFormat.StartingNumber, nameFormat.Increment, nameFormat.GetPadding(), ref errorMessage);
+                    PipeNetworkTools.UI.GenPipeNetworkFunctions.AttemptToRenamePipe(100, part.ObjectId, formattedName, nameFormat.StartingNumber, nameFormat.Increment, nameFormat.GetPadding(), ref errorMessage)
+                    : PipeNetworkTools.UI.GenPipeNetworkFunctions.AttemptToRenameStructure(100, part.ObjectId, formattedName, nameFormat.StartingNumber, nameFormat.Increment, nameFormat.GetPadding(), ref errorMessage);
                 // The next part starts one step after the number just used, e.g. counter 7 with
                 // increment 2 makes the next start 9.
                 nameFormat.StartingNumber = counter + nameFormat.Increment;
@@ -180,7 +180,7 @@ namespace RenvaLia.Extensions.Civil3D
                     try
                     {
                         string possibleName = (starting == 0) ? formattedName : $"{formattedName}_{string.Format(padding, starting)}";
-                        if (PipeNetworkTools.GenPipeNetworkFunctions.CheckNameValidity(possibleName))
+                        if (PipeNetworkTools.UI.GenPipeNetworkFunctions.CheckNameValidity(possibleName))
                         {
                             // Civil 3D names longer than 128 characters are refused, so the user
                             // is told and the name is left as it was.

@@ -1,5 +1,4 @@
 using Autodesk.AutoCAD.DatabaseServices;
-using SCSettings = SelleNorSettings;
 using System.Collections.Generic;
 
 namespace RenvaLia.ServiceConnections.Linking

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using PipeNetworkTools.Graphics;
 using MELMEVEX_AppCoreResources.Core;
 using ObroTia.Alias;
-using CSettings = SelleNorSettings.Alias;
 using SCSettings;
 using SCSettings.Enums;
 using SCSettings.Extensions;

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using PipeNetworkTools.Graphics;
 using MELMEVEX_AppCoreResources.Core;
 using ObroTia.Alias;
-using SelleNorSettings.Alias;
 using ZalteVia.ViewModels.Settings.Templates;
 using SCSettings;
 using SCSettings.Enums;

@@ -2,7 +2,6 @@ using PipeNetworkTools.Graphics;
 using MELMEVEX_AppCoreResources.Core;
 using ObroTia.Abstractions.AutoCAD.DatabaseServices;
 using ZalteVia.Services;
-using SCSettings = SelleNorSettings.Settings;
 
 namespace ZalteVia.ViewModels.Settings.RuleSets
 {

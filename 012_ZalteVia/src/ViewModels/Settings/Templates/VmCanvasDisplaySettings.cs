@@ -1,6 +1,6 @@
 using System.Windows.Media;
-using SelleNorSettings;
-using SelleNorSettings.Templates;
+using SCSettings;
+using SCSettings.Templates;
 
 namespace ZalteVia.ViewModels.Settings.Templates
 {

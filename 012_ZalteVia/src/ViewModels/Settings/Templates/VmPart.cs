@@ -1,6 +1,6 @@
 using ZalteVia.Preview;
-using SelleNorSettings.Enums;
-using SelleNorSettings.Templates;
+using SCSettings.Enums;
+using SCSettings.Templates;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

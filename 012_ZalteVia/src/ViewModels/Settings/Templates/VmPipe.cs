@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using SelleNorSettings;
-using SelleNorSettings.Enums;
-using SelleNorSettings.Templates;
+using SCSettings;
+using SCSettings.Enums;
+using SCSettings.Templates;
 using ZalteVia.Extensions;
 using ZalteVia.Preview;
 using ObroTia.Alias;
-using UtilsUI = TorraTra.Utils.UtilsUI;
 
 namespace ZalteVia.ViewModels.Settings.Templates
 {

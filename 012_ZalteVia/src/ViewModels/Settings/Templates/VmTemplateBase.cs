@@ -1,5 +1,4 @@
 using ObroTia.Alias;
-using ZalteVia.ViewModels.Structures;
 using SCSettings.Enums;
 using SCSettings.Templates;
 using Settings.Enums;

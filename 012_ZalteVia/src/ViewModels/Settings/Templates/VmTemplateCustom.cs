@@ -1,10 +1,7 @@
-using MELMEVEX_AppCoreResources.Alias;
 using MELMEVEX_AppCoreResources.Core;
-using RaldaTia.Alias;
 using RaldaTia.Localization;
 using ObroTia.Alias;
 using ZalteVia.Preview;
-using ZalteVia.ViewModels.Structures;
 using SCSettings.Enums;
 using SCSettings.Templates;
 using Settings.Enums;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using PipeNetworkTools.Graphics;
-using MELMEVEX_AppCoreResources.Interfaces;
-using RaldaTia.Enums;
 using ObroTia.Alias;
 using ZalteVia.ViewModels.Settings;
 using SCSettings;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using PipeNetworkTools.Graphics;
-using MELMEVEX_AppCoreResources.Interfaces;
 using ObroTia.Alias;
 using ZalteVia.ViewModels.Settings;
 using SCSettings;

@@ -1,10 +1,7 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using PipeNetworkStructureReport.Extensions;
-using PipeNetworkStructureReport.StructureReport.Placements;
 using PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks;
-using PipeNetworkStructureReport.Utilities.Logger;
-using PipeNetworkStructureReport.Utilities.Types;
 using PipeNetworkStructureReport.Utilities.UI.ViewModels;
 using Pipe_Network_Structure_Report_Settings;
 using System.Collections.Generic;

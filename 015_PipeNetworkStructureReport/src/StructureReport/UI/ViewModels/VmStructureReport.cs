@@ -170,24 +170,24 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels
             {
                 // Each sample block is added to every block list, so the imported sample settings
                 // can refer to them by name.
-                var inPipeId = Utility.ImportBlockResource("InPipe", Resources.InPipe);
+                var inPipeId = Utility.ImportBlockResource("InPipe", Properties.Resources.InPipe);
                 AddBlockObjId(inPipeId);
 
-                var outPipeId = Utility.ImportBlockResource("OutPipe", Resources.OutPipe);
+                var outPipeId = Utility.ImportBlockResource("OutPipe", Properties.Resources.OutPipe);
                 AddBlockObjId(outPipeId);
 
-                var structCircId = Utility.ImportBlockResource("StructTableCircular", Resources.StructTableCircular);
+                var structCircId = Utility.ImportBlockResource("StructTableCircular", Properties.Resources.StructTableCircular);
                 AddBlockObjId(structCircId);
 
-                var structRectId = Utility.ImportBlockResource("StructTableRectangular", Resources.StructTableRectangular);
+                var structRectId = Utility.ImportBlockResource("StructTableRectangular", Properties.Resources.StructTableRectangular);
                 AddBlockObjId(structRectId);
 
-                var structFormId = Utility.ImportBlockResource("StructureReportForm", Resources.StructureReportForm);
+                var structFormId = Utility.ImportBlockResource("StructureReportForm", Properties.Resources.StructureReportForm);
                 AddBlockObjId(structFormId);
 
                 // The sample settings are applied only after the blocks are imported, so the
                 // blocks they name exist.
-                var xml = Resources.SampleStructureReportSettings;
+                var xml = Properties.Resources.SampleStructureReportSettings;
                 var settings = xml.FromXML<SettingsStructureReport>();
                 ApplySettings(settings);
                 // Loading a sample or settings file counts as acknowledging the note.

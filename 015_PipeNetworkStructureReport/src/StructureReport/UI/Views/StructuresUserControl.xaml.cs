@@ -1,5 +1,4 @@
 using PipeNetworkStructureReport.StructureReport.UI.ViewModels;
-using PipeNetworkStructureReport.Utilities.Selection;
 using System.Windows.Controls;
 
 namespace PipeNetworkStructureReport.StructureReport.UI.Views

@@ -3,8 +3,8 @@ using System.Windows.Data;
 
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Modules;
-using PipeNetworkTools.Settings;
-using PipeNetworkTools.Settings.Enums;
+using Settings;
+using Settings.Enums;
 using PipeNetworkTools.Graphics;
 
 using RaldaTia.Localization;

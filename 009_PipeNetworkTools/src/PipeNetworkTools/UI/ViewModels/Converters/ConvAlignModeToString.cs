@@ -1,8 +1,8 @@
 using System;
 using System.Windows.Data;
 
-using PipeNetworkTools.Settings;
-using PipeNetworkTools.Settings.Enums;
+using Settings;
+using Settings.Enums;
 
 using RaldaTia.Localization;
 

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using PipeNetworkTools.Graphics;
-using PipeNetworkTools.Settings.Enums;
+using Settings.Enums;
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Localization;
 

@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using PipeNetworkTools.PipeStandardData;
+using static PipeNetworkTools.PipeStandardData;
 
 namespace PipeNetworkTools.UI.ViewModels.Converters
 {

@@ -1,6 +1,6 @@
 using System.Globalization;
 using System.Windows.Data;
-using PipeNetworkTools.Settings.Enums;
+using Settings.Enums;
 using RaldaTia.Localization;
 
 namespace PipeNetworkTools.UI.ViewModels.Converters

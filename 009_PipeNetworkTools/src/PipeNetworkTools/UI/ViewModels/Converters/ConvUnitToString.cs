@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using PipeNetworkTools.PipeStandardData;
+using static PipeNetworkTools.PipeStandardData;
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Localization;
 

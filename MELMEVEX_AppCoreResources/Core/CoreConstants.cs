@@ -1,0 +1,7 @@
+namespace MELMEVEX_AppCoreResources.Core
+{
+    public static class CoreConstants
+    {
+        public const int ONE = 1;
+    }
+}

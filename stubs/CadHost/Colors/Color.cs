@@ -1,0 +1,16 @@
+// Stand-in for the CAD host's colour API (Autodesk.AutoCAD.Colors): indexed colours.
+namespace Autodesk.AutoCAD.Colors
+{
+    public enum ColorMethod { ByLayer = 192, ByBlock = 193, ByColor = 194, ByAci = 195, Foreground = 197, None = 200 }
+
+    public sealed class Color
+    {
+        Color(ColorMethod method, short index) { ColorMethod = method; ColorIndex = index; }
+        public static Color FromColorIndex(ColorMethod colorMethod, short colorIndex) =>
+            new Color(colorMethod, colorMethod == ColorMethod.ByLayer ? (short)256 : colorMethod == ColorMethod.ByBlock ? (short)0 : colorIndex);
+        public ColorMethod ColorMethod { get; }
+        public short ColorIndex { get; }
+        public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
+        public override string ToString() => IsByLayer ? "BYLAYER" : ColorMethod == ColorMethod.ByBlock ? "BYBLOCK" : ColorIndex.ToString();
+    }
+}
