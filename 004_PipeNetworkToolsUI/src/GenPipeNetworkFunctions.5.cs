@@ -8,6 +8,7 @@ using Settings.Enums;
 using System;
 using System.IO;
 using Autodesk.AutoCAD.Geometry;
+using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
 
 namespace PipeNetworkTools.UI
 {

@@ -1,4 +1,3 @@
-using RaldaTia.Graphics;
 using RaldaTia.Modules;
 using LorroRen.Interfaces.Collections;
 using LorroRen.Interfaces.Labels;

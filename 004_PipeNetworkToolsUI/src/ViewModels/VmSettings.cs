@@ -20,6 +20,8 @@ using FlexLicense;
 using System.Collections.ObjectModel;
 using MELMEVEX_AppCoreResources.Core;
 using Microsoft.Win32;
+using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
+using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 
 namespace PipeNetworkTools.UI.ViewModels
 {

@@ -477,7 +477,7 @@ namespace PipeNetworkTools
             Globals.Drawing = new Drawing();
             Globals.Application = new PipeNetworkToolsCore.Objects.Application(appCommon, appDataObject.appData);
             Globals.Application.SettingsFileName = appDataObject.settingsFileName;
-            Globals.Logger = new Logger();
+            Globals.Logger = new FenviLia.Logger();
 
             // When the main settings file is missing, the ribbon setting is read from the startup
             // file. If that file is missing too, the ribbon entry is taken from the defaults

@@ -22,7 +22,7 @@ using TinSurface = Autodesk.Civil.DatabaseServices.TinSurface;
 using GridSurface = Autodesk.Civil.DatabaseServices.GridSurface;
 using MELMEVEX_AppCoreResources.Localization;
 using CysaVia;
-using PipeNetworkToolsCore.Classes.AutoCAD;
+using static PipeNetworkToolsCore.Classes.AutoCAD;
 using PipeNetworkTools.UI;
 
 #endregion

@@ -134,30 +134,18 @@ namespace Autodesk.Civil.DatabaseServices
         }
     }
 
-    public class ProfilePVICollection : IEnumerable<ProfilePVI>
+    public class ProfilePVICollection
     {
         readonly Profile profile;
         internal ProfilePVICollection(Profile profile) { this.profile = profile; }
-        public int Count => profile.pvis.Count;
 
         /// Inserts the point of vertical intersection in station order.
-        public ProfilePVI AddPVI(double station, double elevation)
+        public void AddPVI(double station, double elevation)
         {
             profile.Changing();
             var i = profile.pvis.FindIndex(v => v.X > station);
             profile.pvis.Insert(i < 0 ? profile.pvis.Count : i, new Point2d(station, elevation));
-            return new ProfilePVI(station, elevation);
         }
-
-        public IEnumerator<ProfilePVI> GetEnumerator() => profile.pvis.Select(v => new ProfilePVI(v.X, v.Y)).ToList().GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public class ProfilePVI
-    {
-        internal ProfilePVI(double station, double elevation) { Station = station; Elevation = elevation; }
-        public double Station { get; }
-        public double Elevation { get; }
     }
 
     /// Attributes Alignment (handle), Location (the drawing point of StationStart at ElevationMin), StationStart, StationEnd,
@@ -259,7 +247,7 @@ namespace Autodesk.Civil.DatabaseServices
         {
             var result = new Point3dCollection();
             for (int i = 0; i < points.Count; i++)
-                if (pointType == FeatureLinePointType.AllPoints || (pointType == FeatureLinePointType.ElevationPoint) == elevationPoint[i]) result.Add(points[i]);
+                if ((pointType == FeatureLinePointType.ElevationPoint) == elevationPoint[i]) result.Add(points[i]);
             return result;
         }
 

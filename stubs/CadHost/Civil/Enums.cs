@@ -5,11 +5,11 @@ namespace Autodesk.Civil
     public enum DimensionAnchorType { Fixed, AnchorTopOfPipe, AnchorBottomOfPipe, AnchorFixedElevation, AnchorAbovePipeCenter, AnchorBelowPipeCenter, InvertLeft, InvertRight, TopLeft, BottomLeft, Top, Bottom, Above, Below }
     public enum DimensionAnchorOptionType { StructureTopElevation, StructureSumpElevation, FixedElevation, AboveASurface, BelowASurface, HydraulicGradeline }
     public enum StructureProfileLabelPlacementType { Above, LevelWithByPlotHeight, Below, Top, Middle, Bottom, AboveProfile, AlignedMiddleProfile, BelowProfile }
-    public enum RoundingType { ToNearest, RoundUp, Truncate }
+    public enum RoundingType { ToNearest }
     public enum LinearUnitType { Meter, Foot }
-    public enum SignType { NegativeSign, AlwaysSign }
-    public enum FeatureLinePointType { AllPoints, ElevationPoint, PIPoint }
-    public enum SurfaceExtractionSettingsType { Plan, Model }
+    public enum SignType { NegativeSign }
+    public enum FeatureLinePointType { ElevationPoint, PIPoint }
+    public enum SurfaceExtractionSettingsType { Plan }
 }
 
 namespace Autodesk.Civil.DatabaseServices

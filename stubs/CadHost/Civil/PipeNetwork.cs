@@ -11,14 +11,12 @@ using CadHost;
 
 namespace Autodesk.Civil.DatabaseServices
 {
-    /// Saved attributes: PartsList, RefAlignment, RefSurface (handles). Its parts name it by their Network attribute.
+    /// Saved attribute: PartsList (handle). Its parts name it by their Network attribute.
     public class Network : Entity
     {
-        ObjectId partsListId, refAlignmentId, refSurfaceId;
+        ObjectId partsListId;
         public ObjectId PartsListId { get => partsListId; set { Changing(); partsListId = value; } }
         public string PartsListName => (partsListId.Object as PartsList)?.Name ?? "";
-        public ObjectId ReferenceAlignmentId { get => refAlignmentId; set { Changing(); refAlignmentId = value; } }
-        public ObjectId ReferenceSurfaceId { get => refSurfaceId; set { Changing(); refSurfaceId = value; } }
 
         /// Adds a network to the document's drawing; a name already in use gets a number appended.
         public static ObjectId Create(CivilDocument civilDocument, ref string name)
@@ -102,12 +100,12 @@ namespace Autodesk.Civil.DatabaseServices
         internal override void SaveTo(XElement e)
         {
             base.SaveTo(e);
-            CivilXml.SetId(e, "PartsList", partsListId); CivilXml.SetId(e, "RefAlignment", refAlignmentId); CivilXml.SetId(e, "RefSurface", refSurfaceId);
+            CivilXml.SetId(e, "PartsList", partsListId);
         }
         internal override void LoadFrom(XElement e, DrawingReader r)
         {
             base.LoadFrom(e, r);
-            partsListId = r.Id((string)e.Attribute("PartsList")); refAlignmentId = r.Id((string)e.Attribute("RefAlignment")); refSurfaceId = r.Id((string)e.Attribute("RefSurface"));
+            partsListId = r.Id((string)e.Attribute("PartsList"));
         }
     }
 
@@ -229,7 +227,6 @@ namespace Autodesk.Civil.DatabaseServices
         public FlowDirectionType FlowDirection => end.Z > start.Z ? FlowDirectionType.EndToStart : FlowDirectionType.StartToEnd;
 
         public double Length2D => Arc(out _, out var r, out _, out var sweep) ? r * Math.Abs(sweep) : Flat(start).GetDistanceTo(Flat(end));
-        public double Length3D => Math.Sqrt(Length2D * Length2D + (end.Z - start.Z) * (end.Z - start.Z));
         Point3d CentreAt(ObjectId structureId, Point3d otherwise) => structureId.Object is Structure s && !s.IsErased ? s.location : otherwise;
         double InnerRadiusOf(ObjectId structureId) => structureId.Object is Structure s && !s.IsErased ? s.InnerDiameterOrWidth / 2 : 0;
         public double Length2DCenterToCenter => Flat(CentreAt(startStructureId, start)).GetDistanceTo(Flat(CentreAt(endStructureId, end)));
@@ -456,7 +453,6 @@ namespace Autodesk.Civil.DatabaseServices
             database.Objects.OfType<Pipe>().Where(p => !p.IsErased && (p.startStructureId == ObjectId || p.endStructureId == ObjectId)).OrderBy(p => p.Handle.Value).ToList();
         public int ConnectedPipesCount => Pipes().Count;
         public ObjectId get_ConnectedPipe(int index) => Pipes()[index].ObjectId;
-        public bool IsConnectedPipeAtStart(int index) => Pipes()[index].startStructureId == ObjectId;
 
         /// The lowest inner invert of the connected pipes at this structure; NaN without pipes.
         double LowestInvert()

@@ -10,7 +10,6 @@ namespace Autodesk.AutoCAD.Colors
             new Color(colorMethod, colorMethod == ColorMethod.ByLayer ? (short)256 : colorMethod == ColorMethod.ByBlock ? (short)0 : colorIndex);
         public ColorMethod ColorMethod { get; }
         public short ColorIndex { get; }
-        public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
-        public override string ToString() => IsByLayer ? "BYLAYER" : ColorMethod == ColorMethod.ByBlock ? "BYBLOCK" : ColorIndex.ToString();
+        public override string ToString() => ColorMethod == ColorMethod.ByLayer ? "BYLAYER" : ColorMethod == ColorMethod.ByBlock ? "BYBLOCK" : ColorIndex.ToString();
     }
 }

@@ -14,16 +14,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// Single-line text; its box is Height tall and about 0.8 Height per character wide.
     public class DBText : Entity
     {
+        internal DBText() { }
         public string TextString { get; set; } = "";
         public Point3d Position { get; set; }
         public Point3d AlignmentPoint { get; set; }
         public double Height { get; set; } = 2.5;
         public double Rotation { get; set; }
-        public double WidthFactor { get; set; } = 1;
         public ObjectId TextStyleId { get; set; }
         public AttachmentPoint Justify { get; set; } = AttachmentPoint.BaseLeft;
 
-        double Width => 0.8 * Height * WidthFactor * (TextString?.Length ?? 0);
+        double Width => 0.8 * Height * (TextString?.Length ?? 0);
 
         /// Places Position from AlignmentPoint for a justified text.
         public void AdjustAlignment(Database alignmentDb)
@@ -69,6 +69,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class AttributeDefinition : DBText
     {
+        internal AttributeDefinition() { }
         public string Tag { get; set; } = "";
         public string Prompt { get; set; } = "";
         internal override void SaveTo(XElement e) { base.SaveTo(e); e.SetAttributeValue("Tag", Tag); e.SetAttributeValue("Prompt", Prompt); }
@@ -98,7 +99,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string PropertyName { get; }
         public object Value { get; set; }
         public DynamicBlockReferencePropertyUnitsType UnitsType { get; }
-        public bool ReadOnly => false;
         internal DynamicBlockReferenceProperty Copy() => new DynamicBlockReferenceProperty(PropertyName, Value, UnitsType);
 
         internal XElement ToXml() => new XElement("Property", new XAttribute("Name", PropertyName), new XAttribute("Units", UnitsType),
@@ -145,7 +145,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<ObjectId> attributes = new List<ObjectId>();
         internal List<DynamicBlockReferenceProperty> dynProps = new List<DynamicBlockReferenceProperty>();
 
-        public BlockReference() { }
+        internal BlockReference() { }
         public BlockReference(Point3d position, ObjectId blockTableRecord)
         {
             Position = position; blockId = blockTableRecord;
@@ -156,7 +156,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Scale3d ScaleFactors { get; set; } = new Scale3d(1, 1, 1);
         public Vector3d Normal => Vector3d.ZAxis;
         public ObjectId BlockTableRecord { get => blockId; set => blockId = value; }
-        public ObjectId DynamicBlockTableRecord => blockId;
         public string Name => (blockId.Object as BlockTableRecord)?.Name ?? "";
         public bool IsDynamicBlock => dynProps.Count > 0 || (blockId.Object as BlockTableRecord)?.IsDynamicBlock == true;
         public AttributeCollection AttributeCollection => new AttributeCollection(this);
@@ -275,8 +274,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Table : BlockReference
     {
         internal List<Cell> cells = new List<Cell>();
-        public int NumRows { get; private set; }
-        public int NumColumns { get; private set; }
+        internal int NumRows { get; private set; }
+        internal int NumColumns { get; private set; }
         public ObjectId TableStyle { get; set; }
         public CellRange Cells => new CellRange(this);
         internal const double RowHeight = 9, ColumnWidth = 63.5;
@@ -365,6 +364,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class MLeaderStyle : DBObject
     {
+        internal MLeaderStyle() { }
         public string Name { get; set; } = "";
         public AnnotativeStates Annotative { get; set; } = AnnotativeStates.False;
         public double TextHeight { get; set; } = 2.5;

@@ -37,7 +37,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return d;
         }
 
-        public virtual double GetParameterAtDistance(double dist)
+        internal double GetParameterAtDistance(double dist)
         {
             var l = SegList();
             if (dist < -1e-9 || dist > l.Sum(s => s.Length) + 1e-9) throw new Runtime.Exception(ErrorStatus.InvalidInput, "eInvalidInput");
@@ -133,6 +133,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class DBObjectCollection : DisposableWrapper, IEnumerable
     {
+        internal DBObjectCollection() { }
         readonly List<DBObject> items = new List<DBObject>();
         public int Count => items.Count;
         public DBObject this[int i] => items[i];
@@ -177,7 +178,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Arc : Curve
     {
         internal Vector3d? refOverride;
-        public Arc() { }
+        internal Arc() { }
         public Arc(Point3d center, double radius, double startAngle, double endAngle) : this(center, Vector3d.ZAxis, radius, startAngle, endAngle) { }
         public Arc(Point3d center, Vector3d normal, double radius, double startAngle, double endAngle)
         { Center = center; Normal = normal.GetNormal(); Radius = radius; StartAngle = startAngle; EndAngle = endAngle; }
@@ -256,7 +257,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// Ellipse; its pieces are short lines through points at the (eccentric-anomaly) parameter.
     public class Ellipse : Curve
     {
-        public Ellipse() { }
+        internal Ellipse() { }
         public Ellipse(Point3d center, Vector3d unitNormal, Vector3d majorAxis, double radiusRatio, double startAngle, double endAngle)
         { Center = center; Normal = unitNormal.GetNormal(); MajorAxis = majorAxis; RadiusRatio = radiusRatio; StartAngle = startAngle; EndAngle = endAngle; }
         public Point3d Center { get; set; }

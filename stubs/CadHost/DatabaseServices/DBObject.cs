@@ -28,10 +28,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database Database => database;
         public ObjectId OwnerId { get => ownerId; set => ownerId = value; }
         public bool IsErased => erased;
-        public bool IsNewObject => database == null;
         public bool IsUndoing => false;
         public bool IsWriteEnabled => openMode == OpenMode.ForWrite;
-        public bool IsReadEnabled => true;
         public ObjectId ExtensionDictionary => extensionDictionary;
 
         public void UpgradeOpen() { database?.TransactionManager.Snapshot(this); openMode = OpenMode.ForWrite; }

@@ -25,21 +25,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public TransactionManager TransactionManager { get; }
-        public string Filename { get; internal set; } = "";
+        internal string Filename { get; set; } = "";
         public string FingerprintGuid { get; set; } = Guid.NewGuid().ToString("B").ToUpperInvariant();
         public ObjectId BlockTableId { get; internal set; }
         public ObjectId LayerTableId { get; internal set; }
         public ObjectId LinetypeTableId { get; internal set; }
         public ObjectId TextStyleTableId { get; internal set; }
         public ObjectId RegAppTableId { get; internal set; }
-        public ObjectId ViewTableId { get; internal set; }
+        internal ObjectId ViewTableId { get; set; }
         public ObjectId NamedObjectsDictionaryId { get; internal set; }
         public ObjectId LayoutDictionaryId => DictEntry("ACAD_LAYOUT");
         public ObjectId MLeaderStyleDictionaryId => DictEntry("ACAD_MLEADERSTYLE");
         public ObjectId TableStyleDictionaryId => DictEntry("ACAD_TABLESTYLE");
         public ObjectId MaterialDictionaryId => DictEntry("ACAD_MATERIAL");
         public ObjectId Clayer { get; set; }
-        public ObjectId Textstyle { get; set; }
+        internal ObjectId Textstyle { get; set; }
         public ObjectId MLeaderstyle { get; set; }
         public AnnotationScale Cannoscale { get; set; } = new AnnotationScale { Name = "1:1", PaperUnits = 1, DrawingUnits = 1 };
         public bool TileMode { get; set; } = true;
@@ -234,9 +234,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class AnnotationScale
     {
-        public string Name { get; set; }
-        public double PaperUnits { get; set; }
-        public double DrawingUnits { get; set; }
+        internal string Name { get; set; }
+        internal double PaperUnits { get; set; }
+        internal double DrawingUnits { get; set; }
         public double Scale => PaperUnits / DrawingUnits;
     }
 

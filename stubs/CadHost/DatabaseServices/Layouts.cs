@@ -14,6 +14,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Layout : PlotSettings
     {
+        internal Layout() { }
         public string LayoutName { get; set; } = "";
         public int TabOrder { get; set; }
         public ObjectId BlockTableRecordId { get; set; }
@@ -63,6 +64,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Viewport : Entity
     {
+        internal Viewport() { }
         public Point3d CenterPoint { get; set; }
         public double Width { get; set; } = 100;
         public double Height { get; set; } = 100;

@@ -96,7 +96,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public IdPair(ObjectId key, ObjectId value, bool isCloned) { Key = key; Value = value; IsCloned = isCloned; }
         public ObjectId Key { get; }
         public ObjectId Value { get; }
-        public bool IsCloned { get; }
+        internal bool IsCloned { get; }
     }
 
     /// Source id to clone id map of one deep-clone or wblock-clone operation.

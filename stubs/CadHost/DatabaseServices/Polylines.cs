@@ -22,7 +22,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         bool closed;
 
         public Polyline() { }
-        public Polyline(int vertices) { }
         public int NumberOfVertices => verts.Count;
         public override bool Closed { get => closed; set { database?.TransactionManager.Snapshot(this); closed = value; } }
         public double Elevation { get; set; }
@@ -39,14 +38,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth) =>
             Edit(() => verts.Insert(index, new V { P = pt, B = bulge, SW = startWidth, EW = endWidth }));
-        public void RemoveVertexAt(int index) { Check(index); Edit(() => verts.RemoveAt(index)); }
         public Point2d GetPoint2dAt(int index) { Check(index); return verts[index].P; }
         public Point3d GetPoint3dAt(int index) { Check(index); return new Point3d(verts[index].P.X, verts[index].P.Y, Elevation); }
-        public void SetPointAt(int index, Point2d pt) { Check(index); Edit(() => { var v = verts[index]; v.P = pt; verts[index] = v; }); }
+        internal void SetPointAt(int index, Point2d pt) { Check(index); Edit(() => { var v = verts[index]; v.P = pt; verts[index] = v; }); }
         public double GetBulgeAt(int index) { Check(index); return verts[index].B; }
         public void SetBulgeAt(int index, double bulge) { Check(index); Edit(() => { var v = verts[index]; v.B = bulge; verts[index] = v; }); }
-        public double GetStartWidthAt(int index) { Check(index); return verts[index].SW; }
-        public double GetEndWidthAt(int index) { Check(index); return verts[index].EW; }
 
         int SegCount => verts.Count < 2 ? 0 : closed ? verts.Count : verts.Count - 1;
 
@@ -179,14 +175,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class PolylineVertex3d : Vertex
     {
-        public PolylineVertex3d() { }
+        internal PolylineVertex3d() { }
         public PolylineVertex3d(Point3d position) { Position = position; }
     }
 
     public class Vertex2d : Vertex
     {
-        public Vertex2d() { }
-        public Vertex2d(Point3d position, double bulge, double startWidth, double endWidth, double tangent) { Position = position; Bulge = bulge; }
+        internal Vertex2d() { }
         public double Bulge { get; set; }
         public Vertex2dType VertexType { get; set; }
     }
@@ -259,6 +254,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Polyline2d : VertexPolyline<Vertex2d>
     {
+        internal Polyline2d() { }
         internal override Vertex2d NewVertex() => new Vertex2d();
     }
 }

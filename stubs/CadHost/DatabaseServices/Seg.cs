@@ -122,12 +122,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (extend) return ParamOf(a);
             return At(P0).DistanceTo(p) <= At(P1).DistanceTo(p) ? P0 : P1;
         }
+        /// The ends and the points of the arc that lie furthest along each world axis.
         public override IEnumerable<Point3d> ExtentPoints()
         {
             yield return At(P0); yield return At(P1);
-            for (int k = -8; k <= 16; k++) { var a = k * Math.PI / 2; if (a > A0 && a < A1) yield return C + Ref * (R * Math.Cos(a)) + Perp * (R * Math.Sin(a)); }
-            // quadrant points in world axes for arcs not in the XY plane are covered by sampling
-            if (Math.Abs(Math.Abs(N.Z) - 1) > 1e-9) for (int i = 1; i < 64; i++) yield return At(P0 + (P1 - P0) * i / 64);
+            foreach (var w in new[] { Vector3d.XAxis, -Vector3d.XAxis, Vector3d.YAxis, -Vector3d.YAxis, Vector3d.ZAxis, -Vector3d.ZAxis })
+            {
+                var v = w - N * w.DotProduct(N);
+                if (v.Length < 1e-12) continue;
+                var p = C + v.GetNormal() * R;
+                if (AngleOf(p) <= A1 + 1e-12) yield return p;
+            }
         }
         internal override Seg Transformed(Matrix3d m)
         {

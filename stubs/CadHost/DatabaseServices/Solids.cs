@@ -61,6 +61,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// A planar area bounded by closed polygons (arcs kept as short chords).
     public class Region : Entity
     {
+        internal Region() { }
         internal List<Point3d[]> loops = new List<Point3d[]>();
 
         public double Area => loops.Sum(l => Math.Abs(Enumerable.Range(0, l.Length).Sum(i => l[i].X * l[(i + 1) % l.Length].Y - l[(i + 1) % l.Length].X * l[i].Y)) / 2);

@@ -60,6 +60,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class BlockTableRecord : SymbolTableRecord, IEnumerable<ObjectId>
     {
+        internal BlockTableRecord() { }
         public static readonly string ModelSpace = "*Model_Space";
         public static readonly string PaperSpace = "*Paper_Space";
         internal List<long> entities = new List<long>();
@@ -67,10 +68,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<DynamicBlockReferenceProperty> dynProps = new List<DynamicBlockReferenceProperty>();
 
         public Point3d Origin { get; set; }
-        public string PathName { get; set; } = "";
+        internal string PathName { get; set; } = "";
         public bool IsFromExternalReference => PathName.Length > 0;
         public bool IsLayout => !layoutId.IsNull;
-        public ObjectId LayoutId => layoutId;
         public bool IsAnonymous => Name.StartsWith("*");
         public bool IsDynamicBlock => dynProps.Count > 0;
         public bool HasAttributeDefinitions => entities.Any(h => database?.Lookup(h) is AttributeDefinition a && !a.erased);
@@ -111,54 +111,25 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public Color Color { get; set; } = Color.FromColorIndex(ColorMethod.ByAci, 7);
         public bool IsLocked { get; set; }
-        public bool IsFrozen { get; set; }
-        public bool IsOff { get; set; }
-        public bool IsPlottable { get; set; } = true;
-        public string Description { get; set; } = "";
-        public ObjectId LinetypeObjectId { get; set; }
-        public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
 
         internal override void SaveTo(XElement e)
         {
             base.SaveTo(e);
             e.SetAttributeValue("Color", Color.ColorIndex);
             if (IsLocked) e.SetAttributeValue("Locked", true);
-            if (IsFrozen) e.SetAttributeValue("Frozen", true);
-            if (IsOff) e.SetAttributeValue("Off", true);
-            if (!IsPlottable) e.SetAttributeValue("Plottable", false);
-            if (Description.Length > 0) e.SetAttributeValue("Description", Description);
-            if (!LinetypeObjectId.IsNull) e.SetAttributeValue("Linetype", LinetypeObjectId.Handle.ToString());
-            e.SetAttributeValue("LineWeight", (int)LineWeight);
         }
         internal override void LoadFrom(XElement e, CadHost.DrawingReader r)
         {
             base.LoadFrom(e, r);
             Color = Color.FromColorIndex(ColorMethod.ByAci, (short)((int?)e.Attribute("Color") ?? 7));
             IsLocked = (bool?)e.Attribute("Locked") ?? false;
-            IsFrozen = (bool?)e.Attribute("Frozen") ?? false;
-            IsOff = (bool?)e.Attribute("Off") ?? false;
-            IsPlottable = (bool?)e.Attribute("Plottable") ?? true;
-            Description = (string)e.Attribute("Description") ?? "";
-            LinetypeObjectId = r.Id((string)e.Attribute("Linetype"));
-            LineWeight = (LineWeight)((int?)e.Attribute("LineWeight") ?? (int)LineWeight.ByLineWeightDefault);
         }
     }
 
-    public class LinetypeTableRecord : SymbolTableRecord { }
+    public class LinetypeTableRecord : SymbolTableRecord { internal LinetypeTableRecord() { } }
     public class RegAppTableRecord : SymbolTableRecord { }
 
-    public class TextStyleTableRecord : SymbolTableRecord
-    {
-        public string FileName { get; set; } = "txt";
-        public double TextSize { get; set; }
-        internal override void SaveTo(XElement e) { base.SaveTo(e); e.SetAttributeValue("FileName", FileName); e.SetAttributeValue("TextSize", TextSize); }
-        internal override void LoadFrom(XElement e, CadHost.DrawingReader r)
-        {
-            base.LoadFrom(e, r);
-            FileName = (string)e.Attribute("FileName") ?? "txt";
-            TextSize = (double?)e.Attribute("TextSize") ?? 0;
-        }
-    }
+    public class TextStyleTableRecord : SymbolTableRecord { internal TextStyleTableRecord() { } }
 
     public abstract class AbstractViewTableRecord : SymbolTableRecord
     {
@@ -170,5 +141,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d CenterPoint { get; set; }
     }
 
-    public class ViewTableRecord : AbstractViewTableRecord { }
+    public class ViewTableRecord : AbstractViewTableRecord { internal ViewTableRecord() { } }
 }

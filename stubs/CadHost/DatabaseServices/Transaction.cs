@@ -12,7 +12,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal TransactionManager(Database db) { this.db = db; }
 
         public Transaction TopTransaction => stack.Count == 0 ? null : stack[stack.Count - 1];
-        public int NumberOfActiveTransactions => stack.Count;
         public Transaction StartTransaction() { var t = new Transaction(this); stack.Add(t); return t; }
         public OpenCloseTransaction StartOpenCloseTransaction() { var t = new OpenCloseTransaction(this); stack.Add(t); return t; }
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) => TopTransaction?.AddNewlyCreatedDBObject(obj, add);

@@ -12,9 +12,9 @@ namespace Autodesk.AutoCAD.Geometry
 
     public class Interval : RXObject
     {
-        public Interval(double lower, double upper) { LowerBound = lower; UpperBound = upper; }
-        public double LowerBound { get; }
-        public double UpperBound { get; }
+        internal Interval(double lower, double upper) { LowerBound = lower; UpperBound = upper; }
+        internal double LowerBound { get; }
+        internal double UpperBound { get; }
         public double Length => UpperBound - LowerBound;
     }
 
@@ -22,7 +22,7 @@ namespace Autodesk.AutoCAD.Geometry
     {
         internal PointOnCurve3d(Curve3d curve, double param) { Curve = curve; Parameter = param; }
         public Curve3d Curve { get; }
-        public double Parameter { get; }
+        internal double Parameter { get; }
         public Point3d Point => Curve.EvaluatePoint(Parameter);
     }
 
@@ -36,7 +36,6 @@ namespace Autodesk.AutoCAD.Geometry
         public virtual Point3d EndPoint => EvaluatePoint(EndParam);
         public virtual bool HasStartPoint => true;
         public virtual bool HasEndPoint => true;
-        public Interval GetInterval() => new Interval(StartParam, EndParam);
 
         public virtual double GetParameterOf(Point3d point) => ClosestParam(point);
         public PointOnCurve3d GetClosestPointTo(Point3d point) => new PointOnCurve3d(this, ClosestParam(point));
@@ -98,7 +97,6 @@ namespace Autodesk.AutoCAD.Geometry
         public override Point3d EvaluatePoint(double t) => start + (end - start) * t;
         public double Length => start.DistanceTo(end);
         public Point3d MidPoint => EvaluatePoint(0.5);
-        public Vector3d Direction => (end - start).GetNormal();
         internal override double ClosestParam(Point3d p)
         {
             var d = end - start; var l2 = d.DotProduct(d);
@@ -205,7 +203,6 @@ namespace Autodesk.AutoCAD.Geometry
     {
         public PolylineCurve3d(Point3dCollection points) : base(points) { }
         public int NumberOfFitPoints => Points.Count;
-        public Point3d FitPointAt(int i) => Points[i];
     }
 
     /// A curve held by another geometry kernel object (e.g. a solid's edge); here always native.

@@ -40,25 +40,9 @@ namespace Autodesk.AutoCAD.Geometry
             return Displacement(c.GetAsVector()) * r * Displacement(-c.GetAsVector());
         }
 
-        public static Matrix3d Mirroring(Plane plane)
-        {
-            var n = plane.Normal;
-            var r = new Matrix3d(new[]
-            {
-                1 - 2 * n.X * n.X, -2 * n.X * n.Y, -2 * n.X * n.Z, 0,
-                -2 * n.X * n.Y, 1 - 2 * n.Y * n.Y, -2 * n.Y * n.Z, 0,
-                -2 * n.X * n.Z, -2 * n.Y * n.Z, 1 - 2 * n.Z * n.Z, 0,
-                0, 0, 0, 1.0
-            });
-            var o = plane.Origin.GetAsVector();
-            return Displacement(o) * r * Displacement(-o);
-        }
-
         /// Maps the plane's coordinate system (origin, arbitrary-axis X/Y, normal as Z) to the world.
         public static Matrix3d PlaneToWorld(Vector3d normal) => PlaneToWorld(new Plane(Point3d.Origin, normal));
-        public static Matrix3d PlaneToWorld(Plane plane) => FromAxes(plane.Origin, plane.XAxis, plane.YAxis, plane.Normal);
-        public static Matrix3d WorldToPlane(Vector3d normal) => PlaneToWorld(normal).Inverse();
-        public static Matrix3d WorldToPlane(Plane plane) => PlaneToWorld(plane).Inverse();
+        static Matrix3d PlaneToWorld(Plane plane) => FromAxes(plane.Origin, plane.XAxis, plane.YAxis, plane.Normal);
 
         public static Matrix3d AlignCoordinateSystem(Point3d fromOrigin, Vector3d fromX, Vector3d fromY, Vector3d fromZ,
             Point3d toOrigin, Vector3d toX, Vector3d toY, Vector3d toZ) =>
@@ -79,9 +63,6 @@ namespace Autodesk.AutoCAD.Geometry
                 }
             return new Matrix3d(r);
         }
-
-        public Matrix3d PreMultiplyBy(Matrix3d left) => left * this;
-        public Matrix3d PostMultiplyBy(Matrix3d right) => this * right;
 
         public Matrix3d Inverse()
         {

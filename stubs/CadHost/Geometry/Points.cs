@@ -42,9 +42,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
         public double Length => Math.Sqrt(X * X + Y * Y);
         public double Angle { get { var a = Math.Atan2(Y, X); return a < 0 ? a + 2 * Math.PI : a; } }
-        public double GetAngleTo(Vector2d v) { var c = (X * v.X + Y * v.Y) / (Length * v.Length); return Math.Acos(Math.Max(-1, Math.Min(1, c))); }
-        public static Vector2d operator *(Vector2d v, double s) => new Vector2d(v.X * s, v.Y * s);
-        public static Vector2d operator *(double s, Vector2d v) => v * s;
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1})", X, Y);
     }
 
@@ -61,9 +58,8 @@ namespace Autodesk.AutoCAD.Geometry
         public bool IsEqualTo(Point3d p) => IsEqualTo(p, Tolerance.Global);
         public bool IsEqualTo(Point3d p, Tolerance t) => DistanceTo(p) <= t.EqualPoint;
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
-        public Point2d Convert2d(Plane plane) { var v = this - plane.Origin; return new Point2d(v.DotProduct(plane.XAxis), v.DotProduct(plane.YAxis)); }
-        public Vector3d GetAsVector() => new Vector3d(X, Y, Z);
-        public Point3d Add(Vector3d v) => this + v;
+        internal Vector3d GetAsVector() => new Vector3d(X, Y, Z);
+        internal Point3d Add(Vector3d v) => this + v;
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
@@ -93,16 +89,10 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d YAxis => new Vector3d(0, 1, 0);
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
-        public bool IsZeroLength() => Length <= Tolerance.Global.EqualVector;
+        internal bool IsZeroLength() => Length <= Tolerance.Global.EqualVector;
         public Vector3d GetNormal() { var l = Length; return l == 0 ? this : new Vector3d(X / l, Y / l, Z / l); }
-        public double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
+        internal double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
-        public Vector3d Negate() => -this;
-        public double GetAngleTo(Vector3d v)
-        {
-            var l = Length * v.Length;
-            return l == 0 ? 0 : Math.Acos(Math.Max(-1, Math.Min(1, DotProduct(v) / l)));
-        }
         /// Angle of the vector projected on the plane, measured from the plane's X axis about its normal (0..2pi).
         public double AngleOnPlane(Plane plane)
         {
@@ -117,11 +107,9 @@ namespace Autodesk.AutoCAD.Geometry
         }
         public bool IsParallelTo(Vector3d v) => IsParallelTo(v, Tolerance.Global);
         public bool IsParallelTo(Vector3d v, Tolerance t) => GetNormal().CrossProduct(v.GetNormal()).Length <= Math.Max(t.EqualVector, 1e-9);
-        public bool IsPerpendicularTo(Vector3d v) => Math.Abs(GetNormal().DotProduct(v.GetNormal())) <= 1e-9;
         public bool IsEqualTo(Vector3d v) => IsEqualTo(v, Tolerance.Global);
         public bool IsEqualTo(Vector3d v, Tolerance t) => (this - v).Length <= Math.Max(t.EqualVector, 1e-12);
         public Vector3d TransformBy(Matrix3d m) => m.Apply(this);
-        public Vector2d Convert2d(Plane plane) => new Vector2d(DotProduct(plane.XAxis), DotProduct(plane.YAxis));
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);

@@ -326,7 +326,12 @@ namespace LorroRen.Enums
         /// <summary>
         /// The surface slope two point label references
         /// </summary>
-        SurfaceSlopeTwoPoint
+        SurfaceSlopeTwoPoint,
+
+        /// <summary>
+        /// The pipe crossing label references
+        /// </summary>
+        PipeCrossing
     }
 
     /// <summary>

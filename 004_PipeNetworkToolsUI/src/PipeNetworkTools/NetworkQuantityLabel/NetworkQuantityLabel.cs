@@ -8,6 +8,7 @@ using PipeNetworkTools.UI;
 using RaldaTia;
 using Localization = RaldaTia.Localization;
 using System;
+using Exception = System.Exception;
 using System.Collections.Generic;
 using System.Linq;
 

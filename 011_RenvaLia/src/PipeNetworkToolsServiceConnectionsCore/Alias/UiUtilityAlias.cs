@@ -1,4 +1,4 @@
-using MELMEVEX_AppCoreResources.Core.MelmevexMessageBox;
+using static MELMEVEX_AppCoreResources.Core.MelmevexMessageBox;
 using MELMEVEX_AppCoreResources.UI;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -21,6 +21,7 @@ using PipeNetworkTools;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace RenvaLia.Command
 {

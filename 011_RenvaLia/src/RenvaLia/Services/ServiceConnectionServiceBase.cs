@@ -13,6 +13,7 @@ using ZalteVia.Views;
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace RenvaLia.Services
 {

@@ -38,6 +38,7 @@ using Exception = System.Exception;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using AcadUtils = Autodesk.AutoCAD.Internal.Utils;
 using GenPipeToolsAlias = RenvaLia.Alias.GenPipeNetworkFunctionsAlias;
+using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
 
 namespace RenvaLia.Services
 {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using PipeNetworkTools.Objects;
-using PipeNetworkToolsCore.Classes.AutoCAD;
+using static PipeNetworkToolsCore.Classes.AutoCAD;
 using System.Linq;
 using System;
 using RaldaTia.Localization;

@@ -1,0 +1,8 @@
+using System;
+
+namespace LorroRen.Interfaces.Styles
+{
+    public interface ICrossingLabelStyle : ILabelStyle, ICloneable
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace PipeNetworkToolsCore.Enums
+{
+    public enum LowPartSystemMode
+    {
+        OneSystem
+    }
+}
