@@ -7,11 +7,13 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 
 using Civil = Autodesk.Civil.ApplicationServices;
+using CivilDb = Autodesk.Civil.DatabaseServices;
 
 namespace PipeNetworkTools.UI
 {
     /// <summary>
-    /// Static helpers that read the active Civil 3D document's drawing settings for feature lines.
+    /// Static helpers that read the active Civil 3D document's drawing settings for feature lines
+    /// and build feature lines along pipes.
     /// </summary>
     public class GenFeatureLines
     {
@@ -37,6 +39,110 @@ namespace PipeNetworkTools.UI
             Autodesk.Civil.Settings.SettingsGrading settingGrading = (Autodesk.Civil.Settings.SettingsGrading)Civil.CivilApplication.ActiveDocument.Settings.GetSettings<Autodesk.Civil.Settings.SettingsCmdCreateFeatureLines>();
             
             return settingGrading.Styles.FeatureLineStyle.Value;
+        }
+
+        /// <summary>
+        /// One feature line along each pipe of the parts (structures are passed over), at the pipe's
+        /// elevation in the settings' align mode, on the settings' layer and style or on the
+        /// drawing's. With trimInsideStructures a line stops at the inside walls of the pipe's
+        /// structures. A curved pipe is left out with a message.
+        /// </summary>
+        public static ObjectIdCollection CreateFeatureLinesOfParts(ObjectIdCollection partIds, Settings.SettingsFeatureLineFromPipes settings, bool trimInsideStructures)
+        {
+            Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            ObjectIdCollection featureLineIds = new ObjectIdCollection();
+            string layer = settings.UseCivilSettings ? GetDrawingFeatureLineLayer() : settings.ObjectLayer;
+            string style = settings.UseCivilSettings ? GetDrawingFeatureLineStyle() : settings.ObjectStyle;
+            using (Transaction tr = doc.TransactionManager.StartTransaction())
+            {
+                foreach (ObjectId id in partIds)
+                {
+                    if (!(id.GetObject(OpenMode.ForRead) is CivilDb.Pipe pipe))
+                    {
+                        continue;
+                    }
+                    if (pipe.SubEntityType == CivilDb.PipeSubEntityType.Curved)
+                    {
+                        doc.Editor.WriteMessage(System.Environment.NewLine + RaldaTia.Localization.ErrorMessages.ErrorCantConvertArcToFeatureLine + " " + pipe.Name);
+                        continue;
+                    }
+                    Point3d start = new Point3d(pipe.StartPoint.X, pipe.StartPoint.Y, GenPipeNetworkFunctions.ConvertPipeElevationByMode(pipe, pipe.StartPoint.Z, settings.ElevationMode));
+                    Point3d end = new Point3d(pipe.EndPoint.X, pipe.EndPoint.Y, GenPipeNetworkFunctions.ConvertPipeElevationByMode(pipe, pipe.EndPoint.Z, settings.ElevationMode));
+                    double planLength = new Point2d(start.X, start.Y).GetDistanceTo(new Point2d(end.X, end.Y));
+                    if (trimInsideStructures && planLength > 0)
+                    {
+                        double startCut = GenPipeNetworkFunctions.GetPipeStartStructureWidth(doc, id) / planLength;
+                        double endCut = GenPipeNetworkFunctions.GetPipeEndStructureWidth(doc, id) / planLength;
+                        if (startCut + endCut < 1)
+                        {
+                            Vector3d along = end - start;
+                            start += along * startCut;
+                            end -= along * endCut;
+                        }
+                    }
+
+                    ObjectId featureLineId = FeatureLineThrough(new Point3dCollection { start, end }, pipe.Name, layer, style);
+                    featureLineIds.Add(featureLineId);
+                }
+                tr.Commit();
+            }
+            return featureLineIds;
+        }
+
+        /// <summary>
+        /// A 3D polyline through the points of the feature line, on the given layer; the feature
+        /// line is erased when eraseFeatureLine is set.
+        /// </summary>
+        public static ObjectId Create3DPolyFromFeatureLine(ObjectId featureLineId, string layer, bool eraseFeatureLine)
+        {
+            Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            using (Transaction tr = doc.TransactionManager.StartTransaction())
+            {
+                CivilDb.FeatureLine featureLine = featureLineId.GetObject(OpenMode.ForRead) as CivilDb.FeatureLine;
+                Polyline3d poly = new Polyline3d(Poly3dType.SimplePoly, featureLine.GetPoints(Autodesk.Civil.FeatureLinePointType.PIPoint), false);
+                poly.Layer = layer;
+                ObjectId polyId = AddToModelSpace(tr, poly);
+                if (eraseFeatureLine)
+                {
+                    featureLine.UpgradeOpen();
+                    featureLine.Erase();
+                }
+                tr.Commit();
+                return polyId;
+            }
+        }
+
+        /// <summary>
+        /// A feature line made from a 3D polyline through the points (the polyline is erased again),
+        /// with the name, layer and, when the drawing has it, the style given.
+        /// </summary>
+        internal static ObjectId FeatureLineThrough(Point3dCollection points, string name, string layer, string style)
+        {
+            Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            using (Transaction tr = doc.TransactionManager.StartTransaction())
+            {
+                ObjectId polyId = AddToModelSpace(tr, new Polyline3d(Poly3dType.SimplePoly, points, false));
+                ObjectId featureLineId = CivilDb.FeatureLine.Create(name, polyId);
+                polyId.GetObject(OpenMode.ForWrite).Erase();
+                CivilDb.FeatureLine featureLine = featureLineId.GetObject(OpenMode.ForWrite) as CivilDb.FeatureLine;
+                featureLine.Layer = layer;
+                if (Civil.CivilApplication.ActiveDocument.Styles.FeatureLineStyles.Contains(style))
+                {
+                    featureLine.StyleId = Civil.CivilApplication.ActiveDocument.Styles.FeatureLineStyles[style];
+                }
+                tr.Commit();
+                return featureLineId;
+            }
+        }
+
+        static ObjectId AddToModelSpace(Transaction tr, Entity entity)
+        {
+            Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            BlockTable blockTable = tr.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
+            BlockTableRecord modelSpace = tr.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
+            ObjectId id = modelSpace.AppendEntity(entity);
+            tr.AddNewlyCreatedDBObject(entity, true);
+            return id;
         }
     }
 }

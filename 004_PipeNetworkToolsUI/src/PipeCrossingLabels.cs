@@ -93,5 +93,21 @@ namespace PipeNetworkTools.UI
             // When there is no counter this is default(KeyValuePair): a null id with number 0.
             return kp;
         }
+
+        /// <summary>
+        /// Keeps the objects selected before the command (pick-first) in
+        /// PipeNetworkToolsGlobals.acSSet, or asks for a selection when there are none; acSSet is
+        /// null when nothing was picked.
+        /// </summary>
+        public static void PickFirst()
+        {
+            Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
+            PromptSelectionResult psr = ed.SelectImplied();
+            if (psr.Status != PromptStatus.OK)
+            {
+                psr = ed.GetSelection(new PromptSelectionOptions(), null);
+            }
+            PipeNetworkToolsCore.PipeNetworkToolsGlobals.acSSet = psr.Status == PromptStatus.OK ? psr.Value : null;
+        }
     }
 }

@@ -18,7 +18,11 @@ namespace Pipe_Network_Structure_Report_Settings
         In,
         Out,
         None,
-        Other
+        Other,
+        Entering = In,
+        Upstream = In,
+        Exiting = Out,
+        Downstream = Out
     }
 
     public enum PipeAtWall

@@ -35,6 +35,8 @@ namespace CysaVia
 
         public int Count => GetCollectibles().Count;
 
+        public ICollectible this[int index] => GetCollectibles()[index];
+
         public List<ICollectible> GetCollectibles()
         {
             if (!_isRead)

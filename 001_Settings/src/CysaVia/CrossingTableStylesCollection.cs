@@ -53,11 +53,11 @@ namespace CysaVia
                 {
                     if (Drawing.UnitIsFeet)
                     {
-                        retval.Add(TableStyle.CreateStandardStyle());
+                        retval.Add((ICollectible)TableStyle.CreateStandardStyle());
                     }
                     else
                     {
-                        retval.Add(TableStyle.CreateStandardMetricStyle());
+                        retval.Add((ICollectible)TableStyle.CreateStandardMetricStyle());
                     }
                 }
             }

@@ -227,8 +227,8 @@ namespace PipeNetworkTools
                             // size grows.
                             ID = 0,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 8.0,
-                            PipeWidth = 8.0,
+                            PipeHeight = 8,
+                            PipeWidth = 8,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0040
@@ -237,8 +237,8 @@ namespace PipeNetworkTools
                         {
                             ID = 1,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 10.0,
-                            PipeWidth = 10.0,
+                            PipeHeight = 10,
+                            PipeWidth = 10,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0028
@@ -247,8 +247,8 @@ namespace PipeNetworkTools
                         {
                             ID = 2,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 12.0,
-                            PipeWidth = 12.0,
+                            PipeHeight = 12,
+                            PipeWidth = 12,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0022
@@ -257,8 +257,8 @@ namespace PipeNetworkTools
                         {
                             ID = 3,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 14.0,
-                            PipeWidth = 14.0,
+                            PipeHeight = 14,
+                            PipeWidth = 14,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0017
@@ -267,8 +267,8 @@ namespace PipeNetworkTools
                         {
                             ID = 4,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 15.0,
-                            PipeWidth = 15.0,
+                            PipeHeight = 15,
+                            PipeWidth = 15,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0015
@@ -277,8 +277,8 @@ namespace PipeNetworkTools
                         {
                             ID = 5,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 16.0,
-                            PipeWidth = 16.0,
+                            PipeHeight = 16,
+                            PipeWidth = 16,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0014
@@ -287,8 +287,8 @@ namespace PipeNetworkTools
                         {
                             ID = 6,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 18.0,
-                            PipeWidth = 18.0,
+                            PipeHeight = 18,
+                            PipeWidth = 18,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0012
@@ -297,8 +297,8 @@ namespace PipeNetworkTools
                         {
                             ID = 7,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 21.0,
-                            PipeWidth = 21.0,
+                            PipeHeight = 21,
+                            PipeWidth = 21,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0010
@@ -307,8 +307,8 @@ namespace PipeNetworkTools
                         {
                             ID = 8,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 24.0,
-                            PipeWidth = 24.0,
+                            PipeHeight = 24,
+                            PipeWidth = 24,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0008
@@ -317,8 +317,8 @@ namespace PipeNetworkTools
                         {
                             ID = 9,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 27.0,
-                            PipeWidth = 27.0,
+                            PipeHeight = 27,
+                            PipeWidth = 27,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00067
@@ -327,8 +327,8 @@ namespace PipeNetworkTools
                         {
                             ID = 10,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 30.0,
-                            PipeWidth = 30.0,
+                            PipeHeight = 30,
+                            PipeWidth = 30,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00058
@@ -337,8 +337,8 @@ namespace PipeNetworkTools
                         {
                             ID = 11,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 33.0,
-                            PipeWidth = 33.0,
+                            PipeHeight = 33,
+                            PipeWidth = 33,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0005
@@ -347,8 +347,8 @@ namespace PipeNetworkTools
                         {
                             ID = 12,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 36.0,
-                            PipeWidth = 36.0,
+                            PipeHeight = 36,
+                            PipeWidth = 36,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00046
@@ -357,8 +357,8 @@ namespace PipeNetworkTools
                         {
                             ID = 13,
                             Catalog = epaStandardsFile,
-                            PipeHeight = 42.0,
-                            PipeWidth = 42.0,
+                            PipeHeight = 42,
+                            PipeWidth = 42,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00036
@@ -386,8 +386,8 @@ namespace PipeNetworkTools
                             // step when editing either of them.
                             ID = 0,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 4.0,
-                            PipeWidth = 4.0,
+                            PipeHeight = 4,
+                            PipeWidth = 4,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0120
@@ -396,8 +396,8 @@ namespace PipeNetworkTools
                         {
                             ID = 1,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 6.0,
-                            PipeWidth = 6.0,
+                            PipeHeight = 6,
+                            PipeWidth = 6,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0060
@@ -406,8 +406,8 @@ namespace PipeNetworkTools
                         {
                             ID = 2,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 8.0,
-                            PipeWidth = 8.0,
+                            PipeHeight = 8,
+                            PipeWidth = 8,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0040
@@ -416,8 +416,8 @@ namespace PipeNetworkTools
                         {
                             ID = 3,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 10.0,
-                            PipeWidth = 10.0,
+                            PipeHeight = 10,
+                            PipeWidth = 10,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0028
@@ -426,8 +426,8 @@ namespace PipeNetworkTools
                         {
                             ID = 4,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 12.0,
-                            PipeWidth = 12.0,
+                            PipeHeight = 12,
+                            PipeWidth = 12,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0022
@@ -436,8 +436,8 @@ namespace PipeNetworkTools
                         {
                             ID = 5,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 15.0,
-                            PipeWidth = 15.0,
+                            PipeHeight = 15,
+                            PipeWidth = 15,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0015
@@ -446,8 +446,8 @@ namespace PipeNetworkTools
                         {
                             ID = 6,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 18.0,
-                            PipeWidth = 18.0,
+                            PipeHeight = 18,
+                            PipeWidth = 18,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0012
@@ -456,8 +456,8 @@ namespace PipeNetworkTools
                         {
                             ID = 7,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 21.0,
-                            PipeWidth = 21.0,
+                            PipeHeight = 21,
+                            PipeWidth = 21,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0010
@@ -466,8 +466,8 @@ namespace PipeNetworkTools
                         {
                             ID = 8,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 24.0,
-                            PipeWidth = 24.0,
+                            PipeHeight = 24,
+                            PipeWidth = 24,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0008
@@ -476,8 +476,8 @@ namespace PipeNetworkTools
                         {
                             ID = 9,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 27.0,
-                            PipeWidth = 27.0,
+                            PipeHeight = 27,
+                            PipeWidth = 27,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00067
@@ -486,8 +486,8 @@ namespace PipeNetworkTools
                         {
                             ID = 10,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 30.0,
-                            PipeWidth = 30.0,
+                            PipeHeight = 30,
+                            PipeWidth = 30,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00058
@@ -496,8 +496,8 @@ namespace PipeNetworkTools
                         {
                             ID = 11,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 33.0,
-                            PipeWidth = 33.0,
+                            PipeHeight = 33,
+                            PipeWidth = 33,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0005
@@ -506,8 +506,8 @@ namespace PipeNetworkTools
                         {
                             ID = 12,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 36.0,
-                            PipeWidth = 36.0,
+                            PipeHeight = 36,
+                            PipeWidth = 36,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00046
@@ -516,8 +516,8 @@ namespace PipeNetworkTools
                         {
                             ID = 13,
                             Catalog = sanStandardsFile,
-                            PipeHeight = 42.0,
-                            PipeWidth = 42.0,
+                            PipeHeight = 42,
+                            PipeWidth = 42,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00036
@@ -541,8 +541,8 @@ namespace PipeNetworkTools
                             // the sanitary table.
                             ID = 0,
                             Catalog = strmStandardsFile,
-                            PipeHeight = 10.0,
-                            PipeWidth = 10.0,
+                            PipeHeight = 10,
+                            PipeWidth = 10,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0040
@@ -551,8 +551,8 @@ namespace PipeNetworkTools
                         {
                             ID = 1,
                             Catalog = strmStandardsFile,
-                            PipeHeight = 12.0,
-                            PipeWidth = 12.0,
+                            PipeHeight = 12,
+                            PipeWidth = 12,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0033
@@ -561,8 +561,8 @@ namespace PipeNetworkTools
                         {
                             ID = 2,
                             Catalog = strmStandardsFile,
-                            PipeHeight = 15.0,
-                            PipeWidth = 15.0,
+                            PipeHeight = 15,
+                            PipeWidth = 15,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0025
@@ -571,8 +571,8 @@ namespace PipeNetworkTools
                         {
                             ID = 3,
                             Catalog = strmStandardsFile,
-                            PipeHeight = 18.0,
-                            PipeWidth = 18.0,
+                            PipeHeight = 18,
+                            PipeWidth = 18,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0022
@@ -581,8 +581,8 @@ namespace PipeNetworkTools
                         {
                             ID = 4,
                             Catalog = strmStandardsFile,
-                            PipeHeight = 21.0,
-                            PipeWidth = 21.0,
+                            PipeHeight = 21,
+                            PipeWidth = 21,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0019
@@ -591,8 +591,8 @@ namespace PipeNetworkTools
                         {
                             ID = 5,
                             Catalog = strmStandardsFile,
-                            PipeHeight = 24.0,
-                            PipeWidth = 24.0,
+                            PipeHeight = 24,
+                            PipeWidth = 24,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0017
@@ -601,8 +601,8 @@ namespace PipeNetworkTools
                         {
                             ID = 6,
                             Catalog = strmStandardsFile,
-                            PipeHeight = 27.0,
-                            PipeWidth = 27.0,
+                            PipeHeight = 27,
+                            PipeWidth = 27,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0016
@@ -611,8 +611,8 @@ namespace PipeNetworkTools
                         {
                             ID = 7,
                             Catalog = strmStandardsFile,
-                            PipeHeight = 30.0,
-                            PipeWidth = 30.0,
+                            PipeHeight = 30,
+                            PipeWidth = 30,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0015
@@ -621,8 +621,8 @@ namespace PipeNetworkTools
                         {
                             ID = 8,
                             Catalog = strmStandardsFile,
-                            PipeHeight = 33.0,
-                            PipeWidth = 33.0,
+                            PipeHeight = 33,
+                            PipeWidth = 33,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0014
@@ -631,8 +631,8 @@ namespace PipeNetworkTools
                         {
                             ID = 9,
                             Catalog = strmStandardsFile,
-                            PipeHeight = 36.0,
-                            PipeWidth = 36.0,
+                            PipeHeight = 36,
+                            PipeWidth = 36,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0012
@@ -656,8 +656,8 @@ namespace PipeNetworkTools
                             // in this method.
                             ID = 0,
                             Catalog = twStandardsFile,
-                            PipeHeight = 6.0,
-                            PipeWidth = 6.0,
+                            PipeHeight = 6,
+                            PipeWidth = 6,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0050
@@ -666,8 +666,8 @@ namespace PipeNetworkTools
                         {
                             ID = 1,
                             Catalog = twStandardsFile,
-                            PipeHeight = 8.0,
-                            PipeWidth = 8.0,
+                            PipeHeight = 8,
+                            PipeWidth = 8,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00335
@@ -676,8 +676,8 @@ namespace PipeNetworkTools
                         {
                             ID = 2,
                             Catalog = twStandardsFile,
-                            PipeHeight = 10.0,
-                            PipeWidth = 10.0,
+                            PipeHeight = 10,
+                            PipeWidth = 10,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0025
@@ -686,8 +686,8 @@ namespace PipeNetworkTools
                         {
                             ID = 3,
                             Catalog = twStandardsFile,
-                            PipeHeight = 12.0,
-                            PipeWidth = 12.0,
+                            PipeHeight = 12,
+                            PipeWidth = 12,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0020
@@ -696,8 +696,8 @@ namespace PipeNetworkTools
                         {
                             ID = 4,
                             Catalog = twStandardsFile,
-                            PipeHeight = 15.0,
-                            PipeWidth = 15.0,
+                            PipeHeight = 15,
+                            PipeWidth = 15,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0015
@@ -706,8 +706,8 @@ namespace PipeNetworkTools
                         {
                             ID = 5,
                             Catalog = twStandardsFile,
-                            PipeHeight = 18.0,
-                            PipeWidth = 18.0,
+                            PipeHeight = 18,
+                            PipeWidth = 18,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00115
@@ -716,8 +716,8 @@ namespace PipeNetworkTools
                         {
                             ID = 6,
                             Catalog = twStandardsFile,
-                            PipeHeight = 21.0,
-                            PipeWidth = 21.0,
+                            PipeHeight = 21,
+                            PipeWidth = 21,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00095
@@ -726,8 +726,8 @@ namespace PipeNetworkTools
                         {
                             ID = 7,
                             Catalog = twStandardsFile,
-                            PipeHeight = 24.0,
-                            PipeWidth = 24.0,
+                            PipeHeight = 24,
+                            PipeWidth = 24,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00080
@@ -736,8 +736,8 @@ namespace PipeNetworkTools
                         {
                             ID = 8,
                             Catalog = twStandardsFile,
-                            PipeHeight = 27.0,
-                            PipeWidth = 27.0,
+                            PipeHeight = 27,
+                            PipeWidth = 27,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00070
@@ -746,8 +746,8 @@ namespace PipeNetworkTools
                         {
                             ID = 9,
                             Catalog = twStandardsFile,
-                            PipeHeight = 30.0,
-                            PipeWidth = 30.0,
+                            PipeHeight = 30,
+                            PipeWidth = 30,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.0006
@@ -756,8 +756,8 @@ namespace PipeNetworkTools
                         {
                             ID = 10,
                             Catalog = twStandardsFile,
-                            PipeHeight = 33.0,
-                            PipeWidth = 33.0,
+                            PipeHeight = 33,
+                            PipeWidth = 33,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00055
@@ -766,8 +766,8 @@ namespace PipeNetworkTools
                         {
                             ID = 11,
                             Catalog = twStandardsFile,
-                            PipeHeight = 36.0,
-                            PipeWidth = 36.0,
+                            PipeHeight = 36,
+                            PipeWidth = 36,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00045
@@ -776,8 +776,8 @@ namespace PipeNetworkTools
                         {
                             ID = 12,
                             Catalog = twStandardsFile,
-                            PipeHeight = 39.0,
-                            PipeWidth = 39.0,
+                            PipeHeight = 39,
+                            PipeWidth = 39,
                             PipeShape = PipeStandardData.PipeCrossShape.Circular,
                             Unit = PipeStandardData.MeasUnitType.Inch,
                             PipeSlope = 0.00040

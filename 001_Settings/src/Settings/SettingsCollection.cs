@@ -175,7 +175,7 @@ namespace Settings
         /// Replace the given settings in our collection of settings.
         /// </summary>
         /// <param name="settingsArray">Array of settings to update</param>
-        public void ReplaceSettings(SettingsBase[] settingsArray)
+        public void ReplaceSettings(params SettingsBase[] settingsArray)
         {
             foreach (var settings in settingsArray)
             {

@@ -138,7 +138,7 @@ namespace PipeNetworkTools.UI.ViewModels
                         // would never match.
                         switch (_partDescriptionMode)
                         {
-                            case Settings.Enums.PartDescriptionMode.DescriptionOnly:
+                            case global::Settings.Enums.PartDescriptionMode.DescriptionOnly:
                                 string descriptionOnly = GenPipeNetworkFunctions.GetPartSizeName(partId);
                                 if (SelectedStructurePartNames != null && SelectedStructurePartNames.Count > 0 && SelectedStructurePartNames.Where(p => p.Text == descriptionOnly).Any())
                                 {
@@ -148,7 +148,7 @@ namespace PipeNetworkTools.UI.ViewModels
                                     }
                                 }
                                 break;
-                            case Settings.Enums.PartDescriptionMode.DescriptionAndSize:
+                            case global::Settings.Enums.PartDescriptionMode.DescriptionAndSize:
                                 string description = GenPipeNetworkFunctions.GetPartDescription(partId);
                                 if (SelectedStructurePartNames != null && SelectedStructurePartNames.Count > 0 && SelectedStructurePartNames.Where(p => p.Text == description).Any())
                                 {
@@ -235,7 +235,7 @@ namespace PipeNetworkTools.UI.ViewModels
                         {
                             // The name mode is fixed in the constructor, so picked names and
                             // compared names always use the same helper.
-                            case Settings.Enums.PartDescriptionMode.DescriptionOnly:
+                            case global::Settings.Enums.PartDescriptionMode.DescriptionOnly:
                                 string descriptionOnly = GenPipeNetworkFunctions.GetPartSizeName(partId);
                                 if (SelectedPipePartNames != null && SelectedPipePartNames.Count > 0 && SelectedPipePartNames.Where(p => p.Text == descriptionOnly).Any())
                                 {
@@ -245,7 +245,7 @@ namespace PipeNetworkTools.UI.ViewModels
                                     }
                                 }
                                 break;
-                            case Settings.Enums.PartDescriptionMode.DescriptionAndSize:
+                            case global::Settings.Enums.PartDescriptionMode.DescriptionAndSize:
                                 string description = GenPipeNetworkFunctions.GetPartDescription(partId);
                                 if (SelectedPipePartNames != null && SelectedPipePartNames.Count > 0 && SelectedPipePartNames.Where(p => p.Text == description).Any())
                                 {
@@ -1014,14 +1014,14 @@ namespace PipeNetworkTools.UI.ViewModels
             string partNameDescription;
             switch (_partDescriptionMode)
             {
-                case Settings.Enums.PartDescriptionMode.DescriptionOnly:
+                case global::Settings.Enums.PartDescriptionMode.DescriptionOnly:
                     partNameDescription = GenPipeNetworkFunctions.GetPartSizeName(partId);
                     if (!FilteredStructurePartNames.Where(p => p.Text == partNameDescription).Any())
                     {
                         FilteredStructurePartNames.Add(new ListItem(partNameDescription, structureIconPath, ""));
                     }
                     break;
-                case Settings.Enums.PartDescriptionMode.DescriptionAndSize:
+                case global::Settings.Enums.PartDescriptionMode.DescriptionAndSize:
                     string partDescription = GenPipeNetworkFunctions.GetPartDescription(partId);
                     if (!FilteredStructurePartNames.Where(p => p.Text == partDescription).Any())
                     {
@@ -1040,14 +1040,14 @@ namespace PipeNetworkTools.UI.ViewModels
             string partNameDescription;
             switch (_partDescriptionMode)
             {
-                case Settings.Enums.PartDescriptionMode.DescriptionOnly:
+                case global::Settings.Enums.PartDescriptionMode.DescriptionOnly:
                     partNameDescription = GenPipeNetworkFunctions.GetPartSizeName(partId);
                     if (!FilteredPipePartNames.Where(p => p.Text == partNameDescription).Any())
                     {
                         FilteredPipePartNames.Add(new ListItem(partNameDescription, pipeIconPath, ""));
                     }
                     break;
-                case Settings.Enums.PartDescriptionMode.DescriptionAndSize:
+                case global::Settings.Enums.PartDescriptionMode.DescriptionAndSize:
                     string partDescription = GenPipeNetworkFunctions.GetPartDescription(partId);
                     if (!FilteredPipePartNames.Where(p => p.Text == partDescription).Any())
                     {

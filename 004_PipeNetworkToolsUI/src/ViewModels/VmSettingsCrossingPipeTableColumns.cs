@@ -67,7 +67,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 // Getters tolerate a null Settings but setters do not: assigning any property
                 // while Settings is null throws NullReferenceException. Bindings that write back
                 // must only run after settings are loaded.
-                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowCounter;
+                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowCounter == true;
             }
             set
             {
@@ -98,7 +98,7 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowAlignment;
+                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowAlignment == true;
             }
             set
             {
@@ -124,7 +124,7 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowOffset;
+                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowOffset == true;
             }
             set
             {
@@ -150,7 +150,7 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowSurface;
+                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowSurface == true;
             }
             set
             {
@@ -176,7 +176,7 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowHigherPipe;
+                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowHigherPipe == true;
             }
             set
             {
@@ -205,7 +205,7 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowLowerPipe;
+                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowLowerPipe == true;
             }
             set
             {
@@ -233,7 +233,7 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowSeparation;
+                return Settings == null ? true : ((SettingsCrossingPipeTable)Settings).ShowSeparation == true;
             }
             set
             {

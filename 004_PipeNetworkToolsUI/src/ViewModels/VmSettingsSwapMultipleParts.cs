@@ -43,7 +43,7 @@ namespace PipeNetworkTools.UI.ViewModels
                     return _settings.ElevationMode;
                 }
                 // Invert is the fallback elevation mode when no settings are available.
-                return Settings.Enums.AlignMode.Invert;
+                return global::Settings.Enums.AlignMode.Invert;
             }
             set
             {

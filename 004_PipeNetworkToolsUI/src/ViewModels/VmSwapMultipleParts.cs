@@ -179,15 +179,15 @@ namespace PipeNetworkTools.UI.ViewModels
                 // raises a change.
                 if (text == Keywords.KeywordCrown)
                 {
-                    _settings.ElevationMode = Settings.Enums.AlignMode.Crown;
+                    _settings.ElevationMode = global::Settings.Enums.AlignMode.Crown;
                 }
                 else if (text == Keywords.KeywordCenterline)
                 {
-                    _settings.ElevationMode = Settings.Enums.AlignMode.Centerline;
+                    _settings.ElevationMode = global::Settings.Enums.AlignMode.Centerline;
                 }
                 else if (text == Keywords.KeywordInvert)
                 {
-                    _settings.ElevationMode = Settings.Enums.AlignMode.Invert;
+                    _settings.ElevationMode = global::Settings.Enums.AlignMode.Invert;
                 }
                 OnPropertyChanged("AlignMode");
             }
@@ -201,7 +201,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 {
                     return _settings.ElevationMode;
                 }
-                return Settings.Enums.AlignMode.Invert;
+                return global::Settings.Enums.AlignMode.Invert;
             }
             set
             {

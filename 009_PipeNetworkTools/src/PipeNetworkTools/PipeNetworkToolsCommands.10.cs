@@ -25,6 +25,7 @@ using PipeNetworkTools.UI.Views;
 using PipeNetworkTools.UI.ViewModels;
 using PipeNetworkTools.UI;
 using Settings;
+using PipeNetworkToolsCore;
 
 namespace PipeNetworkTools
 {

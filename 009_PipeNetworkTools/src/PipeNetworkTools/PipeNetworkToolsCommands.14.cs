@@ -7,6 +7,7 @@ using PipeNetworkTools.UI.ViewModels;
 using PipeNetworkTools.UI.Views;
 using PipeNetworkTools.UI;
 using PipeNetworkToolsCore.Objects;
+using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using PipeNetworkToolsCore.PaletteSets;
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.UI;
@@ -19,6 +20,7 @@ using Settings;
 using System;
 using System.Linq;
 using TranslationStrings = MELMEVEX_AppCoreResources.Localization.Translation;
+using PipeNetworkToolsCore;
 
 namespace PipeNetworkTools
 {
@@ -692,7 +694,7 @@ namespace PipeNetworkTools
 
                                     if (PipeNetworkToolsGlobals.acSSet != null)
                                     {
-                                        ObjectIdCollection objColl = PipeNetworkToolsGlobals.acSSet.GetObjectIds();
+                                        ObjectIdCollection objColl = new ObjectIdCollection(PipeNetworkToolsGlobals.acSSet.GetObjectIds());
                                         foreach (ObjectId svcPipeId in objColl)
                                         {
                                             // The main pipe is skipped if it was also picked, and

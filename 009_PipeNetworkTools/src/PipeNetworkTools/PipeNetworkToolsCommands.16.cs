@@ -8,6 +8,7 @@ using Autodesk.Civil.Settings;
 using Autodesk.Civil.DatabaseServices;
 using System.IO;
 using PipeNetworkTools.UI;
+using PipeNetworkToolsCore;
 
 namespace PipeNetworkTools
 {

@@ -17,6 +17,7 @@ using MELMEVEX_AppCoreResources.Localization;
 using MELMEVEX_AppCoreResources.UI;
 using RaldaTia.Localization;
 using static RaldaTia.Modules.Globals;
+using PipeNetworkToolsCore;
 
 
 

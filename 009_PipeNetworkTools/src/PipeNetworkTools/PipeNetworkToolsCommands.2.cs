@@ -1,5 +1,6 @@
 using System;
 using Autodesk.AutoCAD.ApplicationServices.Core;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
@@ -19,6 +20,7 @@ using static RaldaTia.Modules.Globals;
 
 using Settings;
 using PipeNetworkTools.UI;
+using PipeNetworkToolsCore;
 
 namespace PipeNetworkTools
 {

@@ -335,10 +335,10 @@ namespace PipeNetworkTools
                 notUpdatedParts = 0;
             if (Globals.FlexAppProgram.GetLicense(ref appDataObject.appData))
             {
-                GenACADFunctions.InitializeProgressBar(UIStrings.ProgressBarUpdatingLabels, CysaVia.CrossingsCollection.Count);
+                GenACADFunctions.InitializeProgressBar(UIStrings.ProgressBarUpdatingLabels, CysaVia.CysaVia.CrossingsCollection.Count);
                 try
                 {
-                    foreach (ICollectible item in CysaVia.CrossingsCollection)
+                    foreach (ICollectible item in CysaVia.CysaVia.CrossingsCollection)
                     {
                         IPipeCrossing crossing = (IPipeCrossing)item;
                         // Labels are visited from last to first, which keeps the loop valid if an
@@ -367,13 +367,13 @@ namespace PipeNetworkTools
                 acDocEd.WriteMessage(Environment.NewLine + ((notUpdatedParts == 1) ? String.Format(MessageStrings.MessageCrossingLabelsNotUpdatedSingle, notUpdatedParts) : String.Format(MessageStrings.MessageCrossingLabelsNotUpdatedMultiple, notUpdatedParts)));
 
                 // Run crossing tables
-                GenACADFunctions.InitializeProgressBar(UIStrings.ProgressBarUpdatingTables, CysaVia.CrossingTableCollection.Count);
+                GenACADFunctions.InitializeProgressBar(UIStrings.ProgressBarUpdatingTables, CysaVia.CysaVia.CrossingTableCollection.Count);
                 // The counters are reset so the table messages count tables only, not labels.
                 updatedParts = 0;
                 notUpdatedParts = 0;
                 try
                 {
-                    foreach (ICollectible item in CysaVia.CrossingTableCollection)
+                    foreach (ICollectible item in CysaVia.CysaVia.CrossingTableCollection)
                     {
                         IPipeCrossingTable crossingTable = (IPipeCrossingTable)item;
                         GenACADFunctions.StepProgressbar();
@@ -572,9 +572,9 @@ namespace PipeNetworkTools
         {
             appDataObject.appLogger.Log(LogType.Info, "LoadSettings", "Reading Settings");
             if (collection == null)
-                collection = appDataObject.ReadSettings(loadMsg: true);
+                collection = appDataObject.ReadSettings(true, "");
             else
-                collection = appDataObject.ReadSettings(loadMsg: true, settingsFile: collection.FileName);
+                collection = appDataObject.ReadSettings(true, collection.FileName);
 
             if (collection == null)
             {

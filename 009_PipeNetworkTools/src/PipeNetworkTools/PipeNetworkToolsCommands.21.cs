@@ -513,7 +513,7 @@ namespace PipeNetworkTools
             if (e.Document == PipeNetworkToolsCore.Classes.AutoCAD.Active.Document)
             {
                 StylesCollections.LoadCollections();
-                CysaVia.LoadCollections();
+                CysaVia.CysaVia.LoadCollections();
 
                 // The settings cache is cleared after the collections reload so later reads pick
                 // up values belonging to the newly active drawing.
@@ -530,7 +530,7 @@ namespace PipeNetworkTools
                 if (e.Document == PipeNetworkToolsCore.Classes.AutoCAD.Active.Document)
                 {
                     StylesCollections.LoadCollections();
-                    CysaVia.LoadCollections();
+                    CysaVia.CysaVia.LoadCollections();
 
                     RaldaTia.Modules.Globals.Application.InvalidateSettingsCache();
                 }
@@ -558,7 +558,7 @@ namespace PipeNetworkTools
                     if (e.Document == PipeNetworkToolsCore.Classes.AutoCAD.Active.Document)
                     {
                         StylesCollections.LoadCollections();
-                        CysaVia.LoadCollections();
+                        CysaVia.CysaVia.LoadCollections();
 
                         RaldaTia.Modules.Globals.Application.InvalidateSettingsCache();
                     }

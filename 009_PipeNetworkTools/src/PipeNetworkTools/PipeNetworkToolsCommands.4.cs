@@ -24,6 +24,7 @@ using MELMEVEX_AppCoreResources.Localization;
 using CysaVia;
 using static PipeNetworkToolsCore.Classes.AutoCAD;
 using PipeNetworkTools.UI;
+using PipeNetworkToolsCore;
 
 #endregion
 

@@ -594,7 +594,7 @@ namespace PipeNetworkTools
                     var crossingCollection = CysaVia.CysaVia.CrossingsCollection;
                     foreach (PipeCrossing crossing in crossingCollection)
                     {
-                        foreach (var label in crossing.CrossingLabels)
+                        foreach (PipeNetworkToolsCore.Objects.Labels.CrossingLabel label in crossing.CrossingLabels)
                         {
                             if (label.LabelStyleId == ObjectId.Null)
                             {

@@ -13,7 +13,7 @@ using System;
 using PipeNetworkTools.Objects;
 using PipeNetworkTools.UI;
 using Polyline = Autodesk.AutoCAD.DatabaseServices.Polyline;
-using MLeader = PipeNetworkToolsCore.Objects.MLeader;
+using MLeader = Autodesk.AutoCAD.DatabaseServices.MLeader;
 using LorroRen.Interfaces;
 using MELMEVEX_AppCoreResources.Api;
 
@@ -22,6 +22,7 @@ using Autodesk.AutoCAD.Runtime;
 using Settings;
 using LorroRen.Interfaces.Labels;
 using FenviLia;
+using PipeNetworkToolsCore;
 
 namespace PipeNetworkTools
 {
@@ -130,7 +131,7 @@ namespace PipeNetworkTools
                     #region ConfigureTransaction
                     if (doAll)
                     {
-                        foreach (PipeCrossing crossing in CysaVia.CrossingsCollection)
+                        foreach (PipeCrossing crossing in CysaVia.CysaVia.CrossingsCollection)
                         {
                             foreach (IPipeCrossingLabel label in crossing.CrossingLabels)
                             {
@@ -172,11 +173,11 @@ namespace PipeNetworkTools
                             if (acSelId.GetObject(OpenMode.ForRead) is Entity tmpEnt && tmpEnt.GetType() == typeof(MLeader))
                             {
 
-                                // Finds the crossing whose Id equals the selected MLeader's id,
-                                // then the label on it whose ID is that MLeader's handle value. A
+                                // Finds the crossing holding a label whose ID is the selected
+                                // MLeader's handle value, then that label. A
                                 // null at either step leaves label null, and the MLeader is
                                 // skipped.
-                                var label = (CysaVia.CrossingsCollection.Where(c => c.Id == acSelId).FirstOrDefault() as PipeCrossing)?.CrossingLabels.Where(l => l.ID == acSelId.Handle.Value).FirstOrDefault();
+                                var label = (CysaVia.CysaVia.CrossingsCollection.Where(c => ((PipeCrossing)c).CrossingLabels.Any(l => l.ID == acSelId.Handle.Value)).FirstOrDefault() as PipeCrossing)?.CrossingLabels.Where(l => l.ID == acSelId.Handle.Value).FirstOrDefault() as PipeNetworkToolsCore.Objects.Labels.CrossingLabel;
 
 
                                 // no crossing for mleader
@@ -210,7 +211,7 @@ namespace PipeNetworkTools
                                     // the counter becomes 8.
                                     if (thisNumber <= 0)
                                     {
-                                        foreach (PipeCrossing crossing in CysaVia.CrossingsCollection)
+                                        foreach (PipeCrossing crossing in CysaVia.CysaVia.CrossingsCollection)
                                         {
                                             // The counter only ever rises in this loop, so a later
                                             // crossing cannot move it back onto a number an
@@ -416,7 +417,7 @@ namespace PipeNetworkTools
             int crossingCount = -1;
             if (settings.CountCrossings.GetValueOrDefault())
             {
-                CrossingsCollection crossings = CysaVia.CrossingsCollection;
+                CrossingsCollection crossings = CysaVia.CysaVia.CrossingsCollection;
                 while (crossings.Any(x => ((PipeCrossing)x).CrossingLabels.Any(y => y.CrossingNumber == settings.LabelCounter)))
                 {
                     settings.LabelCounter++;
@@ -445,7 +446,7 @@ namespace PipeNetworkTools
             
             // The label is found by matching its ID to the selected object's handle value. If the
             // id is not found, the method returns false and changes nothing.
-            var crossings = CysaVia.CrossingsCollection.FirstOrDefault(c => ((PipeCrossing)c).CrossingLabels.Any(l => l.ID.Equals(selId.Handle.Value))) as IPipeCrossing;
+            var crossings = CysaVia.CysaVia.CrossingsCollection.FirstOrDefault(c => ((PipeCrossing)c).CrossingLabels.Any(l => l.ID.Equals(selId.Handle.Value))) as IPipeCrossing;
             if (crossings is null) return false;
             var mleader = (crossings as IPipeCrossing).CrossingLabels.FirstOrDefault(l => l.ID.Equals(selId.Handle.Value));
 
@@ -455,7 +456,7 @@ namespace PipeNetworkTools
 
 
             // value exists and is being used by some other crossing
-            if (CysaVia.CrossingsCollection.Any(c => ((PipeCrossing)c).CrossingLabels.Any(l => l.CrossingNumber == localSettings.NextRenumberLabelNumber)) && isEditingMultiple == false)
+            if (CysaVia.CysaVia.CrossingsCollection.Any(c => ((PipeCrossing)c).CrossingLabels.Any(l => l.CrossingNumber == localSettings.NextRenumberLabelNumber)) && isEditingMultiple == false)
             {
                 var numberConflict = new PromptKeywordOptions(System.Environment.NewLine + string.Format(PromptStrings.PromptNextPipeCrossingLabelNumberInUse, settings.NextRenumberLabelNumber) + ":");
                 numberConflict.Keywords.Add(Keywords.KeywordCreateDuplicate);
@@ -475,7 +476,7 @@ namespace PipeNetworkTools
                 else if(pKeyRes.Status == PromptStatus.None && pKeyRes.StringResult == "")
                 {
                     int nextNumber = localSettings.NextRenumberLabelNumber;
-                    while (CysaVia.CrossingsCollection.Any(c => ((PipeCrossing)c).CrossingLabels.Any(l => l.CrossingNumber == nextNumber)))
+                    while (CysaVia.CysaVia.CrossingsCollection.Any(c => ((PipeCrossing)c).CrossingLabels.Any(l => l.CrossingNumber == nextNumber)))
                     {
                         nextNumber++;
                     }
@@ -489,7 +490,7 @@ namespace PipeNetworkTools
                     nextNumberInUse = false;        
                 }                
                 mleader.Update();
-                CysaVia.CrossingsCollection.Update(crossings);
+                CysaVia.CysaVia.CrossingsCollection.Update(crossings);
             }
 
             // value is not in use - go ahead an change the Mleader crossing number.

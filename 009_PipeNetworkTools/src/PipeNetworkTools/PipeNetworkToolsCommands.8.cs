@@ -20,6 +20,7 @@ using Path = System.IO.Path;
 using _Window = System.Windows.Window;
 using AppCore = MELMEVEX_AppCoreResources.Localization;
 using PipeNetworkTools.UI;
+using PipeNetworkToolsCore;
 
 namespace PipeNetworkTools
 {

@@ -122,6 +122,7 @@ namespace RenvaLia
             using (doc.LockDocument())
             {
 
+                doc.CommandWillStart += OnCommandStarted;
                 doc.CommandEnded += OnCommandEnded;
                 doc.Editor.EnteringQuiescentState += OnEnteringQuiescentState;
 
@@ -149,10 +150,6 @@ namespace RenvaLia
 
         public static List<string> ConflictDxfNames { get => conflictDxfNames; set => conflictDxfNames = value; }
 
-        /// <summary>
-        /// OnCommandStarted is never subscribed in ProcessDocument, so IsCommandRunning is only
-        /// ever reset here by OnCommandEnded.
-        /// </summary>
         private static void OnCommandStarted(object sender, CommandEventArgs e)
         {
             IsCommandRunning = true;

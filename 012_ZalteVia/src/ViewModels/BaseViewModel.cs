@@ -15,7 +15,8 @@ namespace ZalteVia.ViewModels
         private string _name;
         private bool _isSelected;
 
-        public abstract SettingsSCBase ToModel();
+        // View models with no settings model of their own do not override this.
+        public virtual SettingsSCBase ToModel() => throw new System.NotSupportedException();
 
         public string Name
         {

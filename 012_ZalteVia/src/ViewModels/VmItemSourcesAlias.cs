@@ -34,21 +34,21 @@ namespace ZalteVia.ViewModels
         public static ObservableCollection<ListItem> PipeNetworks => _pipeNetworks ??
                                                                     (_pipeNetworks = new ObservableCollection<ListItem>(
                                                                         GenPipeNetworkFunctions
-                                                                        .GetPipeNetworkNamesInDwg(includeOverridings: false)
+                                                                        .GetPipeNetworkNamesInDwg(excludeReferences: false)
                                                                         .Select(x => new ListItem(x, Icons.PipeNetwork))
                                                                         .OrderBy(
                                                                             x => x.Text)
                                                                     ));
 
         /// <summary>
-        /// Same as PipeNetworks but built with includeOverridings true, in a separate cache of its
+        /// Same as PipeNetworks but built with excludeReferences true, in a separate cache of its
         /// own.
         /// </summary>
         public static ObservableCollection<ListItem> PipeNetworksNoDataReferences =>
             _pipeNetworksNoDataReferences ??
             (_pipeNetworksNoDataReferences = new ObservableCollection<ListItem>(
                 GenPipeNetworkFunctions
-                .GetPipeNetworkNamesInDwg(includeOverridings: true)
+                .GetPipeNetworkNamesInDwg(excludeReferences: true)
                 .Select(x => new ListItem(x, Icons.PipeNetwork))
                 .OrderBy(
                     x => x.Text)

@@ -11,7 +11,7 @@ namespace PipeNetworkStructureReport.Extensions
         /// <param name="val2">The other value.</param>
         /// <param name="closeness">The allowable difference between the 2 values.</param>
         /// <returns></returns>
-        public static bool IsClose(this double val, double val2, double closeness)
+        public static bool IsClose(this double val, double val2, double closeness = 0.000001)
         {
             // Two NaN values count as close, so unset elevations compare equal; NaN against a
             // number is never close because the difference is NaN.
@@ -54,6 +54,14 @@ namespace PipeNetworkStructureReport.Extensions
             return false;
         }
         
+        /// <summary>
+        /// Rounds to the given number of decimals, halves away from zero.
+        /// </summary>
+        public static double RoundDouble(this double number, int decimals, Autodesk.Civil.RoundingType rounding)
+        {
+            return Math.Round(number, decimals, MidpointRounding.AwayFromZero);
+        }
+
         /// <summary>
         /// Example: 90 degrees gives PI/2, about 1.5708.
         /// </summary>

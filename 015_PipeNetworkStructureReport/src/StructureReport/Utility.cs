@@ -3,8 +3,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using PipeNetworkStructureReport.Extensions;
 using PipeNetworkStructureReport.Utilities;
-using PipeNetworkStructureReport.Utilities.Logger;
-using PipeNetworkStructureReport.Utilities.Types;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

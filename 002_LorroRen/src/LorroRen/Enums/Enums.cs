@@ -273,6 +273,11 @@ namespace LorroRen.Enums
     public enum StyleType
     {
         /// <summary>
+        /// The label style type
+        /// </summary>
+        Labels = 0,
+
+        /// <summary>
         /// The text style type
         /// </summary>
         TextStyle = 1,
@@ -291,6 +296,11 @@ namespace LorroRen.Enums
         /// The dimension style type
         /// </summary>
         DimensionStyle = 4,
+
+        /// <summary>
+        /// The comment style type
+        /// </summary>
+        Comments = 5,
 
         /// <summary>
         /// The surface statistic label style type

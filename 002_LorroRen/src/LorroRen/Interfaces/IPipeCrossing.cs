@@ -1,3 +1,4 @@
+using LorroRen.Interfaces.Collections;
 using LorroRen.Interfaces.Labels;
 using Settings.Enums;
 using System.Collections.ObjectModel;
@@ -7,7 +8,7 @@ namespace LorroRen.Interfaces
     /// <summary>
     /// The Pipe Crossing interface
     /// </summary>
-    public interface IPipeCrossing
+    public interface IPipeCrossing : ICollectible
     {
         /// <summary>
         /// Gets the type of the crossing.

@@ -78,8 +78,7 @@ namespace PipeNetworkToolsCore.Objects
         public CrossingType CrossingType => CrossingType.PipePipe;
 
         /// <summary>
-        /// The pipe's centerline elevation at the crossing and its inner height and wall, read
-        /// from the pipe; null when the pipe is gone.
+        /// The pipe and its centerline elevation at the crossing; null when the pipe is gone.
         /// </summary>
         internal Tuple<Pipe, double> PipeAtCrossing(long handle)
         {

@@ -31,6 +31,12 @@ namespace ZalteVia.ViewModels.Linking
         /// </summary>
         public ICommand _cancelName;
 
+        public VmName(string name, Action<NameEditResult> completionCallback) : base(Icons.Name)
+        {
+            _name = name;
+            _completionCallback = completionCallback;
+        }
+
         /// <summary>
         /// Gets or sets the Name.
         /// </summary>

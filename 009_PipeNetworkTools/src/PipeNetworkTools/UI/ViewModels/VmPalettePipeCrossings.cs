@@ -21,6 +21,7 @@ using MELMEVEX_AppCoreResources.Core;
 using CysaVia;
 using FenviLia;
 using PipeNetworkToolsCore.Objects;
+using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 
 namespace PipeNetworkTools.UI.ViewModels
 {
@@ -43,7 +44,7 @@ namespace PipeNetworkTools.UI.ViewModels
             PaletteName = paletteName;
             ConvertCrossings();
 
-            CysaVia.CrossingsCollection.Modified += OnModifiedCollection;
+            CysaVia.CysaVia.CrossingsCollection.Modified += OnModifiedCollection;
             Globals.Drawing.ActiveDrawingChanged += OnDrawingChanged;
 #if DEBUG
             Active.Database.DisableUndoRecording(false);
@@ -76,7 +77,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 }
             }
 
-            CysaVia.CrossingsCollection.Modified += OnModifiedCollection;
+            CysaVia.CysaVia.CrossingsCollection.Modified += OnModifiedCollection;
             Globals.Drawing.ActiveDrawingChanged += OnDrawingChanged;
 
 #if DEBUG
@@ -159,7 +160,7 @@ namespace PipeNetworkTools.UI.ViewModels
             get
             {
                 var crossings = new ObservableCollection<IPipeCrossing>();
-                foreach (var coll in CysaVia.CrossingsCollection)
+                foreach (var coll in CysaVia.CysaVia.CrossingsCollection)
                 {
                     var crossing = (IPipeCrossing)coll;
                     crossings.Add(crossing);

@@ -63,7 +63,7 @@ namespace RenvaLia.Extensions.Civil3D
         /// document named after the item's text and rebinds the item to it. The default opens the
         /// network for write.
         /// </summary>
-        public static Network GetNetwork(ACADListItem networkItem, Autodesk.AutoCAD.DatabaseServices.OpenMode openMode = Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite)
+        public static Network GetNetwork(this ACADListItem networkItem, Autodesk.AutoCAD.DatabaseServices.OpenMode openMode = Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite)
         {
             if (networkItem.ObjectId != null && networkItem.ObjectId.IsValid && networkItem.ObjectId.ToObjectId().GetObject(openMode) is Network network)
             {

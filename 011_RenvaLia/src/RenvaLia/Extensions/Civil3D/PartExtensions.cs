@@ -31,7 +31,7 @@ namespace RenvaLia.Extensions.Civil3D
             // Part info is kept in the part's own extension dictionary, so a saved size follows
             // the part and can be compared on the next run.
             var dbDic = part.GetApplicationExtensionDictionary("MelmevexServiceConnections");
-            string previousPartInfo = dbDic.ReadStringValue(PartInfoKey);
+            string previousPartInfo = dbDic.ReadStringValue(PartInfoKey, string.Empty);
             string partInfo = vmPartSelect.GetPartInfoString();
             // If nothing was ever written the read value may be empty or null, so a part never
             // stamped by WritePartInfo should count as changed.
@@ -157,12 +157,11 @@ namespace RenvaLia.Extensions.Civil3D
             //Counter
             if (formattedName.Contains("<[Next Counter]>"))
             {
-                string errorMessage = string.Empty;
                 // The rename helper picks the number the part really got, trying up to 100 times
                 // from StartingNumber.
                 int counter = part is Pipe ?
-                    PipeNetworkTools.UI.GenPipeNetworkFunctions.AttemptToRenamePipe(100, part.ObjectId, formattedName, nameFormat.StartingNumber, nameFormat.Increment, nameFormat.GetPadding(), ref errorMessage)
-                    : PipeNetworkTools.UI.GenPipeNetworkFunctions.AttemptToRenameStructure(100, part.ObjectId, formattedName, nameFormat.StartingNumber, nameFormat.Increment, nameFormat.GetPadding(), ref errorMessage);
+                    PipeNetworkTools.UI.GenPipeNetworkFunctions.AttemptToRenamePipe(100, part.ObjectId, formattedName, nameFormat.StartingNumber, nameFormat.Increment, nameFormat.GetPadding())
+                    : PipeNetworkTools.UI.GenPipeNetworkFunctions.AttemptToRenameStructure(100, part.ObjectId, formattedName, nameFormat.StartingNumber, nameFormat.Increment, nameFormat.GetPadding());
                 // The next part starts one step after the number just used, e.g. counter 7 with
                 // increment 2 makes the next start 9.
                 nameFormat.StartingNumber = counter + nameFormat.Increment;

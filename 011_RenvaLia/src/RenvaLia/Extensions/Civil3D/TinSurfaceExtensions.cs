@@ -76,7 +76,7 @@ namespace RenvaLia.Extensions.Civil3D
         /// the polyline. The list is empty only if both sampling and the fallback fail to add
         /// points.
         /// </summary>
-        public static List<(Point3d point, double alignStation)> GetSurfaceDataAlongPolyline(this TinSurface surface, ObjectId polylinePathObjId)
+        public static List<(Point3d loc, double station)> GetSurfaceDataAlongPolyline(this TinSurface surface, ObjectId polylinePathObjId)
         {
             var alignStationAndPointsNew = new List<(Point3d point, double alignStation)>();
             var path = polylinePathObjId.GetObject(OpenMode.ForRead) as Polyline;

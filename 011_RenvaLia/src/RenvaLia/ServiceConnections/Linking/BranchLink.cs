@@ -481,7 +481,7 @@ namespace RenvaLia.ServiceConnections.Linking
                 }
                 
                 pipe.ApplyNameFormat(serviceConnectionBase);
-                pipe.SetServiceConnectionId(GraphId.ToString(), false, serviceConnectionBase.TemplateType);
+                pipe.SetServiceConnectionId(GraphId.ToString(), false, serviceConnectionBase.Template.TemplateType);
                 pipe.WritePartInfo(pipeSelect.GetPartInfoString());
                 
                 pipe.Description = pipeDescription;

@@ -256,7 +256,7 @@ namespace RenvaLia.ServiceConnections.Linking
                     pipeDict.Add(pipe.ObjectId, pipe.StartStructureId == StructureObjId ? ConnectorPositionType.Start : ConnectorPositionType.End);
                 }
                 // Move structure...
-                structureWrite.Move(structureWrite.Location.ToElev(), Location.ToElev());
+                structureWrite.Move(structureWrite.Location.ToElev(0), Location.ToElev(0));
 
                 // Ensure description is up to date...
                 structureWrite.Description = structureDescription;

@@ -458,7 +458,7 @@ namespace RenvaLia.ServiceConnections.Linking
             // SlopeIntersection -1.5 give line gradients 0.02 and -0.015.
             lastStaElev =
                 UtilsUI.GetIntersectionPoint(connectionStaElev, (double)intermediateStructure.Slope / 100, connectionIntersectionStaElev, (double)intermediateStructure.SlopeIntersection / 100,
-                ref error).ToPoint2d();
+                out error).ToPoint2d();
 
             Utils.WriteDebugMessage("lastStaElev " + lastStaElev, "TryGetIntersectionPoint");
             Utils.WriteDebugMessage("connectionStaElev " + connectionStaElev, "TryGetIntersectionPoint");

@@ -3,6 +3,7 @@ using Autodesk.Civil.DatabaseServices;
 using Autodesk.Civil.DatabaseServices.Styles;
 using NetTopologySuite.Geometries;
 using PipeNetworkToolsServiceConnectionsCore.Adapters.AutoCAD.DatabaseServices;
+using PipeNetworkToolsServiceConnectionsCore.Extensions.AutoCAD;
 using PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts;
 using PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts.Elements;
 using ObroTia.Abstractions.AutoCAD.DatabaseServices;
@@ -809,7 +810,7 @@ namespace RenvaLia.ServiceConnections.Linking
                                     var newPart = new CustomPart(part);
                                     var minCoverPart = double.MaxValue;
                                     var maxCoverPart = double.MinValue;
-                                    newPart.TryGetMinMaxCoverPart(Id, poly, mainBranch, tempCustom.StructureIntermediateSelect, tinSurfaceObjId, ref conflictIds, tempCustom, processedPartIds, minCoverPart, maxCoverPart, template.ConflictParams, MainPipeObjId, out var _, pipeCurves, surface);
+                                    newPart.TryGetMinMaxCoverPart(Id, poly, mainBranch, tempCustom.StructureIntermediateSelect, tinSurfaceObjId, ref conflictIds, tempCustom, processedPartIds, minCoverPart, maxCoverPart, template.ConflictParams, MainPipeObjId, new List<ObjectId>(), pipeCurves, surface);
                                     if (minCoverPart < testValues.MinimumCover)
                                     {
                                         testValues.MinimumCover = minCoverPart;
@@ -1003,7 +1004,7 @@ namespace RenvaLia.ServiceConnections.Linking
                         var linksDict = new Dictionary<Guid, VmBranchLink>();
                         var vmNodes = Graph.Select(n => n.ToVmBranchNode(nodes, linksDict)).ToList();
 
-                        vmServConn.Branches.AddRange(Branches.Select(x => x.ToVmBranch(vmNodes, linksDict)));
+                        vmServConn.Branches.AddRange(Branches.Select(x => x.ToVmBranch(vmNodes, linksDict, vmServConn)));
                         vmServConn.Graph.AddRange(vmNodes);
                         vmServConn.Conflicts.AddRange(vmServConn.Branches.SelectMany(x => x.Conflicts));
 
@@ -1046,7 +1047,7 @@ namespace RenvaLia.ServiceConnections.Linking
                         var linksDict = new Dictionary<Guid, VmBranchLink>();
                         var vmNodes = Graph.Select(n => n.ToVmBranchNode(nodes, linksDict)).ToList();
 
-                        vmServConn.Branches.AddRange(Branches.Select(x => x.ToVmBranch(vmNodes, linksDict)));
+                        vmServConn.Branches.AddRange(Branches.Select(x => x.ToVmBranch(vmNodes, linksDict, vmServConn)));
                         vmServConn.Graph.AddRange(vmNodes);
                         vmServConn.Conflicts.AddRange(vmServConn.Branches.SelectMany(x => x.Conflicts));
 

@@ -30,6 +30,12 @@ namespace ZalteVia.ViewModels.Settings.RuleSets
         }
         #endregion
 
+        public VmRuleSets(VmServiceConnectionsSetting parent) : base(Icons.Name)
+        {
+            Parent = parent;
+            RuleSets = new ObservableCollection<VmRuleSet>();
+        }
+
         #region Public Methods
         public ICommand _addRuleSet;
         public ICommand AddRuleSet

@@ -6,6 +6,7 @@ using Pipe_Network_Structure_Report_Settings;
 using PipeNetworkStructureReport.Utilities;
 using PipeNetworkStructureReport.Utilities.UI.Views;
 using PipeNetworkStructureReport.Utilities.UI.ViewModels;
+using MELMEVEX_AppCoreResources.Core;
 
 namespace PipeNetworkStructureReport.PrecastBarrels.UI.ViewModels
 {

@@ -13,7 +13,7 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels
         /// The handle, not the ObjectId, is written to settings, because an ObjectId is only valid
         /// within the current session.
         /// </summary>
-        public VmLayoutTab(BaseViewModel parent, string name, ObjectId objId, SettingsSRLayoutTab settings) : base(parent)
+        public VmLayoutTab(BaseViewModel parent, string name, ObjectId objId, SettingsSRLayoutTab settings = null) : base(parent)
         {
             Name = name;
             ObjId = objId;

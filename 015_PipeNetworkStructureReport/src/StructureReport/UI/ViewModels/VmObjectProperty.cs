@@ -19,7 +19,7 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels
         public string PropertyName { get; set; }
 
         public VmObjectProperty(BaseViewModel<SettingsStructureReport> parent, string name, string propName, ObjectType objType,
-            SettingsSRObjectProperty settings) : base(parent)
+            SettingsSRObjectProperty settings = null) : base(parent)
         {
             this.Name = name;
             // Pipe properties get no prefix, and every other object type is prefixed with its type

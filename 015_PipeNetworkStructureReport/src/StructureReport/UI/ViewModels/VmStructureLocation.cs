@@ -4,6 +4,7 @@ using Autodesk.AutoCAD.Geometry;
 using Pipe_Network_Structure_Report_Settings;
 using PipeNetworkStructureReport.Utilities.UI.ViewModels;
 using System.Windows.Input;
+using MELMEVEX_AppCoreResources.Core;
 
 namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels
 {

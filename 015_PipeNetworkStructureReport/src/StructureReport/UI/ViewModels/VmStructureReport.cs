@@ -13,6 +13,7 @@ using System.Reflection;
 using System.Windows.Input;
 using PipeNetworkStructureReport.Properties;
 using Civil = Autodesk.Civil;
+using MELMEVEX_AppCoreResources.Core;
 
 namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels
 {

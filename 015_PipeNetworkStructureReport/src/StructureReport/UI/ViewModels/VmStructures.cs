@@ -4,6 +4,7 @@ using PipeNetworkStructureReport.Utilities.UI.ViewModels;
 using DatabaseServices = Autodesk.AutoCAD.DatabaseServices;
 using Blocks = PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks;
 using Pipe_Network_Structure_Report_Settings;
+using MELMEVEX_AppCoreResources.Core;
 
 namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels {
    /// <summary>

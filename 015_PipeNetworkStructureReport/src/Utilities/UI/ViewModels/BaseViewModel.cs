@@ -1,5 +1,6 @@
 using System.Windows.Input;
 using System.Xml.Serialization;
+using MELMEVEX_AppCoreResources.Core;
 
 namespace PipeNetworkStructureReport.Utilities.UI.ViewModels
 {

@@ -10,7 +10,7 @@ namespace PipeNetworkStructureReport.Utilities.UI.ViewModels
         /// <summary>
         /// Name and ObjId come from the layer record itself.
         /// </summary>
-        public VmLayer(LayerTableRecord lyrTblRec, SettingsSRLayer settings) : base(null)
+        public VmLayer(LayerTableRecord lyrTblRec, SettingsSRLayer settings = null) : base(null)
         {
 			Name = lyrTblRec.Name;
 			ObjId = lyrTblRec.ObjectId;

@@ -20,5 +20,10 @@ namespace PipeNetworkToolsServiceConnectionsCore.Adapters.AutoCAD.DatabaseServic
 
             throw new InvalidCastException("Cannot convert IAcadObjectId to ObjectId");
         }
+
+        /// <summary>
+        /// Wraps an ObjectId in an IAcadObjectId
+        /// </summary>
+        public static ObroTia.Abstractions.AutoCAD.DatabaseServices.IAcadObjectId ToAcadObjectId(this ObjectId objectId) => new ObjectIdAdapter(objectId);
     }
 }

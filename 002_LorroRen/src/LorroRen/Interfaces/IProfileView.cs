@@ -1,0 +1,6 @@
+namespace LorroRen.Interfaces
+{
+    public interface IProfileView
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace LorroRen.Interfaces.Styles
+{
+    public interface IFeatureLineStyle : IStyle
+    {
+    }
+}
