@@ -47,7 +47,8 @@ namespace PipeNetworkTools.Tests
             loaded = true;
             Application.DocumentManager.Add(new Document(new Database(true, false), Path.GetFullPath("Drawing1.dwg")));
             foreach (var name in new[] { "RaldaTia", "RenvaLia", "MELMEVEX_PipeNetworkStructureReport" })
-                CommandHost.Load(Assembly.Load(name));
+                if (File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name + ".dll")))
+                    CommandHost.Load(Assembly.Load(name));
             foreach (var app in CommandHost.Applications)
                 app.Initialize();
         }

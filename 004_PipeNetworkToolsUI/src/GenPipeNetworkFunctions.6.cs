@@ -232,7 +232,7 @@ namespace PipeNetworkTools.UI
         /// </summary>
         public static void UpgradeToServiceXData(FlexAppData appData)
         {
-            List<ObjectId> collectPipe = CollectAllPipes();
+            ObjectIdCollection collectPipe = CollectAllPipes();
             foreach (ObjectId pipeObjId in collectPipe)
             {
                 // The non-short-circuit '&' means both lookups run even when the first returns

@@ -378,7 +378,7 @@ namespace PipeNetworkTools.UI
 		{
 			Editor ed = AcApp.DocumentManager.MdiActiveDocument.Editor;
 			// CommandSettings must hold at least one entry or this throws.
-			CommandSettings cSettings = settingsCollection.CommandSettings[0]; // use the first one
+			SettingsBase cSettings = settingsCollection.CommandSettings[0]; // use the first one
 		}
 
 		// Return the name of the parts list from the network, use a part from the collection

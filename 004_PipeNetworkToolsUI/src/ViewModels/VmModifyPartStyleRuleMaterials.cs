@@ -402,7 +402,7 @@ namespace PipeNetworkTools.UI.ViewModels
             _structureStyles = new ObservableCollection<ListItem>();
 
             // Structure styles and rules are queried by the EndWall part type.
-            StringCollection stylesCollection = GenPipeNetworkFunctions.GetStyleNamesByPartType(PartType.EndWall);
+            System.Collections.Generic.List<string> stylesCollection = GenPipeNetworkFunctions.GetStyleNamesByPartType(PartType.EndWall);
 
             foreach (string sSty in stylesCollection)
                 _structureStyles.Add(new ListItem(sSty, Icons.Structure_Style));
@@ -428,7 +428,7 @@ namespace PipeNetworkTools.UI.ViewModels
 
             _structureRules = new ObservableCollection<ListItem>();
 
-            StringCollection rulesCollection = GenPipeNetworkFunctions.GetObjectRules(PartType.EndWall);
+            System.Collections.Generic.List<string> rulesCollection = GenPipeNetworkFunctions.GetObjectRules(PartType.EndWall);
 
             foreach (string sRule in rulesCollection)
                 _structureRules.Add(new ListItem(sRule, Icons.Structure_Rule));

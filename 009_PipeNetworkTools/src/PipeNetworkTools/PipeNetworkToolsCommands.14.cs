@@ -387,7 +387,7 @@ namespace PipeNetworkTools
             if (structName.Contains("<[Next Counter]>"))
             {
                 counter = GenPipeNetworkFunctions.AttemptToRenameStructure(totalStructures, structureId, structName, settings.StructureStartNumber, settings.StructureIncrement,
-                    GetPadding(settings.StructureNumberFormat), ref errorMessage);
+                    GetPadding(settings.StructureNumberFormat));
                 if (counter != -100000)
                 {
                     structName = structName.Replace("<[Next Counter]>", string.Format(GetPadding(settings.StructureNumberFormat), counter));
@@ -444,7 +444,7 @@ namespace PipeNetworkTools
             if (pipeName.Contains("<[Next Counter]>"))
             {
                 counter = GenPipeNetworkFunctions.AttemptToRenamePipe(totalPipes, pipeId, pipeName, settings.PipeStartNumber, settings.PipeIncrement,
-                GetPadding(settings.PipeNumberFormat), ref errorMessage);
+                GetPadding(settings.PipeNumberFormat));
                 if (counter != -100000)
                 {
                     pipeName = pipeName.Replace("<[Next Counter]>", string.Format(GetPadding(settings.PipeNumberFormat), counter));

@@ -569,6 +569,7 @@ namespace PipeNetworkTools
             {
                 SettingsCrossingPipeLabel settings = ((PipeNetworkToolsCore.Objects.Drawing)RaldaTia.Modules.Globals.Drawing).SettingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeLabel)) as SettingsCrossingPipeLabel;
                 SettingsCrossingPipeTable tsSettings = ((PipeNetworkToolsCore.Objects.Drawing)RaldaTia.Modules.Globals.Drawing).SettingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeTable)) as SettingsCrossingPipeTable;
+                SettingsCollection settingsCollection = ((PipeNetworkToolsCore.Objects.Drawing)RaldaTia.Modules.Globals.Drawing).SettingsCollection;
 
                 // Drawing-level settings are preferred. Only when either one is missing are both
                 // reloaded from the settings file, so the pair always comes from the same source.
@@ -579,7 +580,7 @@ namespace PipeNetworkTools
                         appDataObject = new PipeNetworkToolsApp();
                     }
 
-                    SettingsCollection settingsCollection = appDataObject.ReadSettings();
+                    settingsCollection = appDataObject.ReadSettings();
                     settings = (SettingsCrossingPipeLabel)settingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeLabel));
                     tsSettings = (SettingsCrossingPipeTable)settingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeTable));
                 }
@@ -592,23 +593,22 @@ namespace PipeNetworkTools
                 AutoCAD.UsingTransactionCommit(AutoCAD.Active.Database, tr =>
                 {
                     var crossingCollection = CysaVia.CysaVia.CrossingsCollection;
+                    var leaderStyles = (DBDictionary)tr.GetObject(AutoCAD.Active.Database.MLeaderStyleDictionaryId, OpenMode.ForRead);
                     foreach (PipeCrossing crossing in crossingCollection)
                     {
                         foreach (PipeNetworkToolsCore.Objects.Labels.CrossingLabel label in crossing.CrossingLabels)
                         {
-                            if (label.LabelStyleId == ObjectId.Null)
+                            // A label with no multileader style gets the one named by its crossing
+                            // label style, which comes from the crossing label settings.
+                            if (label.LabelStyleId == ObjectId.Null && label.Style != null && leaderStyles.Contains(label.Style.AcadObjectStyleName))
                             {
-                                // A label with no style gets the style from the crossing table
-                                // settings. tsSettings is used here even when it was loaded from
-                                // the settings file instead of the drawing.
-                                label.LabelStyleId = tsSettings.CrossingLabels.LabelStyle;
+                                label.LabelStyleId = leaderStyles.GetAt(label.Style.AcadObjectStyleName);
                             }
                         }
                     }
                 });
-                // settingsCollection is declared only inside the null branch above, so this line
-                // cannot see it. The two settings go back into a collection and are saved after
-                // the transaction that assigns default label styles.
+                // The two settings go back into their collection and are saved after the
+                // transaction that assigns default label styles.
                 settingsCollection.ReplaceSettings(new SettingsBase[] { tsSettings, settings });
                 GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCollection);
             }

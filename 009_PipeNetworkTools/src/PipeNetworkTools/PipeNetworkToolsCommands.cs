@@ -541,14 +541,19 @@ namespace PipeNetworkTools
                         // skipped.
                         if (entity.GetType() == typeof(Pipe))
                         {
+                            // Top and Bottom are the outside of the wall; Top and Crown hang the pipe below the
+                            // surface line (Sewer), Invert and Bottom sit it on the line (Utility).
+                            AlignMode alignMode = settings.AlignModeUseGlobals ?
+                                    settingsGlobal.AlignPipesMode :
+                                    settings.ElevationMode;
                             var result = GenPipeNetworkFunctions.AdjustPipeToSurface(doc,
                                 partId,
                                 surfId,
+                                alignMode == AlignMode.Top || alignMode == AlignMode.Bottom,
                                 startElevationAdjustment,
                                 endElevationAdjustment, 
-                                settings.AlignModeUseGlobals ?
-                                    settingsGlobal.AlignPipesMode :
-                                    settings.ElevationMode);
+                                alignMode == AlignMode.Centerline ? AlignMode.Centerline :
+                                    alignMode == AlignMode.Top || alignMode == AlignMode.Crown ? AlignMode.Sewer : AlignMode.Utility);
 
                             // The result is halved because it appears to count pipe ends, two per
                             // pipe. For example, two pipes with both ends adjusted give 4 * 0.5 =

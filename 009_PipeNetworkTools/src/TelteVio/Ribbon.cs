@@ -97,19 +97,21 @@ namespace TelteVio
         public void AddPanels()
         {
             var myPanels = new List<RibbonPanelSource>();
+            var context = PipeNetworkTools.PipeNetworkToolsCommands.appResourceContext;
+            Uri helpSource = PipeNetworkTools.PipeNetworkToolsCommands.GetHelpFileLocation();
 
             // Panels appear on the tab in the order they are added to this list.
-            myPanels.Add(CommonAppPanels.CreateAboutPanel("Pnpt", AppDefinition.LongTitle));
-            myPanels.Add(PipeNetworkToolsPanels.CreateSelectionPanel());
-            myPanels.Add(PipeNetworkToolsPanels.CreateQuantitiesPanel("Pnpt"));
-            myPanels.Add(PipeNetworkToolsPanels.CreateNewElevationLineworkPanel());
-            myPanels.Add(PipeNetworkToolsPanels.CreatePartsPanel(PnptSettings.RecallSwapMatchInsert, PnptSettings.RecallModifyParts));
-            myPanels.Add(PipeNetworkToolsPanels.CreateStructurePanel(PnptSettings.RecallSlopeStructureSumps));
-            myPanels.Add(PipeNetworkToolsPanels.CreatePipeElevPanel("Pnpt", PnptSettings.RecallSlopeAcrossPipes, PnptSettings.RecallSlopePipeStructures));
-            myPanels.Add(PipeNetworkToolsPanels.CreateServicesPanel());
-            myPanels.Add(PipeNetworkToolsPanels.CreateLabelingPanel(PnptSettings.RecallLabelCrossings, PnptSettings.RecallTableCrossings));
-            myPanels.Add(PipeNetworkToolsPanels.CreateProfileViewPanel());
-            myPanels.Add(PipeNetworkToolsPanels.CreateNetworkPanel());
+            myPanels.Add(CommonAppPanels.CreateAboutPanel(context, "Pnpt", AppDefinition.LongTitle, helpSource));
+            myPanels.Add(PipeNetworkToolsPanels.CreateSelectionPanel(context, helpSource));
+            myPanels.Add(PipeNetworkToolsPanels.CreateQuantitiesPanel(context, "Pnpt", helpSource));
+            myPanels.Add(PipeNetworkToolsPanels.CreateNewElevationLineworkPanel(context, helpSource));
+            myPanels.Add(PipeNetworkToolsPanels.CreatePartsPanel(context, PnptSettings.RecallSwapMatchInsert, PnptSettings.RecallModifyParts, helpSource));
+            myPanels.Add(PipeNetworkToolsPanels.CreateStructurePanel(context, PnptSettings.RecallSlopeStructureSumps, helpSource));
+            myPanels.Add(PipeNetworkToolsPanels.CreatePipeElevPanel(context, "Pnpt", PnptSettings.RecallSlopeAcrossPipes, PnptSettings.RecallSlopePipeStructures, helpSource));
+            myPanels.Add(PipeNetworkToolsPanels.CreateServicesPanel(context, helpSource));
+            myPanels.Add(PipeNetworkToolsPanels.CreateLabelingPanel(context, PnptSettings.RecallLabelCrossings, PnptSettings.RecallTableCrossings, helpSource));
+            myPanels.Add(PipeNetworkToolsPanels.CreateProfileViewPanel(context, helpSource));
+            myPanels.Add(PipeNetworkToolsPanels.CreateNetworkPanel(context, helpSource));
 
             // Replacing the list also defines which panels RibbonPersist re-adds when it recreates
             // the tab.

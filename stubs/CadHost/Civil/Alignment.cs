@@ -243,6 +243,15 @@ namespace Autodesk.Civil.DatabaseServices
         internal List<Point3d> points = new List<Point3d>();
         internal List<bool> elevationPoint = new List<bool>();
 
+        /// A feature line through the vertices (PI points) of the 3D polyline entityId names, in model space.
+        public static ObjectId Create(string featureLineName, ObjectId entityId)
+        {
+            var line = new FeatureLine { Name = featureLineName };
+            if (entityId.Object is Polyline3d poly) line.points = poly.Vertices.Select(v => v.Position).ToList();
+            line.elevationPoint = line.points.Select(p => false).ToList();
+            return CivilSpace.Append(entityId.Database, line);
+        }
+
         public Point3dCollection GetPoints(FeatureLinePointType pointType)
         {
             var result = new Point3dCollection();

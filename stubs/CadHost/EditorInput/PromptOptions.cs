@@ -13,7 +13,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public string DisplayName { get; }
     }
 
-    public class KeywordCollection
+    public class KeywordCollection : System.Collections.IEnumerable
     {
         readonly List<Keyword> items = new List<Keyword>();
 
@@ -26,6 +26,8 @@ namespace Autodesk.AutoCAD.EditorInput
         public void Add(string globalName) => items.Add(new Keyword(globalName));
 
         public void Clear() => items.Clear();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => items.GetEnumerator();
 
         public string GetDisplayString(bool showNoDefault)
         {

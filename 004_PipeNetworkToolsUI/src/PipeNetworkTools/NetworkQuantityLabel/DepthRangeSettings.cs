@@ -235,7 +235,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
             {
                 // The active document is read before the null check; with no document open, the
                 // outer catch turns that into empty settings.
-                Document doc = Core.Application.DocumentManager.MdiActiveDocument;
+                Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 Database db = doc.Database;
 
                 if (doc != null)
@@ -392,7 +392,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
         // Save settings to drawing method
         public static void SaveDepthSettingsToDrawing(DepthRangeSettings settingsData, FlexAppData appData)
         {
-            Document doc = Core.Application.DocumentManager.MdiActiveDocument;
+            Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             if (doc != null)
             {
                 Database db = doc.Database;

@@ -31,7 +31,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
         {
             List<QuantifiedNetwork> networks = new List<QuantifiedNetwork>();
 
-            ObjectIdCollection allnetworkIds = GenPipeNetworkFunctions.GetPipeNetworkIdsInDwg(false);
+            List<ObjectId> allnetworkIds = GenPipeNetworkFunctions.GetPipeNetworkIdsInDwg(false);
 
             foreach (ObjectId networkId in allnetworkIds)
             {

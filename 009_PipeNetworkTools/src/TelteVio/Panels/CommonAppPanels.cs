@@ -38,131 +38,131 @@ namespace TelteVio.Panels
 
             // Create buttons for about panel
             RibbonButton btnCmd_Updates = Buttons.CreateRibbonButton(
-                text: Commands.Btn_Updates_Text
-                , description: String.Format(Commands.Btn_Updates_DescriptionCurrent, productName)
-                , command: String.Format(Commands.Btn_Updates_Command, productAcronym)
-                , kind: Orientation.Horizontal
-                , size: RibbonItemSize.Standard
-                , showImage32: RibbonImageProvider.Get32("Cmd_Updates_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_Updates_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_Updates_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_Updates_Hover_256x256")
+                Commands.Btn_Updates_Text
+                , String.Format(Commands.Btn_Updates_DescriptionCurrent, productName)
+                , String.Format(Commands.Btn_Updates_Command, productAcronym)
+                , Orientation.Horizontal
+                , RibbonItemSize.Standard
+                , RibbonImageProvider.Get32("Cmd_Updates_256x256")
+                , RibbonImageProvider.Get16("Cmd_Updates_256x256")
+                , RibbonImageProvider.Get32("Cmd_Updates_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_Updates_Hover_256x256")
                 , helpSource, true);
             RibbonButton btnCmd_About = Buttons.CreateRibbonButton(
-                text: Commands.Btn_About_Text
-                , description: String.Format(Commands.Btn_About_Desc, productName)
-                , command: String.Format(Commands.Btn_About_Command, productAcronym)
-                , kind: Orientation.Horizontal
-                , size: RibbonItemSize.Standard
-                , showImage32: RibbonImageProvider.Get32("Cmd_About_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_About_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_About_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_About_Hover_256x256")
+                Commands.Btn_About_Text
+                , String.Format(Commands.Btn_About_Desc, productName)
+                , String.Format(Commands.Btn_About_Command, productAcronym)
+                , Orientation.Horizontal
+                , RibbonItemSize.Standard
+                , RibbonImageProvider.Get32("Cmd_About_256x256")
+                , RibbonImageProvider.Get16("Cmd_About_256x256")
+                , RibbonImageProvider.Get32("Cmd_About_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_About_Hover_256x256")
                 , helpSource, true);
             RibbonButton btnCmd_Help = Buttons.CreateRibbonButton(
-                text: Commands.Btn_Help_Text
-                , description: String.Format(Commands.Btn_Help_Desc, productName)
-                , command: String.Format(Commands.Btn_Help_Command, productAcronym)
-                , kind: Orientation.Horizontal
-                , size: RibbonItemSize.Standard
-                , showImage32: RibbonImageProvider.Get32("Cmd_Help_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_Help_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_Help_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_Help_Hover_256x256")
+                Commands.Btn_Help_Text
+                , String.Format(Commands.Btn_Help_Desc, productName)
+                , String.Format(Commands.Btn_Help_Command, productAcronym)
+                , Orientation.Horizontal
+                , RibbonItemSize.Standard
+                , RibbonImageProvider.Get32("Cmd_Help_256x256")
+                , RibbonImageProvider.Get16("Cmd_Help_256x256")
+                , RibbonImageProvider.Get32("Cmd_Help_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_Help_Hover_256x256")
                 , helpSource, true);
             RibbonButton btnCmd_ResetPalette = Buttons.CreateRibbonButton(
-                text: Commands.Btn_ResetPalette_Text
-                , description: Commands.Btn_ResetPalette_Desc
-                , command: String.Format(Commands.Btn_ResetPalette_Command, productAcronym)
-                , kind: Orientation.Horizontal
-                , size: RibbonItemSize.Standard
-                , showImage32: RibbonImageProvider.Get32("Cmd_ResetPalette_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_ResetPalette_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_ResetPalette_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_ResetPalette_Hover_256x256")
+                Commands.Btn_ResetPalette_Text
+                , Commands.Btn_ResetPalette_Desc
+                , String.Format(Commands.Btn_ResetPalette_Command, productAcronym)
+                , Orientation.Horizontal
+                , RibbonItemSize.Standard
+                , RibbonImageProvider.Get32("Cmd_ResetPalette_256x256")
+                , RibbonImageProvider.Get16("Cmd_ResetPalette_256x256")
+                , RibbonImageProvider.Get32("Cmd_ResetPalette_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_ResetPalette_Hover_256x256")
                 , helpSource, true);
             RibbonButton btnCmd_LoadRibbon = Buttons.CreateRibbonButton(
-                text: Commands.Btn_LoadRib_Text
-                , description: Commands.Btn_LoadRib_Desc
-                , command: String.Format(Commands.Btn_LoadRib_Command, productAcronym)
-                , kind: Orientation.Horizontal
-                , size: RibbonItemSize.Standard
-                , showImage32: RibbonImageProvider.Get32("Cmd_LoadRibbon_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_LoadRibbon_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_LoadRibbon_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_LoadRibbon_Hover_256x256")
+                Commands.Btn_LoadRib_Text
+                , Commands.Btn_LoadRib_Desc
+                , String.Format(Commands.Btn_LoadRib_Command, productAcronym)
+                , Orientation.Horizontal
+                , RibbonItemSize.Standard
+                , RibbonImageProvider.Get32("Cmd_LoadRibbon_256x256")
+                , RibbonImageProvider.Get16("Cmd_LoadRibbon_256x256")
+                , RibbonImageProvider.Get32("Cmd_LoadRibbon_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_LoadRibbon_Hover_256x256")
                 , helpSource, true);
             RibbonButton btnCmd_Support = Buttons.CreateRibbonButton(
-                text: Commands.Btn_Support_Text
-                , description: String.Format(Commands.Btn_Support_Desc, productName)
-                , command: String.Format(Commands.Btn_Support_Command, productAcronym)
-                , kind: Orientation.Horizontal
-                , size: RibbonItemSize.Standard
-                , showImage32: RibbonImageProvider.Get32("Cmd_Support_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_Support_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_Support_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_Support_Hover_256x256")
+                Commands.Btn_Support_Text
+                , String.Format(Commands.Btn_Support_Desc, productName)
+                , String.Format(Commands.Btn_Support_Command, productAcronym)
+                , Orientation.Horizontal
+                , RibbonItemSize.Standard
+                , RibbonImageProvider.Get32("Cmd_Support_256x256")
+                , RibbonImageProvider.Get16("Cmd_Support_256x256")
+                , RibbonImageProvider.Get32("Cmd_Support_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_Support_Hover_256x256")
                 , helpSource, true);
             RibbonButton btnCmd_BorrowLicense = Buttons.CreateRibbonButton(
-                text: Commands.Btn_BorrowLic_Text
-                , description: Commands.Btn_BorrowLic_Desc
-                , command: String.Format(Commands.Btn_BorrowLic_Command, productAcronym)
-                , kind: Orientation.Horizontal
-                , size: RibbonItemSize.Standard
-                , showImage32: RibbonImageProvider.Get32("Cmd_BorrowLicense_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_BorrowLicense_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_BorrowLicense_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_BorrowLicense_Hover_256x256")
+                Commands.Btn_BorrowLic_Text
+                , Commands.Btn_BorrowLic_Desc
+                , String.Format(Commands.Btn_BorrowLic_Command, productAcronym)
+                , Orientation.Horizontal
+                , RibbonItemSize.Standard
+                , RibbonImageProvider.Get32("Cmd_BorrowLicense_256x256")
+                , RibbonImageProvider.Get16("Cmd_BorrowLicense_256x256")
+                , RibbonImageProvider.Get32("Cmd_BorrowLicense_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_BorrowLicense_Hover_256x256")
                 , helpSource, true);
             RibbonButton btnCmd_ToggleCommandUpdates = Buttons.CreateRibbonButton(
-                text: Commands.Btn_ToggleUpdateIdentifier_Text
-                , description: Commands.Btn_ToggleUpdateIdentifier_Desc
-                , command: String.Format(Commands.Btn_ToggleUpdateIdentifier_Command, productAcronym)
-                , kind: Orientation.Horizontal
-                , size: RibbonItemSize.Standard
-                , showImage32: RibbonImageProvider.Get32("Cmd_ToggleCommandUpdates_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_ToggleCommandUpdates_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_ToggleCommandUpdates_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_ToggleCommandUpdates_Hover_256x256")
+                Commands.Btn_ToggleUpdateIdentifier_Text
+                , Commands.Btn_ToggleUpdateIdentifier_Desc
+                , String.Format(Commands.Btn_ToggleUpdateIdentifier_Command, productAcronym)
+                , Orientation.Horizontal
+                , RibbonItemSize.Standard
+                , RibbonImageProvider.Get32("Cmd_ToggleCommandUpdates_256x256")
+                , RibbonImageProvider.Get16("Cmd_ToggleCommandUpdates_256x256")
+                , RibbonImageProvider.Get32("Cmd_ToggleCommandUpdates_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_ToggleCommandUpdates_Hover_256x256")
                 , helpSource, true);
             // Settings is the only large vertical button; it sits beside the first row stack and
             // is left out entirely when showSettings is false.
             RibbonButton btnCmd_Settings = Buttons.CreateRibbonButton(
-                text: Commands.Btn_Settings_Text
-                , description: String.Format(Commands.Btn_Settings_Desc, productName)
-                , command: String.Format(Commands.Btn_Settings_Command, productAcronym)
-                , kind: Orientation.Vertical
-                , size: RibbonItemSize.Large
-                , showImage32: RibbonImageProvider.Get32("Cmd_Settings_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_Settings_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_Settings_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_Settings_Hover_256x256")
+                Commands.Btn_Settings_Text
+                , String.Format(Commands.Btn_Settings_Desc, productName)
+                , String.Format(Commands.Btn_Settings_Command, productAcronym)
+                , Orientation.Vertical
+                , RibbonItemSize.Large
+                , RibbonImageProvider.Get32("Cmd_Settings_256x256")
+                , RibbonImageProvider.Get16("Cmd_Settings_256x256")
+                , RibbonImageProvider.Get32("Cmd_Settings_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_Settings_Hover_256x256")
                 , helpSource, true);
 
             // Both licence buttons reuse the borrow-licence images, so they look alike and differ
             // only in text.
             RibbonButton btnCmd_LicenseWhohas = Buttons.CreateRibbonButton(
-                text: Commands.Btn_LicenseWhohas_Text
-                , description: Commands.Btn_LicenseWhohas_Desc
-                , command: String.Format(Commands.Btn_LicenseWhohas_Command, productAcronym)
-                , kind: Orientation.Horizontal
-                , size: RibbonItemSize.Standard
-                , showImage32: RibbonImageProvider.Get32("Cmd_BorrowLicense_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_BorrowLicense_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_BorrowLicense_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_BorrowLicense_Hover_256x256")
+                Commands.Btn_LicenseWhohas_Text
+                , Commands.Btn_LicenseWhohas_Desc
+                , String.Format(Commands.Btn_LicenseWhohas_Command, productAcronym)
+                , Orientation.Horizontal
+                , RibbonItemSize.Standard
+                , RibbonImageProvider.Get32("Cmd_BorrowLicense_256x256")
+                , RibbonImageProvider.Get16("Cmd_BorrowLicense_256x256")
+                , RibbonImageProvider.Get32("Cmd_BorrowLicense_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_BorrowLicense_Hover_256x256")
                 , helpSource, true);
 
             RibbonButton btnCmd_LicenseStandAlone = Buttons.CreateRibbonButton(
-                text: Commands.Btn_LicenseStandAlone_Text
-                , description: Commands.Btn_LicenseStandAlone_Desc
-                , command: String.Format(Commands.Btn_LicenseStandAlone_Command, productAcronym)
-                , kind: Orientation.Horizontal
-                , size: RibbonItemSize.Standard
-                , showImage32: RibbonImageProvider.Get32("Cmd_BorrowLicense_256x256")
-                , showImage16: RibbonImageProvider.Get16("Cmd_BorrowLicense_256x256")
-                , hoverImage32: RibbonImageProvider.Get32("Cmd_BorrowLicense_Hover_256x256")
-                , hoverImage16: RibbonImageProvider.Get16("Cmd_BorrowLicense_Hover_256x256")
+                Commands.Btn_LicenseStandAlone_Text
+                , Commands.Btn_LicenseStandAlone_Desc
+                , String.Format(Commands.Btn_LicenseStandAlone_Command, productAcronym)
+                , Orientation.Horizontal
+                , RibbonItemSize.Standard
+                , RibbonImageProvider.Get32("Cmd_BorrowLicense_256x256")
+                , RibbonImageProvider.Get16("Cmd_BorrowLicense_256x256")
+                , RibbonImageProvider.Get32("Cmd_BorrowLicense_Hover_256x256")
+                , RibbonImageProvider.Get16("Cmd_BorrowLicense_Hover_256x256")
                 , helpSource, true);
 
             // Create panel for about page

@@ -22,15 +22,15 @@ namespace TelteVio.Panels
             RibbonImageProvider.Initialize(context);
 
             var networkQuantitiesLabelButton = Buttons.CreateRibbonButton(
-                text: Commands.Btn_Quantities_Text,
-                description: Commands.Btn_Quantities_Desc,
-                commandName: string.Format(Commands.Btn_Quantities_Command, productAcronym),
-                orientation: Orientation.Vertical,
-                size: RibbonItemSize.Large,
-                largeImage: RibbonImageProvider.Get32("Cmd_NetworkQuantitiesLabel_256x256")!,
-                image: RibbonImageProvider.Get16("Cmd_NetworkQuantitiesLabel_256x256")!,
-                largeImageHover: RibbonImageProvider.Get32("Cmd_NetworkQuantitiesLabel_Hover_256x256")!,
-                imageHover: RibbonImageProvider.Get16("Cmd_NetworkQuantitiesLabel_Hover_256x256")!,
+                Commands.Btn_Quantities_Text,
+                Commands.Btn_Quantities_Desc,
+                string.Format(Commands.Btn_Quantities_Command, productAcronym),
+                Orientation.Vertical,
+                RibbonItemSize.Large,
+                RibbonImageProvider.Get32("Cmd_NetworkQuantitiesLabel_256x256")!,
+                RibbonImageProvider.Get16("Cmd_NetworkQuantitiesLabel_256x256")!,
+                RibbonImageProvider.Get32("Cmd_NetworkQuantitiesLabel_Hover_256x256")!,
+                RibbonImageProvider.Get16("Cmd_NetworkQuantitiesLabel_Hover_256x256")!,
                 helpSource,
                 showText: true);
 

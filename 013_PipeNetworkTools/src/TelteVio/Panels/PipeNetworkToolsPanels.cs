@@ -724,8 +724,6 @@ namespace TelteVio.Panels
 				RibbonImageProvider.Get16("Cmd_UpdateServiceConnections_Hover_256x256"),
 				helpSource);
 
-			// This is the only button in the file built with imageCacheEnabled set to false. Every
-			// other call leaves that argument at its default.
 			var btn_RemX = Buttons.CreateRibbonButton(
 				PipeNetworkResourcesLoc.Btn_RemoveX_Text,
 				PipeNetworkResourcesLoc.Btn_RemoveX_Desc,
@@ -736,8 +734,7 @@ namespace TelteVio.Panels
 				RibbonImageProvider.Get16("Cmd_RemoveServiceLink_256x256"),
 				RibbonImageProvider.Get32("Cmd_RemoveServiceLink_Hover_256x256"),
 				RibbonImageProvider.Get16("Cmd_RemoveServiceLink_Hover_256x256"),
-				helpSource,
-				imageCacheEnabled: false);
+				helpSource);
 
 			// This large manager button is added to the panel before the row panel, so it sits at
 			// the left of the stacked service buttons.

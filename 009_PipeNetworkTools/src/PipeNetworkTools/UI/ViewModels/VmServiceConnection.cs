@@ -499,7 +499,7 @@ namespace PipeNetworkTools.UI.ViewModels
                         pointLocation = GenPipeNetworkFunctions.GetElevOnMainAtPoint(mainPipe, new Autodesk.AutoCAD.Geometry.Point2d(connPipe.EndPoint.X, connPipe.EndPoint.Y));
                     }
 
-                    _serviceElevationAtMain = GenPipeNetworkFunctions.CalculateConnPipeElevation(mainPipe, connPipe, pointLocation, _settings.ElevationMode, out _mainPipeElevation);
+                    _serviceElevationAtMain = GenPipeNetworkFunctions.CalculateConnPipeElevation(mainPipe, connPipe, pointLocation, _settings.ElevationMode, ref _mainPipeElevation);
                     // Throws when the stored adjustment is not numeric; the catch below then
                     // leaves the actual slope unread.
                     _connectionAdjustment = Double.Parse(tmpConnAdj);
