@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Xml.Linq;
+using FlexLicense;
 using Xunit;
 
 namespace PipeNetworkTools.Tests
@@ -14,6 +16,67 @@ namespace PipeNetworkTools.Tests
             Assert.Contains("no license server is available", output);
             Assert.Contains("An error has occurred with your license.", output);
             Assert.Equal("98.15", PipeStart(saved, "P1").Split(',')[2]);
+        }
+
+        // The licence type comes from the registry value FLEXRTC_LICENSE_FILE (Mono keeps the registry in
+        // files under $HOME/.mono/registry): a folder that exists is a standalone licence, anything else a server.
+        [Theory]
+        [InlineData(true, "Cannot find license. Please check registry key FLEXRTC_License_File")]
+        [InlineData(false, "An unexpected licensing error has occurred. Please contact")]
+        public void RefusalAdviceFollowsTheLicenceTypeInTheRegistry(bool folder, string advice)
+        {
+            string home = Path.Combine(Path.GetTempPath(), "licence-home");
+            string key = Path.Combine(home, ".mono", "registry", "CurrentUser", "software", "flexlm license manager");
+            Directory.CreateDirectory(key);
+            new XElement("values", new XElement("value", new XAttribute("name", "FLEXRTC_LICENSE_FILE"), new XAttribute("type", "string"),
+                folder ? home : "27000@licence-server")).Save(Path.Combine(key, "values.xml"));
+            string oldHome = Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("HOME", home);
+            try
+            {
+                string output = ConsoleHost.Run("MELMEVEX_RaiseLowerPipes\n");
+                Assert.Contains(advice, output);
+            }
+            finally { Environment.SetEnvironmentVariable("HOME", oldHome); }
+        }
+
+        [Fact]
+        public void ExpiredBetaIsRefusedBeforeAnyCheckout()
+        {
+            FlexAppData appData = new PipeNetworkFlexAppData("Pipe Network Tools", "PNPT", true, DateTime.Now.AddDays(-1), "9.1");
+            FlexAppProgram.allow = true;
+
+            string output = Captured(() => Assert.False(new FlexAppProgram().GetLicense(ref appData)));
+
+            Assert.False(FlexAppProgram.allow);
+            Assert.Contains("Beta version 9.1 of Pipe Network Tools expired on", output);
+            Assert.DoesNotContain("no license server", output);
+        }
+
+        [Fact]
+        public void BetaExpiringSoonIsToldBeforeTheCheckout()
+        {
+            // The checkout goes to the licence library's stand-in, which Mono looks for beside the plug-in.
+            string library = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libFlexDll.so");
+            if (!File.Exists(library)) File.Copy(Path.Combine(ConsoleHost.OutBin, "libFlexDll.so"), library);
+            FlexAppData appData = new PipeNetworkFlexAppData("Pipe Network Tools", "PNPT", true, DateTime.Now.AddDays(5), "9.1");
+            FlexAppProgram.allow = false;
+
+            string output = Captured(() => Assert.False(new FlexAppProgram().GetLicense(ref appData)));
+
+            Assert.True(appData.IsBetaExpiring);
+            Assert.Contains("Beta version 9.1 of Pipe Network Tools expires on", output);
+            Assert.Contains("no license server is available", output);
+        }
+
+        static string Captured(Action action)
+        {
+            var output = new StringWriter();
+            var oldOut = Console.Out;
+            Console.SetOut(output);
+            try { action(); }
+            finally { Console.SetOut(oldOut); }
+            return output.ToString();
         }
 
         static string PipeStart(string drawing, string name)

@@ -24,25 +24,25 @@ namespace PipeNetworkTools.UI
         // Calculate Profile Inlet elevation from elevation alignment 
         if (pipe.CrossSectionalShape == SweptShapeType.Circular)
         {
-        if (alignmode == Settings.Enums.AlignMode.MatchCrown) // MatchCrown
+        if (alignmode == Settings.Enums.AlignMode.Centerline) // Centerline
         {
             elev = inputElev;
         }
-        if (alignmode == Settings.Enums.AlignMode.MatchInvert) // MatchInvert
+        if (alignmode == Settings.Enums.AlignMode.Crown) // Crown
         {
             // Example, circular pipe with inner diameter 0.6 and wall 0.05, inputElev 100:
-            // MatchInvert gives 99.7, MatchHydraulic 99.65, MatchCenter 100.3, MatchBottom 100.35.
+            // Crown gives 99.7, Top 99.65, Invert 100.3, Bottom 100.35.
             elev = inputElev - (pipe.InnerDiameterOrWidth / 2);
         }
-        if (alignmode == Settings.Enums.AlignMode.MatchHydraulic) // MatchHydraulic
+        if (alignmode == Settings.Enums.AlignMode.Top) // Top
         {
             elev = inputElev - (pipe.InnerDiameterOrWidth / 2) -pipe.WallThickness;
         }
-        if (alignmode == Settings.Enums.AlignMode.MatchCenter) // MatchCenter
+        if (alignmode == Settings.Enums.AlignMode.Invert) // Invert
         {
             elev = inputElev + (pipe.InnerDiameterOrWidth / 2);
         }
-        if (alignmode == Settings.Enums.AlignMode.MatchBottom) // MatchBottom
+        if (alignmode == Settings.Enums.AlignMode.Bottom) // Bottom
         {
             elev = inputElev + (pipe.InnerDiameterOrWidth / 2) + pipe.WallThickness;
         }
@@ -51,23 +51,23 @@ namespace PipeNetworkTools.UI
         {
         // Non-circular shapes use InnerHeight in place of InnerDiameterOrWidth, so width plays no
         // part here.
-        if (alignmode == Settings.Enums.AlignMode.MatchCrown) // MatchCrown
+        if (alignmode == Settings.Enums.AlignMode.Centerline) // Centerline
         {
             elev = inputElev;
         }
-        if (alignmode == Settings.Enums.AlignMode.MatchHydraulic) // MatchHydraulic
+        if (alignmode == Settings.Enums.AlignMode.Top) // Top
         {
             elev = inputElev - (pipe.InnerHeight / 2) - pipe.WallThickness;
         }
-        if (alignmode == Settings.Enums.AlignMode.MatchInvert) // MatchInvert
+        if (alignmode == Settings.Enums.AlignMode.Crown) // Crown
         {
             elev = inputElev - (pipe.InnerHeight / 2);
         }
-        if (alignmode == Settings.Enums.AlignMode.MatchCenter) // MatchCenter
+        if (alignmode == Settings.Enums.AlignMode.Invert) // Invert
         {
             elev = inputElev + (pipe.InnerHeight / 2);
         }
-        if (alignmode == Settings.Enums.AlignMode.MatchBottom) // MatchBottom
+        if (alignmode == Settings.Enums.AlignMode.Bottom) // Bottom
         {
             elev = inputElev + (pipe.InnerHeight / 2) + pipe.WallThickness;
         }
@@ -77,7 +77,7 @@ namespace PipeNetworkTools.UI
 
     /// <summary>
     /// Same modes as the inlet version with the signs reversed. With inner diameter 0.6, wall 0.05
-    /// and outputElev 100, MatchInvert gives 100.3 and MatchBottom 99.65.
+    /// and outputElev 100, Crown gives 100.3 and Bottom 99.65.
     /// </summary>
     public static double CalculatePipeOutputElevation(Pipe pipe, double outputElev, Settings.Enums.AlignMode alignmode)
         {
@@ -85,23 +85,23 @@ namespace PipeNetworkTools.UI
             // Calculate Profile Outlet elevation from elevation alignment 
             if (pipe.CrossSectionalShape == SweptShapeType.Circular)
             {
-                if (alignmode == Settings.Enums.AlignMode.MatchCrown) // MatchCrown
+                if (alignmode == Settings.Enums.AlignMode.Centerline) // Centerline
                 {
                     elev = outputElev;
                 }
-                if (alignmode == Settings.Enums.AlignMode.MatchHydraulic) // MatchHydraulic
+                if (alignmode == Settings.Enums.AlignMode.Top) // Top
                 {
                     elev = outputElev + (pipe.InnerDiameterOrWidth / 2) + pipe.WallThickness;
                 }
-                if (alignmode == Settings.Enums.AlignMode.MatchInvert) // MatchInvert
+                if (alignmode == Settings.Enums.AlignMode.Crown) // Crown
                 {
                     elev = outputElev +(pipe.InnerDiameterOrWidth / 2);
                 }
-                if (alignmode == Settings.Enums.AlignMode.MatchCenter) // MatchCenter
+                if (alignmode == Settings.Enums.AlignMode.Invert) // Invert
                 {
                     elev = outputElev - (pipe.InnerDiameterOrWidth / 2);
                 }
-                if (alignmode == Settings.Enums.AlignMode.MatchBottom) // MatchBottom
+                if (alignmode == Settings.Enums.AlignMode.Bottom) // Bottom
                 {
                     elev = outputElev - (pipe.InnerDiameterOrWidth / 2) - pipe.WallThickness;
                 }
@@ -109,23 +109,23 @@ namespace PipeNetworkTools.UI
             else
             {
                 // Non-circular shapes again offset by InnerHeight, not width.
-                if (alignmode == Settings.Enums.AlignMode.MatchCrown) // MatchCrown
+                if (alignmode == Settings.Enums.AlignMode.Centerline) // Centerline
                 {
                     elev = outputElev;
                 }
-                if (alignmode == Settings.Enums.AlignMode.MatchHydraulic) // MatchHydraulic
+                if (alignmode == Settings.Enums.AlignMode.Top) // Top
                 {
                     elev = outputElev + (pipe.InnerHeight / 2) + pipe.WallThickness;
                 }
-                if (alignmode == Settings.Enums.AlignMode.MatchInvert) // MatchInvert
+                if (alignmode == Settings.Enums.AlignMode.Crown) // Crown
                 {
                     elev = outputElev + (pipe.InnerHeight / 2);
                 }
-                if (alignmode == Settings.Enums.AlignMode.MatchCenter) // MatchCenter
+                if (alignmode == Settings.Enums.AlignMode.Invert) // Invert
                 {
                     elev = outputElev - (pipe.InnerHeight / 2);
                 }
-                if (alignmode == Settings.Enums.AlignMode.MatchBottom) // MatchBottom
+                if (alignmode == Settings.Enums.AlignMode.Bottom) // Bottom
                 {
                     elev = outputElev - (pipe.InnerHeight / 2) - pipe.WallThickness;
                 }
@@ -374,10 +374,7 @@ namespace PipeNetworkTools.UI
                             }
                             else if (partSizeName.Contains(parentName))
                             {
-                                // partSizeName stays shortened for every later size in the loop,
-                                // so later sizes are only compared against the cut name.
-                                partSizeName = partSizeName.Replace(parentName, "");
-                                if (partSize.Name == partSizeName)
+                                if (partSize.Name == partSizeName.Replace(parentName, ""))
                                 {
                                     prtFmlyId = partFamily.ObjectId;
                                     prtSizId = partFamily[i];
@@ -441,9 +438,7 @@ namespace PipeNetworkTools.UI
                             }
                             else if (partSizeName.Contains(parentName))
                             {
-                                // As with pipes, the cut name is kept for the rest of the sizes.
-                                partSizeName = partSizeName.Replace(parentName, "");
-                                if (partSize.Name == partSizeName || partSize.Name == partSizeDesc)
+                                if (partSize.Name == partSizeName.Replace(parentName, "") || partSize.Name == partSizeDesc)
                                 {
                                     prtFmlyId = partFamily.ObjectId;
                                     prtSizId = partFamily[i];

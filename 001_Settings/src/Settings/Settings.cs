@@ -412,7 +412,7 @@ namespace Settings
             }
         }
 
-        public Enums.AlignMode ElevationMode { get; set; } = Enums.AlignMode.Both;
+        public Enums.AlignMode ElevationMode { get; set; } = Enums.AlignMode.Invert;
 
 
         /// <summary>

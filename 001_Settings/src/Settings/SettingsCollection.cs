@@ -128,10 +128,7 @@ namespace Settings
             if (removeXmlTag)
             {
                 // Remove xml version tag
-                var parts = xml.Split(Environment.NewLine.ToCharArray());
-                // Drops the declaration line and assumes a two-character line break; with a
-                // one-character break the first character of the root element is lost.
-                xml = xml.Remove(0, parts[0].Length + 2);
+                xml = xml.Remove(0, xml.IndexOf('<', 1));
             }
 
             return xml;
@@ -274,10 +271,16 @@ namespace Settings
                     // silently ignored and leave an empty list.
                     if (ex.Message.Contains("There is an error in XML document"))
                     {
-                        MessageBox.Show(ex.Message + Environment.NewLine + ex.InnerException.Message + Environment.NewLine + "Please update the selected file and try again.", "Error importing settings file");
+                        ShowImportError(ex);
                     }
                 }
             }
+        }
+
+        // Kept apart so that reading settings does not load the WPF message box until it is shown.
+        static void ShowImportError(Exception ex)
+        {
+            MessageBox.Show(ex.Message + Environment.NewLine + ex.InnerException.Message + Environment.NewLine + "Please update the selected file and try again.", "Error importing settings file");
         }
 
         #endregion

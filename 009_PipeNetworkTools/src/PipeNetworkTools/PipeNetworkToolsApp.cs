@@ -222,7 +222,7 @@ namespace PipeNetworkTools
 
             // Starts from a full default collection, so any key that is absent from the legacy
             // file keeps its default value.
-            SettingsCollection settingsCollection = CreateNewSettingsCollection();
+            SettingsCollection settingsCollection = CreateNewSettingsCollection(false, filename);
 
             // The first three entries are cast by position, which relies on
             // CreateNewSettingsCollection adding Globals, Startup and General first and in that

@@ -541,7 +541,7 @@ namespace PipeNetworkTools
             }
             else
             {
-                UiUtility.ShowUpdates(appCommon.software, RaldaTia.Localization.Commands.Btn_Updates_DescriptionCurrent);
+                UiUtility.ShowUpdates(appCommon.software, string.Format(RaldaTia.Localization.Commands.Btn_Updates_DescriptionCurrent, appCommon.software.LongTitle));
             }
         }
 

@@ -259,7 +259,6 @@ namespace PipeNetworkTools
 								{
 									doc.Editor.WriteMessage(Environment.NewLine +
 									                        MessageStrings.MessageDaylightNoIntersectionTryAgain);
-									GenACADFunctions.EraseObject(deltaDirectionTempLineId);
 									AcadTrans.Dispose();
 									return;
 								}

@@ -167,16 +167,25 @@ namespace PipeNetworkTools
                     return partIds;
 
                 default:
-                    SettingsAlignmentSelectionPrompts settingsASP = data.settingsCollection?.GetSettingsByType(typeof(SettingsAlignmentSelectionPrompts)) as SettingsAlignmentSelectionPrompts
-                        ?? new SettingsAlignmentSelectionPrompts();
-                    VmSelectPartsAlongAlignments vm = new VmSelectPartsAlongAlignments(ref settingsASP);
-                    Dlg_Container dialog = new Dlg_Container(new UcSelectPartsAlongAlignments(), vm);
-                    if (Application.ShowModalWindow(Application.MainWindow.Handle, dialog, true) != true)
-                    {
-                        return null;
-                    }
-                    return GenPipeNetworkFunctions.CollectAllPipesAndStructuresAlongAlignment(settingsASP);
+                    return SelectAlongAlignments(data);
             }
+        }
+
+        /// <summary>
+        /// The parts along the alignments chosen in the dialog; apart from SelectParts so that the
+        /// other modes run where the dialog's WPF types cannot load.
+        /// </summary>
+        private static ObjectIdCollection SelectAlongAlignments(SelectionHelperData data)
+        {
+            SettingsAlignmentSelectionPrompts settingsASP = data.settingsCollection?.GetSettingsByType(typeof(SettingsAlignmentSelectionPrompts)) as SettingsAlignmentSelectionPrompts
+                ?? new SettingsAlignmentSelectionPrompts();
+            VmSelectPartsAlongAlignments vm = new VmSelectPartsAlongAlignments(ref settingsASP);
+            Dlg_Container dialog = new Dlg_Container(new UcSelectPartsAlongAlignments(), vm);
+            if (Application.ShowModalWindow(Application.MainWindow.Handle, dialog, true) != true)
+            {
+                return null;
+            }
+            return GenPipeNetworkFunctions.CollectAllPipesAndStructuresAlongAlignment(settingsASP);
         }
 
         /// <summary>
@@ -301,7 +310,12 @@ namespace PipeNetworkTools
             {
                 return partIds;
             }
+            return FilterPartsInDialog(data, partIds);
+        }
 
+        // Apart from FilterParts, so that answering No runs where the dialog's WPF types cannot load.
+        private static ObjectIdCollection FilterPartsInDialog(SelectionHelperData data, ObjectIdCollection partIds)
+        {
             SettingsGlobals settingsGlobals = data.settingsCollection?.GetSettingsByType(typeof(SettingsGlobals)) as SettingsGlobals ?? new SettingsGlobals();
             VmPartFilter vm = new VmPartFilter(partIds, settingsGlobals.FilterPartDescriptionMode);
             Dlg_Container dialog = new Dlg_Container(new UcFilterPartSelection(), vm);

@@ -127,80 +127,88 @@ namespace PipeNetworkStructureReport.PrecastBarrels
                     return;
                 }
 
-                string sFol = acFolderBrope.SelectedPath;
-                // Ensures a trailing separator; Path.Combine below works either way.
-                if (!sFol.EndsWith("\\")) sFol += "\\";
+                ExportAllBlocks(acFolderBrope.SelectedPath);
+            }
+        }
 
-                using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
+        /// <summary>
+        /// Writes each block definition of the active drawing to sFol, the folder chosen in the dialog.
+        /// </summary>
+        public static void ExportAllBlocks(string sFol)
+        {
+            Database acCurDb = Application.DocumentManager.MdiActiveDocument.Database;
+            // Ensures a trailing separator; Path.Combine below works either way.
+            if (!sFol.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) sFol += System.IO.Path.DirectorySeparatorChar;
+
+            using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
+            {
+                BlockTable acBlkTbl =
+                    acCurDb.BlockTableId.GetObject(OpenMode.ForRead) as BlockTable;
+                if (acBlkTbl == null)
                 {
-                    BlockTable acBlkTbl =
-                        acCurDb.BlockTableId.GetObject(OpenMode.ForRead) as BlockTable;
-                    if (acBlkTbl == null)
-                    {
-                        Utils.WriteMessage("\nUnable to open Block Table.");
-                        return;
-                    }
-
-                    int exportedCnt = 0;
-                    foreach (ObjectId blockId in acBlkTbl)
-                    {
-                        BlockTableRecord
-                            acBlkTblRec = blockId.GetObject(OpenMode.ForRead)
-                                as BlockTableRecord;
-
-                        if (acBlkTblRec == null) continue;
-                        if (acBlkTblRec.IsLayout ||
-                            acBlkTblRec.IsAnonymous ||
-                            acBlkTblRec.IsFromExternalReference ||
-                            acBlkTblRec.Name.StartsWith("*Model_Space") ||
-                            acBlkTblRec.Name.StartsWith("*Paper_Space")
-                            ) continue;
-                        // Write the block definition to a
-                        // new DWG file
-                        string blkName = acBlkTblRec.Name;
-                        // A failure on one block is reported and the loop goes on with the next
-                        // block.
-                        try
-                        {
-                            // clean illegal filename
-                            blkName = System.IO.Path.GetInvalidFileNameChars().Aggregate(blkName,
-                                            (current, c) =>
-                                            current.Replace(c.ToString(), "_"));
-
-                            string sFileName = System.IO.Path.Combine(sFol, blkName + ".dwg");
-
-                            // Existing files are never overwritten.
-                            if (System.IO.File.Exists(sFileName))
-                            {
-                                Utils.WriteMessage("\nSkipping " + blkName + ": File already exists.");
-                                continue;
-                            }
-
-                            using (Database acDbNew = new Database(true, true))
-                            {
-                                IdMapping acIdMap = new IdMapping();
-                                ObjectIdCollection acObjIdColl = new ObjectIdCollection { blockId };
-
-                                // Copies the block record and all it references into the new
-                                // database; Replace lets same-named records overwrite the defaults
-                                // of the new database.
-                                acCurDb.WblockCloneObjects(acObjIdColl, acDbNew.BlockTableId,
-                                                           acIdMap, DuplicateRecordCloning.Replace, false);
-                                acDbNew.SaveAs(sFileName, DwgVersion.Newest);
-
-                                exportedCnt++;
-                                Utils.WriteMessage("Exported block: " + blkName + " to " + sFileName);
-                            }
-                        }
-                        catch (System.Exception ex)
-                        {
-                            Utils.WriteMessage("Error exporting " + blkName + ": " + ex.Message);
-                        }
-                    }
-
-                    acTrans.Commit();
-                    Utils.WriteMessage($"Successfully exported {exportedCnt} block definitions.");
+                    Utils.WriteMessage("\nUnable to open Block Table.");
+                    return;
                 }
+
+                int exportedCnt = 0;
+                foreach (ObjectId blockId in acBlkTbl)
+                {
+                    BlockTableRecord
+                        acBlkTblRec = blockId.GetObject(OpenMode.ForRead)
+                            as BlockTableRecord;
+
+                    if (acBlkTblRec == null) continue;
+                    if (acBlkTblRec.IsLayout ||
+                        acBlkTblRec.IsAnonymous ||
+                        acBlkTblRec.IsFromExternalReference ||
+                        acBlkTblRec.Name.StartsWith("*Model_Space") ||
+                        acBlkTblRec.Name.StartsWith("*Paper_Space")
+                        ) continue;
+                    // Write the block definition to a
+                    // new DWG file
+                    string blkName = acBlkTblRec.Name;
+                    // A failure on one block is reported and the loop goes on with the next
+                    // block.
+                    try
+                    {
+                        // clean illegal filename
+                        blkName = System.IO.Path.GetInvalidFileNameChars().Aggregate(blkName,
+                                        (current, c) =>
+                                        current.Replace(c.ToString(), "_"));
+
+                        string sFileName = System.IO.Path.Combine(sFol, blkName + ".dwg");
+
+                        // Existing files are never overwritten.
+                        if (System.IO.File.Exists(sFileName))
+                        {
+                            Utils.WriteMessage("\nSkipping " + blkName + ": File already exists.");
+                            continue;
+                        }
+
+                        using (Database acDbNew = new Database(true, true))
+                        {
+                            IdMapping acIdMap = new IdMapping();
+                            ObjectIdCollection acObjIdColl = new ObjectIdCollection { blockId };
+
+                            // Copies the block record and all it references into the new
+                            // database; Replace lets same-named records overwrite the defaults
+                            // of the new database.
+                            acCurDb.WblockCloneObjects(acObjIdColl, acDbNew.BlockTableId,
+                                                       acIdMap, DuplicateRecordCloning.Replace, false);
+                            acDbNew.SaveAs(sFileName, DwgVersion.Newest);
+
+                            exportedCnt++;
+                            Utils.WriteMessage("Exported block: " + blkName + " to " + sFileName);
+                        }
+                    }
+                    catch (System.Exception ex)
+                    {
+                        Utils.WriteMessage("Error exporting " + blkName + ": " + ex.Message);
+                    }
+                }
+
+                acTrans.Commit();
+                Utils.WriteMessage($"Successfully exported {exportedCnt} block definitions.");
             }
         }
 

@@ -307,6 +307,7 @@ namespace PipeNetworkStructureReport.StructureReport
         /// </summary>
         public static void PlaceResourceBlocksApi()
         {
+            ReportConverter.IsMetric = CivilApplication.ActiveDocument.Settings.DrawingSettings.UnitZoneSettings.DrawingUnits == MetricDrawingUnits;
             BlockTableRecord btr;
             BlockTable bt;
 

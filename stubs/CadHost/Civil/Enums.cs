@@ -45,6 +45,6 @@ namespace Autodesk.Civil.DatabaseServices
 
 namespace Autodesk.Civil.Settings
 {
-    public enum DrawingUnitType { Feet, Meters, Metric = Meters }
+    public enum DrawingUnitType { Feet = 1, Meters = 2, Metric = Meters }
     public enum SettingsObjectLayerType { FeatureLine, CreatedProfile }
 }

@@ -206,8 +206,8 @@ namespace Autodesk.Civil.DatabaseServices
         internal ObjectId startStructureId, endStructureId;
         internal double flowRate, junctionLoss, returnPeriod;
 
-        public Point3d StartPoint { get => start; set { Changing(); start = value; } }
-        public Point3d EndPoint { get => end; set { Changing(); end = value; } }
+        public override Point3d StartPoint { get => start; set { Changing(); start = value; } }
+        public override Point3d EndPoint { get => end; set { Changing(); end = value; } }
         public ObjectId StartStructureId { get => startStructureId; set => Connect(ConnectorPositionType.Start, value); }
         public ObjectId EndStructureId { get => endStructureId; set => Connect(ConnectorPositionType.End, value); }
         public override Point3d Position => GetPointAtParameter(0.5);
@@ -248,9 +248,9 @@ namespace Autodesk.Civil.DatabaseServices
         }
 
         /// Parameters run from 0 at the start to 1 at the end.
-        public double StartParam => 0;
-        public double EndParam => 1;
-        public Point3d GetPointAtParameter(double param)
+        public override double StartParam => 0;
+        public override double EndParam => 1;
+        public override Point3d GetPointAtParameter(double param)
         {
             var p = PlanPointAt(param);
             return new Point3d(p.X, p.Y, start.Z + (end.Z - start.Z) * param);
@@ -418,7 +418,7 @@ namespace Autodesk.Civil.DatabaseServices
             }
         }
         public override Point3d Position => location;
-        public Point3d StartPoint => location;
+        public override Point3d StartPoint => location;
         public double Rotation => rotation;
         public override int ConnectedPartCount => ConnectedPipesCount;
 
@@ -554,8 +554,8 @@ namespace Autodesk.Civil.DatabaseServices
     public class PressurePipe : PressurePart
     {
         internal Point3d start, end;
-        public Point3d StartPoint => start;
-        public Point3d EndPoint => end;
+        public override Point3d StartPoint => start;
+        public override Point3d EndPoint => end;
         internal override (Point3d, Point3d) Axis() => (start, end);
         internal override IEnumerable<Seg> Segs() { yield return new LineSeg(start, end, 0, 1); }
 

@@ -47,9 +47,10 @@ namespace CadHost
                 db.AddObject(o, ObjectId.Null, h == null ? 0 : Handle.Parse(h));
                 loaded.Add((e, o));
             }
-            foreach (var (e, o) in loaded) o.LoadFrom(e, r);
-            foreach (var (e, o) in loaded)
+            // Symbol table records first, each joining its table at once, so that later objects' xdata finds its registered application.
+            foreach (var (e, o) in loaded.OrderBy(x => x.o is SymbolTableRecord ? 0 : 1))
             {
+                o.LoadFrom(e, r);
                 if (o.OwnerId.IsNull && !full) o.OwnerId = DefaultOwner(db, o);
                 if (o.OwnerId.Object is SymbolTable t && o is SymbolTableRecord) t.records.Add(o.ObjectId);
                 else if (o.OwnerId.Object is BlockTableRecord b && o is Entity en) b.entities.Add(en.handle);

@@ -105,7 +105,7 @@ namespace Autodesk.AutoCAD.EditorInput
         // Answer: the entity's handle, optionally followed by the picked point ("1F 10,5").
         public PromptEntityResult GetEntity(PromptEntityOptions options)
         {
-            return Ask(options, line =>
+            var r = Ask(options, line =>
             {
                 var parts = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
                 var id = FindHandle(parts[0]);
@@ -119,6 +119,8 @@ namespace Autodesk.AutoCAD.EditorInput
                 }
                 return new PromptEntityResult { ObjectId = id, PickedPoint = picked };
             }, PromptStatus.Error);
+            if (r.Status == PromptStatus.OK) PointMonitor?.Invoke(this, new PointMonitorEventArgs(r.PickedPoint));
+            return r;
         }
 
         // Answer: handles separated by spaces or commas, "ALL", or a keyword (raises KeywordInput and asks again); an empty line ends the selection.

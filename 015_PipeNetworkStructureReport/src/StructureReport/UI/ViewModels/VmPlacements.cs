@@ -263,7 +263,7 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels {
             if(CurrentColumn >= NumberPerDirection-1) {
                CurrentColumn = 0;
                CurrentRow++;
-               var newPt = new Point3d(lastPt.X + DirectionFactorColumn * ReportXOffset + DirectionFactorRow * ColumnMaxWidth, basePt.Y, basePt.Z);
+               var newPt = new Point3d(lastPt.X + DirectionFactorRow * ReportXOffset + DirectionFactorRow * ColumnMaxWidth, basePt.Y, basePt.Z);
                RowMaxHeight = double.MinValue;
                ColumnMaxWidth = double.MinValue;
                return newPt;

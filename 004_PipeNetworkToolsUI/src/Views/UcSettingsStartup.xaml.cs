@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace PipeNetworkTools.UI.Views
+{
+	/// <summary>
+	/// A settings tab; its controls bind to the view model the tab control sets as DataContext.
+	/// </summary>
+	public partial class UcSettingsStartup : UserControl
+	{
+		public UcSettingsStartup()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,90 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Settings;
+using Xunit;
+
+namespace PipeNetworkTools.Tests
+{
+    public class StartupTests
+    {
+        static PipeNetworkToolsApp App => PipeNetworkToolsCommands.appDataObject;
+
+        static string TempFile(string name)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "startup-" + name);
+            File.Delete(path);
+            return path;
+        }
+
+        static int CurrentTab(SettingsCollection settings) => ((SettingsGeneral)settings.GetSettingsByType(typeof(SettingsGeneral))).CurrentTab;
+
+        // Initialize creates Settings.xml and StartupSettings.xml on the first start; the next start reads
+        // Settings.xml and its Terminate writes the ribbon entry read there into StartupSettings.xml.
+        [Fact]
+        public void FirstStartCreatesTheSettingsFilesAndTheNextStartReadsThem()
+        {
+            string folder = Path.GetFullPath(Path.Combine(ConsoleHost.OutBin, "..", "DefaultSettings"));
+            string kept = folder + ".kept";
+            if (Directory.Exists(folder)) Directory.Move(folder, kept);
+            try
+            {
+                ConsoleHost.Run("");
+                string settings = Path.Combine(folder, "Settings.xml"), startup = Path.Combine(folder, "StartupSettings.xml");
+                Assert.True(File.Exists(settings));
+                Assert.Equal(new[] { "SettingsPNTStartup" }, XDocument.Load(startup).Root.Elements().Select(e => e.Name.LocalName));
+
+                File.WriteAllText(settings, File.ReadAllText(settings).Replace("<ShowRibbon>true</ShowRibbon>", "<ShowRibbon>false</ShowRibbon>"));
+                ConsoleHost.Run("");
+                Assert.Equal("false", (string)XDocument.Load(startup).Root.Element("SettingsPNTStartup").Element("ShowRibbon"));
+            }
+            finally
+            {
+                if (Directory.Exists(kept))
+                {
+                    Directory.Delete(folder, true);
+                    Directory.Move(kept, folder);
+                }
+            }
+        }
+
+        [Fact]
+        public void SettingsStoredInTheDrawingComeBeforeTheFile()
+        {
+            Host.Run("network.xml", "");
+            string file = TempFile("drawing-first.xml");
+            App.CreateNewSettingsCollection(true, file);
+            var stored = App.CreateNewSettingsCollection();
+            ((SettingsGeneral)stored.GetSettingsByType(typeof(SettingsGeneral))).CurrentTab = 4;
+            GenSettingsFunctions.SaveSettings(App.appData, stored);
+
+            Assert.Equal(4, CurrentTab(App.ReadSettings(false, file)));
+            Assert.Equal(0, CurrentTab(App.ReadSettings(true, file)));
+        }
+
+        [Fact]
+        public void MissingSettingsFileIsCreatedWithTheDefaults()
+        {
+            Host.Run("network.xml", "");
+            string file = TempFile("missing.xml");
+
+            App.ReadSettings(false, file);
+
+            Assert.Equal("2.0", (string)XDocument.Load(file).Root.Attribute("Version"));
+            Assert.NotNull(new SettingsCollection(file).GetSettingsByType(typeof(SettingsRaiseLowerPipes)));
+        }
+
+        [Fact]
+        public void OldKeyValueSettingsFileIsTranslatedAndRewritten()
+        {
+            Host.Run("network.xml", "");
+            string file = TempFile("old.xml");
+            File.WriteAllText(file, "<Settings><add key=\"gen_currtab\" value=\"3\" /></Settings>");
+
+            var settings = App.ReadSettings(false, file);
+
+            Assert.Equal(3, CurrentTab(settings));
+            Assert.Equal(3, CurrentTab(new SettingsCollection(file)));
+        }
+    }
+}
