@@ -56,9 +56,7 @@ namespace PipeNetworkTools.Tests
         [Fact]
         public void BetaExpiringSoonIsToldBeforeTheCheckout()
         {
-            // The checkout goes to the licence library's stand-in, which Mono looks for beside the plug-in.
-            string library = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libFlexDll.so");
-            if (!File.Exists(library)) File.Copy(Path.Combine(ConsoleHost.OutBin, "libFlexDll.so"), library);
+            // The checkout reaches the licence library's stand-in beside the test assembly (copied there by Tests.csproj).
             FlexAppData appData = new PipeNetworkFlexAppData("Pipe Network Tools", "PNPT", true, DateTime.Now.AddDays(5), "9.1");
             FlexAppProgram.allow = false;
 

@@ -17,6 +17,9 @@ namespace PipeNetworkTools.Tests
             return path;
         }
 
+        // The settings files say utf-16 but are written as UTF-8, as the plug-in's own reader takes them.
+        static XDocument Xml(string file) => XDocument.Parse(File.ReadAllText(file));
+
         static int CurrentTab(SettingsCollection settings) => ((SettingsGeneral)settings.GetSettingsByType(typeof(SettingsGeneral))).CurrentTab;
 
         // Initialize creates Settings.xml and StartupSettings.xml on the first start; the next start reads
@@ -32,11 +35,11 @@ namespace PipeNetworkTools.Tests
                 ConsoleHost.Run("");
                 string settings = Path.Combine(folder, "Settings.xml"), startup = Path.Combine(folder, "StartupSettings.xml");
                 Assert.True(File.Exists(settings));
-                Assert.Equal(new[] { "SettingsPNTStartup" }, XDocument.Load(startup).Root.Elements().Select(e => e.Name.LocalName));
+                Assert.Equal(new[] { "SettingsPNTStartup" }, Xml(startup).Root.Elements().Select(e => e.Name.LocalName));
 
                 File.WriteAllText(settings, File.ReadAllText(settings).Replace("<ShowRibbon>true</ShowRibbon>", "<ShowRibbon>false</ShowRibbon>"));
                 ConsoleHost.Run("");
-                Assert.Equal("false", (string)XDocument.Load(startup).Root.Element("SettingsPNTStartup").Element("ShowRibbon"));
+                Assert.Equal("false", (string)Xml(startup).Root.Element("SettingsPNTStartup").Element("ShowRibbon"));
             }
             finally
             {
@@ -70,7 +73,7 @@ namespace PipeNetworkTools.Tests
 
             App.ReadSettings(false, file);
 
-            Assert.Equal("2.0", (string)XDocument.Load(file).Root.Attribute("Version"));
+            Assert.Equal("2.0", (string)Xml(file).Root.Attribute("Version"));
             Assert.NotNull(new SettingsCollection(file).GetSettingsByType(typeof(SettingsRaiseLowerPipes)));
         }
 

@@ -87,11 +87,12 @@ namespace PipeNetworkTools.UI
         /// Converts a centerline elevation on the main pipe into the elevation for a connecting
         /// pipe, using the same align mode for both. The main pipe's reference elevation is
         /// returned through mainPipeElev, and the connecting pipe's elevation is the return value.
-        /// Only Centerline, Sewer and Utility are handled here. With any other mode, mainPipeElev
-        /// keeps the caller's value and the result is 0.
+        /// The settings' section parts map onto Sewer (Top, Crown: crowns meet), Utility (Invert,
+        /// Bottom: inverts meet) and Centerline (NetworkCenterAlignment).
         /// </summary>
         public static double CalculateConnPipeElevation(Pipe mainPipe, Pipe connpipe, double centerlineElev, AlignMode alignmode, ref double mainPipeElev)
         {
+            alignmode = alignmode == AlignMode.Top || alignmode == AlignMode.Crown ? AlignMode.Sewer : alignmode == AlignMode.Invert || alignmode == AlignMode.Bottom ? AlignMode.Utility : alignmode == AlignMode.NetworkCenterAlignment ? AlignMode.Centerline : alignmode;
             //Calculate main pipe invert elevation  
             if (mainPipe.CrossSectionalShape == SweptShapeType.Circular) //Circular pipe
             {
@@ -751,7 +752,8 @@ namespace PipeNetworkTools.UI
         /// <returns></returns>
         public static double ConvertPipeElevationByMode(Pipe pipe, double elevation, AlignMode alignmode, bool includeWall = false)
         {
-            double returnElev = 0;
+            // Modes without an offset here (the settings' defaults NetworkCenterAlignment, Both) keep the centerline.
+            double returnElev = elevation;
 
             if (pipe.CrossSectionalShape == SweptShapeType.Circular) //Circular pipe
             {

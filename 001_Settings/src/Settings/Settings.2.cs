@@ -132,7 +132,7 @@ namespace Settings
     [Serializable()]
     public class SettingsPipeLabel : SettingsGlobals
     {
-        public AlignMode ElevationMode { get; set; } = AlignMode.NetworkCenterAlignment;
+        public AlignMode ElevationMode { get; set; } = AlignMode.Centerline;
         public bool LabelSurfaceElevation { get; set; }
         public bool LabelAlignmentStation { get; set; }
         public bool LabelStationOffset { get; set; }

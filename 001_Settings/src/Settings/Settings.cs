@@ -37,7 +37,7 @@ namespace Settings
         }
 
         [XmlElement]
-        public Enums.AlignMode ElevationMode { get; set; } = Enums.AlignMode.Both;
+        public Enums.AlignMode ElevationMode { get; set; } = Enums.AlignMode.Invert;
 
         [XmlElement]
         public String Keyword { get; set; } = Keywords.KeywordPath;

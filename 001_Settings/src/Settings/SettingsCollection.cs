@@ -235,9 +235,8 @@ namespace Settings
                     // add all derived types to serializer
                     string typeName = name.LocalName;
 
-                    // GetSettingsType prefixes "Settings." again, so its first lookup is for
-                    // "Settings.Settings.Name" and the assembly searches do the real matching.
-                    currentType = GetSettingsType("Settings." + typeName);
+                    // GetSettingsType prefixes "Settings." itself.
+                    currentType = GetSettingsType(typeName);
 
                     xmlElementAttributes.ElementName = name.LocalName;
                     xmlElementAttributes.Type = currentType;

@@ -115,13 +115,15 @@ namespace PipeNetworkTools
                     {
                         // Both table events refresh the palette from the same shared list, so it
                         // shows the current connections after a table is placed or updated.
-                        PNTPaletteSet.UpdateServiceConnectionsPalette(ServiceConnections.Connections);
+                        try { UpdateServiceConnectionsPalette(); }
+                        catch (System.Exception) { }
                         break;
                     }
 
                 case EventMods.TableUpdated:
                     {
-                        PNTPaletteSet.UpdateServiceConnectionsPalette(ServiceConnections.Connections);
+                        try { UpdateServiceConnectionsPalette(); }
+                        catch (System.Exception) { }
                         break;
                     }
             }

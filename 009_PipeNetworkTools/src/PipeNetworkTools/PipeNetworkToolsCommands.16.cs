@@ -288,9 +288,8 @@ namespace PipeNetworkTools
                             else
                             {
                                 myEd.WriteMessage(Environment.NewLine +
-                                    string.Format(RaldaTia.Localization.MessageStrings.MessageStructureName, GenPipeNetworkFunctions.GetObjectName(thisStructureID)) +
-                                    RaldaTia.Localization.MessageStrings.MessageRimElevationSetTo +
-                                    ": " + dblNewRimElevation.ToString());
+                                    string.Format(RaldaTia.Localization.MessageStrings.MessageStructureName, GenPipeNetworkFunctions.GetObjectName(thisStructureID)) + " " +
+                                    string.Format(RaldaTia.Localization.MessageStrings.MessageRimElevationSetTo, dblNewRimElevation));
                             }
                         }
                     }
@@ -398,28 +397,7 @@ namespace PipeNetworkTools
 
                 if (errorItems.Count > 0)
                 {
-                    // The error list is shown only when something failed. Its one menu button
-                    // exports the same errorItems list that was built above.
-                    MELMEVEX_AppCoreResources.Core.VmEntitySelector _vmt = new MELMEVEX_AppCoreResources.Core.VmEntitySelector(appDataObject.appData.AppName, RaldaTia.Localization.UIStrings.TitleErrorReporting, errorItems, Graphics.Icons.ErrorComment);
-                    _vmt.WindowIconPath = Graphics.Ui.AppLogo;
-                    _vmt.CommandIconPath = Graphics.Ui.AppLogo;
-                    _vmt.HideButtonCancel = true;
-                    _vmt.MenuVisibility = false;
-                    _vmt.ButtonApplyText = MELMEVEX_AppCoreResources.Localization.Translation.Label_Ok;
-                    // MenuVisibility is set twice, and the later value, true, is the one that
-                    // takes effect.
-                    _vmt.MenuVisibility = true;
-                    _vmt.MenuButton1Text = RaldaTia.Localization.Keywords.KeywordExport;
-                    _vmt.MenuButton1Click = MenuExportClick;
-                    _vmt.MenuButton2Text = "";
-                    _vmt.MenuButton2Click = null;
-                    _vmt.MenuButton3Text = "";
-                    _vmt.MenuButton3Click = null;
-                    MELMEVEX_AppCoreResources.UI.Dlg_Container objDlg = new MELMEVEX_AppCoreResources.UI.Dlg_Container(
-                        new MELMEVEX_AppCoreResources.UI.UC_ObjectListBox(),
-                        _vmt
-                    );
-                    Application.ShowModalWindow(Application.MainWindow.Handle, objDlg, true);
+                    ShowErrorItems();
                 }
 
                 // Selection keywords that the selection helper may have changed are written back,
@@ -433,6 +411,33 @@ namespace PipeNetworkTools
                 settingsCollection.ReplaceSettings(settingsSetRimElev, settingsGeneral);
                 Settings.GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCollection);
             }//FlexApp License Check
+        }
+
+        // Kept apart from the command so that it runs where the dialog's WPF types cannot load.
+        private static void ShowErrorItems()
+        {
+            // The error list is shown only when something failed. Its one menu button
+            // exports the same errorItems list that was built above.
+            MELMEVEX_AppCoreResources.Core.VmEntitySelector _vmt = new MELMEVEX_AppCoreResources.Core.VmEntitySelector(appDataObject.appData.AppName, RaldaTia.Localization.UIStrings.TitleErrorReporting, errorItems, Graphics.Icons.ErrorComment);
+            _vmt.WindowIconPath = Graphics.Ui.AppLogo;
+            _vmt.CommandIconPath = Graphics.Ui.AppLogo;
+            _vmt.HideButtonCancel = true;
+            _vmt.MenuVisibility = false;
+            _vmt.ButtonApplyText = MELMEVEX_AppCoreResources.Localization.Translation.Label_Ok;
+            // MenuVisibility is set twice, and the later value, true, is the one that
+            // takes effect.
+            _vmt.MenuVisibility = true;
+            _vmt.MenuButton1Text = RaldaTia.Localization.Keywords.KeywordExport;
+            _vmt.MenuButton1Click = MenuExportClick;
+            _vmt.MenuButton2Text = "";
+            _vmt.MenuButton2Click = null;
+            _vmt.MenuButton3Text = "";
+            _vmt.MenuButton3Click = null;
+            MELMEVEX_AppCoreResources.UI.Dlg_Container objDlg = new MELMEVEX_AppCoreResources.UI.Dlg_Container(
+                new MELMEVEX_AppCoreResources.UI.UC_ObjectListBox(),
+                _vmt
+            );
+            Application.ShowModalWindow(Application.MainWindow.Handle, objDlg, true);
         }
 
         /// <summary>

@@ -568,23 +568,10 @@ namespace PipeNetworkTools
                         }
                         else
                         {
-                            // the network list was put up.
-                            List<string> pipeNetworkNames = GenPipeNetworkFunctions.GetPipeNetworkNamesInDwg(false);
-
-                            VmEntitySelector vmEntSel = new VmEntitySelector(appDataObject.appData.AppName, PromptStrings.PromptSelectNetworksToMerge, pipeNetworkNames, Graphics.Icons.PipeNetwork);
-                            vmEntSel.MultipleSelection = System.Windows.Controls.SelectionMode.Single;
-                            vmEntSel.MenuVisibility = false;
-                            Dlg_Container dlg = new Dlg_Container(new UC_ObjectListBox(), vmEntSel);
-
                             // Only a confirmed pick sets the destination. Closing the dialog
                             // cancels the whole command before anything is moved, and nothing is
                             // saved.
-                            bool? hasPickedOne = Application.ShowModalWindow(Application.MainWindow.Handle, dlg, true);
-                            if (hasPickedOne.HasValue && hasPickedOne.Value == true)
-                            {
-                                PipeNetworkToolsGlobals.selNetworkId = GenPipeNetworkFunctions.GetPipeNetworkIdByName(vmEntSel.SelectedEntityName);
-                            }
-                            else
+                            if (!PickDestinationNetworkInDialog())
                             {
                                 ed.WriteMessage(Environment.NewLine + StringResources.CommandCancelled);
                                 GenACADFunctions.UnhighlightAllEntities(tr);
@@ -685,6 +672,26 @@ namespace PipeNetworkTools
                 GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCollection);
             }
 
+        }
+
+        // Apart from the command, so that picking or creating the destination runs where the dialog's WPF types cannot load.
+        private static bool PickDestinationNetworkInDialog()
+        {
+            // the network list was put up.
+            List<string> pipeNetworkNames = GenPipeNetworkFunctions.GetPipeNetworkNamesInDwg(false);
+
+            VmEntitySelector vmEntSel = new VmEntitySelector(appDataObject.appData.AppName, PromptStrings.PromptSelectNetworksToMerge, pipeNetworkNames, Graphics.Icons.PipeNetwork);
+            vmEntSel.MultipleSelection = System.Windows.Controls.SelectionMode.Single;
+            vmEntSel.MenuVisibility = false;
+            Dlg_Container dlg = new Dlg_Container(new UC_ObjectListBox(), vmEntSel);
+
+            bool? hasPickedOne = Application.ShowModalWindow(Application.MainWindow.Handle, dlg, true);
+            if (hasPickedOne.HasValue && hasPickedOne.Value == true)
+            {
+                PipeNetworkToolsGlobals.selNetworkId = GenPipeNetworkFunctions.GetPipeNetworkIdByName(vmEntSel.SelectedEntityName);
+                return true;
+            }
+            return false;
         }
         #endregion
 

@@ -590,17 +590,17 @@ namespace PipeNetworkTools
             }
 
 
-            if (settings.ElevationMode == Settings.Enums.AlignMode.Center)
+            if (settings.ElevationMode == Settings.Enums.AlignMode.Centerline)
             {
                 metamorph = settings.AbbreviationCenterline + Math.Round(finalElev, prec).ToString(extractor);
             }
-            if (settings.ElevationMode == Settings.Enums.AlignMode.Crown)
+            if (settings.ElevationMode == Settings.Enums.AlignMode.Top)
             {
                 // For example, a centre of 100 with inner height 0.6 and wall 0.05 gives 100.35
-                // for the Crown mode, 100.3 for GradeLine, 99.7 for Invert and 99.65 for Outside.
+                // for the Top mode, 100.3 for Crown, 99.7 for Invert and 99.65 for Bottom.
                 metamorph = settings.AbbreviationCrownWithWall + Math.Round(finalElev + pipeInnerDia / 2.0F + pipeWallThk, prec).ToString(extractor);
             }
-            if (settings.ElevationMode == Settings.Enums.AlignMode.GradeLine)
+            if (settings.ElevationMode == Settings.Enums.AlignMode.Crown)
             {
                 metamorph = settings.AbbreviationCrown + Math.Round(finalElev + pipeInnerDia / 2.0F, prec).ToString(extractor);
             }
@@ -608,7 +608,7 @@ namespace PipeNetworkTools
             {
                 metamorph = settings.AbbreviationInvert + Math.Round(finalElev - pipeInnerDia / 2.0F, prec).ToString(extractor);
             }
-            if (settings.ElevationMode == Settings.Enums.AlignMode.Outside)
+            if (settings.ElevationMode == Settings.Enums.AlignMode.Bottom)
             {
                 metamorph = settings.AbbreviationInvertWithWall + Math.Round(finalElev - pipeInnerDia / 2.0F - pipeWallThk, prec).ToString(extractor);
             }

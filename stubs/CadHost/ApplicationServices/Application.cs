@@ -8,7 +8,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 {
     public static class Application
     {
-        static readonly Dictionary<string, object> sysVars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "CVPORT", (short)2 } };
+        static readonly Dictionary<string, object> sysVars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "CVPORT", (short)2 }, { "ACADVER", typeof(Application).Assembly.GetName().Version.ToString(2) + "s" } };
 
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
 

@@ -10,13 +10,15 @@ namespace Autodesk.Civil.DatabaseServices
     {
         string name = "", description = "";
         ObjectId styleId;
-        public string Name { get => name; set { Changing(); name = value; } }
+        public string Name { get => name; set { CheckName(value); Changing(); name = value; } }
         public string Description { get => description; set { Changing(); description = value; } }
         public ObjectId StyleId { get => styleId; set { Changing(); styleId = value; } }
         public bool IsReferenceObject => false;
 
         /// Records the state for an abort; civil objects accept changes also when opened for read.
         internal void Changing() => database?.TransactionManager.Snapshot(this);
+
+        internal virtual void CheckName(string value) { }
 
         internal override void SaveTo(XElement e)
         {

@@ -17,8 +17,8 @@ namespace Autodesk.Civil.DatabaseServices
     public enum PartType
     {
         Pipe, PartPipe = Pipe, StructNull, Null = StructNull, StructJunction, Structure = StructJunction,
-        StructInletOutlet, InletOutlet = StructInletOutlet, Generic, PartCatchBasin, PartChamber, PartStation,
-        EndWall, Riser, JunctionStructureWithFrame, JunctionStructureWithoutFrame, dWye
+        StructInletOutlet, InletOutlet = StructInletOutlet, Generic, PartCatchBasin, PartStation,
+        EndWall, Riser, JunctionStructureWithoutFrame, dWye, PartChamber = StructJunction, JunctionStructureWithFrame = StructJunction
     }
     public enum SweptShapeType { Circular, Round = Circular, Pipe = Circular, Elliptical, Egg, Eggshaped = Egg, Rectangular, Box, GothicArch, Arch }
     public enum BoundingShapeType { Undefined, Cylinder, Round = Cylinder, Box, Rectangular = Box, Sphere }

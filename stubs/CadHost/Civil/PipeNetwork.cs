@@ -118,6 +118,13 @@ namespace Autodesk.Civil.DatabaseServices
         internal Dictionary<PartContextType, object> partData = new Dictionary<PartContextType, object>();
 
         internal PartFamily Family => familyId.Object as PartFamily;
+
+        /// A name that another pipe (or structure) of the same network has is refused.
+        internal override void CheckName(string value)
+        {
+            if (database != null && database.Objects.OfType<Part>().Any(p => p != this && !p.IsErased && p.networkId == networkId && p.GetType() == GetType() && string.Equals(p.Name, value, StringComparison.OrdinalIgnoreCase)))
+                throw new ArgumentException("the name " + value + " is already used in the network");
+        }
         internal PartSize Size => sizeId.Object as PartSize;
 
         public ObjectId NetworkId => networkId;

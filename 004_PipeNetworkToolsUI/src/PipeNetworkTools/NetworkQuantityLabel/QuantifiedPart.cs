@@ -457,6 +457,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                     .StartOpenCloseTransaction())
                 {
                     double currentSta = startSta;
+                    double previousSta = startSta;
                     Surface surface = null;
 
                     if (_quantitySettings.Surface != null)
@@ -586,7 +587,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                                 {
                                     if (currentSta == _pipeLength)
                                     {
-                                        depths[i] = depths[i] + currentSta - Math.Truncate(currentSta);
+                                        depths[i] = depths[i] + currentSta - previousSta;
                                     }
                                     else
                                     {
@@ -596,6 +597,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                             }
                         }
 
+                        previousSta = currentSta;
                         currentSta = currentSta +
                                      _depthRangeSettings.SampleFrequency;
 

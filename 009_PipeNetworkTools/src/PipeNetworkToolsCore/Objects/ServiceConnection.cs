@@ -45,7 +45,7 @@ namespace PipeNetworkToolsCore.Objects
 
         /// <summary>
         /// The rise of the service connection above the elevation worked out from the main pipe;
-        /// setting it stores it and moves the connection end.
+        /// setting it stores it, moves the connection end and keeps the assigned slope.
         /// </summary>
         public double ConnectionAdjustment
         {
@@ -57,6 +57,7 @@ namespace PipeNetworkToolsCore.Objects
             {
                 GenPipeNetworkFunctions.AddServiceXdata(ServicePipeId, MainPipeId.Handle.ToString(), value.ToString(CultureInfo.InvariantCulture), ElevationMode.ToString(), appData);
                 GenPipeNetworkFunctions.SetServiceConnectionElevation(MainPipeId, ServicePipeId, ElevationMode, value);
+                if (!IgnoreSlope) GenPipeNetworkFunctions.SetServiceSlope(MainPipeId, ServicePipeId, GenMath.ConvertSlopeToDecimal(SetServiceSlope, SlopeMode));
             }
         }
 

@@ -1,0 +1,60 @@
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.Civil.DatabaseServices;
+using PipeNetworkTools.UI;
+using RaldaTia.Modules;
+using Xunit;
+using static PipeNetworkTools.Tests.NetworkJobsTests;
+
+namespace PipeNetworkTools.Tests
+{
+    // The service connection jobs on services.xml: main pipe M1 144 (centreline 100 at x=0 falling to 99 at x=100), service L1 145
+    // at x=40 (not connected) and L2 146 at x=60 (connected: adjustment 0.1, slope 0.02).
+    public class ServiceJobsTests
+    {
+        // Default settings: elevations by NetworkCenterAlignment (centrelines meet), slopes as decimals.
+        [Theory]
+        [InlineData("0.02", 99.79997 + 0.02 * 19.5)]
+        [InlineData("Ignore", 101.5)]
+        public void ServiceConnectionElevSetsTheServicePipeFromTheMain(string slope, double end)
+        {
+            Host.Run("services.xml", "MELMEVEX_ServiceConnectionElev\n144\n145\n\n0.2\n" + slope + "\n");
+            var l1 = Open<Pipe>(0x145);
+            // The main's centreline at (40,0.5) is 100 - 40.003 * 0.01.
+            Assert.Equal(99.79997, l1.StartPoint.Z, 4);
+            Assert.Equal(end, l1.EndPoint.Z, 4);
+            Assert.Equal("0.2", GenPipeNetworkFunctions.XDATAGetAssociatedServiceConnAdj(l1.ObjectId, Globals.AppData));
+        }
+
+        [Fact]
+        public void UpdateServiceConnectionElevBringsTheConnectedPipesBackOntoTheirMain()
+        {
+            Host.Run("services.xml", "MELMEVEX_UpdateServiceConnectionElev\n");
+            var l2 = Open<Pipe>(0x146);
+            Assert.Equal(99.40003 + 0.1, l2.StartPoint.Z, 4);
+            Assert.Equal(99.50003 + 0.02 * 20, l2.EndPoint.Z, 4);
+            Assert.Equal(101.5, Open<Pipe>(0x145).EndPoint.Z, 4);
+        }
+
+        [Fact]
+        public void ServicesTableCreatesATableOfThePickedConnections()
+        {
+            Host.Run("services.xml", "MELMEVEX_ServiceConnectionElev\n144\n145\n\n0.2\n0.02\nMELMEVEX_ServicesTable\nCreate\nMultiple\n145\n\n0,-10\n");
+            var table = Open<Table>(0x152);
+            Assert.Equal(new[] { new Handle(0x145) }, GenACADFunctions.XDATAGetServicesFromTable(table.ObjectId, Globals.AppData));
+            Assert.Equal("0.02", table.Cells[2, 0].TextString);
+        }
+
+        // The manager palette's Remove button (WPF) calls these for the chosen rows.
+        [Fact]
+        public void RemovingTheServiceXDataEndsTheConnection()
+        {
+            Host.Run("services.xml", "");
+            var l2 = Open<Pipe>(0x146).ObjectId;
+            GenPipeNetworkFunctions.RemovePipeServiceXDATA(l2, Globals.AppData);
+            GenPipeNetworkFunctions.RemovePipeSlopeXDATA(l2, Globals.AppData);
+            Assert.False(GenPipeNetworkFunctions.CheckForXData(l2, false, true, true, false, false, Globals.AppData));
+            Assert.Equal("n/a", GenPipeNetworkFunctions.XDATAGetAssociatedPipeSlope(l2, Globals.AppData));
+        }
+    }
+}
