@@ -13,14 +13,14 @@ namespace ZalteVia.Services
         IDisposable GetDocLoc();
         void WriteMessage(string message);
         void WriteErrorMessage(Exception ex);
-        bool ShowModalWindow(Window ownerWindow, Window formToShow);
-        void ShowTaskDialog(Window ownerWindow, string title, string message);
-        bool ShowTaskDialogYesNo(Window ownerWindow, string title, string message, string contentText, bool defaultValue);
+        bool ShowModalWindow(DependencyObject ownerWindow, DependencyObject formToShow);
+        void ShowTaskDialog(DependencyObject ownerWindow, string title, string message);
+        bool ShowTaskDialogYesNo(DependencyObject ownerWindow, string title, string message, string contentText, bool defaultValue);
         bool TryGetNetworkId(out IAcadObjectId networkId);
         bool IsObjectIdValid(IAcadObjectId objId);
         void WriteSettings(SettingsServiceConnectionSettings mBase);
         SettingsServiceConnectionSettings ReadSettings();
-        void AppClearCacheWindow(Window window);
+        void AppClearCacheWindow(DependencyObject window);
         IServiceConnectionsTolerances GetTolerancesService();
     }
 }

@@ -40,16 +40,16 @@ namespace RenvaLia.Services
         /// <param name="ownerWindow">The owner window.</param>
         /// <param name="formToShow">The form to show.</param>
         /// <returns></returns>
-        public bool ShowModalWindow(Window ownerWindow, Window formToShow)
+        public bool ShowModalWindow(DependencyObject ownerWindow, DependencyObject formToShow)
         {
-            return Utils.ShowModalWindow(ownerWindow, formToShow);
+            return Utils.ShowModalWindow((Window)ownerWindow, (Window)formToShow);
         }
-        public void ShowTaskDialog(Window ownerWindow, string title, string message)
+        public void ShowTaskDialog(DependencyObject ownerWindow, string title, string message)
         {
             Utils.ShowTaskDialog(ownerWindow, title, message);
         }
 
-        public bool ShowTaskDialogYesNo(Window ownerWindow, string title, string message, string contentText, bool defaultValue)
+        public bool ShowTaskDialogYesNo(DependencyObject ownerWindow, string title, string message, string contentText, bool defaultValue)
         {
             return Utils.ShowTaskDialogYesNo(ownerWindow, title, message, contentText, defaultValue);
         }
@@ -129,7 +129,7 @@ namespace RenvaLia.Services
         /// This clears only the app's cached reference for the two known window types. Any other
         /// window is ignored.
         /// </summary>
-        public void AppClearCacheWindow(Window window)
+        public void AppClearCacheWindow(DependencyObject window)
         {
             if (window == null) return;
             if (window is ServiceConnectionsWindow)

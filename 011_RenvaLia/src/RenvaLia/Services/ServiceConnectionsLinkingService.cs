@@ -487,6 +487,13 @@ namespace RenvaLia.Services
             {
                 using (EraseOverrule.GetLock())
                 {
+                    // Remove service connections from drawing
+                    List<ObjectId> objIdsToRemove = idsToRemove.Select(x => MServiceConnectionBase.GetMServiceConnection(
+                        x.id, x.serviceConnectionType))
+                        .SelectMany(m => m?.GetExisingObjectIds(true) ?? new List<ObjectId>()) // Get existing object ids in drawing by service connection id
+                        .Distinct()
+                        .ToList();
+
                     // Handle Custom Service Connections
                     List<Guid> customIdsToRemove = idsToRemove.Where(x => x.serviceConnectionType == SCSettings.Enums.ServiceConnectionType.Custom).Select(x => x.id).ToList();
                     if (customIdsToRemove.Count != 0)
@@ -507,13 +514,6 @@ namespace RenvaLia.Services
                     {
                         ModifyCustomServiceConnectionIds(ServiceConnElevKey, elevIdsToRemove, new List<Guid>());
                     }
-
-                    // Remove service connections from drawing
-                    List<ObjectId> objIdsToRemove = idsToRemove.Select(x => MServiceConnectionBase.GetMServiceConnection(
-                        x.id, x.serviceConnectionType))
-                        .SelectMany(m => m?.GetExisingObjectIds(true) ?? new List<ObjectId>()) // Get existing object ids in drawing by service connection id
-                        .Distinct()
-                        .ToList();
 
                     // All deletions share one transaction, so they are committed together.
                     using (Transaction trans = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
@@ -557,7 +557,7 @@ namespace RenvaLia.Services
 
                     foreach (Guid id in idsToRemove)
                     {
-                        CommandDefault.DeleteCommandDefault(key + idsToRemove?.ToString());
+                        CommandDefault.DeleteCommandDefault(key + id.ToString());
                     }
                 }
             }

@@ -98,7 +98,7 @@ namespace RenvaLia.Utilities
         /// <param name="ownerWindow">any non-null window, this is the dialog parent</param>
         /// <param name="title">string - The title of the dialog message</param>
         /// <param name="message">string - the main message (Content) of the dialog</param>
-        public static void ShowTaskDialog(System.Windows.Window ownerWindow, string title, string message)
+        public static void ShowTaskDialog(System.Windows.DependencyObject ownerWindow, string title, string message)
         {
             UiUtility.ShowMessageBoxInfo(title, message, "", ownerWindow);
         }
@@ -112,7 +112,7 @@ namespace RenvaLia.Utilities
         /// <param name="contentText">string - multi-line text under the message providing addition information to the user</param>
         /// <param name="defaultBool">bool</param>
         /// <returns></returns>
-        public static bool ShowTaskDialogYesNo(System.Windows.Window ownerWindow, string title, string message, string contentText, bool defaultBool)
+        public static bool ShowTaskDialogYesNo(System.Windows.DependencyObject ownerWindow, string title, string message, string contentText, bool defaultBool)
         {
             return UiUtility.ShowMessageBoxQuestion(title, message, contentText, ownerWindow) == MelmevexMessageBox.MelmevexMessageBoxResults.Yes;
         }

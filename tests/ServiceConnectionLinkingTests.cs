@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using CadHost;
+using RenvaLia.ServiceConnections;
+using RenvaLia.ServiceConnections.Linking;
+using RenvaLia.ServiceConnections.Models;
+using RenvaLia.Services;
+using SCSettings.Enums;
+using Xunit;
+
+namespace PipeNetworkTools.Tests
+{
+    // The service connection jobs of RenvaLia (011) on serviceconnection.xml: connection SC-1 (slope) of main M1 144 made of polyline 150,
+    // service pipe L1 145 and cleanout S1 141; unlinked polylines 160, 161 (off the main) and 162 (apart); water pipe W1 146.
+    // Under Mono RenvaLia.SelleNorApp does not load (static properties of its WPF window types), so the overrules are registered
+    // here as its Initialize registers them, and ProcessErase is called as its quiescent-state handler calls it.
+    public class ServiceConnectionLinkingTests
+    {
+        static readonly Guid Sc1 = new Guid("5c0a1e00-0000-4000-8000-000000000001");
+        static readonly Type LinkingService = typeof(ServiceConnectionService).Assembly.GetType("RenvaLia.Services.ServiceConnectionsLinkingService");
+
+        static ObjectId Id(long handle) => Host.Database.GetObjectId(false, new Handle(handle), 0);
+
+        static object Linking(string method, params object[] args) => LinkingService.GetMethod(method).Invoke(null, args);
+
+        [Theory]
+        [InlineData("ServiceConnectionsToggleDeletePrompt")]
+        [InlineData("MELMEVEX_BetaServiceConnectionsToggleDeletePrompt")]
+        public void ToggleDeletePromptFlipsTheEraseQuestion(string command)
+        {
+            bool before = EraseOverrule.AskForErase;
+            string transcript = Host.Run("serviceconnection.xml", command + "\n");
+            Assert.Equal(!before, EraseOverrule.AskForErase);
+            Assert.Contains("New value: " + !before, transcript);
+        }
+
+        // The user's ERASE of the service pipe, answering the overrule's question.
+        [Theory]
+        [InlineData("Yes")]
+        [InlineData("No")]
+        public void ErasingAServicePipeAsksAndRemovesTheConnectionWhenConfirmed(string answer)
+        {
+            Host.Run("serviceconnection.xml", "");
+            EraseOverrule.AddOverrule();
+            CopyOverrule.AddOverrule();
+            EraseOverrule.AskForErase = true;
+            var output = new StringWriter();
+            var oldOut = Console.Out;
+            Console.SetOut(output);
+            Console.SetIn(new StringReader(answer + "\n"));
+            try
+            {
+                using (var tr = Host.Database.TransactionManager.StartTransaction())
+                {
+                    var erase = Record.Exception(() => tr.GetObject(Id(0x145), OpenMode.ForWrite).Erase());
+                    Assert.Equal(answer == "No", erase is Autodesk.AutoCAD.Runtime.Exception);
+                    tr.Commit();
+                }
+                EraseOverrule.ProcessErase();
+            }
+            finally { Console.SetOut(oldOut); }
+            Assert.Contains("Do you want to proceed?", output.ToString());
+            bool confirmed = answer == "Yes";
+            Assert.All(new long[] { 0x145, 0x150, 0x141, 0x192 }, h => Assert.Equal(confirmed, Id(h).IsErased));
+            Assert.Equal(confirmed, MServiceConnectionBase.GetMServiceConnection(Sc1, ServiceConnectionType.Slope) == null);
+        }
+
+        // A polyline end joins the graph when it lies within the mains tolerance of a main pipe; a piece reaching no main is dropped.
+        [Theory]
+        [InlineData(1.0, 1)]
+        [InlineData(0.1, 0)]
+        public void GraphsAreBuiltFromThePiecesThatReachTheMain(double mainsTolerance, int graphCount)
+        {
+            Host.Run("serviceconnection.xml", "");
+            var tolerances = new ServiceConnectionService().GetTolerancesService();
+            tolerances.SetTestDistanceMains(mainsTolerance);
+            tolerances.SetTestDistanceNodes(0.1);
+            using (Host.Database.TransactionManager.StartTransaction())
+            {
+                var graphs = (List<ServiceConnectionGraph>)Linking("GetGraphsFromObjIds", new List<ObjectId> { Id(0x160), Id(0x161), Id(0x162) }, Id(0x140), ObjectId.Null);
+                Assert.Equal(graphCount, graphs.Count);
+                if (graphCount == 0) return;
+                var graph = graphs[0];
+                Assert.Equal(Id(0x144), graph.MainPipeObjId);
+                Assert.Equal(99.3, graph.MainPipeCenterElevation, 6);
+                Assert.Equal(3, graph.Graph.Count);
+                Assert.Equal(14.8 + Math.Sqrt(200), Assert.Single(graph.Branches).Length, 6);
+            }
+        }
+
+        // Linking skips the curves and pipes already held by a saved connection.
+        [Fact]
+        public void ExistingConnectionsHoldTheirCurvesAndPipes()
+        {
+            Host.Run("serviceconnection.xml", "");
+            using (Host.Database.TransactionManager.StartTransaction())
+                Assert.Equal(new[] { Id(0x150), Id(0x145) }, (List<ObjectId>)Linking("GetExistingObjectIds", false));
+        }
+    }
+}
