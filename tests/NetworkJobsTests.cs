@@ -1,7 +1,13 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using Autodesk.Civil.DatabaseServices;
+using PipeNetworkTools.NetworkQuantityLabel;
 using PipeNetworkTools.UI;
+using Settings;
+using Settings.Enums;
 using Xunit;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
@@ -15,6 +21,100 @@ namespace PipeNetworkTools.Tests
         {
             using (var tr = Host.Database.TransactionManager.StartTransaction())
                 return (T)tr.GetObject(Host.Database.GetObjectId(false, new Handle(handle), 0), OpenMode.ForRead);
+        }
+
+        static object Call(string method, params object[] args) =>
+            typeof(PipeNetworkToolsCommands).GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
+
+        static ObjectId Id(long handle) => Host.Database.GetObjectId(false, new Handle(handle), 0);
+
+        // The commands below show a WPF dialog: under Mono they run their selection up to it and stop where its view model loads.
+        static void AssertStopsAtTheDialog(string output) => Assert.Matches(@"\s+Exception: [^\n]*'Presentation(Core|Framework),", output);
+
+        // The descriptions come from the dialog and are written in the command itself: only its selection runs here.
+        [Fact]
+        public void ModifyPartDescriptionsRunsItsSelectionToTheDialog()
+        {
+            AssertStopsAtTheDialog(Host.Run("networks.xml", "MELMEVEX_ModifyPartDescriptions\nMultiple\n144 141\n\nNo\n"));
+        }
+
+        // Process (which the command calls after the dialog) cannot load under Mono (its error list dialog); each part goes through
+        // ApplyToPartsList: with "apply by parts list" chosen, the pipe gets the style of its size in the network's parts list again.
+        [Fact]
+        public void ModifyPartStylesRulesMatsAppliesThePartsListStyle()
+        {
+            AssertStopsAtTheDialog(Host.Run("networks.xml", "MELMEVEX_ModifyPartStylesRulesMats\nMultiple\n144\n\nNo\n"));
+            typeof(PipeNetworkToolsCommands).GetField("_settingsMpsrm", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new SettingsModifyPartStylesRulesMats { ApplyNetworkPartsList = true, ApplyStyle = true });
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                var pipe = (Pipe)tr.GetObject(Id(0x144), OpenMode.ForWrite);
+                pipe.StyleId = Id(0x10C);
+                pipe.DowngradeOpen();
+                Call("ApplyToPartsList", pipe);
+                Assert.Equal(0x101, pipe.StyleId.Handle.Value);
+                tr.Commit();
+            }
+        }
+
+        // The dialog hands on the format; structures are named by it, the counter taking the next number.
+        [Fact]
+        public void RenamePartsNamesAStructureByTheFormat()
+        {
+            AssertStopsAtTheDialog(Host.Run("networks.xml", "MELMEVEX_RenameParts\nMultiple\n141\n\nNo\n"));
+            var settings = new SettingsRenameParts { StructureFormat = "<[Network Name]>-<[Next Counter]>", StructureStartNumber = 4, StructureNumberFormat = "01, 02, 03... " };
+            var args = new object[] { settings, null, 0, Id(0x141) };
+            Assert.Equal("Storm-04", Call("ComposeStructureName", args));
+            Assert.Equal(5, settings.StructureStartNumber);
+        }
+
+        // The structure part comes from the dialog; the command runs its profile view, pipe, station and match prompts to it,
+        // then looks the size the dialog hands on up in the pipe's network (a later size of the family here).
+        [Fact]
+        public void SplitPipeWithStructureFindsTheDialogsSizeInTheNetwork()
+        {
+            AssertStopsAtTheDialog(Host.Run("networks.xml", "MELMEVEX_SplitPipeWithStructure\n132\n153\nStation\n30\nMatch\n141\n"));
+            ObjectId family = ObjectId.Null, size = ObjectId.Null, style = ObjectId.Null, rules = ObjectId.Null, material = ObjectId.Null;
+            string[] payItems = null;
+            bool found = false;
+            GenPipeNetworkFunctions.GetStructPartObjIDs(Id(0x140), "", "1500 mm Manhole", "Manhole", ref family, ref size, ref style, ref rules, ref material, ref payItems, ref found);
+            Assert.True(found);
+            Assert.Equal(0x116, size.Handle.Value);
+        }
+
+        // The swap keeps the level of the align mode the dialog hands on: the new, larger pipe holds the old invert, crown or centre.
+        [Theory]
+        [InlineData(AlignMode.Invert)]
+        [InlineData(AlignMode.Crown)]
+        [InlineData(AlignMode.Centerline)]
+        public void SwapMultipleNetworkPartsHoldsTheChosenLevel(AlignMode mode)
+        {
+            Host.Run("networks.xml", "");
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                var pipe = (Pipe)tr.GetObject(Id(0x144), OpenMode.ForWrite);
+                double start = GenPipeNetworkFunctions.GetPipeStartElevation(pipe, mode), end = GenPipeNetworkFunctions.GetPipeEndElevation(pipe, mode);
+                pipe.SwapPartFamilyAndSize(Id(0x111), Id(0x115));
+                Call("SetSwappedPipeElevations", pipe, mode, start, end);
+                Assert.Equal(start, GenPipeNetworkFunctions.GetPipeStartElevation(pipe, mode), 6);
+                Assert.Equal(end, GenPipeNetworkFunctions.GetPipeEndElevation(pipe, mode), 6);
+            }
+        }
+
+        // The dialog quantifies the chosen networks into its label text; the command writes it as MText at the picked point.
+        [Fact]
+        public void PnptNetworkQuantityLblWritesTheQuantitiesAsMText()
+        {
+            Host.Run("network.xml", "");
+            var settings = new SettingsNetworkQuantityLbl { Surface = "EG", PipeLengthType = PipeLengthType.Center2D, MeasurePipeDepth = AlignMode.Centerline };
+            var network = new QuantifiedNetwork(Id(0x140), RaldaTia.Modules.Globals.AppData);
+            foreach (long h in new long[] { 0x141, 0x142, 0x143, 0x144, 0x145 })
+                network.Add(new QuantifiedPart(RaldaTia.Modules.Globals.AppData, Id(h)));
+            network.QuantifyParts(settings);
+            string text = NetworkQuantityLabel.NetworkQuantityLabel.FormatDataForOutput(new List<QuantifiedNetwork> { network }, settings, RaldaTia.Modules.Globals.AppData);
+            ObjectId id = GenACADFunctions.CreateMTEXT(new Point3d(5, 5, 0), text, GenACADFunctions.GetTextStyleId(settings.LabelStyle), settings.LabelLayer, settings.LabelTextHeight);
+            string contents = Open<MText>(id.Handle.Value).Contents;
+            Assert.Contains("Storm", contents);
+            Assert.Contains("1200 mm Manhole", contents);
         }
 
         [Fact]

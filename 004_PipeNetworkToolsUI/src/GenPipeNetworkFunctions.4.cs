@@ -487,11 +487,12 @@ namespace PipeNetworkTools.UI
         /// <summary>
         /// Returns the chosen reference elevation at the pipe start, derived from the centerline Z.
         /// It is 0 for any mode that is not listed. Example with a circular pipe of diameter 0.6,
-        /// wall 0.05 and Z 100.0: InvertToInvert 100.35, Sewer 100.3, Utility 99.7, OutsideCrown
-        /// 99.65.
+        /// wall 0.05 and Z 100.0: InvertToInvert (Top) 100.35, Sewer (Crown) 100.3, Utility (Invert)
+        /// 99.7, OutsideCrown (Bottom) 99.65.
         /// </summary>
         public static double GetPipeStartElevation(Pipe pipe, AlignMode alignmode)
         {
+            alignmode = alignmode == AlignMode.Top ? AlignMode.InvertToInvert : alignmode == AlignMode.Crown ? AlignMode.Sewer : alignmode == AlignMode.Invert ? AlignMode.Utility : alignmode == AlignMode.Bottom ? AlignMode.OutsideCrown : alignmode;
             double returnElev = 0;
 
             if (pipe.CrossSectionalShape == SweptShapeType.Circular) //Circular pipe
@@ -564,6 +565,7 @@ namespace PipeNetworkTools.UI
         /// </summary>
         public static double GetPipeEndElevation(Pipe pipe, AlignMode alignmode)
         {
+            alignmode = alignmode == AlignMode.Top ? AlignMode.InvertToInvert : alignmode == AlignMode.Crown ? AlignMode.Sewer : alignmode == AlignMode.Invert ? AlignMode.Utility : alignmode == AlignMode.Bottom ? AlignMode.OutsideCrown : alignmode;
             double returnElev = 0;
             if (pipe.CrossSectionalShape == SweptShapeType.Circular) //Circular pipe
             {

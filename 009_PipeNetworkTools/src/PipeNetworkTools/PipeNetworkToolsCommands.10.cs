@@ -380,15 +380,8 @@ namespace PipeNetworkTools
                     myInputs.IncludePipe = GenPipeNetworkFunctions.CollectionContainsPartType(dwgObjIds, typeof(Pipe));
                     myInputs.IncludeStructure = GenPipeNetworkFunctions.CollectionContainsPartType(dwgObjIds, typeof(Structure));
 
-                    // Prepare and load the UI
-                    VmModifyPartDescriptions pnDescVm = new VmModifyPartDescriptions(ref myInputs, appDataObject.appData);
-                    UserControl pnDescView = new UcModifyPartDescription(pnDescVm);
-                    Dlg_Container pnDescDlg = new Dlg_Container(pnDescView,pnDescVm);
-                    pnDescVm.MenuVisibility = false;
-                    Core.Application.ShowModalWindow(Core.Application.MainWindow.Handle, pnDescDlg, true);
-
                     // Process required iterations if the user pressed OK
-                    if (pnDescDlg.DialogResult == true)
+                    if (ModifyPartDescriptionsInDialog(ref myInputs) == true)
                     {
                         int partCountPipe = 0;
                         int partCountStructure = 0;
@@ -453,6 +446,17 @@ namespace PipeNetworkTools
             } // close the License verification
         }
         
+        private static bool? ModifyPartDescriptionsInDialog(ref SettingsModifyPartDescriptions myInputs)
+        {
+            // Prepare and load the UI
+            VmModifyPartDescriptions pnDescVm = new VmModifyPartDescriptions(ref myInputs, appDataObject.appData);
+            UserControl pnDescView = new UcModifyPartDescription(pnDescVm);
+            Dlg_Container pnDescDlg = new Dlg_Container(pnDescView,pnDescVm);
+            pnDescVm.MenuVisibility = false;
+            Core.Application.ShowModalWindow(Core.Application.MainWindow.Handle, pnDescDlg, true);
+            return pnDescDlg.DialogResult;
+        }
+
         //########################################################
         //#####  Modify Reference References                 #####
         //########################################################

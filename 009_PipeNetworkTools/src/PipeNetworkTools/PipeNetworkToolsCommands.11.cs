@@ -125,22 +125,13 @@ namespace PipeNetworkTools
                     return;
                 }
 
-                // The settings object is passed by ref, so the dialog edits the same instance that
-                // Process reads and that is saved afterwards.
-                vm = new VmModifyPartStyleRuleMaterials(ref _settingsMpsrm, appDataObject.appData)
-                {
-                    NetworkPartsListName = GenPipeNetworkFunctions.GetPartsListName(selPartIdColl),
-                    MenuVisibility = false
-
-                };
-                var dlg = new Dlg_Container(new UcModifyPartStyleRuleMaterials { DataContext = vm }, vm);
-                Application.ShowModalWindow(Application.MainWindow.Handle, dlg, true);
+                bool? dialogResult = ModifyPartStylesRulesMatsInDialog();
                 // Highlighting from the selection is removed inside the transaction before it is
                 // committed or aborted, so it is cleared on both OK and cancel.
                 GenACADFunctions.UnhighlightAllEntities(trans);
                 // Settings are saved only after a confirmed dialog and a committed transaction.
                 // Cancelling discards both the drawing changes and the choices.
-                if (dlg.DialogResult == true)
+                if (dialogResult == true)
                 {
                     Process();
                     trans.Commit();
@@ -154,6 +145,21 @@ namespace PipeNetworkTools
                     trans.Abort();
                 }
             }
+        }
+
+        private static bool? ModifyPartStylesRulesMatsInDialog()
+        {
+            // The settings object is passed by ref, so the dialog edits the same instance that
+            // Process reads and that is saved afterwards.
+            vm = new VmModifyPartStyleRuleMaterials(ref _settingsMpsrm, appDataObject.appData)
+            {
+                NetworkPartsListName = GenPipeNetworkFunctions.GetPartsListName(selPartIdColl),
+                MenuVisibility = false
+
+            };
+            var dlg = new Dlg_Container(new UcModifyPartStyleRuleMaterials { DataContext = vm }, vm);
+            Application.ShowModalWindow(Application.MainWindow.Handle, dlg, true);
+            return dlg.DialogResult;
         }
 
         /// <summary>

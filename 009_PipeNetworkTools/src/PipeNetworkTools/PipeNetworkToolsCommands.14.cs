@@ -157,19 +157,7 @@ namespace PipeNetworkTools
                                 return;
                             }
 
-                            // settingsParts is passed by ref, so the dialog edits the same object
-                            // that is saved later.
-                            VmRenameParts viewModel = new VmRenameParts(ref settingsParts, appDataObject.appData, networkIds);
-                            ((VmContainerBase)viewModel).MenuVisibility = false;
-
-                            // container that is a custom windows dialog and houses the custom usercontrol.
-                            UcRenameParts ucParts = new UcRenameParts();
-                            ucParts.DataContext = viewModel;
-
-                            // container that is a custom windows dialog and houses the custom usercontrol.
-                            Dlg_Container dialog = new Dlg_Container(ucParts);
-
-                            bool? diagResult = Application.ShowModalWindow(Application.MainWindow.Handle, dialog);
+                            bool? diagResult = RenamePartsInDialog(ref settingsParts, networkIds);
 
                             // Nothing is renamed unless the dialog was confirmed and at least one
                             // part type is included.
@@ -351,6 +339,23 @@ namespace PipeNetworkTools
                     }
                 }
             }
+        }
+
+        private static bool? RenamePartsInDialog(ref SettingsRenameParts settingsParts, ObjectIdCollection networkIds)
+        {
+            // settingsParts is passed by ref, so the dialog edits the same object
+            // that is saved later.
+            VmRenameParts viewModel = new VmRenameParts(ref settingsParts, appDataObject.appData, networkIds);
+            ((VmContainerBase)viewModel).MenuVisibility = false;
+
+            // container that is a custom windows dialog and houses the custom usercontrol.
+            UcRenameParts ucParts = new UcRenameParts();
+            ucParts.DataContext = viewModel;
+
+            // container that is a custom windows dialog and houses the custom usercontrol.
+            Dlg_Container dialog = new Dlg_Container(ucParts);
+
+            return Application.ShowModalWindow(Application.MainWindow.Handle, dialog);
         }
 
         /// <summary>

@@ -239,36 +239,11 @@ namespace PipeNetworkTools
                         {
                             if (promptResult.StringResult == Keywords.KeywordDialog)
                             {
-                                // Settings are passed by reference, so choices made in the dialog
-                                // flow into the object saved at the end of the command.
-                                VmSelectStructurePart vmSearchPipeFitting = new VmSelectStructurePart(ref settingsSplitPipeWithStructure, appDataObject.appData)
-                                {
-                                    SelectedPipeId = pipeIdToSplit,
-                                    MenuVisibility = false,
-                                };
-                                UcSelectStructureParts ucSelectStructureParts = new UcSelectStructureParts
-                                {
-                                    DataContext = vmSearchPipeFitting
-                                };
-                                Dlg_Container dlg_BreakPressureFittingWithElement = new Dlg_Container(ucSelectStructureParts, vmSearchPipeFitting);
-                                Application.ShowModalWindow(Application.MainWindow.Handle, dlg_BreakPressureFittingWithElement, true);
-                                // Only an explicit false counts as cancel here. A null
-                                // DialogResult is treated as accepted.
-                                if (dlg_BreakPressureFittingWithElement.DialogResult == false)
+                                if (!SelectStructurePartInDialog(ref settingsSplitPipeWithStructure, pipeIdToSplit, ref sizeId, ref familyId, ref surfaceId, ref alignmentId, ref styleId, ref runRuleSet))
                                 {
                                     activeDocument.Editor.WriteMessage(Environment.NewLine + StringResources.CommandCancelled + " ");
                                     return;
                                 }
-                                sizeId = vmSearchPipeFitting.SelectedPartSize.PartSizeId;
-                                familyId = vmSearchPipeFitting.SelectedPartSize.PartFamilyId;
-                                // Names from the dialog are resolved to ids. A name with no match
-                                // is expected to leave the id Null, and the matching property is
-                                // then skipped when the structure is set up.
-                                surfaceId = GenSurfaceFunctions.GetSurfaceIdByName(vmSearchPipeFitting.SelectedSurfaceName);
-                                bool alignFound = false;
-                                alignmentId = GenAlignmentFunctions.GetAlignIdByName(vmSearchPipeFitting.SelectedAlignmentName, ref alignFound);
-                                styleId = GenPipeNetworkFunctions.GetRulesSetStyleIdByNameAndType(vmSearchPipeFitting.SelectedRuleSetName, PartType.Structure);
-                                runRuleSet = vmSearchPipeFitting.RunRuleSet;
                                 partSelected = true;
                                 break;
                             }
@@ -307,59 +282,11 @@ namespace PipeNetworkTools
                                 structSizeName = GenPipeNetworkFunctions.GetPartSizeName(existingStructureId);
                                 structDesc = GenPipeNetworkFunctions.GetPartDescription(existingStructureId);
                                 structFamilyName = GenPipeNetworkFunctions.GetPartFamilyName(existingStructureId);
-                                VmSelectStructurePart vmSearchPipeFitting = new VmSelectStructurePart(ref settingsSplitPipeWithStructure, appDataObject.appData)
-                                {
-                                    MenuVisibility = false,
-                                };
-                                vmSearchPipeFitting.SelectedPipeId = pipeIdToSplit;
-                                // Preselects the family and size of the picked structure. Only the
-                                // first family with a matching name is searched, and if no size
-                                // matches, the dialog's default selection stays.
-                                foreach (var item in vmSearchPipeFitting.PartsList)
-                                {
-                                    if (item.PartFamilyName != structFamilyName) continue;
-                                    foreach (var item2 in item.PartSizes)
-                                    {
-                                        if (item2.PartSizeName == structSizeName)
-                                        {
-                                            vmSearchPipeFitting.SelectedPartSize = item2;
-                                            break;
-                                        }
-                                    }
-                                    break;
-                                }
-                                // The dialog is seeded with the picked structure's references, so
-                                // by default the new structure copies its surface, alignment and
-                                // rule set.
-                                vmSearchPipeFitting.SelectedSurfaceName = existingStructure.RefSurfaceName;
-                                vmSearchPipeFitting.SelectedAlignmentName = existingStructure.RefAlignmentName;
-                                vmSearchPipeFitting.SelectedRuleSetName = existingStructure.RuleSetStyleName;
-                                // Rules are off by default when matching, so the copied part keeps
-                                // its size unless the user turns rules on in the dialog.
-                                vmSearchPipeFitting.RunRuleSet = false;
-                                UcSelectStructureParts ucSelectStructureParts = new UcSelectStructureParts
-                                {
-                                    DataContext = vmSearchPipeFitting
-                                };
-                                Dlg_Container dlg_BreakPressureFittingWithElement = new Dlg_Container(ucSelectStructureParts, vmSearchPipeFitting);
-                                Application.ShowModalWindow(Application.MainWindow.Handle, dlg_BreakPressureFittingWithElement, true);
-                                if (dlg_BreakPressureFittingWithElement.DialogResult == false)
+                                if (!MatchStructurePartInDialog(ref settingsSplitPipeWithStructure, pipeIdToSplit, existingStructure, ref structSizeName, ref structFamilyName, ref sizeId, ref familyId, ref surfaceId, ref alignmentId, ref styleId, ref runRuleSet))
                                 {
                                     activeDocument.Editor.WriteMessage(Environment.NewLine + StringResources.CommandCancelled + " ");
                                     return;
                                 }
-                                sizeId = vmSearchPipeFitting.SelectedPartSize.PartSizeId;
-                                familyId = vmSearchPipeFitting.SelectedPartSize.PartFamilyId;
-                                surfaceId = GenSurfaceFunctions.GetSurfaceIdByName(vmSearchPipeFitting.SelectedSurfaceName);
-                                bool alignFound = false;
-                                alignmentId = GenAlignmentFunctions.GetAlignIdByName(vmSearchPipeFitting.SelectedAlignmentName, ref alignFound);
-                                styleId = GenPipeNetworkFunctions.GetRulesSetStyleIdByNameAndType(vmSearchPipeFitting.SelectedRuleSetName, PartType.Structure);
-                                runRuleSet = vmSearchPipeFitting.RunRuleSet;
-
-                                // The names are read back from the dialog's final choice, because
-                                // the user may have changed the part there.
-                                structSizeName = vmSearchPipeFitting.SelectedPartSize.PartSizeName;
-                                structFamilyName = GenPipeNetworkFunctions.GetFamilyNameFromId(vmSearchPipeFitting.SelectedPartSize.PartFamilyId);
                                 // Checks the chosen family and size against the pipe network's
                                 // parts list and may overwrite familyId and sizeId with the
                                 // network's own ids. If retVal is false, the part is not available
@@ -454,6 +381,93 @@ namespace PipeNetworkTools
                 settingsCollection.ReplaceSettings(new SettingsBase[] { settingsGeneral, settingsSplitPipeWithStructure });
                 GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCollection);
             }
+        }
+
+        private static bool SelectStructurePartInDialog(ref SettingsSplitPipeWithStructure settingsSplitPipeWithStructure, ObjectId pipeIdToSplit, ref ObjectId sizeId, ref ObjectId familyId, ref ObjectId surfaceId, ref ObjectId alignmentId, ref ObjectId styleId, ref bool runRuleSet)
+        {
+            // Settings are passed by reference, so choices made in the dialog
+            // flow into the object saved at the end of the command.
+            VmSelectStructurePart vmSearchPipeFitting = new VmSelectStructurePart(ref settingsSplitPipeWithStructure, appDataObject.appData)
+            {
+                SelectedPipeId = pipeIdToSplit,
+                MenuVisibility = false,
+            };
+            UcSelectStructureParts ucSelectStructureParts = new UcSelectStructureParts
+            {
+                DataContext = vmSearchPipeFitting
+            };
+            Dlg_Container dlg_BreakPressureFittingWithElement = new Dlg_Container(ucSelectStructureParts, vmSearchPipeFitting);
+            Application.ShowModalWindow(Application.MainWindow.Handle, dlg_BreakPressureFittingWithElement, true);
+            // Only an explicit false counts as cancel here. A null
+            // DialogResult is treated as accepted.
+            if (dlg_BreakPressureFittingWithElement.DialogResult == false)
+                return false;
+            sizeId = vmSearchPipeFitting.SelectedPartSize.PartSizeId;
+            familyId = vmSearchPipeFitting.SelectedPartSize.PartFamilyId;
+            // Names from the dialog are resolved to ids. A name with no match
+            // is expected to leave the id Null, and the matching property is
+            // then skipped when the structure is set up.
+            surfaceId = GenSurfaceFunctions.GetSurfaceIdByName(vmSearchPipeFitting.SelectedSurfaceName);
+            bool alignFound = false;
+            alignmentId = GenAlignmentFunctions.GetAlignIdByName(vmSearchPipeFitting.SelectedAlignmentName, ref alignFound);
+            styleId = GenPipeNetworkFunctions.GetRulesSetStyleIdByNameAndType(vmSearchPipeFitting.SelectedRuleSetName, PartType.Structure);
+            runRuleSet = vmSearchPipeFitting.RunRuleSet;
+            return true;
+        }
+
+        private static bool MatchStructurePartInDialog(ref SettingsSplitPipeWithStructure settingsSplitPipeWithStructure, ObjectId pipeIdToSplit, Structure existingStructure, ref string structSizeName, ref string structFamilyName, ref ObjectId sizeId, ref ObjectId familyId, ref ObjectId surfaceId, ref ObjectId alignmentId, ref ObjectId styleId, ref bool runRuleSet)
+        {
+            VmSelectStructurePart vmSearchPipeFitting = new VmSelectStructurePart(ref settingsSplitPipeWithStructure, appDataObject.appData)
+            {
+                MenuVisibility = false,
+            };
+            vmSearchPipeFitting.SelectedPipeId = pipeIdToSplit;
+            // Preselects the family and size of the picked structure. Only the
+            // first family with a matching name is searched, and if no size
+            // matches, the dialog's default selection stays.
+            foreach (var item in vmSearchPipeFitting.PartsList)
+            {
+                if (item.PartFamilyName != structFamilyName) continue;
+                foreach (var item2 in item.PartSizes)
+                {
+                    if (item2.PartSizeName == structSizeName)
+                    {
+                        vmSearchPipeFitting.SelectedPartSize = item2;
+                        break;
+                    }
+                }
+                break;
+            }
+            // The dialog is seeded with the picked structure's references, so
+            // by default the new structure copies its surface, alignment and
+            // rule set.
+            vmSearchPipeFitting.SelectedSurfaceName = existingStructure.RefSurfaceName;
+            vmSearchPipeFitting.SelectedAlignmentName = existingStructure.RefAlignmentName;
+            vmSearchPipeFitting.SelectedRuleSetName = existingStructure.RuleSetStyleName;
+            // Rules are off by default when matching, so the copied part keeps
+            // its size unless the user turns rules on in the dialog.
+            vmSearchPipeFitting.RunRuleSet = false;
+            UcSelectStructureParts ucSelectStructureParts = new UcSelectStructureParts
+            {
+                DataContext = vmSearchPipeFitting
+            };
+            Dlg_Container dlg_BreakPressureFittingWithElement = new Dlg_Container(ucSelectStructureParts, vmSearchPipeFitting);
+            Application.ShowModalWindow(Application.MainWindow.Handle, dlg_BreakPressureFittingWithElement, true);
+            if (dlg_BreakPressureFittingWithElement.DialogResult == false)
+                return false;
+            sizeId = vmSearchPipeFitting.SelectedPartSize.PartSizeId;
+            familyId = vmSearchPipeFitting.SelectedPartSize.PartFamilyId;
+            surfaceId = GenSurfaceFunctions.GetSurfaceIdByName(vmSearchPipeFitting.SelectedSurfaceName);
+            bool alignFound = false;
+            alignmentId = GenAlignmentFunctions.GetAlignIdByName(vmSearchPipeFitting.SelectedAlignmentName, ref alignFound);
+            styleId = GenPipeNetworkFunctions.GetRulesSetStyleIdByNameAndType(vmSearchPipeFitting.SelectedRuleSetName, PartType.Structure);
+            runRuleSet = vmSearchPipeFitting.RunRuleSet;
+
+            // The names are read back from the dialog's final choice, because
+            // the user may have changed the part there.
+            structSizeName = vmSearchPipeFitting.SelectedPartSize.PartSizeName;
+            structFamilyName = GenPipeNetworkFunctions.GetFamilyNameFromId(vmSearchPipeFitting.SelectedPartSize.PartFamilyId);
+            return true;
         }
     }
 }

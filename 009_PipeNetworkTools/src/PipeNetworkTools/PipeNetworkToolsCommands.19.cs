@@ -278,132 +278,9 @@ namespace PipeNetworkTools
                                             }
 
                                             // Set elevation
-                                            switch (Setting_AlignNetworkOffPlanCommand.AlignModeUseGlobals == true
+                                            SetSwappedPipeElevations(acPipe, Setting_AlignNetworkOffPlanCommand.AlignModeUseGlobals == true
                                                     ? Setting_Globals.AlignPipesMode
-                                                    : Setting_AlignNetworkOffPlanCommand.ElevationMode)
-                                            {
-                                                // Invert places the pipe centreline half the inner
-                                                // size above the stored level: with a level of
-                                                // 10.000 and an inner diameter of 0.300 the new Z is
-                                                // 10.000 - 0.150 = 9.850 at that end. Circular pipes
-                                                // use the inner diameter, others the inner height.
-                                                case AlignMode.Invert:
-                                                    // Only X and Y are copied from the current end
-                                                    // points; Z is rebuilt from the saved level and the
-                                                    // new part's dimensions, which are read after the
-                                                    // swap.
-                                                    if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
-                                                    {
-                                                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
-                                                            startElevation - acPipe.InnerDiameterOrWidth / 2);
-                                                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
-                                                            endElevation - acPipe.InnerDiameterOrWidth / 2);
-                                                    }
-                                                    else
-                                                    {
-                                                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
-                                                            startElevation - acPipe.InnerHeight / 2);
-                                                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
-                                                            endElevation - acPipe.InnerHeight / 2);
-                                                    }
-                                                    break;
-                                                // Soffit additionally subtracts the wall thickness:
-                                                // level 10.000, inner diameter 0.300 and wall 0.025
-                                                // give 10.000 - 0.150 - 0.025 = 9.825.
-                                                case AlignMode.Soffit:
-                                                    if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
-                                                    {
-                                                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
-                                                            startElevation - acPipe.InnerDiameterOrWidth / 2 - acPipe.WallThickness);
-                                                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
-                                                            endElevation - acPipe.InnerDiameterOrWidth / 2 - acPipe.WallThickness);
-                                                    }
-                                                    else
-                                                    {
-                                                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
-                                                            startElevation - acPipe.InnerHeight / 2 - acPipe.WallThickness);
-                                                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
-                                                            endElevation - acPipe.InnerHeight / 2 - acPipe.WallThickness);
-                                                    }
-                                                    break;
-                                                // Crown adds half the inner size: level 10.000 and
-                                                // inner height 0.300 give 10.150.
-                                                case AlignMode.Crown:
-                                                    if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
-                                                    {
-                                                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
-                                                            startElevation + acPipe.InnerDiameterOrWidth / 2);
-                                                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
-                                                            endElevation + acPipe.InnerDiameterOrWidth / 2);
-                                                    }
-                                                    else
-                                                    {
-                                                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
-                                                            startElevation + acPipe.InnerHeight / 2);
-                                                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
-                                                            endElevation + acPipe.InnerHeight / 2);
-                                                    }
-                                                    break;
-                                                // Obvert adds half the inner size plus the wall
-                                                // thickness: level 10.000, inner diameter 0.300 and
-                                                // wall 0.025 give 10.175.
-                                                case AlignMode.Obvert:
-                                                    if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
-                                                    {
-                                                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
-                                                            startElevation + acPipe.InnerDiameterOrWidth / 2 + acPipe.WallThickness);
-                                                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
-                                                            endElevation + acPipe.InnerDiameterOrWidth / 2 + acPipe.WallThickness);
-                                                    }
-                                                    else
-                                                    {
-                                                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
-                                                            startElevation + acPipe.InnerHeight / 2 + acPipe.WallThickness);
-                                                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
-                                                            endElevation + acPipe.InnerHeight / 2 + acPipe.WallThickness);
-                                                    }
-                                                    break;
-                                                // Centre uses the read levels unchanged, so both
-                                                // shape branches set the same values; any other mode
-                                                // leaves the swapped pipe's end points as they are.
-                                                case AlignMode.Centre:
-                                                    if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
-                                                    {
-                                                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
-                                                            startElevation);
-                                                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
-                                                            endElevation);
-                                                    }
-                                                    else
-                                                    {
-                                                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
-                                                            startElevation);
-                                                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
-                                                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
-                                                            endElevation);
-                                                    }
-                                                    break;
-
-                                            }
+                                                    : Setting_AlignNetworkOffPlanCommand.ElevationMode, startElevation, endElevation);
 
                                             numSwapPipe++;
                                         }
@@ -557,6 +434,134 @@ namespace PipeNetworkTools
             // Settings are saved after the transaction has been committed, so they are written
             // even when no part was swapped.
             GenSettingsFunctions.SaveSettings(appDataObject.appData, _settingsCollection);
+        }
+
+        private static void SetSwappedPipeElevations(Autodesk.Civil.DatabaseServices.Pipe acPipe, AlignMode alignMode, double startElevation, double endElevation)
+        {
+            switch (alignMode)
+            {
+                // Crown places the pipe centreline half the inner
+                // size below the stored level: with a level of
+                // 10.000 and an inner diameter of 0.300 the new Z is
+                // 10.000 - 0.150 = 9.850 at that end. Circular pipes
+                // use the inner diameter, others the inner height.
+                case AlignMode.Crown:
+                    // Only X and Y are copied from the current end
+                    // points; Z is rebuilt from the saved level and the
+                    // new part's dimensions, which are read after the
+                    // swap.
+                    if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
+                    {
+                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
+                            startElevation - acPipe.InnerDiameterOrWidth / 2);
+                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
+                            endElevation - acPipe.InnerDiameterOrWidth / 2);
+                    }
+                    else
+                    {
+                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
+                            startElevation - acPipe.InnerHeight / 2);
+                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
+                            endElevation - acPipe.InnerHeight / 2);
+                    }
+                    break;
+                // Soffit additionally subtracts the wall thickness:
+                // level 10.000, inner diameter 0.300 and wall 0.025
+                // give 10.000 - 0.150 - 0.025 = 9.825.
+                case AlignMode.Soffit:
+                    if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
+                    {
+                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
+                            startElevation - acPipe.InnerDiameterOrWidth / 2 - acPipe.WallThickness);
+                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
+                            endElevation - acPipe.InnerDiameterOrWidth / 2 - acPipe.WallThickness);
+                    }
+                    else
+                    {
+                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
+                            startElevation - acPipe.InnerHeight / 2 - acPipe.WallThickness);
+                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
+                            endElevation - acPipe.InnerHeight / 2 - acPipe.WallThickness);
+                    }
+                    break;
+                // Invert adds half the inner size: level 10.000 and
+                // inner height 0.300 give 10.150.
+                case AlignMode.Invert:
+                    if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
+                    {
+                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
+                            startElevation + acPipe.InnerDiameterOrWidth / 2);
+                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
+                            endElevation + acPipe.InnerDiameterOrWidth / 2);
+                    }
+                    else
+                    {
+                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
+                            startElevation + acPipe.InnerHeight / 2);
+                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
+                            endElevation + acPipe.InnerHeight / 2);
+                    }
+                    break;
+                // Obvert adds half the inner size plus the wall
+                // thickness: level 10.000, inner diameter 0.300 and
+                // wall 0.025 give 10.175.
+                case AlignMode.Obvert:
+                    if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
+                    {
+                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
+                            startElevation + acPipe.InnerDiameterOrWidth / 2 + acPipe.WallThickness);
+                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
+                            endElevation + acPipe.InnerDiameterOrWidth / 2 + acPipe.WallThickness);
+                    }
+                    else
+                    {
+                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
+                            startElevation + acPipe.InnerHeight / 2 + acPipe.WallThickness);
+                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
+                            endElevation + acPipe.InnerHeight / 2 + acPipe.WallThickness);
+                    }
+                    break;
+                // Centre uses the read levels unchanged, so both
+                // shape branches set the same values; any other mode
+                // leaves the swapped pipe's end points as they are.
+                case AlignMode.Centre:
+                    if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
+                    {
+                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
+                            startElevation);
+                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
+                            endElevation);
+                    }
+                    else
+                    {
+                        acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.StartPoint.X, acPipe.StartPoint.Y,
+                            startElevation);
+                        acPipe.EndPoint = new Autodesk.AutoCAD.Geometry.Point3d
+                            (acPipe.EndPoint.X, acPipe.EndPoint.Y,
+                            endElevation);
+                    }
+                    break;
+
+            }
         }
 
 		#endregion

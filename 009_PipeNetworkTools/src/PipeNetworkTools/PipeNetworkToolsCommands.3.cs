@@ -218,7 +218,7 @@ namespace PipeNetworkTools
         /// Creates the profile through the pipes with the values confirmed in the settings dialog.
         /// False when the command was cancelled and the transaction aborted.
         /// </summary>
-        public static bool CreateProfileOfPipes(Autodesk.AutoCAD.EditorInput.Editor myEd, Autodesk.AutoCAD.DatabaseServices.Transaction tr, Autodesk.Civil.DatabaseServices.ProfileView pView, Autodesk.Civil.DatabaseServices.Alignment al,
+        private static bool CreateProfileOfPipes(Autodesk.AutoCAD.EditorInput.Editor myEd, Autodesk.AutoCAD.DatabaseServices.Transaction tr, Autodesk.Civil.DatabaseServices.ProfileView pView, Autodesk.Civil.DatabaseServices.Alignment al,
             Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection myPipes, string profileName, string layerName, string styleName, string labelSetName, Settings.SettingsCreateProfileOfPipes settingsFunction, SettingsGlobals settingsGlobals)
         {
             Autodesk.AutoCAD.ApplicationServices.Document myDwg = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;

@@ -64,245 +64,261 @@ namespace PipeNetworkTools
                     settingsCollection.ReplaceSettings(labelProfileViewPartsSettings);
                 }
 
-                // The view model gets the collection by reference and may change it while the
-                // dialog is open.
-                var vm = new VmLabelProfileViewParts(appDataObject.appData, appDataObject.LabelProfileViewPartsPath, ref settingsCollection);
-                vm.MenuVisibility = false;
-
-                var container = new Dlg_Container(new UcLabelProfileViewParts { DataContext = vm }, vm);
-
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModalWindow(
-                    Autodesk.AutoCAD.ApplicationServices.Core.Application.MainWindow.Handle, container, true);
                 // Closing or cancelling the dialog ends the command before the document is touched
                 // or settings are saved.
-                if (container.DialogResult == false)
+                if (!ShowLabelProfileViewPartsInDialog(ref settingsCollection, out var structureLabelStandards, out var pipeLabelStandards))
                 {
                     return;
                 }
+                LabelProfileViewParts(settingsCollection, settings, labelProfileViewPartsSettings, global, structureLabelStandards, pipeLabelStandards);
+            }
+        }
 
-                var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-                var ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
-                var db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+        // Apart from the command, so that the labelling after the dialog runs where its WPF types cannot load.
+        private static bool ShowLabelProfileViewPartsInDialog(ref Settings.SettingsCollection settingsCollection, out System.Collections.Generic.IEnumerable<VmLabelProfileLabelStandard> structureLabelStandards, out System.Collections.Generic.IEnumerable<VmLabelProfileLabelStandard> pipeLabelStandards)
+        {
+            // The view model gets the collection by reference and may change it while the
+            // dialog is open.
+            var vm = new VmLabelProfileViewParts(appDataObject.appData, appDataObject.LabelProfileViewPartsPath, ref settingsCollection);
+            vm.MenuVisibility = false;
 
-                using (var t = doc.TransactionManager.StartTransaction())
-                {
-                    int numStructureLabels = 0;
-                    int numPipeLabels = 0;
+            var container = new Dlg_Container(new UcLabelProfileViewParts { DataContext = vm }, vm);
 
-                    var profileToBeUsed =
-                        GenSelectionPrompts.PromptProfileView(new PromptHelperData
-                        {
-                            doc = doc,
-                            prmptStrg = PromptStrings.PromptSelectProfileView,
-                            settingsCollection = settingsCollection
-                        }
-                        );
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModalWindow(
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.MainWindow.Handle, container, true);
+            structureLabelStandards = vm.StructureLabelStandards;
+            pipeLabelStandards = vm.PipeLabelStandards;
+            return container.DialogResult != false;
+        }
 
-                    // Without a profile view no labels can be placed. The transaction is aborted
-                    // before any part is selected.
-                    if (profileToBeUsed == ObjectId.Null)
+        /// <summary>
+        /// Labels the parts picked in a profile view with the label standards confirmed in the dialog.
+        /// </summary>
+        private static void LabelProfileViewParts(Settings.SettingsCollection settingsCollection, Settings.SettingsGeneral settings, Settings.SettingsLabelProfileViewParts labelProfileViewPartsSettings,
+            Settings.SettingsGlobals global, System.Collections.Generic.IEnumerable<VmLabelProfileLabelStandard> structureLabelStandards, System.Collections.Generic.IEnumerable<VmLabelProfileLabelStandard> pipeLabelStandards)
+        {
+            var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            var ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+            var db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+
+            using (var t = doc.TransactionManager.StartTransaction())
+            {
+                int numStructureLabels = 0;
+                int numPipeLabels = 0;
+
+                var profileToBeUsed =
+                    GenSelectionPrompts.PromptProfileView(new PromptHelperData
                     {
-                        t.Abort();
-                        UiUtility.ShowMessageBoxError(appDataObject.appData.AppName, ErrorMessages.ErrorNoProfileSelected, "");
-                        return;
+                        doc = doc,
+                        prmptStrg = PromptStrings.PromptSelectProfileView,
+                        settingsCollection = settingsCollection
                     }
+                    );
 
-                    // The keywords remembered for this command replace the general ones for this
-                    // run. An empty value falls back to the global selection defaults below.
-                    settings.Keyword = labelProfileViewPartsSettings.Keyword;
-                    settings.FilterKey = labelProfileViewPartsSettings.FilterKeyword;
+                // Without a profile view no labels can be placed. The transaction is aborted
+                // before any part is selected.
+                if (profileToBeUsed == ObjectId.Null)
+                {
+                    t.Abort();
+                    UiUtility.ShowMessageBoxError(appDataObject.appData.AppName, ErrorMessages.ErrorNoProfileSelected, "");
+                    return;
+                }
 
-                    if (settings.Keyword == "" || settings.FilterKey == "")
+                // The keywords remembered for this command replace the general ones for this
+                // run. An empty value falls back to the global selection defaults below.
+                settings.Keyword = labelProfileViewPartsSettings.Keyword;
+                settings.FilterKey = labelProfileViewPartsSettings.FilterKeyword;
+
+                if (settings.Keyword == "" || settings.FilterKey == "")
+                {
+                    if (settings.Keyword == "")
                     {
-                        if (settings.Keyword == "")
+                        // When the selection mode is prompted, the stored global mode becomes
+                        // the default. Otherwise the whole network is used.
+                        if (global.PromptForSelectionMode == true)
                         {
-                            // When the selection mode is prompted, the stored global mode becomes
-                            // the default. Otherwise the whole network is used.
-                            if (global.PromptForSelectionMode == true)
-                            {
-                                settings.Keyword = global.PromptSelectionMode.ToString();
-                            }
-                            else
-                            {
-                                settings.Keyword = Keywords.KeywordNetwork;
-                            }
+                            settings.Keyword = global.PromptSelectionMode.ToString();
                         }
-                        if (settings.FilterKey == "")
+                        else
                         {
-                            if (global.PromptForSelectionFiltering == true)
+                            settings.Keyword = Keywords.KeywordNetwork;
+                        }
+                    }
+                    if (settings.FilterKey == "")
+                    {
+                        if (global.PromptForSelectionFiltering == true)
+                        {
+                            // Filtering defaults to Yes only when filtering is prompted and
+                            // the global setting is Yes. In every other case it defaults to
+                            // No.
+                            if (global.SelectionFiltering == Settings.Enums.YesNo.Yes)
                             {
-                                // Filtering defaults to Yes only when filtering is prompted and
-                                // the global setting is Yes. In every other case it defaults to
-                                // No.
-                                if (global.SelectionFiltering == Settings.Enums.YesNo.Yes)
-                                {
-                                    settings.FilterKey = Keywords.KeywordYes;
-                                }
-                                else
-                                {
-                                    settings.FilterKey = Keywords.KeywordNo;
-                                }
+                                settings.FilterKey = Keywords.KeywordYes;
                             }
                             else
                             {
                                 settings.FilterKey = Keywords.KeywordNo;
                             }
                         }
-                    }
-
-                    SelectionHelperData structPipeSelectData = new SelectionHelperData
-                    {
-                        myDwg = doc,
-                        myEd = ed,
-                        kwordname = settings.Keyword,
-                        fwordname = settings.FilterKey,
-                        pipeOnly = false,
-                        structureOnly = false,
-                        pipeOrStructure = true,
-                        inclSettings = false,
-                        inclNetworkKeyword = true,
-                        singleNetworkSelection = false,
-                        inclMultiple = true,
-                        inclFilter = global.PromptForSelectionFiltering,
-                        SettingsType = typeof(Settings.SettingsLabelProfileViewParts),
-                        settingsCollection = settingsCollection
-                    };
-
-                    var idCol = SelectionHelper.PrimarySelectionHelper(ref structPipeSelectData);
-                    // The selection helper can change the keywords as the user picks options.
-                    // Those choices are copied back so they are saved after the command.
-                    settings.Keyword = structPipeSelectData.kwordname;
-                    settings.FilterKey = structPipeSelectData.fwordname;
-
-                    // With nothing selected the transaction is aborted, so the drawing is left
-                    // unchanged.
-                    if (idCol == null || idCol.Count == 0)
-                    {
-                        t.Abort();
-                        UiUtility.ShowMessageBoxError(appDataObject.appData.AppName, ErrorMessages.ErrorNopartsSelected, "");
-                        return;
-                    }
-
-                    foreach (ObjectId objId in idCol)
-                    {
-                        Autodesk.AutoCAD.DatabaseServices.Entity entity = objId.GetObject(OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Entity;
-                        // The type is compared exactly, so subclasses of Structure or Pipe get no
-                        // labels.
-                        if (entity.GetType() == typeof(Structure))
+                        else
                         {
-                            Structure structure = (Structure)entity;
-                            // Structures that are not drawn in any profile view are skipped, so no
-                            // label is created for them.
-                            if (structure.ProfileViewPartId == ObjectId.Null)
-                                continue;
-
-                            structure.UpgradeOpen();
-
-                            // Each configured structure label standard adds one label per
-                            // structure, so the count rises by the number of standards times the
-                            // number of structures.
-                            foreach (VmLabelProfileLabelStandard labelStandard in vm.StructureLabelStandards)
-                            {
-                                ObjectId sPLabelId = StructureProfileLabel.Create(profileToBeUsed, structure.ProfileViewPartId, GenC3DFunctions.getStructureLabelStyleByName(labelStandard.StyleName));
-
-                                var profileLabel = sPLabelId.GetObject(OpenMode.ForWrite) as StructureProfileLabel;
-
-                                var profileView = profileToBeUsed.GetObject(OpenMode.ForRead) as ProfileView;
-
-                                switch (labelStandard.StructureLabelPlacementType)
-                                {
-                                    case Autodesk.Civil.StructureProfileLabelPlacementType.Top:
-                                        // A Top placement moves the label to the top edge of the
-                                        // profile view's bounds. The label's current X is kept.
-                                        Point3d topLabelLocation = new Point3d(profileLabel.LabelLocation.X, profileView.Bounds.Value.MaxPoint.Y, 0);
-                                        profileLabel.LabelLocation = topLabelLocation;
-                                        profileLabel.ResetLocation();
-                                        break;
-                                    case Autodesk.Civil.StructureProfileLabelPlacementType.Bottom:
-                                        // A Bottom placement puts the label at the profile view's
-                                        // insertion Y, which serves as the bottom edge. Any other
-                                        // placement type leaves the location as Create returned
-                                        // it.
-                                        Point3d bottomLabelLocation = new Point3d(profileLabel.LabelLocation.X, profileView.Location.Y, 0);
-                                        profileLabel.LabelLocation = bottomLabelLocation;
-                                        profileLabel.ResetLocation();
-                                        break;
-                                }
-
-                                if (labelStandard.AnchorType2 == ListStrings.GraphViewTop)
-                                {
-                                    profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.StructureTopElevation;
-                                }
-                                else if (labelStandard.AnchorType2 == ListStrings.GraphViewBottom)
-                                {
-                                    profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.StructureSumpElevation;
-                                }
-                                else if (labelStandard.AnchorType2 == ListStrings.GraphViewFixed)
-                                {
-                                    profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.FixedElevation;
-                                }
-                                else if (labelStandard.AnchorType2 == ListStrings.GraphViewAbove)
-                                {
-                                    profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.AboveASurface;
-                                }
-                                else if (labelStandard.AnchorType2 == ListStrings.GraphViewBelow)
-                                {
-                                    profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.BelowASurface;
-                                }
-                                else
-                                {
-                                    profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.HydraulicGradeline;
-                                }
-                                // ResetLocation runs again after the anchor option is set. The
-                                // anchor value is written afterwards.
-                                profileLabel.ResetLocation();
-                                // The anchor value is the dialog's Anchor divided by 12. For
-                                // example, an Anchor of 6 stores 0.5 and an Anchor of 24 stores 2.
-                                profileLabel.DimensionAnchorValue = (labelStandard.Anchor / 12);
-                                numStructureLabels++;
-                            }
-                        }
-
-                        if (entity.GetType() == typeof(Pipe))
-                        {
-                            Pipe pipe = (Pipe)entity;
-                            // Pipes that are not drawn in any profile view are skipped in the same
-                            // way.
-                            if (pipe.ProfileViewPartId == ObjectId.Null) continue;
-
-                            pipe.UpgradeOpen();
-
-                            foreach (VmLabelProfileLabelStandard labelStandard in vm.PipeLabelStandards)
-                            {
-                                // Every pipe label is created at 0.5 along the pipe, whatever
-                                // label standard is used.
-                                PipeProfileLabel.Create(pipe.ProfileViewPartId, profileToBeUsed, 0.5, GenC3DFunctions.getPipePlanProfileLabelStyleByName(labelStandard.StyleName));
-                                numPipeLabels++;
-                            }
+                            settings.FilterKey = Keywords.KeywordNo;
                         }
                     }
-
-                    // Selection highlighting is cleared before commit, so the picked parts are not
-                    // left highlighted.
-                    GenACADFunctions.UnhighlightAllEntities(t);
-
-                    // Counts of one use the singular message and every other count, zero included,
-                    // uses the plural one.
-                    ed.WriteMessage(Environment.NewLine + string.Format((numStructureLabels == 1 ? MessageStrings.MessageProfileViewLabelsCreatedSingle : MessageStrings.MessageProfileViewLabelsCreatedMultiple), numStructureLabels, Keywords.KeywordStructure));
-                    ed.WriteMessage(Environment.NewLine + string.Format((numPipeLabels == 1 ? MessageStrings.MessageProfileViewLabelsCreatedSingle : MessageStrings.MessageProfileViewLabelsCreatedMultiple), numPipeLabels, Keywords.KeywordPipe));
-
-                    t.Commit();
                 }
 
-                // The keywords are saved only after a committed run. Every early return skips the
-                // save.
-                labelProfileViewPartsSettings.Keyword = settings.Keyword;
-                labelProfileViewPartsSettings.FilterKeyword = settings.FilterKey;
+                SelectionHelperData structPipeSelectData = new SelectionHelperData
+                {
+                    myDwg = doc,
+                    myEd = ed,
+                    kwordname = settings.Keyword,
+                    fwordname = settings.FilterKey,
+                    pipeOnly = false,
+                    structureOnly = false,
+                    pipeOrStructure = true,
+                    inclSettings = false,
+                    inclNetworkKeyword = true,
+                    singleNetworkSelection = false,
+                    inclMultiple = true,
+                    inclFilter = global.PromptForSelectionFiltering,
+                    SettingsType = typeof(Settings.SettingsLabelProfileViewParts),
+                    settingsCollection = settingsCollection
+                };
 
-                settingsCollection.ReplaceSettings(new Settings.SettingsBase[] { labelProfileViewPartsSettings, settings });
+                var idCol = SelectionHelper.PrimarySelectionHelper(ref structPipeSelectData);
+                // The selection helper can change the keywords as the user picks options.
+                // Those choices are copied back so they are saved after the command.
+                settings.Keyword = structPipeSelectData.kwordname;
+                settings.FilterKey = structPipeSelectData.fwordname;
 
-                Settings.GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCollection);
+                // With nothing selected the transaction is aborted, so the drawing is left
+                // unchanged.
+                if (idCol == null || idCol.Count == 0)
+                {
+                    t.Abort();
+                    UiUtility.ShowMessageBoxError(appDataObject.appData.AppName, ErrorMessages.ErrorNopartsSelected, "");
+                    return;
+                }
+
+                foreach (ObjectId objId in idCol)
+                {
+                    Autodesk.AutoCAD.DatabaseServices.Entity entity = objId.GetObject(OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Entity;
+                    // The type is compared exactly, so subclasses of Structure or Pipe get no
+                    // labels.
+                    if (entity.GetType() == typeof(Structure))
+                    {
+                        Structure structure = (Structure)entity;
+                        // Structures that are not drawn in any profile view are skipped, so no
+                        // label is created for them.
+                        if (structure.ProfileViewPartId == ObjectId.Null)
+                            continue;
+
+                        structure.UpgradeOpen();
+
+                        // Each configured structure label standard adds one label per
+                        // structure, so the count rises by the number of standards times the
+                        // number of structures.
+                        foreach (VmLabelProfileLabelStandard labelStandard in structureLabelStandards)
+                        {
+                            ObjectId sPLabelId = StructureProfileLabel.Create(profileToBeUsed, structure.ProfileViewPartId, GenC3DFunctions.getStructureLabelStyleByName(labelStandard.StyleName));
+
+                            var profileLabel = sPLabelId.GetObject(OpenMode.ForWrite) as StructureProfileLabel;
+
+                            var profileView = profileToBeUsed.GetObject(OpenMode.ForRead) as ProfileView;
+
+                            switch (labelStandard.StructureLabelPlacementType)
+                            {
+                                case Autodesk.Civil.StructureProfileLabelPlacementType.Above:
+                                    // A Top placement moves the label to the top edge of the
+                                    // profile view's bounds. The label's current X is kept.
+                                    Point3d topLabelLocation = new Point3d(profileLabel.LabelLocation.X, profileView.Bounds.Value.MaxPoint.Y, 0);
+                                    profileLabel.LabelLocation = topLabelLocation;
+                                    profileLabel.ResetLocation();
+                                    break;
+                                case Autodesk.Civil.StructureProfileLabelPlacementType.Below:
+                                    // A Bottom placement puts the label at the profile view's
+                                    // insertion Y, which serves as the bottom edge. Any other
+                                    // placement type leaves the location as Create returned
+                                    // it.
+                                    Point3d bottomLabelLocation = new Point3d(profileLabel.LabelLocation.X, profileView.Location.Y, 0);
+                                    profileLabel.LabelLocation = bottomLabelLocation;
+                                    profileLabel.ResetLocation();
+                                    break;
+                            }
+
+                            if (labelStandard.AnchorType2 == ListStrings.GraphViewTop)
+                            {
+                                profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.StructureTopElevation;
+                            }
+                            else if (labelStandard.AnchorType2 == ListStrings.GraphViewBottom)
+                            {
+                                profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.StructureSumpElevation;
+                            }
+                            else if (labelStandard.AnchorType2 == ListStrings.GraphViewFixed)
+                            {
+                                profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.FixedElevation;
+                            }
+                            else if (labelStandard.AnchorType2 == ListStrings.GraphViewAbove)
+                            {
+                                profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.AboveASurface;
+                            }
+                            else if (labelStandard.AnchorType2 == ListStrings.GraphViewBelow)
+                            {
+                                profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.BelowASurface;
+                            }
+                            else
+                            {
+                                profileLabel.DimensionAnchorOption = DimensionAnchorOptionType.HydraulicGradeline;
+                            }
+                            // ResetLocation runs again after the anchor option is set. The
+                            // anchor value is written afterwards.
+                            profileLabel.ResetLocation();
+                            // The anchor value is the dialog's Anchor divided by 12. For
+                            // example, an Anchor of 6 stores 0.5 and an Anchor of 24 stores 2.
+                            profileLabel.DimensionAnchorValue = (labelStandard.Anchor / 12);
+                            numStructureLabels++;
+                        }
+                    }
+
+                    if (entity.GetType() == typeof(Pipe))
+                    {
+                        Pipe pipe = (Pipe)entity;
+                        // Pipes that are not drawn in any profile view are skipped in the same
+                        // way.
+                        if (pipe.ProfileViewPartId == ObjectId.Null) continue;
+
+                        pipe.UpgradeOpen();
+
+                        foreach (VmLabelProfileLabelStandard labelStandard in pipeLabelStandards)
+                        {
+                            // Every pipe label is created at 0.5 along the pipe, whatever
+                            // label standard is used.
+                            PipeProfileLabel.Create(pipe.ProfileViewPartId, profileToBeUsed, 0.5, GenC3DFunctions.getPipePlanProfileLabelStyleByName(labelStandard.StyleName));
+                            numPipeLabels++;
+                        }
+                    }
+                }
+
+                // Selection highlighting is cleared before commit, so the picked parts are not
+                // left highlighted.
+                GenACADFunctions.UnhighlightAllEntities(t);
+
+                // Counts of one use the singular message and every other count, zero included,
+                // uses the plural one.
+                ed.WriteMessage(Environment.NewLine + string.Format((numStructureLabels == 1 ? MessageStrings.MessageProfileViewLabelsCreatedSingle : MessageStrings.MessageProfileViewLabelsCreatedMultiple), numStructureLabels, Keywords.KeywordStructure));
+                ed.WriteMessage(Environment.NewLine + string.Format((numPipeLabels == 1 ? MessageStrings.MessageProfileViewLabelsCreatedSingle : MessageStrings.MessageProfileViewLabelsCreatedMultiple), numPipeLabels, Keywords.KeywordPipe));
+
+                t.Commit();
             }
+
+            // The keywords are saved only after a committed run. Every early return skips the
+            // save.
+            labelProfileViewPartsSettings.Keyword = settings.Keyword;
+            labelProfileViewPartsSettings.FilterKeyword = settings.FilterKey;
+
+            settingsCollection.ReplaceSettings(new Settings.SettingsBase[] { labelProfileViewPartsSettings, settings });
+
+            Settings.GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCollection);
         }
 
         /// <summary>

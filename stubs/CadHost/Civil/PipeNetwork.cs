@@ -535,6 +535,21 @@ namespace Autodesk.Civil.DatabaseServices
 
         internal override void SaveTo(XElement e) { base.SaveTo(e); CivilXml.SetId(e, "ModelPart", modelPartId); CivilXml.SetId(e, "ProfileView", profileViewId); }
         internal override void LoadFrom(XElement e, DrawingReader r) { base.LoadFrom(e, r); modelPartId = r.Id((string)e.Attribute("ModelPart")); profileViewId = r.Id((string)e.Attribute("ProfileView")); }
+
+        /// The host's ADDNETWORKPARTSTOPROF: "S" and the parts, then the profile views; each part not yet in a view is drawn in it.
+        internal static void AddNetworkPartsToProfile(Autodesk.AutoCAD.ApplicationServices.Document doc)
+        {
+            var options = new Autodesk.AutoCAD.EditorInput.PromptSelectionOptions { MessageForAdding = "Select network parts to add to the profile view or [Selection set]: " };
+            options.Keywords.Add("Selection");
+            var parts = doc.Editor.GetSelection(options, null);
+            if (parts.Status != Autodesk.AutoCAD.EditorInput.PromptStatus.OK) return;
+            var views = doc.Editor.GetSelection(new Autodesk.AutoCAD.EditorInput.PromptSelectionOptions { MessageForAdding = "Select profile view: " }, null);
+            if (views.Status != Autodesk.AutoCAD.EditorInput.PromptStatus.OK) return;
+            var drawn = doc.Database.Objects.OfType<ProfileViewPart>().Where(p => !p.IsErased).Select(p => Tuple.Create(p.modelPartId, p.profileViewId)).ToList();
+            foreach (var view in views.Value.GetObjectIds().Where(id => id.Object is ProfileView))
+                foreach (var part in parts.Value.GetObjectIds().Where(id => id.Object is Part && !drawn.Contains(Tuple.Create(id, view))))
+                    CivilSpace.Append(doc.Database, new ProfileViewPart { modelPartId = part, profileViewId = view });
+        }
     }
 
     /// Pressure network parts: saved attributes Network (handle), OuterDiameter.
