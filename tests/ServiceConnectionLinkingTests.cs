@@ -68,6 +68,17 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(confirmed, MServiceConnectionBase.GetMServiceConnection(Sc1, ServiceConnectionType.Slope) == null);
         }
 
+        // From the console host's start: SelleNorApp.Initialize joins the erase overrule, so the user's ERASE asks and removes the connection.
+        [Fact]
+        public void ErasingAServicePipeInTheConsoleHostGoesThroughTheEraseOverrule()
+        {
+            string saved = Path.Combine(Path.GetTempPath(), "erased-service.xml");
+            string output = ConsoleHost.Run("ERASE\n145\n\nYes\nSAVEAS " + saved + "\n", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "serviceconnection.xml"));
+            Assert.Contains("Do you want to proceed?", output);
+            var handles = System.Xml.Linq.XDocument.Load(saved).Root.Elements().Select(e => (string)e.Attribute("Handle")).ToList();
+            Assert.All(new[] { "145", "150", "141" }, h => Assert.DoesNotContain(h, handles));
+        }
+
         // A polyline end joins the graph when it lies within the mains tolerance of a main pipe; a piece reaching no main is dropped.
         [Theory]
         [InlineData(1.0, 1)]

@@ -44,9 +44,12 @@ namespace RenvaLia
 
         }
 
-        public static ZalteVia.Views.ServiceConnectionsManagerWindow ServiceConnectionsManagerWindow { get; set; }
+        // The windows are held, and closed, as object so that the class loads and runs where WPF cannot (the console host under Mono).
+        public static ZalteVia.Views.ServiceConnectionsManagerWindow ServiceConnectionsManagerWindow { get => (ZalteVia.Views.ServiceConnectionsManagerWindow)serviceConnectionsManagerWindow; set => serviceConnectionsManagerWindow = value; }
+        static object serviceConnectionsManagerWindow;
 
-        public static ZalteVia.Views.ServiceConnectionsWindow ServiceConnectionsWindow{ get; set; }
+        public static ZalteVia.Views.ServiceConnectionsWindow ServiceConnectionsWindow{ get => (ZalteVia.Views.ServiceConnectionsWindow)serviceConnectionsWindow; set => serviceConnectionsWindow = value; }
+        static object serviceConnectionsWindow;
 
 
         public static void DocumentManager_DocumentCreated(object sender, DocumentCollectionEventArgs e)
@@ -95,16 +98,16 @@ namespace RenvaLia
         /// </summary>
         private static void CloseWindows()
         {
-            if (ServiceConnectionsManagerWindow != null)
+            if (serviceConnectionsManagerWindow != null)
             {
-                ServiceConnectionsManagerWindow.Close();
-                ServiceConnectionsManagerWindow = null;
+                ((dynamic)serviceConnectionsManagerWindow).Close();
+                serviceConnectionsManagerWindow = null;
             }
 
-            if (ServiceConnectionsWindow != null)
+            if (serviceConnectionsWindow != null)
             {
-                ServiceConnectionsWindow.Close();                
-                ServiceConnectionsWindow = null;
+                ((dynamic)serviceConnectionsWindow).Close();                
+                serviceConnectionsWindow = null;
             }
         }
 

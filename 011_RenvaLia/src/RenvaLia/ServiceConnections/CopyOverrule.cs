@@ -110,6 +110,12 @@ namespace RenvaLia.ServiceConnections
                 ServiceConnectionsCopies.Clear();
                 return;
             }
+            CreateCopies();
+        }
+
+        // Apart from ProcessCopy, so that ProcessCopy runs where the view models' WPF types cannot load (no WPF).
+        private static void CreateCopies()
+        {
             var doc = Application.DocumentManager.MdiActiveDocument;
 
             using (doc.LockDocument())
