@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
 
 namespace MELMEVEX_AppCoreResources.Core
 {
@@ -49,10 +48,5 @@ namespace MELMEVEX_AppCoreResources.Core
         public override string ToString() => Text;
 
         public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void NotifyPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

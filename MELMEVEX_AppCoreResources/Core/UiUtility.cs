@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Autodesk.Windows;
-using MELMEVEX_AppCoreResources.UI;
 using static MELMEVEX_AppCoreResources.Core.MelmevexMessageBox;
 
 namespace MELMEVEX_AppCoreResources.Core
@@ -48,11 +47,6 @@ namespace MELMEVEX_AppCoreResources.Core
         {
             Show(software.LongTitle, message,
                 "Installed version: " + software.CurrentVersion + "\nNewest version: " + software.Updates.NewVersion + "\n" + software.VersionHistoryLink);
-        }
-
-        public static void ShowAbout(SoftwareDefinition software)
-        {
-            new Dlg_About(new VmAbout(software)).ShowDialog();
         }
 
         /// <summary>

@@ -63,12 +63,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public static Windows.Window MainWindow => Core.Application.MainWindow;
 
-        public static event SystemVariableChangedEventHandler SystemVariableChanged { add => Core.Application.SystemVariableChanged += value; remove => Core.Application.SystemVariableChanged -= value; }
-
-        public static event EventHandler Idle { add => Core.Application.Idle += value; remove => Core.Application.Idle -= value; }
-
-        public static object GetSystemVariable(string name) => Core.Application.GetSystemVariable(name);
-
         public static void ShowAlertDialog(string message) => Core.Application.ShowAlertDialog(message);
 
         public static bool? ShowModalWindow(System.Windows.Window formToShow) => Core.Application.ShowModalWindow(formToShow);

@@ -2,9 +2,9 @@
 // Several names stand for one value where the plug-in names a value in more than one way.
 namespace Autodesk.Civil
 {
-    public enum DimensionAnchorType { Fixed, AnchorTopOfPipe, AnchorBottomOfPipe, AnchorFixedElevation, AnchorAbovePipeCenter, AnchorBelowPipeCenter, InvertLeft, InvertRight, TopLeft, BottomLeft, Top, Bottom, Above, Below }
+    public enum DimensionAnchorType { Fixed, AnchorTopOfPipe, AnchorBottomOfPipe, AnchorFixedElevation, AnchorAbovePipeCenter, AnchorBelowPipeCenter, Top, Bottom, Above, Below }
     public enum DimensionAnchorOptionType { StructureTopElevation, StructureSumpElevation, FixedElevation, AboveASurface, BelowASurface, HydraulicGradeline }
-    public enum StructureProfileLabelPlacementType { Above, LevelWithByPlotHeight, Below, Top, Middle, Bottom, AboveProfile, AlignedMiddleProfile, BelowProfile }
+    public enum StructureProfileLabelPlacementType { Above, LevelWithByPlotHeight, Below, Top, Middle, Bottom }
     public enum RoundingType { ToNearest }
     public enum LinearUnitType { Meter, Foot }
     public enum SignType { NegativeSign }

@@ -1,7 +1,7 @@
 // Stand-in for the CAD host's colour API (Autodesk.AutoCAD.Colors): indexed colours.
 namespace Autodesk.AutoCAD.Colors
 {
-    public enum ColorMethod { ByLayer = 192, ByBlock = 193, ByColor = 194, ByAci = 195, Foreground = 197, None = 200 }
+    public enum ColorMethod { ByLayer = 192, ByBlock = 193, ByAci = 195 }
 
     public sealed class Color
     {

@@ -9,7 +9,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum AttachmentPoint { TopLeft = 1, TopCenter = 2, TopRight = 3, MiddleLeft = 4, MiddleCenter = 5, MiddleRight = 6, BottomLeft = 7, BottomCenter = 8, BottomRight = 9, BaseLeft = 10, BaseCenter = 11, BaseRight = 12, BaseAlign = 13, BaseMid = 15, BaseFit = 17 }
+    public enum AttachmentPoint { BaseLeft = 10 }
 
     /// Single-line text; its box is Height tall and about 0.8 Height per character wide.
     public class DBText : Entity
@@ -116,8 +116,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         readonly List<DynamicBlockReferenceProperty> items;
         internal DynamicBlockReferencePropertyCollection(List<DynamicBlockReferenceProperty> items) { this.items = items; }
-        public int Count => items.Count;
-        public DynamicBlockReferenceProperty this[int i] => items[i];
         public IEnumerator<DynamicBlockReferenceProperty> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -126,7 +124,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         readonly BlockReference owner;
         internal AttributeCollection(BlockReference owner) { this.owner = owner; }
-        public int Count => owner.attributes.Count(id => !id.IsErased);
         public ObjectId AppendAttribute(AttributeReference attribute)
         {
             if (owner.database == null) throw new Runtime.Exception(ErrorStatus.NoDatabase, "eNoDatabase");
@@ -154,8 +151,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Position { get; set; }
         public double Rotation { get; set; }
         public Scale3d ScaleFactors { get; set; } = new Scale3d(1, 1, 1);
-        public Vector3d Normal => Vector3d.ZAxis;
-        public ObjectId BlockTableRecord { get => blockId; set => blockId = value; }
         public string Name => (blockId.Object as BlockTableRecord)?.Name ?? "";
         public bool IsDynamicBlock => dynProps.Count > 0 || (blockId.Object as BlockTableRecord)?.IsDynamicBlock == true;
         public AttributeCollection AttributeCollection => new AttributeCollection(this);
@@ -312,8 +307,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public enum AnnotativeStates { NotApplicable = 0, False = 1, True = 2 }
-    public enum ContentType { NoneContent = 0, BlockContent = 1, MTextContent = 2, ToleranceContent = 3 }
+    public enum AnnotativeStates { False = 1 }
+    public enum ContentType { MTextContent = 2 }
 
     /// Leader lines from arrow points to the text at TextLocation.
     public class MLeader : Entity

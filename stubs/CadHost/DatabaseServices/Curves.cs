@@ -84,7 +84,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d GetFirstDerivative(Point3d point) => GetFirstDerivative(GetParameterAtPoint(point));
 
         public virtual void ReverseCurve() => throw new Runtime.Exception(ErrorStatus.NotApplicable);
-        public virtual void Extend(double newParameter) => throw new Runtime.Exception(ErrorStatus.NotApplicable);
         public virtual void Extend(bool extendStart, Point3d toPoint) => throw new Runtime.Exception(ErrorStatus.NotApplicable);
 
         /// Pieces of the curve between the given parameters (sorted, outside ones ignored).
@@ -96,8 +95,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             for (int i = 0; i + 1 < ps.Count; i++) res.Add(SubCurve(ps[i], ps[i + 1]));
             return res;
         }
-        public DBObjectCollection GetSplitCurves(Point3dCollection points) =>
-            GetSplitCurves(new DoubleCollection(points.Cast<Point3d>().Select(GetParameterAtPoint)));
 
         /// The part between two parameters as a new curve of the same kind where possible.
         internal virtual Curve SubCurve(double p0, double p1)
@@ -135,8 +132,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal DBObjectCollection() { }
         readonly List<DBObject> items = new List<DBObject>();
-        public int Count => items.Count;
-        public DBObject this[int i] => items[i];
         public int Add(DBObject o) { items.Add(o); return items.Count - 1; }
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -159,12 +154,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override void TransformBy(Matrix3d m) { base.TransformBy(m); start = start.TransformBy(m); end = end.TransformBy(m); }
         public override void ReverseCurve() { database?.TransactionManager.Snapshot(this); var t = start; start = end; end = t; }
         public override void Extend(bool extendStart, Point3d toPoint) { database?.TransactionManager.Snapshot(this); if (extendStart) start = toPoint; else end = toPoint; }
-        public override void Extend(double newParameter)
-        {
-            database?.TransactionManager.Snapshot(this);
-            var dir = (end - start).GetNormal();
-            if (newParameter < 0) start = start + dir * newParameter; else end = start + dir * newParameter;
-        }
         internal override Curve SubCurve(double p0, double p1) => CopyProps(new Line(GetPointAtParameter(p0), GetPointAtParameter(p1)));
         internal override void SaveTo(XElement e) { base.SaveTo(e); e.SetAttributeValue("Start", start.ToXml()); e.SetAttributeValue("End", end.ToXml()); }
         internal override void LoadFrom(XElement e, CadHost.DrawingReader r)

@@ -109,13 +109,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             database?.OnErased(this, erasing);
         }
 
-        /// Copies this object (and what it owns) into ownerObject's database; the clone is appended to the owner when it is a block.
-        public DBObject DeepClone(DBObject ownerObject, IdMapping idMap, bool isPrimary)
-        {
-            var o = Overrule.Find<ObjectOverrule>(this, null);
-            return o != null ? o.DeepClone(this, ownerObject, idMap, isPrimary) : DeepCloneCore(ownerObject, idMap, isPrimary);
-        }
-
         internal DBObject DeepCloneCore(DBObject ownerObject, IdMapping idMap, bool isPrimary)
         {
             var clone = CloneState();

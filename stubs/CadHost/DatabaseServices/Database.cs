@@ -9,9 +9,9 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum DwgVersion { Current = 0, Newest = 1 }
-    public enum FileOpenMode { OpenForReadAndReadShare = 1, OpenForReadAndWriteNoShare = 2, OpenForReadAndAllShare = 3 }
-    public enum DuplicateRecordCloning { NotApplicable = 0, Ignore = 1, Replace = 2, Xref = 3, MangleName = 4, UnmangleName = 5 }
+    public enum DwgVersion { Newest = 1 }
+    public enum FileOpenMode { OpenForReadAndAllShare = 3 }
+    public enum DuplicateRecordCloning { Replace = 2 }
 
     public class Database : RXObject
     {
@@ -183,14 +183,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         internal void Save(string path) { CadHost.DrawingReader.Save(this, path); Filename = path; }
 
-        /// Clones the objects (and what they own) into the owner in this database.
-        public void DeepCloneObjects(ObjectIdCollection ids, ObjectId ownerId, IdMapping mapping, bool deferXlation)
-        {
-            var owner = ownerId.Object;
-            foreach (ObjectId id in ids) id.Object.DeepClone(owner, mapping, true);
-            Translate(mapping);
-        }
-
         /// Copies objects of this database into another one; symbol table records go into the matching table of the target.
         public void WblockCloneObjects(ObjectIdCollection ids, ObjectId ownerId, IdMapping mapping, DuplicateRecordCloning cloning, bool deferTranslation)
         {
@@ -226,11 +218,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public class DatabaseIOEventArgs : EventArgs
-    {
-        internal DatabaseIOEventArgs(string fileName) { FileName = fileName; }
-        public string FileName { get; }
-    }
+    public class DatabaseIOEventArgs : EventArgs { }
 
     public class AnnotationScale
     {

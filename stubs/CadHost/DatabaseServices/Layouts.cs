@@ -1,5 +1,4 @@
 // Stand-in for the CAD host's drawing API (Autodesk.AutoCAD.DatabaseServices): layouts, the layout manager and paper-space viewports.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;

@@ -7,7 +7,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum OpenMode { ForRead = 0, ForWrite = 1, ForNotify = 2 }
+    public enum OpenMode { ForRead = 0, ForWrite = 1 }
 
     public struct Handle
     {
@@ -41,7 +41,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public RXClass ObjectClass => Object == null ? null : RXClass.GetClass(Object.GetType());
 
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false, false);
-        public DBObject GetObject(OpenMode mode, bool openErased) => GetObject(mode, openErased, false);
         public DBObject GetObject(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
         {
             if (db == null) throw new Runtime.Exception(ErrorStatus.NullObjectId);
@@ -65,7 +64,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId this[int index] { get => items[index]; set => items[index] = value; }
         public int Count => items.Count;
         public int Add(ObjectId id) { items.Add(id); return items.Count - 1; }
-        public void AddRange(ObjectId[] ids) => items.AddRange(ids);
         public bool Contains(ObjectId id) => items.Contains(id);
         public int IndexOf(ObjectId id) => items.IndexOf(id);
         public void Insert(int index, ObjectId id) => items.Insert(index, id);

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Autodesk.AutoCAD.Geometry;
@@ -11,8 +10,8 @@ using Autodesk.AutoCAD.Runtime;
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum SegmentType { Line = 0, Arc = 1, Coincident = 2, Point = 3, Empty = 4, Arc3Points = 5 }
-    public enum Poly3dType { SimplePoly = 0, QuadSplinePoly = 1, CubicSplinePoly = 2 }
-    public enum Vertex2dType { SimpleVertex = 0, SplineCtlVertex = 1, SplineControlVertex = 1, SplineFitVertex = 2, CurveFitVertex = 3 }
+    public enum Poly3dType { SimplePoly = 0 }
+    public enum Vertex2dType { SplineControlVertex = 1 }
 
     /// Polyline in the XY plane at Elevation; vertex i is at parameter i, arcs given by bulges.
     public class Polyline : Curve
@@ -25,8 +24,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int NumberOfVertices => verts.Count;
         public override bool Closed { get => closed; set { database?.TransactionManager.Snapshot(this); closed = value; } }
         public double Elevation { get; set; }
-        public Vector3d Normal => Vector3d.ZAxis;
-        public double Thickness { get; set; }
         public double ConstantWidth
         {
             get => verts.Count > 0 && verts.All(v => v.SW == verts[0].SW && v.EW == verts[0].SW) ? verts[0].SW : 0;
@@ -182,7 +179,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Vertex2d : Vertex
     {
         internal Vertex2d() { }
-        public double Bulge { get; set; }
         public Vertex2dType VertexType { get; set; }
     }
 

@@ -1,7 +1,6 @@
 // Stand-in for the CAD host's drawing API (Autodesk.AutoCAD.DatabaseServices): line and arc pieces behind curve parameters, lengths and intersections.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices

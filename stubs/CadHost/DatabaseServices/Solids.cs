@@ -56,7 +56,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public enum BooleanOperationType { BoolUnite = 0, BoolIntersect = 1, BoolSubtract = 2 }
+    public enum BooleanOperationType { BoolUnite = 0 }
 
     /// A planar area bounded by closed polygons (arcs kept as short chords).
     public class Region : Entity

@@ -19,7 +19,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             records.FirstOrDefault(id => id.Object is SymbolTableRecord r && !r.erased && string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase));
 
         public bool Has(string name) => !GetId(name).IsNull;
-        public bool Has(ObjectId id) => records.Contains(id) && !id.IsErased;
         public ObjectId this[string name]
         {
             get { var id = GetId(name); if (id.IsNull) throw new Runtime.Exception(ErrorStatus.KeyNotFound, "eKeyNotFound"); return id; }

@@ -15,7 +15,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Transaction StartTransaction() { var t = new Transaction(this); stack.Add(t); return t; }
         public OpenCloseTransaction StartOpenCloseTransaction() { var t = new OpenCloseTransaction(this); stack.Add(t); return t; }
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) => TopTransaction?.AddNewlyCreatedDBObject(obj, add);
-        public DBObject GetObject(ObjectId id, OpenMode mode) => id.GetObject(mode);
 
         internal DBObject Open(ObjectId id, OpenMode mode, bool openErased, Transaction t)
         {
@@ -61,10 +60,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal readonly HashSet<DBObject> written = new HashSet<DBObject>();
         internal Transaction(TransactionManager manager) { this.manager = manager; }
 
-        public TransactionManager TransactionManager => manager;
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false);
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => manager.Open(id, mode, openErased, this);
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => manager.Open(id, mode, openErased, this);
 
         /// The object is already in the database (AppendEntity, SetAt, Add); adding it here only ties it to this transaction.
         public void AddNewlyCreatedDBObject(DBObject obj, bool add)

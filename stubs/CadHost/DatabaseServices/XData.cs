@@ -11,15 +11,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum DxfCode
     {
         Operator = -4, Start = 0, Text = 1, BlockName = 2, LayerName = 8, Real = 40, BinaryChunk = 310, SoftPointerId = 330,
-        ExtendedDataAsciiString = 1000, ExtendedDataRegAppName = 1001, ExtendedDataControlString = 1002, ExtendedDataLayerName = 1003,
-        ExtendedDataBinaryChunk = 1004, ExtendedDataHandle = 1005, ExtendedDataXCoordinate = 1010, ExtendedDataReal = 1040,
-        ExtendedDataInteger16 = 1070, ExtendedDataInteger32 = 1071,
+        ExtendedDataAsciiString = 1000, ExtendedDataRegAppName = 1001, ExtendedDataXCoordinate = 1010,
     }
 
     public struct TypedValue
     {
         public TypedValue(int typeCode, object value) { TypeCode = (short)typeCode; Value = value; }
-        public TypedValue(int typeCode) : this(typeCode, null) { }
         public short TypeCode { get; }
         public object Value { get; }
         public override string ToString() => "(" + TypeCode + "," + Value + ")";
@@ -79,7 +76,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public int Count => Live.Count();
         public bool Contains(string key) => IndexOf(key) >= 0;
-        public bool Contains(ObjectId id) => Live.Any(kv => kv.Value == id);
 
         public ObjectId GetAt(string key)
         {

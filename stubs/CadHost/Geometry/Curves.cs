@@ -38,7 +38,6 @@ namespace Autodesk.AutoCAD.Geometry
         public virtual bool HasEndPoint => true;
 
         public virtual double GetParameterOf(Point3d point) => ClosestParam(point);
-        public PointOnCurve3d GetClosestPointTo(Point3d point) => new PointOnCurve3d(this, ClosestParam(point));
 
         /// The pair of closest points, the first on this curve and the second on the other.
         public PointOnCurve3d[] GetClosestPointTo(Curve3d curve)
@@ -106,9 +105,6 @@ namespace Autodesk.AutoCAD.Geometry
 
     public class CircularArc3d : Curve3d
     {
-        public CircularArc3d(Point3d center, Vector3d normal, double radius)
-            : this(center, normal, normal.GetPerpendicularVector(), radius, 0, 2 * Math.PI) { }
-
         public CircularArc3d(Point3d center, Vector3d normal, Vector3d referenceVector, double radius, double startAngle, double endAngle)
         {
             Center = center; Normal = normal.GetNormal(); Radius = radius; StartAngle = startAngle; EndAngle = endAngle;
@@ -228,10 +224,8 @@ namespace Autodesk.AutoCAD.Geometry
 
     public abstract class Curve2d : Entity2d
     {
-        internal abstract double StartParam { get; }
         internal abstract double EndParam { get; }
         public abstract Point2d EvaluatePoint(double param);
-        public Point2d StartPoint => EvaluatePoint(StartParam);
         public Point2d EndPoint => EvaluatePoint(EndParam);
     }
 
@@ -239,7 +233,6 @@ namespace Autodesk.AutoCAD.Geometry
     {
         Point2d start, end;
         public LineSegment2d(Point2d start, Point2d end) { this.start = start; this.end = end; }
-        internal override double StartParam => 0;
         internal override double EndParam => 1;
         public override Point2d EvaluatePoint(double t) => new Point2d(start.X + (end.X - start.X) * t, start.Y + (end.Y - start.Y) * t);
         public override Entity2d RotateBy(double a, Point2d c) { start = Rotate(start, a, c); end = Rotate(end, a, c); return this; }
@@ -263,7 +256,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d Center { get; private set; }
         public double Radius { get; }
         public bool IsClockWise { get; }
-        internal override double StartParam => startAngle;
         internal override double EndParam => endAngle;
         public override Point2d EvaluatePoint(double t) => new Point2d(Center.X + Radius * Math.Cos(t), Center.Y + Radius * Math.Sin(t));
         public override Entity2d RotateBy(double a, Point2d c) { Center = Rotate(Center, a, c); startAngle += a; endAngle += a; return this; }

@@ -25,9 +25,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector2d GetVectorTo(Point2d p) => new Vector2d(p.X - X, p.Y - Y);
         public bool IsEqualTo(Point2d p) => IsEqualTo(p, Tolerance.Global);
         public bool IsEqualTo(Point2d p, Tolerance t) => GetDistanceTo(p) <= t.EqualPoint;
-        public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
-        public static Point2d operator -(Point2d p, Vector2d v) => new Point2d(p.X - v.X, p.Y - v.Y);
-        public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static bool operator ==(Point2d a, Point2d b) => a.X == b.X && a.Y == b.Y;
         public static bool operator !=(Point2d a, Point2d b) => !(a == b);
         public override bool Equals(object o) => o is Point2d p && p == this;
@@ -40,7 +37,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public double Length => Math.Sqrt(X * X + Y * Y);
         public double Angle { get { var a = Math.Atan2(Y, X); return a < 0 ? a + 2 * Math.PI : a; } }
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1})", X, Y);
     }
@@ -48,7 +44,6 @@ namespace Autodesk.AutoCAD.Geometry
     public struct Point3d
     {
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-        public Point3d(double[] xyz) : this(xyz[0], xyz[1], xyz[2]) { }
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
@@ -63,7 +58,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Point3d operator *(Matrix3d m, Point3d p) => m.Apply(p);
         public static bool operator ==(Point3d a, Point3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
         public override bool Equals(object o) => o is Point3d p && p == this;
@@ -106,7 +100,6 @@ namespace Autodesk.AutoCAD.Geometry
             var a = Math.Abs(n.X) < 1.0 / 64 && Math.Abs(n.Y) < 1.0 / 64 ? YAxis.CrossProduct(n) : ZAxis.CrossProduct(n);
             return a.GetNormal();
         }
-        public bool IsParallelTo(Vector3d v) => IsParallelTo(v, Tolerance.Global);
         public bool IsParallelTo(Vector3d v, Tolerance t) => GetNormal().CrossProduct(v.GetNormal()).Length <= Math.Max(t.EqualVector, 1e-9);
         public bool IsEqualTo(Vector3d v) => IsEqualTo(v, Tolerance.Global);
         public bool IsEqualTo(Vector3d v, Tolerance t) => (this - v).Length <= Math.Max(t.EqualVector, 1e-12);
@@ -115,8 +108,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);
         public static Vector3d operator *(Vector3d v, double s) => new Vector3d(v.X * s, v.Y * s, v.Z * s);
-        public static Vector3d operator *(double s, Vector3d v) => v * s;
-        public static Vector3d operator *(Matrix3d m, Vector3d v) => m.Apply(v);
         public static Vector3d operator /(Vector3d v, double s) => new Vector3d(v.X / s, v.Y / s, v.Z / s);
         public static bool operator ==(Vector3d a, Vector3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Vector3d a, Vector3d b) => !(a == b);
@@ -150,8 +141,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d this[int i] { get => items[i]; set => items[i] = value; }
         public int Count => items.Count;
         public int Add(Point3d p) { items.Add(p); return items.Count - 1; }
-        public void Clear() => items.Clear();
-        public bool Contains(Point3d p) => items.Contains(p);
         public IEnumerator<Point3d> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
     }
@@ -163,6 +152,5 @@ namespace Autodesk.AutoCAD.Geometry
     public class DoubleCollection : List<double>
     {
         public DoubleCollection() { }
-        public DoubleCollection(IEnumerable<double> values) : base(values) { }
     }
 }

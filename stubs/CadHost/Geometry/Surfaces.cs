@@ -41,7 +41,6 @@ namespace Autodesk.AutoCAD.Geometry
 
     public class Sphere : Surface
     {
-        internal Sphere(Point3d center, double radius) { Center = center; Radius = radius; }
         public Point3d Center { get; }
         public double Radius { get; }
     }

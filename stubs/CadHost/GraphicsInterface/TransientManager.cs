@@ -6,7 +6,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.GraphicsInterface
 {
-    public enum TransientDrawingMode { DirectShortTerm = 0, Highlight = 1, DirectTopmost = 2, Main = 3, Contrast = 4 }
+    public enum TransientDrawingMode { DirectShortTerm = 0 }
 
     public class TransientManager : RXObject
     {

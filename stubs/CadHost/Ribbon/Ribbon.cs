@@ -38,7 +38,6 @@ namespace Autodesk.Windows
 
     public enum RibbonImageSize
     {
-        Standard,
         Large
     }
 

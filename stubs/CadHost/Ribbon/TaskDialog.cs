@@ -11,8 +11,7 @@ namespace Autodesk.Windows
         None = 0,
         Ok = 1,
         Yes = 2,
-        No = 4,
-        Cancel = 8
+        No = 4
     }
 
     public enum TaskDialogResult

@@ -1,6 +1,5 @@
 // Stand-in for the CAD host's drawing API (Autodesk.AutoCAD.Runtime, ...DatabaseServices): overrules that take over Erase and DeepClone of filtered objects.
 using System.Collections.Generic;
-using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 
@@ -16,7 +15,6 @@ namespace Autodesk.AutoCAD.Runtime
         {
             if (addAtLast) rules.Add((targetClass, overrule)); else rules.Insert(0, (targetClass, overrule));
         }
-        public static void RemoveOverrule(RXClass targetClass, Overrule overrule) => rules.RemoveAll(r => r.cls == targetClass && r.rule == overrule);
         public void SetXDataFilter(string appName) => xdataFilter = appName;
 
         bool Applies(DBObject o, RXClass cls) =>

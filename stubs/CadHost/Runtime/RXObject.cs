@@ -47,7 +47,7 @@ namespace Autodesk.AutoCAD.Runtime
         public override string ToString() => Name;
     }
 
-    public enum ErrorStatus { OK = 0, NotApplicable, NoDatabase, InvalidInput, InvalidIndex, WasErased, KeyNotFound, DuplicateRecordName, DuplicateKey, NullObjectId, NullExtents, FileNotFound, RegappIdNotFound, AlreadyInDb }
+    public enum ErrorStatus { NotApplicable, NoDatabase, InvalidInput, InvalidIndex, WasErased, KeyNotFound, DuplicateRecordName, DuplicateKey, NullObjectId, NullExtents, FileNotFound, RegappIdNotFound, AlreadyInDb }
 
     public class Exception : System.Exception
     {

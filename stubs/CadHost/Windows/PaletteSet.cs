@@ -52,7 +52,6 @@ namespace Autodesk.AutoCAD.Windows
 
     public enum StateEventIndex
     {
-        Show = 0,
         Hide = 1
     }
 

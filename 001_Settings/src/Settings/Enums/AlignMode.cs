@@ -12,9 +12,9 @@ namespace Settings.Enums
         Bottom,
         // Names the other callers use for their own reference sets; each keeps its own value.
         Both, NetworkCenterAlignment, Auto, Global, Surface, KeepExisting, Outside, TopOffset, OD,
-        Center, Centre, GradeLine, Obvert, Soffit, Sump, Back, Base, BaseBottom, CrownTop, SlopeByCenterline,
+        Center, Centre, Obvert, Soffit, Sump, Back, Base, BaseBottom, CrownTop, SlopeByCenterline,
         CrownInside, CrownOutside, InvertInside, InvertOutside, OutsideCrown, InvertToInvert, Sewer, Utility,
-        MatchCrown, MatchInvert, MatchHydraulic, MatchCenter, MatchBottom, OutsourseCrown, OutsourseInvert,
+        OutsourseCrown, OutsourseInvert,
         Nominal, Inward, InwardUp, Outward, OutwardUp,
     }
 }

@@ -475,8 +475,8 @@ namespace PipeNetworkTools.UI.ViewModels
                                     }
                                 }
 
-                                // remove each item
-                                foreach (int rowId in selectedRoadNetworkRows)
+                                // remove each item, highest ID first: every read renumbers the rows from 0
+                                foreach (int rowId in selectedRoadNetworkRows.OrderByDescending(id => id))
                                 {
                                     RemovePipeDataRow(rowId);
                                 }
