@@ -23,9 +23,10 @@ namespace PipeNetworkTools.UI.ViewModels
     private FlexAppData _appData = null;
     private AppCommon _appCommon = null;
     /// <summary>
-    /// The default Visibility.Collapsed keeps the override hidden unless the value is set.
+    /// The default Visibility.Collapsed keeps the override hidden unless the value is set. Held
+    /// as int so that the view models load where WPF cannot (the console host under Mono).
     /// </summary>
-    private Visibility _overrideVisibilityForBralario = Visibility.Collapsed;
+    private int _overrideVisibilityForBralario = (int)Visibility.Collapsed;
     private ICommand _helpClick;
     private ICommand _trainingClick;
     private ICommand _newClick;
@@ -52,8 +53,8 @@ namespace PipeNetworkTools.UI.ViewModels
     }
     public Visibility OverrideVisibilityForBralario
     {
-      get { return _overrideVisibilityForBralario; }
-      set { _overrideVisibilityForBralario = value; OnPropertyChanged(); }
+      get { return (Visibility)_overrideVisibilityForBralario; }
+      set { _overrideVisibilityForBralario = (int)value; OnPropertyChanged(); }
     }
     #endregion
 
