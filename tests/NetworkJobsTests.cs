@@ -28,7 +28,7 @@ namespace PipeNetworkTools.Tests
 
         static ObjectId Id(long handle) => Host.Database.GetObjectId(false, new Handle(handle), 0);
 
-        // The commands below show a WPF dialog: under Mono they run their selection up to it and stop where its view model loads.
+        // The commands below show a WPF dialog: under Mono they run their selection up to it and stop at the window (Dlg_Container).
         static void AssertStopsAtTheDialog(string output) => Assert.Matches(@"\s+Exception: [^\n]*'Presentation(Core|Framework),", output);
 
         // The descriptions come from the dialog and are written in the command itself: only its selection runs here.
@@ -97,6 +97,23 @@ namespace PipeNetworkTools.Tests
                 Call("SetSwappedPipeElevations", pipe, mode, start, end);
                 Assert.Equal(start, GenPipeNetworkFunctions.GetPipeStartElevation(pipe, mode), 6);
                 Assert.Equal(end, GenPipeNetworkFunctions.GetPipeEndElevation(pipe, mode), 6);
+            }
+        }
+
+        // The command's method holds the window and does not start under Mono; the swap loop takes the family and size picked
+        // in the dialog's list of the network's parts list.
+        [Fact]
+        public void SwapMultipleNetworkPartsSwapsToTheSizePickedInTheDialog()
+        {
+            Host.Run("networks.xml", "");
+            var settings = new SettingsSwapMultipleNetworkParts();
+            var vm = new PipeNetworkTools.UI.ViewModels.VmSwapMultipleParts(ref settings, RaldaTia.Modules.Globals.AppData) { SelectedPartListId = GenPipeNetworkFunctions.GetPartsListId(Id(0x144)) };
+            vm.PipePartsList.SelectedPipePartSize = vm.PipePartsList.PipePartsList.SelectMany(f => f.PartSizes).Single(z => z.PartSizeName == "450 mm Concrete Pipe");
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                var pipe = (Pipe)tr.GetObject(Id(0x144), OpenMode.ForWrite);
+                pipe.SwapPartFamilyAndSize(vm.PipePartsList.SelectedPipePartSize.PartFamilyId, vm.PipePartsList.SelectedPipePartSize.PartSizeId);
+                Assert.Equal("450 mm Concrete Pipe", pipe.PartSizeName);
             }
         }
 

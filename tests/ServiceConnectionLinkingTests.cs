@@ -102,6 +102,21 @@ namespace PipeNetworkTools.Tests
             }
         }
 
+        // The conflicts of a new connection are the other networks' parts crossing its envelope, not its main pipe: water pipe W1 crosses 160.
+        [Fact]
+        public void PotentialConflictsAreTheOtherPartsCrossingTheConnection()
+        {
+            Host.Run("serviceconnection.xml", "");
+            var tolerances = new ServiceConnectionService().GetTolerancesService();
+            tolerances.SetTestDistanceMains(1.0);
+            tolerances.SetTestDistanceNodes(0.1);
+            using (Host.Database.TransactionManager.StartTransaction())
+            {
+                var graph = ((List<ServiceConnectionGraph>)Linking("GetGraphsFromObjIds", new List<ObjectId> { Id(0x160), Id(0x161) }, Id(0x140), ObjectId.Null)).Single();
+                Assert.Equal(new[] { Id(0x146) }, graph.GetLongitudePotentialConflicts(Id(0x142)).Select(e => e.ObjId));
+            }
+        }
+
         // Linking skips the curves and pipes already held by a saved connection.
         [Fact]
         public void ExistingConnectionsHoldTheirCurvesAndPipes()

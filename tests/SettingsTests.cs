@@ -1,14 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using PipeNetworkTools.UI.ViewModels;
 using Settings;
 using Xunit;
 
 namespace PipeNetworkTools.Tests
 {
     // MELMEVEX_PnptSettings shows its tabs in a WPF dialog: the tests take the settings the command reads, change
-    // them as the dialog's tabs would and save them as the command does after OK. The tabs' view models derive
-    // from VmPNPTContainerBase, whose WPF Visibility field Mono cannot load, so they are not run here.
+    // them as the dialog's tabs would and save them as the command does after OK; the tabs' view models are run
+    // with the settings the tab control hands them.
     public class SettingsTests
     {
         static PipeNetworkToolsApp App => PipeNetworkToolsCommands.appDataObject;
@@ -83,6 +86,66 @@ namespace PipeNetworkTools.Tests
             Assert.Equal("CROSSINGS", Get<SettingsCrossingPipeTable>(back).TableHeading);
             Assert.True(Get<SettingsRaiseLowerPipes>(back).UseGlobals);
             Assert.Null(Get<SettingsSplitMergeParts>(back).UseGlobals);
+        }
+
+        // The tab control makes each tab's view model with its parameterless constructor and hands it the settings through
+        // Settings; the tab's check boxes, numbers and lists then write through to that settings object, which OK saves.
+        // Every such value must come back through a new view model once the settings are written and read again (text
+        // from a list of names is taken only when the list holds it).
+        // Left out: the crossing label tab (its own test below) and properties that hold view state only.
+        static readonly string[] ViewOnly = { "ConvertTableStyles", "ProfileName", "SelectedStyleInListBox", "SelectedExpressionInListBox" };
+
+        static object Changed(object value) => value is bool b ? !b : value is int i ? i + 3 : value is double d ? d + 2.5 : value is string s ? s + "X"
+            : Enum.GetValues(value.GetType()).Cast<object>().FirstOrDefault(v => !v.Equals(value)) ?? value;
+
+        static object TabViewModel(SettingsBase settings)
+        {
+            object vm = Activator.CreateInstance(typeof(PipeNetworkToolsApp).Assembly.GetType(settings.ViewModelPath, true));
+            vm.GetType().GetProperty("Settings").SetValue(vm, settings);
+            return vm;
+        }
+
+        static IEnumerable<PropertyInfo> TabValues(object vm) => vm.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+            .Where(p => p.CanRead && p.CanWrite && !ViewOnly.Contains(p.Name) && (p.PropertyType.IsEnum || new[] { typeof(bool), typeof(int), typeof(double), typeof(string) }.Contains(p.PropertyType)));
+
+        [Fact]
+        public void EverySettingsTabWritesItsValuesToItsSettings()
+        {
+            Host.Run("network.xml", "");
+            string file = NewFile();
+            var settings = App.ReadSettings(false, file);
+            var tabs = settings.CommandSettings.Where(s => s.DisplayOnSettings && !(s is SettingsCrossingPipeLabel)).Select(TabViewModel).ToList();
+            foreach (var vm in tabs)
+                foreach (var p in TabValues(vm))
+                {
+                    object value = Changed(p.GetValue(vm) ?? "");
+                    p.SetValue(vm, value);
+                    Assert.True(value is string || value.Equals(p.GetValue(vm)), vm.GetType().Name + "." + p.Name);
+                }
+            settings.WriteSettingsFile(file);
+
+            var back = new SettingsCollection(file).CommandSettings.Where(s => s.DisplayOnSettings && !(s is SettingsCrossingPipeLabel)).Select(TabViewModel).ToList();
+            for (int i = 0; i < tabs.Count; i++)
+                foreach (var p in TabValues(tabs[i]))
+                    Assert.True(Equals(p.GetValue(tabs[i]), p.GetValue(back[i])), tabs[i].GetType().Name + "." + p.Name);
+        }
+
+        // The crossing label tab keeps the separation dimension and the conflict and proximity styles in the view model;
+        // OK hands them to the settings through SaveStyleData.
+        [Fact]
+        public void CrossingLabelTabHandsItsStylesToItsSettingsOnOk()
+        {
+            Host.Run("network.xml", "");
+            var settings = Get<SettingsCrossingPipeLabel>(App.ReadSettings(false, NewFile()));
+            var vm = (VmSettingsCrossingPipeLabel)TabViewModel(settings);
+            vm.DimensionProfileSeparation = true;
+            vm.AdjustDimensionProfileSeparation = true;
+            vm.DimensionProfileSeparationStyle = "Annotative";
+            vm.SelectedConflictStyle = "Clash";
+            vm.SelectedProximityStyle = "Near";
+            vm.SaveStyleData();
+            Assert.True(settings.AddDimInProfile && settings.AdjustDimForVertScale);
+            Assert.Equal(new[] { "Annotative", "Clash", "Near" }, new[] { settings.ProfileDimStyle, settings.ConflictStyleName, settings.ProximityStyleName });
         }
 
         // The tab control builds one tab per displayed settings class from the view and view model it names,

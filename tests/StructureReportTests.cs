@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Xml.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
+using Pipe_Network_Structure_Report_Settings.Extensions;
 using PipeNetworkStructureReport.StructureReport.UI.ViewModels;
 using Xunit;
 using Barrels = PipeNetworkStructureReport.PrecastBarrels.PrecastBarrels;
@@ -14,8 +16,8 @@ using Barrels = PipeNetworkStructureReport.PrecastBarrels.PrecastBarrels;
 namespace PipeNetworkTools.Tests
 {
     // Structure report and precast barrels (006, 015) and 009's commands that reach them by name.
-    // The report settings window, the barrel window and the view models holding the report's blocks
-    // (VmBlocks) need WPF, which Mono lacks: CreateStructureReport is tested from its placement rules on.
+    // The report settings window and the barrel window need WPF, which Mono lacks: the report's settings
+    // are stored in the drawing as the window's OK stores them, and the barrel folder is handed on.
     public class StructureReportTests
     {
         static ObjectId Id(long handle) => Host.Database.GetObjectId(false, new Handle(handle), 0);
@@ -83,6 +85,45 @@ namespace PipeNetworkTools.Tests
             var saved = XDocument.Load(Path.Combine(folder, "StructureReportForm.dwg")).Root;
             var block = saved.Elements("BlockTableRecord").Single(e => (string)e.Attribute("Name") == "StructureReportForm");
             Assert.Equal(4, saved.Elements("Line").Count(e => (string)e.Attribute("Owner") == (string)block.Attribute("Handle")));
+        }
+
+        // The settings are written to the drawing as the settings window's OK writes them (the sample
+        // settings imported; Layout1, given the two viewports of an opened layout, is their layout tab);
+        // the command, its LISP function and 009's command (by name) then take them without the window: one
+        // sheet with the border, a structure block per structure, a pipe block per pipe end, and a copy of
+        // Layout1 viewing the border's centre.
+        [Theory]
+        [InlineData("CreateStructureReport\n141 142\n\n0,0\n")]
+        [InlineData("(CreateStructureReportApi (ssget))\n141 142\n\n0,0\n")]
+        [InlineData("MELMEVEX_StructureDetailReport\nMultiple\n141 142\n\nNo\n0,0\n")]
+        public void CreateStructureReportDrawsTheSheetsWithTheSettingsStoredInTheDrawing(string input)
+        {
+            Host.Run("network.xml", "");
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                var paper = (BlockTableRecord)tr.GetObject(((Layout)tr.GetObject(LayoutManager.Current.GetLayoutId("Layout1"), OpenMode.ForRead)).BlockTableRecordId, OpenMode.ForWrite);
+                for (int i = 0; i < 2; i++)
+                    tr.AddNewlyCreatedDBObject(tr.GetObject(paper.AppendEntity(new Viewport()), OpenMode.ForWrite), true);
+                tr.Commit();
+            }
+            var model = new VmStructureReport(Host.Database, new Pipe_Network_Structure_Report_Settings.SettingsStructureReport());
+            model.ImportSample.Execute(null);
+            var assembly = typeof(VmStructureReport).Assembly;
+            string key = (string)assembly.GetType("PipeNetworkStructureReport.StructureReport.StructureReport").GetField("SettingsKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            assembly.GetType("PipeNetworkStructureReport.Utilities.CommandDefault").GetMethod("WriteDrawingLongString").Invoke(null, new object[] { key, model.ToSetting().ToXML() });
+            string drawing = Path.Combine(Path.GetTempPath(), "report-settings-" + Guid.NewGuid().ToString("N") + ".xml");
+            Host.Database.Save(drawing);
+            Host.Run(drawing, input);
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                var space = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(Host.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead);
+                var refs = space.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>().ToList();
+                Assert.Equal(new[] { "InPipe", "OutPipe", "OutPipe", "StructTableCircular", "StructTableCircular", "StructureReportForm" }, refs.Select(r => r.Name).OrderBy(n => n));
+                var sheet = (Layout)tr.GetObject(LayoutManager.Current.GetLayoutId("StructureReport_1"), OpenMode.ForRead);
+                var view = Host.Database.GetViewports(true).Cast<ObjectId>().Select(id => (Viewport)tr.GetObject(id, OpenMode.ForRead)).Where(v => v.OwnerId == sheet.BlockTableRecordId).ElementAt(1);
+                var border = refs.Single(r => r.Name == "StructureReportForm").GeometricExtents;
+                Assert.Equal(new Point3d((border.MinPoint.X + border.MaxPoint.X) / 2, (border.MinPoint.Y + border.MaxPoint.Y) / 2, 0), view.ViewTarget);
+            }
         }
 
         // A structure's pipes go to the in or out pipe blocks by the way they fall, turned from the structure along the pipe.

@@ -4,7 +4,7 @@ namespace PipeNetworkTools.UI.ViewModels
 {
     /// <summary>
     /// Settings page for swapping parts; the backing _settings may come from the constructor or be
-    /// re-read from Settings on the ElevationMode getter.
+    /// re-read from Settings by ElevationMode and MaintainDescriptions.
     /// </summary>
     class VmSettingsSwapMultipleParts : VmPNPTContainerBase
     {
@@ -13,6 +13,7 @@ namespace PipeNetworkTools.UI.ViewModels
         public bool MaintainDescriptions
         {   get
             {
+                if (Settings != null) _settings = Settings as Settings.SettingsSwapMultipleNetworkParts;
                 if (_settings != null)
                     return _settings.MaintainDescriptions;
                 // No settings means descriptions are not kept.
@@ -20,6 +21,7 @@ namespace PipeNetworkTools.UI.ViewModels
             }
             set 
             {
+                if (Settings != null) _settings = Settings as Settings.SettingsSwapMultipleNetworkParts;
                 if (_settings != null)
                 {
                     _settings.MaintainDescriptions = value;

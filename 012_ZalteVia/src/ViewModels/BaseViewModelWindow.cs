@@ -13,8 +13,10 @@ namespace ZalteVia.ViewModels
         }
 
         /// <summary>
-        /// The window that shows this view model; null until a caller assigns it.
+        /// The window that shows this view model; null until a caller assigns it. Held as object so that
+        /// the view models load where WPF cannot (the console host under Mono).
         /// </summary>
-        public Window Window { get; set; }
+        public Window Window { get => (Window)window; set => window = value; }
+        private object window;
     }
 }

@@ -20,17 +20,18 @@ namespace ZalteVia.ViewModels
 
         public VmServiceConnectionsSettings Settings { get; set; }
 
-        private Visibility _windowVisibility;
+        // Held as int so that the view model loads where WPF cannot (the console host under Mono).
+        private int _windowVisibility;
 
         public Visibility WindowVisibility
         {
-            get => this._windowVisibility;
-            set => this.SetProperty(ref this._windowVisibility, value);
+            get => (Visibility)this._windowVisibility;
+            set => this.SetProperty(ref this._windowVisibility, (int)value);
         }
 
         public VmServiceConnections(IServiceConnectionService serviceConnService, IServiceConnectionsLinkingService service, List<VmPartsList> partsLists) : base(Icons.Name)
         {
-            this.WindowVisibility = Visibility.Visible;
+            this._windowVisibility = (int)Visibility.Visible;
 
             this.ServiceConnService = serviceConnService;
 

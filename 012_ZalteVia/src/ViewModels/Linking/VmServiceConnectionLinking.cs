@@ -67,7 +67,7 @@ namespace ZalteVia.ViewModels.Linking
         /// <summary>
         /// Defines the _showLateralNetworkAndSurface.
         /// </summary>
-        private Visibility _showLateralNetworkAndSurface;
+        private int _showLateralNetworkAndSurface;
 
         /// <summary>
         /// Defines the _links.
@@ -77,7 +77,7 @@ namespace ZalteVia.ViewModels.Linking
         /// <summary>
         /// Defines the _networkNameVisibility.
         /// </summary>
-        private Visibility _networkNameVisibility;
+        private int _networkNameVisibility;
 
         /// <summary>
         /// Defines the _networkAddName.
@@ -211,8 +211,8 @@ namespace ZalteVia.ViewModels.Linking
         /// </summary>
         public Visibility ShowLateralNetworkAndSurface
         {
-            get => _showLateralNetworkAndSurface;
-            set => SetProperty(ref _showLateralNetworkAndSurface, value);
+            get => (Visibility)_showLateralNetworkAndSurface;
+            set => SetProperty(ref _showLateralNetworkAndSurface, (int)value);
         }
 
         /// <summary>
@@ -229,8 +229,8 @@ namespace ZalteVia.ViewModels.Linking
         /// </summary>
         public Visibility NetworkNameVisibility
         {
-            get => _networkNameVisibility;
-            set => SetProperty(ref _networkNameVisibility, value);
+            get => (Visibility)_networkNameVisibility;
+            set => SetProperty(ref _networkNameVisibility, (int)value);
         }
 
         /// <summary>

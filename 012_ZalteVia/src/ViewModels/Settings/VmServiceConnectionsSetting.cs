@@ -52,16 +52,16 @@ namespace ZalteVia.ViewModels.Settings
         public VmNameFormat NameFormatPipes { get; set; }
         public VmNameFormat NameFormatStructures { get; set; }
 
-        private Visibility _typeSelectorVisibility;
+        private int _typeSelectorVisibility;
         public Visibility TypeSelectorVisibility
         {
             get
             {
-                return _typeSelectorVisibility;
+                return (Visibility)_typeSelectorVisibility;
             }
             set
             {
-                SetProperty(ref _typeSelectorVisibility, value);
+                SetProperty(ref _typeSelectorVisibility, (int)value);
             }
         }
         public VmTemplateTypeSelect TemplateTypeSelect { get; set; }

@@ -33,8 +33,8 @@ namespace ZalteVia.ViewModels.Settings
         public VmCanvasDisplaySettings CanvasDisplaySettings { get; set; }
         private VmName _vmSettingRename;
         public VmName VmSettingRename { get { return _vmSettingRename; } set { SetProperty(ref _vmSettingRename, value); } }
-        private Visibility _settingRenameVisibility = Visibility.Collapsed;
-        public Visibility SettingRenameVisibility { get { return _settingRenameVisibility; } set { SetProperty(ref _settingRenameVisibility, value); } }
+        private int _settingRenameVisibility = (int)Visibility.Collapsed;
+        public Visibility SettingRenameVisibility { get { return (Visibility)_settingRenameVisibility; } set { SetProperty(ref _settingRenameVisibility, (int)value); } }
         public bool IsMetric { get; set; }
 
         /// <summary>

@@ -114,7 +114,7 @@ namespace PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts
         public void Rebuild()
         {
             var tempTree = new STRtree<ElementBase>();
-            ProcessObjIds(tempTree);
+            ProcessObjIds(new STRtree<ElementBase>());
 
             // New item list: built items not removed or changed, then pending inserts not
             // superseded by an update, then all pending updates.

@@ -25,7 +25,7 @@ namespace ZalteVia.ViewModels.Settings.Templates
     {
         VmEnumListItem<StructureGeometryType> _geometryType;
         VmStructure _connectionStructure;
-        Visibility _showGeometery;
+        int _showGeometery;
         double _deltaX;
         double _deltaY;
         double _angle;
@@ -42,8 +42,8 @@ namespace ZalteVia.ViewModels.Settings.Templates
         double _endSlope;
         double _endElevation;
         double _EndOtherCover;
-        Visibility _showEndOtherCover;
-        Visibility _showPipeVisibility;
+        int _showEndOtherCover;
+        int _showPipeVisibility;
 
         public VmPoint2d Location { get; set; }
 
@@ -76,8 +76,8 @@ namespace ZalteVia.ViewModels.Settings.Templates
 
         public Visibility ShowGeometery
         {
-            get { return _showGeometery; }
-            set { SetProperty(ref _showGeometery, value); }
+            get { return (Visibility)_showGeometery; }
+            set { SetProperty(ref _showGeometery, (int)value); }
         }
 
         public double DeltaX
@@ -278,18 +278,18 @@ namespace ZalteVia.ViewModels.Settings.Templates
 
         public Visibility ShowEndOtherCover
         {
-            get { return _showEndOtherCover; }
+            get { return (Visibility)_showEndOtherCover; }
             set
             {
-                SetProperty(ref _showEndOtherCover, value);
+                SetProperty(ref _showEndOtherCover, (int)value);
                 UpdateValues("ShowEndOtherCover");
             }
         }
 
         public Visibility ShowPipeVisibility
         {
-            get { return _showPipeVisibility; }
-            set { SetProperty(ref _showPipeVisibility, value); }
+            get { return (Visibility)_showPipeVisibility; }
+            set { SetProperty(ref _showPipeVisibility, (int)value); }
         }
 
         public VmStructure(VmTemplateCustom parent, ServiceConnectionPartType partType) : base(parent)

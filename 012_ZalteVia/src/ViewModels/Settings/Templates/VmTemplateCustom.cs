@@ -40,19 +40,19 @@ namespace ZalteVia.ViewModels.Settings.Templates
 
         private string _errors;
         public string Errors { get => _errors; set => SetProperty(ref _errors, value); }
-        private Visibility _canvasDisplaySettingsVisibility;
+        private int _canvasDisplaySettingsVisibility;
         public Visibility CanvasDisplaySettingsVisibility
         {
-            get { return _canvasDisplaySettingsVisibility; }
-            set { SetProperty(ref _canvasDisplaySettingsVisibility, value); }
+            get { return (Visibility)_canvasDisplaySettingsVisibility; }
+            set { SetProperty(ref _canvasDisplaySettingsVisibility, (int)value); }
         }
 
 
-        private Visibility _templateVisibility;
+        private int _templateVisibility;
         public Visibility TemplateVisibility
         {
-            get { return _templateVisibility; }
-            set { SetProperty(ref _templateVisibility, value); }
+            get { return (Visibility)_templateVisibility; }
+            set { SetProperty(ref _templateVisibility, (int)value); }
         }
 
 

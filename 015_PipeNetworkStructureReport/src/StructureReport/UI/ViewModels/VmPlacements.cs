@@ -63,7 +63,9 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels {
             }
          }
       }
-      public ICollectionView StructureLocationsView {get; set;}
+      // Made when the window first reads it, so that the view model also loads where WPF cannot (the console host under Mono).
+      private ICollectionView _structureLocationsView;
+      public ICollectionView StructureLocationsView {get => _structureLocationsView ??= GetStructureLocationsView(); set => _structureLocationsView = value;}
       public ObservableCollection<VmStructureLocation> StructureLocations {get; set;}
       public bool CreateLayouts {
          get => _createLayouts;
@@ -190,10 +192,6 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels {
          _directionString = string.Empty;
          CreateLayouts = true;
          StructureLocations = new ObservableCollection<VmStructureLocation>();
-         // Sorting is done on the default view, so bound controls list locations by Order whatever
-         // their order in the collection.
-         StructureLocationsView = CollectionViewSource.GetDefaultView(StructureLocations);
-         StructureLocationsView.SortDescriptions.Add(new SortDescription(nameof(VmStructureLocation.Order), ListSortDirection.Ascending));
          NumberPerDirection = 3;
          ReportDirections = new ObservableCollection<string>() {
             RD_TopDownLeftRight,
@@ -211,6 +209,14 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels {
          LayoutTabs = new ObservableCollection<VmLayoutTab>(db.GetLayouts(this));
          CurrentRow = 0;
          CurrentColumn = 0;
+      }
+
+      // Sorting is done on the default view, so bound controls list locations by Order whatever
+      // their order in the collection.
+      private ICollectionView GetStructureLocationsView() {
+         var view = CollectionViewSource.GetDefaultView(StructureLocations);
+         view.SortDescriptions.Add(new SortDescription(nameof(VmStructureLocation.Order), ListSortDirection.Ascending));
+         return view;
       }
 
       /// <summary>

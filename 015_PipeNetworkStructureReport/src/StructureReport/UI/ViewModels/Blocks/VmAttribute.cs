@@ -17,8 +17,9 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
         private VmObjectProperty _objProp;
         private int _index;
         private PipeDirection _pipeDirection;
-        private Visibility _textColumnVisibility;
-        private Visibility _pipeIndexColumnVisibility;
+        // Visibility held as int, and set here through the field, so that the view model runs where WPF cannot (the console host under Mono).
+        private int _textColumnVisibility;
+        private int _pipeIndexColumnVisibility;
         private string _text;
 
         public ObjectId ObjId { get; set; }
@@ -34,8 +35,8 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
                 SetProperty(ref _objProp, value);
                 // The text column shows only for the "<text>" entry, matched on Name here; the
                 // pipe-index column shows only for pipe properties. A null selection hides both.
-                TextColumnVisibility = value?.Name == "<text>" ? Visibility.Visible : Visibility.Collapsed;
-                PipeIndexColumnVisibility = value != null && value.ObjectType == ObjectType.Pipe ? Visibility.Visible : Visibility.Collapsed;
+                SetProperty(ref _textColumnVisibility, (int)(value?.Name == "<text>" ? Visibility.Visible : Visibility.Collapsed), nameof(TextColumnVisibility));
+                SetProperty(ref _pipeIndexColumnVisibility, (int)(value != null && value.ObjectType == ObjectType.Pipe ? Visibility.Visible : Visibility.Collapsed), nameof(PipeIndexColumnVisibility));
             }
         }
         public int Index
@@ -52,14 +53,14 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
 
         public Visibility TextColumnVisibility
         {
-            get { return _textColumnVisibility; }
-            set { SetProperty(ref _textColumnVisibility, value); }
+            get { return (Visibility)_textColumnVisibility; }
+            set { SetProperty(ref _textColumnVisibility, (int)value); }
         }
 
         public Visibility PipeIndexColumnVisibility
         {
-            get { return _pipeIndexColumnVisibility; }
-            set { SetProperty(ref _pipeIndexColumnVisibility, value); }
+            get { return (Visibility)_pipeIndexColumnVisibility; }
+            set { SetProperty(ref _pipeIndexColumnVisibility, (int)value); }
         }
 
         public string Text

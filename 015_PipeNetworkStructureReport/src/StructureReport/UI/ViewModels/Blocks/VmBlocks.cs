@@ -21,7 +21,8 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
         private VmBlock _block;
         private VmLayer _layer;
         private double _scale;
-        private Visibility _indexColumnVisibility;
+        // Visibility held as int, and set here through the field, so that the view model runs where WPF cannot (the console host under Mono).
+        private int _indexColumnVisibility;
         #endregion // Fields
 
         #region Properties
@@ -73,10 +74,10 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
         }
         public Visibility IndexColumnVisibility
         {
-            get { return _indexColumnVisibility; }
+            get { return (Visibility)_indexColumnVisibility; }
             set
             {
-                SetProperty(ref _indexColumnVisibility, value);
+                SetProperty(ref _indexColumnVisibility, (int)value);
             }
         }
 
@@ -88,21 +89,21 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
             Blocks = new ObservableCollection<VmBlock>(blkDefObjIds.Select(x => new VmBlock(this, x)));
             Properties = new ObservableCollection<VmObjectProperty>(props);
             // When hidden, the order column still takes up space in the layout.
-            IndexColumnVisibility = showOrderColumn ? Visibility.Visible : Visibility.Hidden;
+            _indexColumnVisibility = (int)(showOrderColumn ? Visibility.Visible : Visibility.Hidden);
         }
 
         public VmBlocks(VmPipes parent, List<ObjectId> blkDefObjIds, IEnumerable<VmObjectProperty> props, bool showOrderColumn) : base(parent)
         {
             Blocks = new ObservableCollection<VmBlock>(blkDefObjIds.Select(x => new VmBlock(this, x)));
             Properties = new ObservableCollection<VmObjectProperty>(props);
-            IndexColumnVisibility = showOrderColumn ? Visibility.Visible : Visibility.Hidden;
+            _indexColumnVisibility = (int)(showOrderColumn ? Visibility.Visible : Visibility.Hidden);
         }
 
         public VmBlocks(VmStructures parent, List<ObjectId> blkDefObjIds, IEnumerable<VmObjectProperty> props, bool showOrderColumn) : base(parent)
         {
             Blocks = new ObservableCollection<VmBlock>(blkDefObjIds.Select(x => new VmBlock(this, x)));
             Properties = new ObservableCollection<VmObjectProperty>(props);
-            IndexColumnVisibility = showOrderColumn ? Visibility.Visible : Visibility.Hidden;
+            _indexColumnVisibility = (int)(showOrderColumn ? Visibility.Visible : Visibility.Hidden);
         }
 
         // create blcok for report border

@@ -15,8 +15,9 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
     public class VmDynamic : BaseViewModel<SettingsSRDynamic>
     {
         private VmObjectProperty _objProp;
-        private Visibility _textColumnVisibility;
-        private Visibility _pipeIndexColumnVisibility;
+        // Visibility held as int, and set here through the field, so that the view model runs where WPF cannot (the console host under Mono).
+        private int _textColumnVisibility;
+        private int _pipeIndexColumnVisibility;
         private int _index;
         private string _text;
         private PipeDirection _pipeDirection;
@@ -31,21 +32,21 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
                 SetProperty(ref _objProp, value);
                 // Unlike the attribute, the "<text>" entry is matched on DisplayName here, so the
                 // two columns can differ if Name and DisplayName differ.
-                TextColumnVisibility = value?.DisplayName == "<text>" ? Visibility.Visible : Visibility.Collapsed;
-                PipeIndexColumnVisibility = value != null && value.ObjectType == ObjectType.Pipe ? Visibility.Visible : Visibility.Collapsed;
+                SetProperty(ref _textColumnVisibility, (int)(value?.DisplayName == "<text>" ? Visibility.Visible : Visibility.Collapsed), nameof(TextColumnVisibility));
+                SetProperty(ref _pipeIndexColumnVisibility, (int)(value != null && value.ObjectType == ObjectType.Pipe ? Visibility.Visible : Visibility.Collapsed), nameof(PipeIndexColumnVisibility));
             }
         }
 
         public Visibility TextColumnVisibility
         {
-            get { return _textColumnVisibility; }
-            set { SetProperty(ref _textColumnVisibility, value); }
+            get { return (Visibility)_textColumnVisibility; }
+            set { SetProperty(ref _textColumnVisibility, (int)value); }
         }
 
         public Visibility PipeIndexColumnVisibility
         {
-            get { return _pipeIndexColumnVisibility; }
-            set { SetProperty(ref _pipeIndexColumnVisibility, value); }
+            get { return (Visibility)_pipeIndexColumnVisibility; }
+            set { SetProperty(ref _pipeIndexColumnVisibility, (int)value); }
         }
 
         public int Index
