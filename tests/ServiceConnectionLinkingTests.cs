@@ -15,8 +15,8 @@ namespace PipeNetworkTools.Tests
 {
     // The service connection jobs of RenvaLia (011) on serviceconnection.xml: connection SC-1 (slope) of main M1 144 made of polyline 150,
     // service pipe L1 145 and cleanout S1 141; unlinked polylines 160, 161 (off the main) and 162 (apart); water pipe W1 146.
-    // Under Mono RenvaLia.SelleNorApp does not load (static properties of its WPF window types), so the overrules are registered
-    // here as its Initialize registers them, and ProcessErase is called as its quiescent-state handler calls it.
+    // SelleNorApp.Initialize registers the overrules (the console-host test below); the harness test drives the overrule's Erase
+    // and ProcessErase (its quiescent-state handler's work) directly, to answer the question both ways.
     public class ServiceConnectionLinkingTests
     {
         static readonly Guid Sc1 = new Guid("5c0a1e00-0000-4000-8000-000000000001");
@@ -31,6 +31,7 @@ namespace PipeNetworkTools.Tests
         [InlineData("MELMEVEX_BetaServiceConnectionsToggleDeletePrompt")]
         public void ToggleDeletePromptFlipsTheEraseQuestion(string command)
         {
+            Host.Run("serviceconnection.xml", "");
             bool before = EraseOverrule.AskForErase;
             string transcript = Host.Run("serviceconnection.xml", command + "\n");
             Assert.Equal(!before, EraseOverrule.AskForErase);
