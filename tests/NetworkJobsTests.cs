@@ -134,6 +134,28 @@ namespace PipeNetworkTools.Tests
             Assert.Contains("1200 mm Manhole", contents);
         }
 
+        // The command's method holds the window and does not start under Mono; with "table" chosen the view model's
+        // TabulateData is written: the network's name, then a structure block and a pipe block, a row per part with its depth bands and total.
+        [Fact]
+        public void PnptNetworkQuantityLblWritesTheQuantitiesAsATable()
+        {
+            AssertStopsAtTheDialog(Host.Run("network.xml", "MELMEVEX_PnptNetworkQuantityLbl\n"));
+            var settings = new SettingsNetworkQuantityLbl { Surface = "EG", PipeLengthType = PipeLengthType.Center2D, MeasurePipeDepth = AlignMode.Centerline, LabelOutputObject = "table" };
+            var vm = new PipeNetworkTools.UI.ViewModels.VmPipeNetworkQuantities(settings, RaldaTia.Modules.Globals.AppData);
+            var network = new QuantifiedNetwork(Id(0x140), RaldaTia.Modules.Globals.AppData);
+            foreach (long h in new long[] { 0x141, 0x142, 0x143, 0x144, 0x145 })
+                network.Add(new QuantifiedPart(RaldaTia.Modules.Globals.AppData, Id(h)));
+            vm.QuantifiedNetworks.Add(network);
+            foreach (QuantifiedPart part in network)
+                part.Quantify(settings);
+            Assert.True(vm.InsertAsTable);
+            var table = Open<Table>(GenACADFunctions.CreateTable(new Point3d(5, 5, 0), vm.TabulateData(), GenACADFunctions.GetTableStyleID(vm.TableStyle), vm.TableLayer).Handle.Value);
+            Assert.Equal(8, table.NumRows);
+            Assert.Equal("Storm", table.Cells[0, 0].TextString);
+            Assert.Equal(new[] { "1200 mm Manhole", "0", "1", "0", "0", "3.1" }, Enumerable.Range(1, 6).Select(c => table.Cells[2, c].TextString));
+            Assert.Equal(new[] { "300 mm Concrete Pipe", "0", "2", "38", "0", "0", "0", "40" }, Enumerable.Range(1, 8).Select(c => table.Cells[6, c].TextString));
+        }
+
         [Fact]
         public void MatchNetworkPartsGivesThePipeTheReferenceSizeStyleAndAlignment()
         {

@@ -3,6 +3,9 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Civil.DatabaseServices;
 using PipeNetworkTools.NetworkQuantityLabel;
 using PipeNetworkTools.UI;
+using PipeNetworkTools.UI.ViewModels;
+using RaldaTia.Localization;
+using Settings.Enums;
 using Xunit;
 
 namespace PipeNetworkTools.Tests
@@ -48,6 +51,52 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(80, network.Pipes.Sum(p => p.Length), 6);
             Assert.Equal(80, network.Pipes.Sum(p => p.DepthData.Sum(d => d.Value)), 6);
             Assert.All(network.Structures, s => Assert.Equal(1, s.DepthData.Where(d => d.Key.Min == 3).Sum(d => d.Value)));
+        }
+
+        static long[] Handles(ObjectIdCollection ids) => ids.Cast<ObjectId>().Select(id => id.Handle.Value).ToArray();
+
+        // The part filter as the selection helper's dialog hands it on: by structure depth (to sump) against S2's own depth, each operator
+        // its own branch; the structures' name is picked in the list.
+        [Theory]
+        [InlineData(PipeSizeOperator.GreaterThan, new long[] { 0x143 })]
+        [InlineData(PipeSizeOperator.GreaterThanOrEqual, new long[] { 0x142, 0x143 })]
+        [InlineData(PipeSizeOperator.LessThan, new long[] { 0x141 })]
+        [InlineData(PipeSizeOperator.LessThanOrEqual, new long[] { 0x141, 0x142 })]
+        [InlineData(PipeSizeOperator.EqualTo, new long[] { 0x142 })]
+        public void PartFilterKeepsTheStructuresWhoseDepthPassesTheOperator(PipeSizeOperator op, long[] kept)
+        {
+            Host.Run("network.xml", "");
+            var vm = new VmPartFilter(new ObjectIdCollection(new[] { Id(0x141), Id(0x142), Id(0x143) }), PartDescriptionMode.DescriptionOnly);
+            vm.SelectedFilterOptions = vm.FilterOptions[1];
+            vm.SelectedStructureMeasureLocation = ListStrings.MeasureStructureToSump;
+            vm.SelectedFilterOperatorIndex = op;
+            vm.SelectedFilterStructureDepth = GenPipeNetworkFunctions.GetStructureHeight(Id(0x142), ListStrings.MeasureStructureToSump);
+            vm.SelectedStructurePartNames.Add(vm.FilteredStructurePartNames.Single());
+            Assert.Equal(kept, Handles(vm.FilteredStructureCollection));
+        }
+
+        // By connected pipe outer size the wall is added on both sides: only S4's 450 mm pipe has the larger outer size offered.
+        [Fact]
+        public void PartFilterComparesTheConnectedPipesOuterSize()
+        {
+            Host.Run("networks.xml", "");
+            var vm = new VmPartFilter(new ObjectIdCollection(new[] { Id(0x141), Id(0x161) }), PartDescriptionMode.DescriptionOnly);
+            vm.SelectedFilterOptions = vm.FilterOptions[3];
+            vm.SelectedFilterOperatorIndex = PipeSizeOperator.EqualTo;
+            vm.SelectedFilterConnectedPipeSizes = vm.FilterConnectedPipeSizes.Max();
+            Assert.Equal(0.57, vm.SelectedFilterConnectedPipeSizes, 6);
+            vm.SelectedStructurePartNames.Add(vm.FilteredStructurePartNames.Single());
+            Assert.Equal(new long[] { 0x161 }, Handles(vm.FilteredStructureCollection));
+        }
+
+        // Pipes are kept by the size name picked in the dialog's pipe list.
+        [Fact]
+        public void PartFilterKeepsThePipesOfThePickedName()
+        {
+            Host.Run("networks.xml", "");
+            var vm = new VmPartFilter(new ObjectIdCollection(new[] { Id(0x144), Id(0x163), Id(0x145) }), PartDescriptionMode.DescriptionOnly);
+            vm.SelectedPipePartNames.Add(vm.FilteredPipePartNames.Single(n => n.Text == "450 mm Concrete Pipe"));
+            Assert.Equal(new long[] { 0x163 }, Handles(vm.FilteredPipeCollection));
         }
     }
 }

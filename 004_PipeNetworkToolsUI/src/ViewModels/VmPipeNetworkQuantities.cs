@@ -62,9 +62,9 @@ namespace PipeNetworkTools.UI.ViewModels {
         private bool _startEnabled = true;
 
         /// <summary>
-        /// The backing variable to the progress bar visibility
+        /// The backing variable to the progress bar visibility (held as int so the view model loads without WPF)
         /// </summary>
-        private Visibility _progressBarVisibility = Visibility.Hidden;
+        private int _progressBarVisibility = (int)Visibility.Hidden;
 
         /// <summary>
         /// Backing variable for the settings object
@@ -615,9 +615,9 @@ namespace PipeNetworkTools.UI.ViewModels {
         /// Sets Progress Bar Visibility
         /// </summary>
         public Visibility ProgressBarVisibility {
-            get { return _progressBarVisibility; }
+            get { return (Visibility)_progressBarVisibility; }
             set {
-                _progressBarVisibility = value;
+                _progressBarVisibility = (int)value;
                 OnPropertyChanged("ProgressBarVisibility");
             }
         }
