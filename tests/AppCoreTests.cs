@@ -27,8 +27,8 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(!before, EraseOverrule.AskForErase);
         }
 
-        // Past the check the report's settings window model needs WPF, so an accepted call ends in the report step's own
-        // error message; a refused one returns before it, silently.
+        // network.xml stores no report settings, so past the check the report opens its settings window, which cannot show
+        // here: an accepted call ends in the report step's own error message; a refused one returns before it, silently.
         [Fact]
         public void StructureDetailReportReachesTheReportAssemblyWhichChecksTheApiCode()
         {

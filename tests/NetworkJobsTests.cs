@@ -6,6 +6,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.Civil.DatabaseServices;
 using PipeNetworkTools.NetworkQuantityLabel;
 using PipeNetworkTools.UI;
+using PipeNetworkToolsCore;
 using Settings;
 using Settings.Enums;
 using Xunit;
@@ -100,12 +101,14 @@ namespace PipeNetworkTools.Tests
             }
         }
 
-        // The command's method holds the window and does not start under Mono; the swap loop takes the family and size picked
+        // The command runs its selection to the window; the swap loop takes the family and size picked
         // in the dialog's list of the network's parts list.
         [Fact]
         public void SwapMultipleNetworkPartsSwapsToTheSizePickedInTheDialog()
         {
-            Host.Run("networks.xml", "");
+            string output = Host.Run("networks.xml", "MELMEVEX_SwapMultipleNetworkParts\nMultiple\n144\n\nNo\n");
+            Assert.Contains("1 object selected.", output);
+            AssertStopsAtTheDialog(output);
             var settings = new SettingsSwapMultipleNetworkParts();
             var vm = new PipeNetworkTools.UI.ViewModels.VmSwapMultipleParts(ref settings, RaldaTia.Modules.Globals.AppData) { SelectedPartListId = GenPipeNetworkFunctions.GetPartsListId(Id(0x144)) };
             vm.PipePartsList.SelectedPipePartSize = vm.PipePartsList.PipePartsList.SelectMany(f => f.PartSizes).Single(z => z.PartSizeName == "450 mm Concrete Pipe");
@@ -134,12 +137,14 @@ namespace PipeNetworkTools.Tests
             Assert.Contains("1200 mm Manhole", contents);
         }
 
-        // The command's method holds the window and does not start under Mono; with "table" chosen the view model's
+        // The command runs its selection to the window; with "table" chosen the view model's
         // TabulateData is written: the network's name, then a structure block and a pipe block, a row per part with its depth bands and total.
         [Fact]
         public void PnptNetworkQuantityLblWritesTheQuantitiesAsATable()
         {
-            AssertStopsAtTheDialog(Host.Run("network.xml", "MELMEVEX_PnptNetworkQuantityLbl\n"));
+            string output = Host.Run("network.xml", "MELMEVEX_PnptNetworkQuantityLbl\nMultiple\n144 141\n\nNo\n");
+            Assert.Contains("2 objects selected.", output);
+            AssertStopsAtTheDialog(output);
             var settings = new SettingsNetworkQuantityLbl { Surface = "EG", PipeLengthType = PipeLengthType.Center2D, MeasurePipeDepth = AlignMode.Centerline, LabelOutputObject = "table" };
             var vm = new PipeNetworkTools.UI.ViewModels.VmPipeNetworkQuantities(settings, RaldaTia.Modules.Globals.AppData);
             var network = new QuantifiedNetwork(Id(0x140), RaldaTia.Modules.Globals.AppData);
@@ -193,11 +198,14 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(0x140, Open<Pipe>(0x144).NetworkId.Handle.Value);
         }
 
-        // MergeNetworks shows its network lists in WPF dialogs; the destination the list dialog hands on is looked up by name.
+        // MergeNetworks takes the destination from a picked part and stops at the window listing the networks to merge;
+        // a destination the list dialog hands on (Enter) is looked up by name.
         [Fact]
         public void MergeNetworksFindsTheNetworkTheListDialogHandsOn()
         {
-            Host.Run("networks.xml", "");
+            PipeNetworkToolsGlobals.selNetworkId = ObjectId.Null;
+            AssertStopsAtTheDialog(Host.Run("networks.xml", "MELMEVEX_MergeNetworks\n161\n"));
+            Assert.Equal(0x160, PipeNetworkToolsGlobals.selNetworkId.Handle.Value);
             Assert.Equal(new[] { "Sanitary", "Storm" }, GenPipeNetworkFunctions.GetPipeNetworkNamesInDwg(false).OrderBy(n => n));
             Assert.Equal(0x160, GenPipeNetworkFunctions.GetPipeNetworkIdByName("Sanitary").Handle.Value);
         }

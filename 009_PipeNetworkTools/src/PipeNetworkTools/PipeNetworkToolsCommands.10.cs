@@ -125,8 +125,7 @@ namespace PipeNetworkTools
                         else if (promptStatus == PromptStatus.None)
                         {
                             // Enter pressed, show the dialog
-                            Dlg_Container myDlg = new Dlg_Container(new UC_ObjectListBox(),vm);
-                            Core.Application.ShowModalWindow(Core.Application.MainWindow.Handle, myDlg, true);
+                            MergeNetworksDestinationInDialog(vm);
                             try
                             {
                                 // An empty name means the dialog was closed without a choice, so
@@ -188,10 +187,7 @@ namespace PipeNetworkTools
                         CommandIconPath = Graphics.Commands.MergeNetworks,
                         MenuVisibility = false
                     };
-                    Dlg_Container myDlgName = new Dlg_Container(new UC_ObjectListBox(),vmName);
-                    // Extended selection lets the user pick several networks to merge in one pass.
-                    vmName.MultipleSelection = System.Windows.Controls.SelectionMode.Extended;
-                    Core.Application.ShowModalWindow(Core.Application.MainWindow.Handle, myDlgName, true);
+                    MergeNetworksSourcesInDialog(vmName);
                     _ = vmName.SelectedItems;
                     if (vmName.SelectedEntityNames.Count > 0)
                     {
@@ -256,6 +252,20 @@ namespace PipeNetworkTools
                     Settings.GenSettingsFunctions.SaveSettings(appDataObject.appData, tmpSettings);
                 } // closes transaction
             }
+        }
+
+        private static void MergeNetworksDestinationInDialog(VmEntitySelector vm)
+        {
+            Dlg_Container myDlg = new Dlg_Container(new UC_ObjectListBox(),vm);
+            Core.Application.ShowModalWindow(Core.Application.MainWindow.Handle, myDlg, true);
+        }
+
+        private static void MergeNetworksSourcesInDialog(VmEntitySelector vmName)
+        {
+            Dlg_Container myDlgName = new Dlg_Container(new UC_ObjectListBox(),vmName);
+            // Extended selection lets the user pick several networks to merge in one pass.
+            vmName.MultipleSelection = System.Windows.Controls.SelectionMode.Extended;
+            Core.Application.ShowModalWindow(Core.Application.MainWindow.Handle, myDlgName, true);
         }
         
         //########################################################

@@ -180,13 +180,9 @@ namespace PipeNetworkTools
                             _viewModel.SelectedPipeIds = acPipeIds;
                             _viewModel.SelectedStructureIds = acStructureIds;
 
-                            Dlg_Container containerDialog = new Dlg_Container(
-                                new UcSwapMultipleParts() { DataContext = _viewModel }, _viewModel);
-
                             // ShowModalWindow returns a nullable bool, so the comparison with true
                             // treats both a cancelled and a closed dialog as no swap.
-                            if (true == Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModalWindow(
-                                Autodesk.AutoCAD.ApplicationServices.Core.Application.MainWindow.Handle, containerDialog))
+                            if (true == SwapMultiplePartsInDialog(_viewModel))
                             {
                                 int numSwapPipe = 0;
                                 // With no pipe size chosen in the dialog, selected pipes are left
@@ -434,6 +430,15 @@ namespace PipeNetworkTools
             // Settings are saved after the transaction has been committed, so they are written
             // even when no part was swapped.
             GenSettingsFunctions.SaveSettings(appDataObject.appData, _settingsCollection);
+        }
+
+        private static bool? SwapMultiplePartsInDialog(VmSwapMultipleParts _viewModel)
+        {
+            Dlg_Container containerDialog = new Dlg_Container(
+                new UcSwapMultipleParts() { DataContext = _viewModel }, _viewModel);
+
+            return Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModalWindow(
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.MainWindow.Handle, containerDialog);
         }
 
         private static void SetSwappedPipeElevations(Autodesk.Civil.DatabaseServices.Pipe acPipe, AlignMode alignMode, double startElevation, double endElevation)

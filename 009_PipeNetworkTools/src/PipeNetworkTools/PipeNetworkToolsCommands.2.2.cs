@@ -242,13 +242,9 @@ namespace PipeNetworkTools
                     Logger.Current.Add(new FenviLia.LogData(string.Format("Added {0} parts to the view model for analysis", vmnq.QuantifiedNetworks.Count)));
                     Logger.Current.Add(new FenviLia.LogData("Initializing and displaying UI"));
 
-                    Dlg_Container ucn = new Dlg_Container(new UcPipeNetworkQuantities(vmnq), vmnq);
-
                     // The dialog is modal to the main window. The transaction stays open while it
                     // is shown.
-                    Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModalWindow(Autodesk.AutoCAD.ApplicationServices.Core.Application.MainWindow.Handle, ucn, true);
-
-                    if (ucn.DialogResult == true)
+                    if (PipeNetworkQuantitiesInDialog(vmnq) == true)
                     {
                         // An empty output does not stop the insert. The user is still asked for a
                         // point, and a blank label can be placed.
@@ -301,6 +297,14 @@ namespace PipeNetworkTools
 
                 Logger.Current.Add(new FenviLia.LogData("Command completed"));
             }
+        }
+
+        private static bool? PipeNetworkQuantitiesInDialog(VmPipeNetworkQuantities vmnq)
+        {
+            Dlg_Container ucn = new Dlg_Container(new UcPipeNetworkQuantities(vmnq), vmnq);
+
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModalWindow(Autodesk.AutoCAD.ApplicationServices.Core.Application.MainWindow.Handle, ucn, true);
+            return ucn.DialogResult;
         }
 
         #endregion
