@@ -30,8 +30,6 @@ namespace PipeNetworkToolsCore.Objects
 
         public ObservableCollection<IPipeCrossingLabel> CrossingLabels { get; set; } = new ObservableCollection<IPipeCrossingLabel>();
 
-        public PipeCrossing() { }
-
         /// <summary>
         /// Reads the "Key=value" pairs of the crossing's Xrecord; labels whose multileader no
         /// longer exists are left out.

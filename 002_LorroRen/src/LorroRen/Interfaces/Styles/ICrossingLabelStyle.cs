@@ -5,10 +5,6 @@ namespace LorroRen.Interfaces.Styles
 {
     public interface ICrossingLabelStyle : ILabelStyle, ICollectible, ICloneable
     {
-        new long ID { get; set; }
-
         new string Name { get; set; }
-
-        new string Description { get; set; }
     }
 }
