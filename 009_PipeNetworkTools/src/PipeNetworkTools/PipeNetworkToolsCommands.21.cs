@@ -584,8 +584,7 @@ namespace PipeNetworkTools
 
             // Runs outside the try block, so the palette is refreshed even when loading
             // collections or rehooking events throws above, or when e.Document is null.
-            try { UpdateServiceConnectionsPalette(); }
-            catch (Exception) { }
+            UpdateServiceConnectionsPalette();
         }
 
         // Apart from the handler, so that the handler runs where the palette's WPF types cannot load (no WPF).

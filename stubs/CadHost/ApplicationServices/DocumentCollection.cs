@@ -24,23 +24,34 @@ namespace Autodesk.AutoCAD.ApplicationServices
         internal void Add(Document doc)
         {
             documents.Add(doc);
-            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
+            Raise(DocumentCreated, doc);
             Activate(doc);
         }
 
         internal void Activate(Document doc)
         {
             if (MdiActiveDocument == doc && doc != null) return;
-            if (MdiActiveDocument != null) DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(MdiActiveDocument));
+            if (MdiActiveDocument != null) Raise(DocumentToBeDeactivated, MdiActiveDocument);
             MdiActiveDocument = doc;
             HostApplicationServices.WorkingDatabase = doc?.Database;
-            DocumentBecameCurrent?.Invoke(this, new DocumentCollectionEventArgs(doc));
-            if (doc != null) DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(doc));
+            Raise(DocumentBecameCurrent, doc);
+            if (doc != null) Raise(DocumentActivated, doc);
+        }
+
+        // Like the host, an exception thrown by one handler is reported and the other handlers still run.
+        void Raise(DocumentCollectionEventHandler handler, Document doc)
+        {
+            if (handler == null) return;
+            foreach (DocumentCollectionEventHandler h in handler.GetInvocationList())
+            {
+                try { h(this, new DocumentCollectionEventArgs(doc)); }
+                catch (System.Exception e) { CadHost.CommandHost.Report(e); }
+            }
         }
 
         internal void Close(Document doc)
         {
-            try { DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(doc)); }
+            try { Raise(DocumentToBeDestroyed, doc); }
             finally
             {
                 documents.Remove(doc);
