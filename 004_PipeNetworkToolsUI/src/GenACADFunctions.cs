@@ -503,7 +503,7 @@ namespace PipeNetworkTools.UI
         /// <summary>
         /// Adds the entity to model space on the given layer (the current one when null).
         /// </summary>
-        private static ObjectId AppendToModelSpace(Entity entity, string layer)
+        internal static ObjectId AppendToModelSpace(Entity entity, string layer)
         {
             Database db = Application.DocumentManager.MdiActiveDocument.Database;
             using (Transaction t = db.TransactionManager.StartTransaction())

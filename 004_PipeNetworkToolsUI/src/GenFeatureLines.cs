@@ -100,8 +100,7 @@ namespace PipeNetworkTools.UI
             {
                 CivilDb.FeatureLine featureLine = featureLineId.GetObject(OpenMode.ForRead) as CivilDb.FeatureLine;
                 Polyline3d poly = new Polyline3d(Poly3dType.SimplePoly, featureLine.GetPoints(Autodesk.Civil.FeatureLinePointType.PIPoint), false);
-                poly.Layer = layer;
-                ObjectId polyId = AddToModelSpace(tr, poly);
+                ObjectId polyId = GenACADFunctions.AppendToModelSpace(poly, layer);
                 if (eraseFeatureLine)
                 {
                     featureLine.UpgradeOpen();
@@ -121,7 +120,7 @@ namespace PipeNetworkTools.UI
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             using (Transaction tr = doc.TransactionManager.StartTransaction())
             {
-                ObjectId polyId = AddToModelSpace(tr, new Polyline3d(Poly3dType.SimplePoly, points, false));
+                ObjectId polyId = GenACADFunctions.AppendToModelSpace(new Polyline3d(Poly3dType.SimplePoly, points, false), null);
                 ObjectId featureLineId = CivilDb.FeatureLine.Create(name, polyId);
                 polyId.GetObject(OpenMode.ForWrite).Erase();
                 CivilDb.FeatureLine featureLine = featureLineId.GetObject(OpenMode.ForWrite) as CivilDb.FeatureLine;
@@ -133,16 +132,6 @@ namespace PipeNetworkTools.UI
                 tr.Commit();
                 return featureLineId;
             }
-        }
-
-        static ObjectId AddToModelSpace(Transaction tr, Entity entity)
-        {
-            Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
-            BlockTable blockTable = tr.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
-            BlockTableRecord modelSpace = tr.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
-            ObjectId id = modelSpace.AppendEntity(entity);
-            tr.AddNewlyCreatedDBObject(entity, true);
-            return id;
         }
     }
 }
