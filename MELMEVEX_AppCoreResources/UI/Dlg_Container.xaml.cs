@@ -27,6 +27,8 @@ namespace MELMEVEX_AppCoreResources.UI
                 vm.IsTopLevelWindow = true;
             }
             ContentGridControl.Children.Add(content);
+            // The view models look the content grid up by this name.
+            RegisterName("ContentGrid", ContentGridControl);
         }
     }
 

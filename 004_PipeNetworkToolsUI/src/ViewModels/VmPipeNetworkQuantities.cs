@@ -159,8 +159,7 @@ namespace PipeNetworkTools.UI.ViewModels {
         /// </summary>
         public List<QuantifiedNetwork> QuantifiedNetworks {
             get {
-                // Created on first read so callers never get null. CommandSelect sets the field
-                // back to null, and the next read here makes a new empty list.
+                // Created on first read so callers never get null.
                 if (_networks == null) { _networks = new List<QuantifiedNetwork>(); }
                 return _networks;
             }
@@ -820,8 +819,6 @@ namespace PipeNetworkTools.UI.ViewModels {
         /// Only selected networks will be added.
         /// </summary>
         private void TriggerOutputUpdate() {
-            // This reads _networks directly. After CommandSelect has cleared the field, it gets
-            // null, not the empty list the property would give.
             Output = NetworkQuantityLabel.NetworkQuantityLabel.FormatDataForOutput(_networks, _settings, _appData);
         }
 
@@ -1309,9 +1306,6 @@ namespace PipeNetworkTools.UI.ViewModels {
                     // The if condition below checks if the current window is the parent (i.e. is a modal window)
                     // or just a control on the MainWindow
                     if (IsTopLevelWindow) {
-                        // Clear the NetworkSelections object
-                        _networks = null;
-
                         // Parse the x ICommand reference as a Window and close it
                         (x as Window).DialogResult = true;
                         (x as Window).Close();

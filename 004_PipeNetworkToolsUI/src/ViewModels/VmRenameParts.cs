@@ -34,6 +34,8 @@ namespace PipeNetworkTools.UI.ViewModels
 
         private ICommand _insert;
 
+        private ICommand _select;
+
         #endregion
 
         #region Properties
@@ -331,6 +333,19 @@ namespace PipeNetworkTools.UI.ViewModels
 
                     this.StructureFormat = txt.Text.Insert(txt.SelectionStart, format);
                 }
+            }
+        }));
+
+        /// <summary>
+        /// Apply of the dialog: the parameter is the window, closed with a true result so the
+        /// caller renames the parts by the settings edited above.
+        /// </summary>
+        public ICommand CommandSelect => _select ?? (_select = new RelayCommand(x =>
+        {
+            if (x != null)
+            {
+                ((System.Windows.Window)x).DialogResult = true;
+                ((System.Windows.Window)x).Close();
             }
         }));
 
