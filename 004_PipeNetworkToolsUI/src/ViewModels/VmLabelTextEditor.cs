@@ -289,5 +289,18 @@ namespace PipeNetworkTools.UI.ViewModels
 
 
 
+        private ICommand _select;
+        /// <summary>
+        /// Apply of the dialog: the parameter is the window, closed with a true result so the
+        /// caller goes on with the label text.
+        /// </summary>
+        public ICommand CommandSelect => _select ?? (_select = new RelayCommand(x =>
+        {
+            if (x != null)
+            {
+                ((System.Windows.Window)x).DialogResult = true;
+                ((System.Windows.Window)x).Close();
+            }
+        }));
     }
 }

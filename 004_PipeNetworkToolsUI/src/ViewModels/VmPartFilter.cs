@@ -1061,5 +1061,18 @@ namespace PipeNetworkTools.UI.ViewModels
 
 
 
+        private System.Windows.Input.ICommand _select;
+        /// <summary>
+        /// Apply of the dialog: the parameter is the window, closed with a true result so the
+        /// caller goes on with the parts picked in the lists.
+        /// </summary>
+        public System.Windows.Input.ICommand CommandSelect => _select ?? (_select = new RelayCommand(x =>
+        {
+            if (x != null)
+            {
+                ((System.Windows.Window)x).DialogResult = true;
+                ((System.Windows.Window)x).Close();
+            }
+        }));
     }
 }

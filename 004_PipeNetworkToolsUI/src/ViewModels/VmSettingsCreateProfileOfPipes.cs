@@ -260,6 +260,18 @@ namespace PipeNetworkTools.UI.ViewModels
                 mb.ShowDialog();
             }
         }));
+
+        private ICommand _select;
+        /// <summary>
+        /// Apply of the dialog: the parameter is the window, closed with a true result so the
+        /// caller creates the profile with the values chosen.
+        /// </summary>
+        public ICommand CommandSelect => _select ?? (_select = new RelayCommand(x => {
+            if (x != null) {
+                ((System.Windows.Window)x).DialogResult = true;
+                ((System.Windows.Window)x).Close();
+            }
+        }));
     }
 
 }
