@@ -58,11 +58,11 @@ namespace PipeNetworkTools.Tests
             Assert.False(((SettingsPNTStartup)saved.GetSettingsByType(typeof(SettingsPNTStartup))).ShowCommandUpdates);
         }
 
-        // Ungated: from the console host, whose licence is not a network one and where the utilities are not installed.
+        // Ungated: from the console host, whose licence is not a network one; the host id utility's stand-in is started.
         [Theory]
         [InlineData("MELMEVEX_PnptNetworkBorrowLicense", "This is not a network licence.")]
         [InlineData("MELMEVEX_PnptNetworkLicenseWhoHas", "This is not a network licence.")]
-        [InlineData("MELMEVEX_PnptStandaloneHostId", "Unable to locate the program.")]
+        [InlineData("MELMEVEX_PnptStandaloneHostId", "Host ID: ")]
         public void LicenceUtilityCommandsAnswerFromTheConsoleHost(string command, string message)
         {
             Assert.Contains(message, ConsoleHost.Run(command + "\n"));

@@ -17,7 +17,7 @@ namespace PipeNetworkTools.Tests
             }
         }
 
-        public static string Run(string input, string drawing = null)
+        public static string Run(string input, string drawing = null, string home = null)
         {
             string exe = Path.Combine(OutBin, "CadHost.exe");
             var info = new ProcessStartInfo("mono", "\"" + exe + "\"" + (drawing == null ? "" : " \"" + drawing + "\""))
@@ -25,6 +25,7 @@ namespace PipeNetworkTools.Tests
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
             };
             info.EnvironmentVariables.Remove("MONO_ENV_OPTIONS");
+            if (home != null) info.EnvironmentVariables["HOME"] = home;
             using (var process = Process.Start(info))
             {
                 process.StandardInput.Write(input);

@@ -19,6 +19,7 @@ namespace MELMEVEX_AppCoreResources.Core
             EndUserLicenseAgreementLink = termsUrl;
             PrivacyStatementLink = securityCenterUrl;
             CurrentVersion = productVersion;
+            EmbeddedResourcePaths = embeddedResourcePaths;
         }
 
         public string ProductFeatCode { get; set; }
@@ -31,6 +32,11 @@ namespace MELMEVEX_AppCoreResources.Core
         public string VersionHistoryLink { get; set; }
         public string AppIconPath { get; set; }
         public Version CurrentVersion { get; set; }
+
+        /// <summary>
+        /// The files the product ships beside its program (libraries, tools).
+        /// </summary>
+        public List<string> EmbeddedResourcePaths { get; }
 
         /// <summary>
         /// The result of the last <see cref="CheckForUpdates"/>.

@@ -41,6 +41,14 @@ namespace MELMEVEX_AppCoreResources.Core
         }
 
         /// <summary>
+        /// The about box of the product.
+        /// </summary>
+        public static void ShowAbout(SoftwareDefinition software)
+        {
+            new UI.Dlg_About(new VmAbout(software)).ShowDialog();
+        }
+
+        /// <summary>
         /// Tells the installed and the newest known version.
         /// </summary>
         public static void ShowUpdates(SoftwareDefinition software, string message)
