@@ -19,7 +19,7 @@ namespace IxdaNo.UI
             if (server != null)
             {
                 server.Refresh();
-                ((NetworkData)DataContext).StatusUpdate = (server.IsUp ? Translation.StatusUpdateRefreshedServer : Translation.StatusUpdateRefreshFailed) + server.ToString();
+                ((NetworkData)DataContext).StatusUpdate = server.IsUp ? server.ToString() + Translation.StatusUpdateRefreshedServer : Translation.StatusUpdateRefreshFailed + server.ToString();
             }
         }
     }
