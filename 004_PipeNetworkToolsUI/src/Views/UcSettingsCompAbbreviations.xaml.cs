@@ -10,8 +10,8 @@ namespace PipeNetworkTools.UI.Views
     public partial class UcSettingsCompAbbreviations : UserControl
     {
         /// <summary>
-        /// Each dependency property below pushes its value one way into a named element; edits made
-        /// in the text boxes or radio buttons are never written back to these properties.
+        /// Each dependency property below pushes its value into a named element; the text boxes and
+        /// the Use Globals button write edits back through their bindings in the XAML.
         /// </summary>
         public UcSettingsCompAbbreviations()
         {

@@ -8,7 +8,7 @@ namespace PipeNetworkTools.UI.Views
     public partial class UcSettingsPipeLabel : UserControl
     {
         /// <summary>
-        /// The XAML holds only an empty grid, so this view shows no controls.
+        /// The XAML's controls bind to the tab's view model, set as DataContext by the settings tabs.
         /// </summary>
         public UcSettingsPipeLabel()
         {
