@@ -25,7 +25,8 @@ namespace PipeNetworkTools.Tests
         public void UpdateCrossingLabelsTablesWritesTheLabelsAndTheTable()
         {
             string output = Host.Run("crossings.xml", "MELMEVEX_UpdateCrossingLabelsTables\n");
-            Assert.Contains("3 crossing labels updated.", output);
+            Assert.Contains("2 crossing labels updated.", output);
+            Assert.Contains("1 crossing label was not updated.", output);
             // W1 invert 99.15 at the crossing, P1 97.85: clear distance 99.1 - 98.2 = 0.9 m.
             Assert.Contains("SEPARATION= 900mm", Text(0x160));
             var table = Open<Table>(0x170);
@@ -48,6 +49,12 @@ namespace PipeNetworkTools.Tests
             Assert.Equal("COUNT|10", Counter(0x161));
             Assert.Equal("COUNT|11", Counter(0x160));
             Assert.StartsWith("CROSSING 11", Text(0x160));
+        }
+
+        [Fact]
+        public void LegacyUpdateAllCountsTheLabelsItUpdates()
+        {
+            Assert.Contains("2 crossing labels updated.", Host.Run("crossings.xml", "MELMEVEX_Legacy_UpdatePipeCrossingLabels\nAll\n"));
         }
 
         [Fact]

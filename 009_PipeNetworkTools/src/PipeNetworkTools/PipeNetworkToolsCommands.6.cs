@@ -125,8 +125,7 @@ namespace PipeNetworkTools
                         break;
 
                     }
-                    // In All mode every label on every crossing is updated, but neither counter is
-                    // raised, so the summary reports zero updated.
+                    // In All mode every label on every crossing is updated and counted.
                     int updatedCrossings = 0, deletedCrossings = 0;
                     #region ConfigureTransaction
                     if (doAll)
@@ -136,7 +135,10 @@ namespace PipeNetworkTools
                             foreach (IPipeCrossingLabel label in crossing.CrossingLabels)
                             {
 
-                                label.Update();
+                                if (label.Update())
+                                {
+                                    updatedCrossings++;
+                                }
 
                             }
                             

@@ -232,12 +232,12 @@ namespace PipeNetworkToolsCore.Objects.Labels
 
         /// <summary>
         /// Writes the style's content, worked out anew, into the multileader; false when the
-        /// multileader, a pipe or the style is missing.
+        /// multileader, a pipe or the style is missing, or when the pipes no longer cross.
         /// </summary>
         public bool Update()
         {
             var labelStyle = Style;
-            if (!IsDrawn || Pipe1 == null || Pipe2 == null || labelStyle == null) return false;
+            if (!IsDrawn || Pipe1 == null || Pipe2 == null || labelStyle == null || !PipesCross) return false;
             var leader = Leader(OpenMode.ForWrite);
             var text = leader.MText ?? new MText();
             text.Contents = ProcessLabelContentString(labelStyle.LabelContent);
