@@ -1,9 +1,18 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Xml.Serialization;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using CysaVia;
+using LorroRen.Interfaces;
+using LorroRen.Interfaces.Styles;
 using PipeNetworkToolsCore.Objects;
+using PipeNetworkToolsCore.Objects.Labels;
+using Settings;
 using Xunit;
 using static PipeNetworkTools.Tests.NetworkJobsTests;
 
@@ -15,10 +24,19 @@ namespace PipeNetworkTools.Tests
     {
         static string Text(long handle) => Open<MLeader>(handle).MText.Contents;
 
-        static string Counter(long handle)
+        static string Data(long handle, string key)
         {
             using (var rb = Open<MLeader>(handle).GetXDataForApplication("Pipe Network Tools"))
-                return rb.AsArray().Select(v => v.Value.ToString()).LastOrDefault(v => v.StartsWith("COUNT|"));
+                return rb.AsArray().Select(v => v.Value.ToString()).LastOrDefault(v => v.StartsWith(key + "|"));
+        }
+
+        // A surface or alignment as the editor's lists hand it on: only its handle is read.
+        class Picked<T> : RealProxy
+        {
+            readonly long handle;
+            Picked(long handle) : base(typeof(T)) { this.handle = handle; }
+            public override IMessage Invoke(IMessage msg) => new ReturnMessage(handle, null, 0, null, (IMethodCallMessage)msg);
+            public static T Of(long handle) => (T)new Picked<T>(handle).GetTransparentProxy();
         }
 
         [Fact]
@@ -29,9 +47,13 @@ namespace PipeNetworkTools.Tests
             Assert.Contains("1 crossing label was not updated.", output);
             // W1 invert 99.15 at the crossing, P1 97.85: clear distance 99.1 - 98.2 = 0.9 m.
             Assert.Contains("SEPARATION= 900mm", Text(0x160));
+            Assert.Contains("300mm PVC FL=99.15", Text(0x160));
+            Assert.Contains("300mm CONCRETE FL=97.85", Text(0x160));
             var table = Open<Table>(0x170);
             Assert.Equal("1", table.Cells[2, 0].TextString);
             Assert.Equal("2", table.Cells[3, 0].TextString);
+            // EG at (30,50): 100 + 0.3 + 1.0.
+            Assert.Equal("101.30", table.Cells[2, 3].TextString);
         }
 
         [Fact]
@@ -46,8 +68,8 @@ namespace PipeNetworkTools.Tests
         public void RenumberPipeCrossingLabelsNumbersThePickedLabelsFromTheStartValue()
         {
             Host.Run("crossings.xml", "MELMEVEX_RenumberPipeCrossingLabels\n10\n161 160\n\nExit\n\n");
-            Assert.Equal("COUNT|10", Counter(0x161));
-            Assert.Equal("COUNT|11", Counter(0x160));
+            Assert.Equal("COUNT|10", Data(0x161, "COUNT"));
+            Assert.Equal("COUNT|11", Data(0x160, "COUNT"));
             Assert.StartsWith("CROSSING 11", Text(0x160));
         }
 
@@ -66,11 +88,35 @@ namespace PipeNetworkTools.Tests
             Assert.Contains("SEPARATION= 900mm", Text(0x160));
         }
 
+        // The table lists every label by number (162 without one first); Water lowered 0.5 m moves W1's invert at 160 to 98.65.
         [Fact]
-        public void CrossingLabelsTableGivesLabelsWithoutStyleTheLabelStylesMultileaderStyle()
+        public void CrossingLabelsTableDrawsATableThatUpdateCrossingTablesRewrites()
         {
-            Host.Run("crossings.xml", "MELMEVEX_CrossingLabelsTable\n");
+            string saved = Path.GetTempFileName();
+            Host.Run("crossings.xml", "MELMEVEX_CrossingLabelsTable\n0,-100\nSAVEAS " + saved + "\n");
             Assert.Equal(0x14, Open<MLeader>(0x162).MLeaderStyle.Handle.Value);
+            Host.Run(saved, "MELMEVEX_RaiseLowerPipes\nNetwork\n146\n\nNo\n-0.5\nMELMEVEX_UpdateCrossingLabelsTables\n");
+            var table = Open<Table>(CysaVia.CysaVia.CrossingTableCollection.OfType<PipeCrossingTable>().Single(t => t.Name != "T1").TableHandle);
+            Assert.Equal(new Point3d(0, -100, 0), table.Position);
+            Assert.EndsWith("FL=98.65", table.Cells[3, 4].TextString);
+        }
+
+        // The command stops at its window (WPF); the work after it is run with the networks and options the window hands on.
+        [Fact]
+        public void LabelPipeCrossingsLabelsEachNewCrossingOfTheChosenNetworks()
+        {
+            Assert.Matches(@"Command: MELMEVEX_LabelPipeCrossings\s+Exception: [^\n]*'PresentationFramework,", Host.Run("crossingpipes.xml", "MELMEVEX_LabelPipeCrossings\n"));
+            var settings = new SettingsCrossingPipeLabel { CountCrossings = true };
+            var work = typeof(PipeNetworkToolsCommands).GetMethod("LabelPipeCrossings", BindingFlags.Instance | BindingFlags.NonPublic);
+            var networks = new List<string> { "Storm", "Water" };
+            Assert.Equal(2, work.Invoke(new PipeNetworkToolsCommands(), new object[] { networks, true, true, settings }));
+            Assert.Equal(0, work.Invoke(new PipeNetworkToolsCommands(), new object[] { networks, true, true, settings }));
+            CysaVia.CysaVia.CrossingsCollection.InvalidateCache();
+            var labels = CysaVia.CysaVia.CrossingsCollection.OfType<PipeCrossing>().Select(c => c.CrossingLabels.Single()).OrderBy(l => l.CrossingNumber).ToList();
+            Assert.Equal(new[] { 1, 2 }, labels.Select(l => l.CrossingNumber));
+            Assert.StartsWith("CROSSING 1", Text(labels[0].ID));
+            Assert.Contains("300mm PVC FL=99.15", Text(labels[0].ID));
+            Assert.Contains("300mm CONCRETE FL=97.85", Text(labels[0].ID));
         }
 
         // The editor is a WPF dialog; what it hands on is a changed label, which the command writes back with Update.
@@ -84,6 +130,25 @@ namespace PipeNetworkTools.Tests
             CysaVia.CysaVia.CrossingsCollection.Update(crossing);
             CysaVia.CysaVia.CrossingsCollection.InvalidateCache();
             Assert.Equal(7, CysaVia.CysaVia.CrossingsCollection.OfType<PipeCrossing>().Single(c => c.Name == "C1").CrossingLabels.Single().CrossingNumber);
+        }
+
+        // The editor and palette hand on the surface, alignment and style chosen for a label; the label's data and its crossing's record keep them.
+        [Fact]
+        public void ChosenSurfaceAlignmentAndStyleReachTheDrawing()
+        {
+            Host.Run("crossings.xml", "");
+            var crossing = CysaVia.CysaVia.CrossingsCollection.OfType<PipeCrossing>().Single(c => c.Name == "C2");
+            var label = crossing.CrossingLabels.Single();
+            label.Surface = Picked<ISurface>.Of(0x120);
+            label.Alignment = Picked<IAlignment>.Of(0x130);
+            label.Style = StylesCollections.CrossingLabelStylesCollection.OfType<ICrossingLabelStyle>().First(s => s.Name == "Conflict");
+            Assert.True(label.IsModified);
+            CysaVia.CysaVia.CrossingsCollection.Update(crossing);
+            CysaVia.CysaVia.CrossingsCollection.InvalidateCache();
+            Assert.True(CysaVia.CysaVia.CrossingsCollection.OfType<PipeCrossing>().Single(c => c.Name == "C2").CrossingLabels.Single().Update());
+            Assert.Equal("SURF|120", Data(0x161, "SURF"));
+            Assert.StartsWith("!!!CROSSING CONFLICT!!!", Text(0x161));
+            Assert.Contains("STA. 70.00 MAIN", Text(0x161));
         }
 
         // Export and import take their file from a file dialog; the test hands the path to the code behind it.

@@ -18,7 +18,7 @@ namespace PipeNetworkTools.Tests
         }
 
         // Buttons whose command is nowhere in the tree keep an empty command.
-        static readonly string[] NoCommand = { "Btn_DepthRim_Command", "Btn_LblXing_Command", "Btn_MatchPartDesc_Command", "Btn_ExcavationBreaklines_Command", "Btn_ExcavationSurface_Command" };
+        static readonly string[] NoCommand = { "Btn_DepthRim_Command", "Btn_MatchPartDesc_Command", "Btn_ExcavationBreaklines_Command", "Btn_ExcavationSurface_Command" };
 
         [Fact]
         public void EveryRibbonButtonSendsARegisteredCommand()

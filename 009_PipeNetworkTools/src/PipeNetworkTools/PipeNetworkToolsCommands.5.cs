@@ -607,6 +607,22 @@ namespace PipeNetworkTools
                         }
                     }
                 });
+                // The table lists the labels as the table settings say, in their table style, at
+                // the point the user picks; it is kept with the drawing's crossing tables.
+                Autodesk.AutoCAD.Geometry.Point3d at = GenSelectionPrompts.PromptPoint(AutoCAD.Active.Document, Environment.NewLine + PromptStrings.PromptPickTableInsertionPoint + ": ");
+                if (at.Z != -11111)
+                {
+                    var table = (PipeNetworkToolsCore.Objects.Labels.PipeCrossingTable)CysaVia.CysaVia.CrossingTableCollection.NewCollectible();
+                    table.TableStyle = CysaVia.StylesCollections.CrossingTableStylesCollection.OfType<LorroRen.Interfaces.Styles.ITableStyle>().FirstOrDefault(s => s.Name == tsSettings.SelectedTableStyleName);
+                    table.CrossingLabels = CysaVia.CysaVia.CrossingsCollection.OfType<IPipeCrossing>().SelectMany(c => c.CrossingLabels).Where(l => tsSettings.ShowNonCrossingLabelsInTable || l.PipeCrossing.PipesCross).ToList();
+                    table.InsertionPoint = new PointLocation(at.X, at.Y, 0, false);
+                    if (table.CreateTable())
+                    {
+                        table.Name = table.TableHandle.ToString("X");
+                        CysaVia.CysaVia.CrossingTableCollection.Add(table);
+                    }
+                }
+
                 // The two settings go back into their collection and are saved after the
                 // transaction that assigns default label styles.
                 settingsCollection.ReplaceSettings(new SettingsBase[] { tsSettings, settings });
@@ -669,6 +685,85 @@ namespace PipeNetworkTools
                     }
                 }
             }
+        }
+
+        [CommandMethod("MELMEVEX_LabelPipeCrossings")]
+        public void LabelPipeCrossingsCommand()
+        {
+            if (RaldaTia.Modules.Globals.FlexAppProgram.GetLicense(ref appDataObject.appData))
+            {
+                var settingsCollection = ((PipeNetworkToolsCore.Objects.Drawing)RaldaTia.Modules.Globals.Drawing).SettingsCollection;
+                var settings = settingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeLabel)) as SettingsCrossingPipeLabel;
+
+                var vm = new VmSelectNetworkForCrossings(appDataObject.appData, ref settingsCollection);
+                foreach (string networkName in GenPipeNetworkFunctions.GetPipeNetworkNamesInDwg(false))
+                {
+                    vm.Networks.Add(new ListItem(networkName));
+                }
+
+                if (SelectNetworkForCrossingsInDialog(vm) == true)
+                {
+                    int made = LabelPipeCrossings(vm.SelectedNetworks.Select(n => n.Text).ToList(), vm.SelectFromSameNetwork, vm.SelectFromDifferentNetwork, settings);
+                    AutoCAD.Active.WriteMessage(Environment.NewLine + string.Format(made == 1 ? MessageStrings.MessageCrossingsAutoCreatedSingle : MessageStrings.MessageCrossingsAutoCreatedMultiple, made));
+
+                    // The label counter moved on by the new labels is kept for the next run.
+                    settingsCollection.ReplaceSettings(settings);
+                    GenSettingsFunctions.SaveSettings(appDataObject.appData, settingsCollection);
+                }
+            }
+        }
+
+        private static bool? SelectNetworkForCrossingsInDialog(VmSelectNetworkForCrossings vm)
+        {
+            return new Dlg_Container(new ucSelectNetworkForCrossings(vm), vm).ShowDialog();
+        }
+
+        /// <summary>
+        /// Makes a crossing for every two pipes of the named networks that cross in plan away from
+        /// their ends (closer than the end point tolerance is a joint, not a crossing) and have no
+        /// crossing yet, pairs of one network and pairs of two networks as the options say; each
+        /// gets a label with the settings' style and the next crossing number. Returns how many.
+        /// </summary>
+        private int LabelPipeCrossings(List<string> networkNames, bool sameNetwork, bool differentNetwork, SettingsCrossingPipeLabel settings)
+        {
+            int made = 0;
+            AutoCAD.UsingTransactionCommit(AutoCAD.Active.Database, tr =>
+            {
+                var pipes = networkNames.SelectMany(n => ((Autodesk.Civil.DatabaseServices.Network)tr.GetObject(GenPipeNetworkFunctions.GetPipeNetworkIdByName(n), OpenMode.ForRead)).GetPipeIds().Cast<ObjectId>())
+                    .Select(id => (Autodesk.Civil.DatabaseServices.Pipe)tr.GetObject(id, OpenMode.ForRead)).ToList();
+                var crossings = CysaVia.CysaVia.CrossingsCollection;
+                long lastId = crossings.Select(c => c.ID).DefaultIfEmpty(0).Max();
+                for (int i = 0; i < pipes.Count; i++)
+                {
+                    for (int j = i + 1; j < pipes.Count; j++)
+                    {
+                        long handle1 = pipes[i].Handle.Value, handle2 = pipes[j].Handle.Value;
+                        if (!(pipes[i].NetworkId == pipes[j].NetworkId ? sameNetwork : differentNetwork) ||
+                            crossings.OfType<PipeCrossing>().Any(c => (c.Pipe1Handle == handle1 && c.Pipe2Handle == handle2) || (c.Pipe1Handle == handle2 && c.Pipe2Handle == handle1)))
+                        {
+                            continue;
+                        }
+
+                        var crossing = (PipeCrossing)crossings.NewCollectible(handle1.ToString("X") + "-" + handle2.ToString("X"));
+                        crossing.Pipe1Handle = handle1;
+                        crossing.Pipe2Handle = handle2;
+                        var at = new Autodesk.AutoCAD.Geometry.Point2d(crossing.Location.X, crossing.Location.Y);
+                        if (!crossing.PipesCross || new[] { pipes[i].StartPoint, pipes[i].EndPoint, pipes[j].StartPoint, pipes[j].EndPoint }
+                            .Any(p => at.GetDistanceTo(new Autodesk.AutoCAD.Geometry.Point2d(p.X, p.Y)) <= settings.EndPointTolerance))
+                        {
+                            continue;
+                        }
+
+                        crossing.ID = ++lastId;
+                        var label = crossing.CreateLabel(settings);
+                        label.CrossingNumber = GetCrossingNumber(settings);
+                        label.Update();
+                        crossings.Update(crossing);
+                        made++;
+                    }
+                }
+            });
+            return made;
         }
     }
 }

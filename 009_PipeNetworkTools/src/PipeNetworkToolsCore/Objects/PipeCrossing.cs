@@ -32,7 +32,7 @@ namespace PipeNetworkToolsCore.Objects
 
         /// <summary>
         /// Reads the "Key=value" pairs of the crossing's Xrecord; labels whose multileader no
-        /// longer exists are left out.
+        /// longer exists are left out. A label handle may carry its chosen style as "handle:style".
         /// </summary>
         public PipeCrossing(List<KeyValuePair<string, object>> data)
         {
@@ -49,9 +49,10 @@ namespace PipeNetworkToolsCore.Objects
                     case "Labels":
                         foreach (var handle in value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            ObjectId labelId = AutoCAD.GetObjectId(Convert.ToInt64(handle, 16));
+                            string[] handleAndStyle = handle.Split(new[] { ':' }, 2);
+                            ObjectId labelId = AutoCAD.GetObjectId(Convert.ToInt64(handleAndStyle[0], 16));
                             if (!labelId.IsNull && !labelId.IsErased)
-                                CrossingLabels.Add(new CrossingLabel(this, labelId));
+                                CrossingLabels.Add(new CrossingLabel(this, labelId, handleAndStyle.Length > 1 ? handleAndStyle[1] : null));
                         }
                         break;
                 }
@@ -69,7 +70,7 @@ namespace PipeNetworkToolsCore.Objects
                     new TypedValue(1000, "Name=" + Name),
                     new TypedValue(1000, "Pipe1=" + Pipe1Handle.ToString("X")),
                     new TypedValue(1000, "Pipe2=" + Pipe2Handle.ToString("X")),
-                    new TypedValue(1000, "Labels=" + string.Join(";", CrossingLabels.Select(l => l.ID.ToString("X")))))
+                    new TypedValue(1000, "Labels=" + string.Join(";", CrossingLabels.OfType<CrossingLabel>().Select(l => l.ID.ToString("X") + (l.ChosenStyleName == null ? "" : ":" + l.ChosenStyleName)))))
             };
         }
 
@@ -166,13 +167,13 @@ namespace PipeNetworkToolsCore.Objects
             }
         }
 
-        public IPipe HigherPipe => null;
+        public IPipe HigherPipe => HigherPipeAt == null ? null : new NetworkPipe(HigherPipeAt.Item1.ObjectId);
 
-        public IPipe LowerPipe => null;
+        public IPipe LowerPipe => LowerPipeAt == null ? null : new NetworkPipe(LowerPipeAt.Item1.ObjectId);
 
-        public IEntity HigherEntity => null;
+        public IEntity HigherEntity => HigherPipe;
 
-        public IEntity LowerEntity => null;
+        public IEntity LowerEntity => LowerPipe;
 
         /// <summary>
         /// Clear distance from the outside bottom of the higher pipe down to the outside top of

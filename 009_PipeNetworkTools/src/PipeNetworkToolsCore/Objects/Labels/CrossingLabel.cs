@@ -32,11 +32,14 @@ namespace PipeNetworkToolsCore.Objects.Labels
 
         private readonly PipeCrossing crossing;
         private ICrossingLabelStyle style;
+        private ISurface surface;
+        private IAlignment alignment;
 
-        public CrossingLabel(PipeCrossing pipeCrossing, ObjectId mleaderId)
+        public CrossingLabel(PipeCrossing pipeCrossing, ObjectId mleaderId, string styleName = null)
         {
             crossing = pipeCrossing;
             ObjectId = mleaderId;
+            style = styleName == null ? null : FindStyle(styleName);
         }
 
         public long ID => ObjectId.Handle.Value;
@@ -73,9 +76,31 @@ namespace PipeNetworkToolsCore.Objects.Labels
 
         public ILayer Layer { get; set; }
 
-        public ISurface Surface { get; set; }
+        /// <summary>
+        /// The surface and alignment chosen for the label; each is written into the label's
+        /// SURF| or ALIGN| XData as it is set.
+        /// </summary>
+        public ISurface Surface
+        {
+            get { return surface; }
+            set
+            {
+                surface = value;
+                UpdateXData(CrossingNumber, value?.Handle.ToString("X") ?? "");
+                OnModified();
+            }
+        }
 
-        public IAlignment Alignment { get; set; }
+        public IAlignment Alignment
+        {
+            get { return alignment; }
+            set
+            {
+                alignment = value;
+                UpdateXData(CrossingNumber, null, value?.Handle.ToString("X") ?? "");
+                OnModified();
+            }
+        }
 
         public LabelType Type => LabelType.PipeCrossing;
 
@@ -122,16 +147,16 @@ namespace PipeNetworkToolsCore.Objects.Labels
 
         /// <summary>
         /// Rewrites the label's XData with the crossing's pipes, keeping the profile view, surface
-        /// and alignment references already stored there.
+        /// and alignment references already stored there unless new ones are given.
         /// </summary>
-        private void UpdateXData(int counter)
+        private void UpdateXData(int counter, string surfaceHandle = null, string alignmentHandle = null)
         {
             if (!IsDrawn) return;
             var appData = Globals.AppData;
             GenPipeNetworkFunctions.AddXdata(ObjectId, crossing.Pipe1Handle.ToString("X"), crossing.Pipe2Handle.ToString("X"), appData,
                 GenPipeNetworkFunctions.XDATAGetAssociatedPVIEWHandle(ObjectId, appData) ?? "",
-                GenPipeNetworkFunctions.XDATAGetAssociatedSurface(ObjectId, appData) ?? "",
-                ReferenceHandle("ALIGN") ?? "", counter);
+                surfaceHandle ?? GenPipeNetworkFunctions.XDATAGetAssociatedSurface(ObjectId, appData) ?? "",
+                alignmentHandle ?? ReferenceHandle("ALIGN") ?? "", counter);
         }
 
         private string ReferenceHandle(string key)
@@ -147,6 +172,12 @@ namespace PipeNetworkToolsCore.Objects.Labels
         {
             return StylesCollections.CrossingLabelStylesCollection.OfType<ICrossingLabelStyle>().FirstOrDefault(s => s.Name == name);
         }
+
+        /// <summary>
+        /// The name of the style chosen for the label, kept in the crossing's record; null when
+        /// the label takes its style from the settings.
+        /// </summary>
+        internal string ChosenStyleName => style?.Name;
 
         public ICrossingLabelStyle PlanStyle { get; set; }
 
@@ -287,6 +318,9 @@ namespace PipeNetworkToolsCore.Objects.Labels
             { "Lower Pipe", l => l.crossing.LowerPipeAt?.Item1.Name },
             { "Higher Pipe Size", l => l.crossing.HigherPipeAt?.Item1.PartSizeName },
             { "Lower Pipe Size", l => l.crossing.LowerPipeAt?.Item1.PartSizeName },
+            { "Higher Pipe Material", l => l.crossing.HigherPipe?.Material },
+            { "Lower Pipe Material", l => l.crossing.LowerPipe?.Material },
+            { "Surface Elevation", l => l.SurfaceElevation },
             { "Higher Pipe Inner Pipe Diameter", l => l.crossing.HigherPipeAt?.Item1.InnerDiameterOrWidth },
             { "Lower Pipe Inner Pipe Diameter", l => l.crossing.LowerPipeAt?.Item1.InnerDiameterOrWidth },
             { "Higher Pipe Inner Pipe Height", l => l.crossing.HigherPipeAt == null ? (double?)null : Objects.PipeCrossing.InnerHeightOf(l.crossing.HigherPipeAt.Item1) },
@@ -303,13 +337,33 @@ namespace PipeNetworkToolsCore.Objects.Labels
             { "Lower Pipe Bottom Elevation", l => l.crossing.GetLowerPipeElevation(AlignMode.Bottom) },
         };
 
-        private Alignment ReferencedAlignment
+        private Alignment ReferencedAlignment => Referenced("ALIGN") as Alignment;
+
+        private DBObject Referenced(string key)
+        {
+            string handle = ReferenceHandle(key);
+            ObjectId id = string.IsNullOrEmpty(handle) ? ObjectId.Null : PipeNetworkToolsCore.Classes.AutoCAD.GetObjectId(Convert.ToInt64(handle, 16));
+            return id.IsNull || id.IsErased ? null : id.GetObject(OpenMode.ForRead);
+        }
+
+        /// <summary>
+        /// The elevation of the referenced surface at the crossing; null without a surface or
+        /// outside it.
+        /// </summary>
+        private double? SurfaceElevation
         {
             get
             {
-                string handle = ReferenceHandle("ALIGN");
-                ObjectId id = string.IsNullOrEmpty(handle) ? ObjectId.Null : PipeNetworkToolsCore.Classes.AutoCAD.GetObjectId(Convert.ToInt64(handle, 16));
-                return id.IsNull || id.IsErased ? null : id.GetObject(OpenMode.ForRead) as Alignment;
+                var referencedSurface = Referenced("SURF") as Autodesk.Civil.DatabaseServices.Surface;
+                Point3d at = crossing.Location;
+                try
+                {
+                    return referencedSurface?.FindElevationAtXY(at.X, at.Y);
+                }
+                catch (Autodesk.Civil.PointNotOnEntityException)
+                {
+                    return null;
+                }
             }
         }
 

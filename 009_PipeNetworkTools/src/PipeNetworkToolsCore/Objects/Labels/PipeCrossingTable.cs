@@ -82,13 +82,19 @@ namespace PipeNetworkToolsCore.Objects.Labels
             return id.IsNull || id.IsErased ? null : id.GetObject(mode) as Table;
         }
 
+        private Point3d insertionPoint = Point3d.Origin;
+
+        /// <summary>
+        /// Where the drawn table stands; the point set is where CreateTable draws a new one.
+        /// </summary>
         public IPoint InsertionPoint
         {
             get
             {
-                Point3d at = Table(OpenMode.ForRead)?.Position ?? Point3d.Origin;
+                Point3d at = Table(OpenMode.ForRead)?.Position ?? insertionPoint;
                 return new PointLocation(at.X, at.Y, at.Z, false);
             }
+            set { insertionPoint = new Point3d(value.X, value.Y, value.Z); }
         }
 
         private string[,] Cells(ITableStyle style)

@@ -1,0 +1,106 @@
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.Civil.DatabaseServices;
+using LorroRen.Enums;
+using LorroRen.Interfaces;
+using RaldaTia.Modules;
+using Settings.Enums;
+using System;
+using Pipe = Autodesk.Civil.DatabaseServices.Pipe;
+
+namespace PipeNetworkToolsCore.Objects
+{
+    /// <summary>
+    /// A pipe of the drawing seen as an IPipe; every value is read from the pipe as it is now.
+    /// </summary>
+    public class NetworkPipe : IPipe
+    {
+        private readonly ObjectId pipeId;
+
+        public NetworkPipe(ObjectId pipeId)
+        {
+            this.pipeId = pipeId;
+        }
+
+        private Pipe Part(OpenMode mode = OpenMode.ForRead) => pipeId.GetObject(mode) as Pipe;
+
+        public long Handle => pipeId.Handle.Value;
+
+        public string Name
+        {
+            get { return Part().Name; }
+            set { Part(OpenMode.ForWrite).Name = value; }
+        }
+
+        public string Description
+        {
+            get { return Part().Description; }
+            set { Part(OpenMode.ForWrite).Description = value; }
+        }
+
+        public IDrawing ParentDrawing => Globals.Drawing;
+
+        public bool IsDrawn => !pipeId.IsNull && !pipeId.IsErased;
+
+        public IXData XData { get; set; }
+
+        public ReferenceType ReferenceType => ReferenceType.None;
+
+        public ILayer Layer { get; set; }
+
+        public bool IsInXRef => false;
+
+        public event EventHandler Modified;
+
+        public void Erase() => Part(OpenMode.ForWrite).Erase();
+
+        public int CompareTo(object obj) => Handle.CompareTo((obj as IEntity)?.Handle ?? long.MinValue);
+
+        public double Slope => Part().Slope;
+
+        public double InnerHeight => PipeCrossing.InnerHeightOf(Part());
+
+        public double InnerWidth => Part().InnerDiameterOrWidth;
+
+        public double OuterHeight => InnerHeight + 2 * WallThickness;
+
+        public double OuterWidth => InnerWidth + 2 * WallThickness;
+
+        public double WallThickness => Part().WallThickness;
+
+        public bool IsCurve => Part().SubEntityType == PipeSubEntityType.Curved;
+
+        public string PartSizeName => Part().PartSizeName;
+
+        public string Material => Part().Material;
+
+        public double GetStartElevation(AlignMode alignMode) => PipeCrossing.ElevationOf(Tuple.Create(Part(), Part().StartPoint.Z), alignMode);
+
+        public double GetEndElevation(AlignMode alignMode) => PipeCrossing.ElevationOf(Tuple.Create(Part(), Part().EndPoint.Z), alignMode);
+
+        public void SetSlopeFromStart(double slope) => Part(OpenMode.ForWrite).SetSlopeHoldStart(slope);
+
+        public void SetSlopeFromEnd(double slope) => Part(OpenMode.ForWrite).SetSlopeHoldEnd(slope);
+
+        // The members below hand out or take objects the plug-in has no own model of (points to
+        // move the pipe to, structures, networks, curve pipes) or measure what nothing asks for.
+        public IPoint StartPoint { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        public IPoint EndPoint { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        public double Radius { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        public IPipeNetwork Network => throw new NotSupportedException();
+
+        public IStructure StartStructure { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        public IStructure EndStructure { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        public double GetElevationAtDistance(AlignMode alignMode, double distance) => throw new NotSupportedException();
+
+        public double GetElevationAtPoint(AlignMode alignMode, IPoint point) => throw new NotSupportedException();
+
+        public double GetLength(PipeLengthType pipeLengthType) => throw new NotSupportedException();
+
+        public IEntity Copy() => throw new NotSupportedException();
+    }
+}
