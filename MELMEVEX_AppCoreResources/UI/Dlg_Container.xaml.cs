@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Data;
 using MELMEVEX_AppCoreResources.Core;
 
@@ -31,11 +30,6 @@ namespace MELMEVEX_AppCoreResources.UI
             // The view models look the content grid up by this name.
             RegisterName("ContentGrid", ContentGridControl);
         }
-
-        /// <summary>
-        /// The grid holding the content view; found by name ("ContentGrid") as well.
-        /// </summary>
-        public Grid ContentGridControl => ContentGrid;
     }
 
     public class HiddenWhenTrueConverter : IValueConverter
