@@ -91,7 +91,8 @@ namespace PipeNetworkTools.Tests
         // settings imported; Layout1, given the two viewports of an opened layout, is their layout tab);
         // the command, its LISP function and 009's command (by name) then take them without the window: one
         // sheet with the border, a structure block per structure, a pipe block per pipe end, and a copy of
-        // Layout1 viewing the border's centre.
+        // Layout1 viewing the border's centre. S2's in pipe block (given size and bottom attributes) shows
+        // P1's size in mm and its outer bottom (97.85 - 0.15 - 0.05) in a drawing in metres.
         [Theory]
         [InlineData("CreateStructureReport\n141 142\n\n0,0\n")]
         [InlineData("(CreateStructureReportApi (ssget))\n141 142\n\n0,0\n")]
@@ -106,8 +107,12 @@ namespace PipeNetworkTools.Tests
                     tr.AddNewlyCreatedDBObject(tr.GetObject(paper.AppendEntity(new Viewport()), OpenMode.ForWrite), true);
                 tr.Commit();
             }
+            PipeNetworkStructureReport.StructureReport.Utility.ImportBlockResource("InPipe", System.Text.Encoding.UTF8.GetBytes("<Drawing><BlockTableRecord Handle=\"100\" Name=\"InPipe\" />"
+                + "<AttributeDefinition Handle=\"101\" Owner=\"100\" Tag=\"SIZE\" /><AttributeDefinition Handle=\"102\" Owner=\"100\" Tag=\"BOT\" /></Drawing>"));
             var model = new VmStructureReport(Host.Database, new Pipe_Network_Structure_Report_Settings.SettingsStructureReport());
             model.ImportSample.Execute(null);
+            model.Pipes.InDirection.Block.Attributes[0].ObjectProperty = model.Pipes.InDirection.Properties.Single(p => p.Name == "InnerDiameterOrWidth");
+            model.Pipes.InDirection.Block.Attributes[1].ObjectProperty = model.Pipes.InDirection.Properties.Single(p => p.Name == "BottomElevation");
             var assembly = typeof(VmStructureReport).Assembly;
             string key = (string)assembly.GetType("PipeNetworkStructureReport.StructureReport.StructureReport").GetField("SettingsKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             assembly.GetType("PipeNetworkStructureReport.Utilities.CommandDefault").GetMethod("WriteDrawingLongString").Invoke(null, new object[] { key, model.ToSetting().ToXML() });
@@ -119,6 +124,8 @@ namespace PipeNetworkTools.Tests
                 var space = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(Host.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead);
                 var refs = space.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>().ToList();
                 Assert.Equal(new[] { "InPipe", "OutPipe", "OutPipe", "StructTableCircular", "StructTableCircular", "StructureReportForm" }, refs.Select(r => r.Name).OrderBy(n => n));
+                var inPipe = refs.Single(r => r.Name == "InPipe").AttributeCollection.Cast<ObjectId>().Select(id => ((AttributeReference)tr.GetObject(id, OpenMode.ForRead)).TextString);
+                Assert.Equal(new[] { "300.00mm", "97.65" }, inPipe);
                 var sheet = (Layout)tr.GetObject(LayoutManager.Current.GetLayoutId("StructureReport_1"), OpenMode.ForRead);
                 var view = Host.Database.GetViewports(true).Cast<ObjectId>().Select(id => (Viewport)tr.GetObject(id, OpenMode.ForRead)).Where(v => v.OwnerId == sheet.BlockTableRecordId).ElementAt(1);
                 var border = refs.Single(r => r.Name == "StructureReportForm").GeometricExtents;

@@ -37,7 +37,7 @@ namespace PipeNetworkStructureReport.Extensions
                     // Outer bottom sits a wall thickness below the invert, so the wall is
                     // subtracted here; for example, center 100, half height 0.5 and wall 0.1 give
                     // 99.4.
-                    return (isStart ? pipe.StartPoint.Z : pipe.EndPoint.Z) - halfHeight + pipe.WallThickness;
+                    return (isStart ? pipe.StartPoint.Z : pipe.EndPoint.Z) - halfHeight - pipe.WallThickness;
                 }
                 case "InvertElevation":
                 {

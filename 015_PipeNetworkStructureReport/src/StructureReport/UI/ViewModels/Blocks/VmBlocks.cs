@@ -551,12 +551,12 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
         }
 
         /// <summary>
-        /// The size is multiplied by 12 before formatting. For example, 0.5 becomes 6 followed by
-        /// "mm".
+        /// The size in metres is multiplied by 1000 before formatting. For example, 0.5 becomes 500
+        /// followed by "mm".
         /// </summary>
         private static string ConvertPipeSizeToMm(double size)
         {
-            return (size * 12).ToAttString() + "mm";
+            return (size * 1000).ToAttString() + "mm";
         }
         private static string ConvertPipeSizeToInches(double size)
         {
