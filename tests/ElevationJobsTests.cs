@@ -89,12 +89,25 @@ namespace PipeNetworkTools.Tests
             Assert.All(new[] { "141", "142", "143" }, h => Assert.Equal("102.5", (string)Part(drawing, h).Attribute("Rim")));
         }
 
-        // 20 m down P1 from 98.15 at 0.75 %: the centreline (settings' default) at precision 0.
+        // 20 m down P1 from 98.15 at 0.75 %: the centreline (settings' default) at precision 0; the leader
+        // runs 1 unit (landing at scale 1) at 45 degrees from the point on the pipe.
         [Fact]
         public void LabelPipeElevationLabelsTheElevationAtThePickedPoint()
         {
             Host.Run("network.xml", "MELMEVEX_LabelPipeElevation\n144\n30,52\n");
-            Assert.Equal("CL: 98", (string)Saved().Elements("MLeader").Single().Attribute("Contents"));
+            var leader = Saved().Elements("MLeader").Single();
+            Assert.Equal("CL: 98", (string)leader.Attribute("Contents"));
+            var text = ((string)leader.Attribute("TextLocation")).Split(',').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            Assert.Equal(30 + Math.Sqrt(0.5), text[0], 6);
+            Assert.Equal(50 + Math.Sqrt(0.5), text[1], 6);
+        }
+
+        // Path S1 to S3: the pipes' lines run to the structures and are joined into one.
+        [Fact]
+        public void FeatureLineFromPipesJoinsTheLinesOfAPath()
+        {
+            Host.Run("network.xml", "MELMEVEX_FeatureLineFromPipes\nPath\n141\n143\nNo\n");
+            Assert.Equal(new[] { "10,50,98.15", "50,50,97.85", "90,50,97.55" }, Saved().Elements("FeatureLine").Single().Elements("Point").Select(p => (string)p.Attribute("P")));
         }
 
         [Fact]

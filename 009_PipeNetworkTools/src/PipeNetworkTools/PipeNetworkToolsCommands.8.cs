@@ -501,9 +501,9 @@ namespace PipeNetworkTools
                             ArrowLengthEst = 5d * Convert.ToDouble(GenACADFunctions.GetMlStyleTextHeight(dbCur.MLeaderstyle));
                         }
 
-                        // The second leader point is set at 45 from the label point, at the
-                        // estimated distance.
-                        pointArray.Add(GenACADFunctions.PolarPoints3D(pPtIntPnt, 45d, ArrowLengthEst));
+                        // The second leader point is set at 45 degrees (in radians) from the label
+                        // point, at the estimated distance.
+                        pointArray.Add(GenACADFunctions.PolarPoints3D(pPtIntPnt, Math.PI / 4, ArrowLengthEst));
 
 
                         text = GenACADFunctions.CreateMultileader(orig, pointArray, xstyr.Name, metamorph, layerForText.Name);
