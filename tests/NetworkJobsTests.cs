@@ -57,6 +57,21 @@ namespace PipeNetworkTools.Tests
             }
         }
 
+        // The dialog hands on the texts and choices: "1" becomes "10" in the names of the selected pipes only (P1; S1 is a
+        // structure, P2 has no "1").
+        [Fact]
+        public void FindReplacePartNameDescriptionsReplacesInTheChosenParts()
+        {
+            AssertStopsAtTheDialog(Host.Run("networks.xml", "MELMEVEX_FindReplacePartNameDescriptions\nMultiple\n144 145 141\n\nNo\n"));
+            var settings = new SettingsFindReplaceNameDesc { FindString = "1", ReplaceString = "10", FindInDesc = false, FindInStructures = false };
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                Assert.Equal(1, Call("FindReplacePartNameDescriptions", new ObjectIdCollection(new[] { Id(0x144), Id(0x145), Id(0x141) }), settings));
+                tr.Commit();
+            }
+            Assert.Equal(new[] { "P10", "P2", "S1" }, new[] { Open<Pipe>(0x144).Name, Open<Pipe>(0x145).Name, Open<Structure>(0x141).Name });
+        }
+
         // The dialog hands on the format; structures are named by it, the counter taking the next number.
         [Fact]
         public void RenamePartsNamesAStructureByTheFormat()

@@ -306,18 +306,36 @@ namespace PipeNetworkTools
 
                 using (Transaction tr = (Transaction)acDoc.TransactionManager.StartTransaction())
                 {
+                    SelectionHelperData selData = new SelectionHelperData();
+                    selData.myDwg = acDoc;
+                    selData.myEd = acDocEd;
+                    selData.kwordname = settingsGen.Keyword;
+                    selData.fwordname = settingsGen.FilterKey;
+                    selData.inclFilter = settingsGlobals.PromptForSelectionFiltering;
+                    selData.inclAlignments = true;
+                    selData.SettingsType = settingsFRND.GetType();
+                    selData.settingsCollection = settings;
+
+                    ObjectIdCollection acObjIdColl = SelectionHelper.PrimarySelectionHelper(ref selData);
+                    settingsGen.Keyword = selData.kwordname;
+                    settingsGen.FilterKey = selData.fwordname;
+                    if (acObjIdColl == null)
+                    {
+                        tr.Abort();
+                        return;
+                    }
+
                     // The view model takes the settings by ref, so the dialog may replace the
                     // collection that is saved below.
                     VmFindReplacePartNameDescription vm = new VmFindReplacePartNameDescription(appDataObject.appData, ref settings);
                     vm.MenuVisibility = false;
-                    Dlg_Container window = new Dlg_Container(new UcFindReplacePartNameDescription(vm), vm);
-#pragma warning disable CS0618 // Type or member is obsolete
-                    Autodesk.AutoCAD.ApplicationServices.Application.ShowModalWindow(Autodesk.AutoCAD.ApplicationServices.Application.MainWindow.Handle, window, true);
-#pragma warning restore CS0618 // Type or member is obsolete
-                    // The dialog result is read but not used. Whatever the dialog returns, the
-                    // transaction is committed.
-                    window.DialogResult.GetValueOrDefault();
+                    // The parts change only when the dialog is applied.
+                    if (FindReplacePartNameDescriptionsInDialog(vm) == true)
+                    {
+                        FindReplacePartNameDescriptions(acObjIdColl, settingsFRND);
+                    }
                     // Close transaction.
+                    GenACADFunctions.UnhighlightAllEntities(tr);
                     tr.Commit();
                 }
                 settingsFRND.Keyword = settingsGen.Keyword;
@@ -326,6 +344,44 @@ namespace PipeNetworkTools
 
                 GenSettingsFunctions.SaveSettings(appDataObject.appData, settings);
             }
+        }
+
+        private static bool? FindReplacePartNameDescriptionsInDialog(VmFindReplacePartNameDescription vm)
+        {
+            Dlg_Container window = new Dlg_Container(new UcFindReplacePartNameDescription(vm), vm);
+#pragma warning disable CS0618 // Type or member is obsolete
+            Autodesk.AutoCAD.ApplicationServices.Application.ShowModalWindow(Autodesk.AutoCAD.ApplicationServices.Application.MainWindow.Handle, window, true);
+#pragma warning restore CS0618 // Type or member is obsolete
+            return window.DialogResult;
+        }
+
+        /// <summary>
+        /// Replaces the find text with the replace text in the names and/or descriptions of the
+        /// pipes and/or structures among the parts, as the settings choose, and reports how many
+        /// parts changed.
+        /// </summary>
+        private static int FindReplacePartNameDescriptions(ObjectIdCollection partIds, SettingsFindReplaceNameDesc settingsFRND)
+        {
+            int count = 0;
+            foreach (ObjectId id in partIds)
+            {
+                Autodesk.Civil.DatabaseServices.Part part = id.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Part;
+                if (part is Autodesk.Civil.DatabaseServices.Pipe ? !settingsFRND.FindInPipes : !(part is Autodesk.Civil.DatabaseServices.Structure && settingsFRND.FindInStructures))
+                {
+                    continue;
+                }
+                string name = settingsFRND.FindInName ? part.Name.Replace(settingsFRND.FindString, settingsFRND.ReplaceString) : part.Name;
+                string description = settingsFRND.FindInDesc ? part.Description.Replace(settingsFRND.FindString, settingsFRND.ReplaceString) : part.Description;
+                if (name != part.Name || description != part.Description)
+                {
+                    part.UpgradeOpen();
+                    part.Name = name;
+                    part.Description = description;
+                    count++;
+                }
+            }
+            AutoCAD.Active.WriteMessage($"{Environment.NewLine}{count} part(s) changed.");
+            return count;
         }
 
 
