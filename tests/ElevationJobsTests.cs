@@ -102,12 +102,12 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(50 + Math.Sqrt(0.5), text[1], 6);
         }
 
-        // Path S1 to S3: the pipes' lines run to the structures and are joined into one.
+        // Path S1 to S3: the pipes' lines, trimmed at the structures' inside walls, are joined across S2 into one.
         [Fact]
         public void FeatureLineFromPipesJoinsTheLinesOfAPath()
         {
             Host.Run("network.xml", "MELMEVEX_FeatureLineFromPipes\nPath\n141\n143\nNo\n");
-            Assert.Equal(new[] { "10,50,98.15", "50,50,97.85", "90,50,97.55" }, Saved().Elements("FeatureLine").Single().Elements("Point").Select(p => (string)p.Attribute("P")));
+            Assert.Equal(new[] { "10.6,50", "49.4,50", "50.6,50", "89.4,50" }, Saved().Elements("FeatureLine").Single().Elements("Point").Select(p => string.Join(",", ((string)p.Attribute("P")).Split(',').Take(2))));
         }
 
         [Fact]

@@ -149,7 +149,7 @@ namespace PipeNetworkTools.Tests
         [Fact]
         public void FeatureLineFromPipesDrawsALineAlongEachPipe()
         {
-            Host.Run("network.xml", "MELMEVEX_FeatureLineFromPipes\nNetwork\n144\n\nNo\nYes\n");
+            Host.Run("network.xml", "MELMEVEX_FeatureLineFromPipes\nNetwork\n144\n\nNo\nNo\n");
             using (var tr = Host.Database.TransactionManager.StartTransaction())
             {
                 var space = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(Host.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead);

@@ -44,11 +44,10 @@ namespace PipeNetworkTools.UI
         /// <summary>
         /// One feature line along each pipe of the parts (structures are passed over), at the pipe's
         /// elevation in the settings' align mode, on the settings' layer and style or on the
-        /// drawing's. With joinFL a line runs to the pipe's ends, where it meets the next pipe's line
-        /// and can be joined to it; without, it stops at the inside walls of the pipe's structures.
-        /// A curved pipe is left out with a message.
+        /// drawing's. With trimInsideStructures a line stops at the inside walls of the pipe's
+        /// structures. A curved pipe is left out with a message.
         /// </summary>
-        public static ObjectIdCollection CreateFeatureLinesOfParts(ObjectIdCollection partIds, Settings.SettingsFeatureLineFromPipes settings, bool joinFL)
+        public static ObjectIdCollection CreateFeatureLinesOfParts(ObjectIdCollection partIds, Settings.SettingsFeatureLineFromPipes settings, bool trimInsideStructures)
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             ObjectIdCollection featureLineIds = new ObjectIdCollection();
@@ -70,7 +69,7 @@ namespace PipeNetworkTools.UI
                     Point3d start = new Point3d(pipe.StartPoint.X, pipe.StartPoint.Y, GenPipeNetworkFunctions.ConvertPipeElevationByMode(pipe, pipe.StartPoint.Z, settings.ElevationMode));
                     Point3d end = new Point3d(pipe.EndPoint.X, pipe.EndPoint.Y, GenPipeNetworkFunctions.ConvertPipeElevationByMode(pipe, pipe.EndPoint.Z, settings.ElevationMode));
                     double planLength = new Point2d(start.X, start.Y).GetDistanceTo(new Point2d(end.X, end.Y));
-                    if (!joinFL && planLength > 0)
+                    if (trimInsideStructures && planLength > 0)
                     {
                         double startCut = GenPipeNetworkFunctions.GetPipeStartStructureWidth(doc, id) / planLength;
                         double endCut = GenPipeNetworkFunctions.GetPipeEndStructureWidth(doc, id) / planLength;

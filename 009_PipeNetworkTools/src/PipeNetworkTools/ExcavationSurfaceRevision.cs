@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -17,10 +18,10 @@ namespace PipeNetworkTools
     public static class ExcavationSurfaceRevision
     {
         /// <summary>
-        /// Joins the feature lines into one when they form a single chain, end meeting end in
-        /// plan (the first line's elevation is kept where two meet). The new line takes the first
-        /// line's name, layer and style and the joined lines are erased. ObjectId.Null when there is
-        /// nothing to join or the lines do not form one chain; they are then left as they are.
+        /// Joins the feature lines into one chain, each next line the one whose end is nearest an
+        /// end of the chain in plan: lines trimmed inside a structure are joined across it (the first
+        /// line's elevation is kept where two meet). The new line takes the first line's name, layer
+        /// and style and the joined lines are erased. ObjectId.Null when there is nothing to join.
         /// </summary>
         public static ObjectId joinFeatureLines(ObjectIdCollection featureLineIds, FlexAppData appData)
         {
@@ -38,24 +39,23 @@ namespace PipeNetworkTools
 
                 while (rest.Count > 0)
                 {
-                    int index = rest.FindIndex(l => Meets(l[0], chain[0]) || Meets(l[0], chain.Last()) || Meets(l.Last(), chain[0]) || Meets(l.Last(), chain.Last()));
-                    if (index < 0)
+                    List<Point3d> line = rest.OrderBy(l => new[] { Gap(l[0], chain[0]), Gap(l[0], chain.Last()), Gap(l.Last(), chain[0]), Gap(l.Last(), chain.Last()) }.Min()).First();
+                    rest.Remove(line);
+                    if (Math.Min(Gap(line[0], chain[0]), Gap(line.Last(), chain[0])) < Math.Min(Gap(line[0], chain.Last()), Gap(line.Last(), chain.Last())))
                     {
-                        return ObjectId.Null;
-                    }
-                    List<Point3d> line = rest[index];
-                    rest.RemoveAt(index);
-                    if (Meets(line[0], chain[0]) || Meets(line.Last(), chain.Last()))
-                    {
-                        line.Reverse();
-                    }
-                    if (Meets(line.Last(), chain[0]))
-                    {
-                        chain.InsertRange(0, line.Take(line.Count - 1));
+                        if (Gap(line[0], chain[0]) < Gap(line.Last(), chain[0]))
+                        {
+                            line.Reverse();
+                        }
+                        chain.InsertRange(0, Gap(line.Last(), chain[0]) < 1e-6 ? line.Take(line.Count - 1) : line);
                     }
                     else
                     {
-                        chain.AddRange(line.Skip(1));
+                        if (Gap(line.Last(), chain.Last()) < Gap(line[0], chain.Last()))
+                        {
+                            line.Reverse();
+                        }
+                        chain.AddRange(Gap(line[0], chain.Last()) < 1e-6 ? line.Skip(1) : line);
                     }
                 }
 
@@ -73,9 +73,9 @@ namespace PipeNetworkTools
             }
         }
 
-        static bool Meets(Point3d a, Point3d b)
+        static double Gap(Point3d a, Point3d b)
         {
-            return new Point2d(a.X, a.Y).GetDistanceTo(new Point2d(b.X, b.Y)) < 1e-6;
+            return new Point2d(a.X, a.Y).GetDistanceTo(new Point2d(b.X, b.Y));
         }
     }
 }
