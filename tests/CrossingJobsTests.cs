@@ -2,13 +2,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Xml.Serialization;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using CysaVia;
-using LorroRen.Interfaces;
 using LorroRen.Interfaces.Styles;
 using PipeNetworkToolsCore.Objects;
 using PipeNetworkToolsCore.Objects.Labels;
@@ -28,15 +25,6 @@ namespace PipeNetworkTools.Tests
         {
             using (var rb = Open<MLeader>(handle).GetXDataForApplication("Pipe Network Tools"))
                 return rb.AsArray().Select(v => v.Value.ToString()).LastOrDefault(v => v.StartsWith(key + "|"));
-        }
-
-        // A surface or alignment as the editor's lists hand it on: only its handle is read.
-        class Picked<T> : RealProxy
-        {
-            readonly long handle;
-            Picked(long handle) : base(typeof(T)) { this.handle = handle; }
-            public override IMessage Invoke(IMessage msg) => new ReturnMessage(handle, null, 0, null, (IMethodCallMessage)msg);
-            public static T Of(long handle) => (T)new Picked<T>(handle).GetTransparentProxy();
         }
 
         [Fact]
@@ -139,10 +127,14 @@ namespace PipeNetworkTools.Tests
             Host.Run("crossings.xml", "");
             var crossing = CysaVia.CysaVia.CrossingsCollection.OfType<PipeCrossing>().Single(c => c.Name == "C2");
             var label = crossing.CrossingLabels.Single();
-            label.Surface = Picked<ISurface>.Of(0x120);
-            label.Alignment = Picked<IAlignment>.Of(0x130);
+            // As the editor's SelectedSurface/SelectedAlignment take them from the drawing by name (its view model needs WPF).
+            label.Surface = RaldaTia.Modules.Globals.Drawing.Surfaces.First(s => s.Name == "EG");
+            label.Alignment = RaldaTia.Modules.Globals.Drawing.Alignments.First(a => a.Name == "Main");
             label.Style = StylesCollections.CrossingLabelStylesCollection.OfType<ICrossingLabelStyle>().First(s => s.Name == "Conflict");
             Assert.True(label.IsModified);
+            // The editor's columns at C2 (70,50): EG 100 + 0.7 + 1.0; Main along y = 0, the crossing 50 to its left.
+            Assert.Equal(101.7, label.Surface.ElevationAtLocation(crossing.CrossingLocation), 9);
+            Assert.Equal(System.Tuple.Create(70.0, -50.0), label.Alignment.StationOffsetAtPoint(crossing.CrossingLocation));
             CysaVia.CysaVia.CrossingsCollection.Update(crossing);
             CysaVia.CysaVia.CrossingsCollection.InvalidateCache();
             Assert.True(CysaVia.CysaVia.CrossingsCollection.OfType<PipeCrossing>().Single(c => c.Name == "C2").CrossingLabels.Single().Update());

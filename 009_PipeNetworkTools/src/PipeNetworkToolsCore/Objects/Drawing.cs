@@ -87,6 +87,10 @@ namespace PipeNetworkToolsCore.Objects
 
         public List<string> SitesNames => NamesOf(CivilDocument.GetCivilDocument(Database).GetSiteIds());
 
+        public List<ISurface> Surfaces => CivilDocument.GetCivilDocument(Database).GetSurfaceIds().Cast<ObjectId>().Select(id => new DrawingSurface(id)).ToList<ISurface>();
+
+        public List<IAlignment> Alignments => CivilDocument.GetCivilDocument(Database).GetAlignmentIds().Cast<ObjectId>().Select(id => new DrawingAlignment(id)).ToList<IAlignment>();
+
         private static List<string> NamesOf(ObjectIdCollection ids)
         {
             return ids.Cast<ObjectId>().Select(id => (id.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Entity)?.Name).Where(n => n != null).ToList();
@@ -104,7 +108,7 @@ namespace PipeNetworkToolsCore.Objects
         public ICollectionBase ExpressionsCollection => new ExpressionsCollection();
 
         // The members below hand out objects of kinds the plug-in has no own model of
-        // (dimension, civil style, surface, alignment, profile view, polyline, network wrappers).
+        // (dimension, civil style, surface kind, profile view, polyline, network wrappers).
         public List<string> DimensionStyleNames => throw new NotSupportedException();
 
         public List<string> NonVolumeSurfaceNames => throw new NotSupportedException();
@@ -130,10 +134,6 @@ namespace PipeNetworkToolsCore.Objects
         public List<IDrawing> ExternalReferences => throw new NotSupportedException();
 
         public List<IProfileView> ProfileViews => throw new NotSupportedException();
-
-        public List<IAlignment> Alignments => throw new NotSupportedException();
-
-        public List<ISurface> Surfaces => throw new NotSupportedException();
 
         public Dictionary<StyleType, List<IStyle>> Styles => throw new NotSupportedException();
 
