@@ -14,7 +14,7 @@ namespace PipeNetworkTools.Tests
         {
             string output = Host.Run("network.xml", "MELMEVEX_DaylightPipeToSurface\n*Cancel*\n");
             Assert.Contains("Select a pipe near the end to extend [Settings]: ", output);
-            Assert.Equal("MELMEVEX_PnptSettings ", string.Format(Commands.Btn_Settings_Command, "Pnpt"));
+            Assert.Equal("MELMEVEX_PnptSettings", string.Format(Commands.Btn_Settings_Command, "Pnpt"));
         }
 
         // Buttons whose command is nowhere in the tree keep an empty command.
@@ -31,7 +31,7 @@ namespace PipeNetworkTools.Tests
             foreach (var button in buttons)
             {
                 string line = string.Format((string)button.GetValue(null), "Pnpt");
-                Assert.True(line.EndsWith(" ") && registered.Contains(line.TrimEnd()), button.Name + " = \"" + line + "\"");
+                Assert.True(registered.Contains(line), button.Name + " = \"" + line + "\"");
             }
         }
     }
