@@ -17,6 +17,13 @@ namespace PipeNetworkTools.Tests
             Assert.Equal("MELMEVEX_PnptSettings", string.Format(Commands.Btn_Settings_Command, "Pnpt"));
         }
 
+        [Fact]
+        public void PalettesGetTheirIcon()
+        {
+            LanvoNo.RibbonHelpers.RibbonImageProvider.Initialize(PipeNetworkToolsCommands.appResourceContext);
+            Assert.NotNull(LanvoNo.RibbonHelpers.RibbonImageProvider.GetIcon("VelsaBex_16x16"));
+        }
+
         // Buttons whose command is nowhere in the tree keep an empty command.
         static readonly string[] NoCommand = { "Btn_DepthRim_Command", "Btn_MatchPartDesc_Command", "Btn_ExcavationBreaklines_Command", "Btn_ExcavationSurface_Command" };
 
