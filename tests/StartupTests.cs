@@ -51,6 +51,22 @@ namespace PipeNetworkTools.Tests
             }
         }
 
+        // The host opens a drawing after the plug-in is loaded, so its DocumentCreated handler collects the drawing's
+        // service connections (when none are held, as at a fresh start), which updating a services table looks up.
+        [Fact]
+        public void OpeningADrawingCollectsItsServiceConnections()
+        {
+            string file = TempFile("services-table.xml");
+            PipeNetworkToolsCore.Objects.ServiceConnections.Connections.Clear();
+            Host.Run("services.xml", "MELMEVEX_ServicesTable\nCreate\nAll\n0,-10\nSAVEAS " + file + "\n");
+            PipeNetworkToolsCore.Objects.ServiceConnections.Connections.Clear();
+
+            string output = Host.Run(file, "MELMEVEX_UpdateServiceConnectionElev\n");
+
+            Assert.Contains("1 service table updated.", output);
+            Assert.Equal(99.40003 + 0.1, NetworkJobsTests.Open<Autodesk.Civil.DatabaseServices.Pipe>(0x146).StartPoint.Z, 4);
+        }
+
         [Fact]
         public void SettingsStoredInTheDrawingComeBeforeTheFile()
         {

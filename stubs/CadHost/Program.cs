@@ -1,4 +1,4 @@
-// Stand-in for the CAD host: the console host's start (opens the drawing, loads the plug-in, runs typed commands).
+// Stand-in for the CAD host: the console host's start (loads the plug-in, opens the drawing, runs typed commands).
 using System;
 using System.IO;
 using System.Linq;
@@ -20,8 +20,7 @@ namespace CadHost
                 HostConsole.WriteLine("Cannot find the specified drawing file: " + path);
                 return 1;
             }
-            var db = args.Length > 0 ? Database.Open(path) : new Database(true, false);
-            Application.DocumentManager.Add(new Document(db, path));
+            Application.DocumentManager.Add(new Document(new Database(true, false), Path.GetFullPath("Drawing1.dwg")));
 
             var folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
             foreach (var file in Directory.GetFiles(folder, "*.dll").OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
@@ -35,6 +34,7 @@ namespace CadHost
             }
             foreach (var app in CommandHost.Applications)
                 Guard(app.Initialize);
+            if (args.Length > 0) Application.DocumentManager.Add(new Document(Database.Open(path), path));
 
             string line;
             while ((line = HostConsole.ReadLine()) != null)

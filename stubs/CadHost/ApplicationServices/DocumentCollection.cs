@@ -11,7 +11,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public Document MdiActiveDocument { get; private set; }
 
-        public Document CurrentDocument => MdiActiveDocument;
+        // A drawing being opened is current (not yet active) while its DocumentCreated handlers run.
+        public Document CurrentDocument => creating ?? MdiActiveDocument;
+
+        Document creating;
 
         public int Count => documents.Count;
 
@@ -24,7 +27,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
         internal void Add(Document doc)
         {
             documents.Add(doc);
+            creating = doc;
             Raise(DocumentCreated, doc);
+            creating = null;
             Activate(doc);
         }
 
