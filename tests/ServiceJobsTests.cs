@@ -42,6 +42,7 @@ namespace PipeNetworkTools.Tests
             Host.Run("services.xml", "MELMEVEX_ServiceConnectionElev\n144\n145\n\n0.2\n0.02\nMELMEVEX_ServicesTable\nCreate\nMultiple\n145\n\n0,-10\n");
             var table = Open<Table>(0x152);
             Assert.Equal(new[] { new Handle(0x145) }, GenACADFunctions.XDATAGetServicesFromTable(table.ObjectId, Globals.AppData));
+            Assert.Equal("Actual Service Slope (Decimal)", table.Cells[1, 0].TextString);
             Assert.Equal("0.02", table.Cells[2, 0].TextString);
         }
 

@@ -49,13 +49,15 @@ namespace PipeNetworkToolsCore.Objects
             }
 
             Func<double, int, string> number = (value, precision) => value.ToString("F" + precision, CultureInfo.InvariantCulture);
+            // A header's {0} is the mode, as the settings' view model shows it.
+            Func<string, object, string> header = (template, mode) => string.Format(template, settings.AlignModeUseGlobals ? settings.AlignPipesMode.ToString() : mode.ToString());
             var columns = new List<Tuple<int, string, Func<ServiceConnection, string>>>();
             if (settings.ShowMainPipeName) columns.Add(Tuple.Create(settings.ShowMainPipeNameColumnIndex, settings.ShowMainPipeColumnHeader, (Func<ServiceConnection, string>)(c => GenPipeNetworkFunctions.GetPartName(c.MainPipeId))));
             if (settings.ShowServicePipeName) columns.Add(Tuple.Create(settings.ShowServicePipeNameColumnIndex, settings.ShowServicePipeColumnHeader, (Func<ServiceConnection, string>)(c => GenPipeNetworkFunctions.GetPartName(c.ServicePipeId))));
-            if (settings.ShowServiceElevationAtMain) columns.Add(Tuple.Create(settings.ShowServicePipeElevationColumnIndex, settings.ShowServicePipeElevationColumnHeader, (Func<ServiceConnection, string>)(c => number(c.ServiceElevationAtMain, settings.ServicePipeElevationPrecision))));
-            if (settings.ShowMainElevation) columns.Add(Tuple.Create(settings.ShowMainPipeElevationColumnIndex, settings.ShowMainPipeElevationColumnHeader, (Func<ServiceConnection, string>)(c => number(c.MainPipeElevation, settings.MainPipeElevationPrecision))));
+            if (settings.ShowServiceElevationAtMain) columns.Add(Tuple.Create(settings.ShowServicePipeElevationColumnIndex, header(settings.ShowServicePipeElevationColumnHeader, settings.ServicePipeElevationMode), (Func<ServiceConnection, string>)(c => number(c.ServiceElevationAtMain, settings.ServicePipeElevationPrecision))));
+            if (settings.ShowMainElevation) columns.Add(Tuple.Create(settings.ShowMainPipeElevationColumnIndex, header(settings.ShowMainPipeElevationColumnHeader, settings.MainPipeElevationMode), (Func<ServiceConnection, string>)(c => number(c.MainPipeElevation, settings.MainPipeElevationPrecision))));
             if (settings.ShowConnectionAdjustment) columns.Add(Tuple.Create(settings.ShowElevationAdjustmentColumnIndex, settings.ShowElevationAdjustmentColumnHeader, (Func<ServiceConnection, string>)(c => number(c.ConnectionAdjustment, settings.ServicePipeElevationPrecision))));
-            if (settings.ShowServiceActualSlope) columns.Add(Tuple.Create(settings.ShowServiceActualSlopeColumnIndex, settings.ShowActualServiceSlopeColumnHeader, (Func<ServiceConnection, string>)(c => number(c.ActualServiceSlope, settings.SlopePrecision))));
+            if (settings.ShowServiceActualSlope) columns.Add(Tuple.Create(settings.ShowServiceActualSlopeColumnIndex, header(settings.ShowActualServiceSlopeColumnHeader, settings.SlopeMode), (Func<ServiceConnection, string>)(c => number(c.ActualServiceSlope, settings.SlopePrecision))));
             if (settings.ShowServiceAssignedSlope) columns.Add(Tuple.Create(settings.ShowServiceAssignedSlopeColumnIndex, settings.ShowAssignedServiceSlopeColumnHeader, (Func<ServiceConnection, string>)(c => c.IgnoreSlope ? "" : number(c.SetServiceSlope, settings.SlopePrecision))));
             columns = columns.OrderBy(c => c.Item1).ToList();
 
