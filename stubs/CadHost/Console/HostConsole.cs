@@ -55,9 +55,10 @@ namespace CadHost
     {
         internal const string CancelAnswer = "*Cancel*";
 
-        // Writes the prompt, reads the answer from the next input line and echoes it so the transcript reads like the host's command line.
+        // Writes the prompt on a line of its own, reads the answer from the next input line and echoes it so the transcript reads like the host's command line.
         internal static string Ask(string message)
         {
+            HostConsole.EndLine();
             HostConsole.Write(message);
             var line = HostConsole.ReadLine();
             HostConsole.WriteLine(line ?? "");
