@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Autodesk.AutoCAD.DatabaseServices;
 using CadHost;
 using RenvaLia.ServiceConnections;
@@ -25,6 +27,14 @@ namespace PipeNetworkTools.Tests
         static ObjectId Id(long handle) => Host.Database.GetObjectId(false, new Handle(handle), 0);
 
         static object Linking(string method, params object[] args) => LinkingService.GetMethod(method).Invoke(null, args);
+
+        static void OpenWithTolerance(double mainsTolerance)
+        {
+            Host.Run("serviceconnection.xml", "");
+            var tolerances = new ServiceConnectionService().GetTolerancesService();
+            tolerances.SetTestDistanceMains(mainsTolerance);
+            tolerances.SetTestDistanceNodes(0.1);
+        }
 
         [Theory]
         [InlineData("ServiceConnectionsToggleDeletePrompt")]
@@ -86,10 +96,7 @@ namespace PipeNetworkTools.Tests
         [InlineData(0.1, 0)]
         public void GraphsAreBuiltFromThePiecesThatReachTheMain(double mainsTolerance, int graphCount)
         {
-            Host.Run("serviceconnection.xml", "");
-            var tolerances = new ServiceConnectionService().GetTolerancesService();
-            tolerances.SetTestDistanceMains(mainsTolerance);
-            tolerances.SetTestDistanceNodes(0.1);
+            OpenWithTolerance(mainsTolerance);
             using (Host.Database.TransactionManager.StartTransaction())
             {
                 var graphs = (List<ServiceConnectionGraph>)Linking("GetGraphsFromObjIds", new List<ObjectId> { Id(0x160), Id(0x161), Id(0x162) }, Id(0x140), ObjectId.Null);
@@ -107,14 +114,31 @@ namespace PipeNetworkTools.Tests
         [Fact]
         public void PotentialConflictsAreTheOtherPartsCrossingTheConnection()
         {
-            Host.Run("serviceconnection.xml", "");
-            var tolerances = new ServiceConnectionService().GetTolerancesService();
-            tolerances.SetTestDistanceMains(1.0);
-            tolerances.SetTestDistanceNodes(0.1);
+            OpenWithTolerance(1.0);
             using (Host.Database.TransactionManager.StartTransaction())
             {
                 var graph = ((List<ServiceConnectionGraph>)Linking("GetGraphsFromObjIds", new List<ObjectId> { Id(0x160), Id(0x161) }, Id(0x140), ObjectId.Null)).Single();
                 Assert.Equal(new[] { Id(0x146) }, graph.GetLongitudePotentialConflicts(Id(0x142)).Select(e => e.ObjId));
+            }
+        }
+
+        // The linking window's Add with its choice "By Polyline Layer", layer 0 and main network Sewer: the search finds the layer's
+        // polylines that no connection holds (160, 161 reach the main, 162 does not) and builds their graph.
+        [Fact]
+        public void LinkingByPolylineLayerFindsTheLayersNewPolylines()
+        {
+            OpenWithTolerance(1.0);
+            var service = (ZalteVia.Services.IServiceConnectionsLinkingService)Activator.CreateInstance(LinkingService, true);
+            var linking = (ZalteVia.ViewModels.Linking.VmServiceConnectionLinking)FormatterServices.GetUninitializedObject(typeof(ZalteVia.ViewModels.Linking.VmServiceConnectionLinking));
+            typeof(ZalteVia.ViewModels.Linking.VmServiceConnectionLinking).GetField("_selectionType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(linking, ServiceConnectionSelectionType.ByPolylineLayer);
+            linking.Layer = new MELMEVEX_AppCoreResources.Core.ListItem("0");
+            linking.MainlineNetwork = service.GetPipeNetworks(false).Single(n => n.Text == "Sewer");
+            var args = new object[] { linking, new List<string>() };
+            using (Host.Database.TransactionManager.StartTransaction())
+            {
+                var graphs = (List<ServiceConnectionGraph>)LinkingService.GetMethod("GetServiceConnectionGraphs", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+                Assert.Empty((List<string>)args[1]);
+                Assert.Equal(Id(0x144), Assert.Single(graphs).MainPipeObjId);
             }
         }
 

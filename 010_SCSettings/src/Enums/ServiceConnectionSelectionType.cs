@@ -10,7 +10,9 @@ namespace SCSettings.Enums
 
         ByPipeSelection,
 
-        Network, NetworkBranches, LateralNetwork, AllPlines, AllDwg, Selection, SelectiveAreaFill,
-        ExternalReference, Unreferenced, Deep, Shallow
+        NetworkBranches, SelectiveAreaFill, ExternalReference, Unreferenced, Deep, Shallow,
+
+        Network = ByNetwork, AllPlines = ByPolylineLayer, AllDwg = ByPolylineSelection, LateralNetwork = ByPipeSelection,
+        Selection = ByPipeSelection
     }
 }
