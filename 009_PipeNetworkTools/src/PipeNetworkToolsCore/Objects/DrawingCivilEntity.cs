@@ -7,8 +7,8 @@ using System;
 namespace PipeNetworkToolsCore.Objects
 {
     /// <summary>
-    /// A civil object of the drawing (surface, alignment) as the crossing label editor picks it;
-    /// its name is read from the object as it is now.
+    /// A civil object of the drawing (pipe, surface, alignment) as the plug-in's model sees it;
+    /// its name and description are read from the object as it is now.
     /// </summary>
     public abstract class DrawingCivilEntity<T> : ICivilEntity where T : Autodesk.Civil.DatabaseServices.Entity
     {
@@ -45,11 +45,15 @@ namespace PipeNetworkToolsCore.Objects
 
         public int CompareTo(object obj) => Handle.CompareTo((obj as IEntity)?.Handle ?? long.MinValue);
 
-        // The members below edit or copy the object, which nothing asks for.
-        public string Description { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        public string Description
+        {
+            get { return Part().Description; }
+            set { Part(OpenMode.ForWrite).Description = value; }
+        }
 
-        public void Erase() => throw new NotSupportedException();
+        public void Erase() => Part(OpenMode.ForWrite).Erase();
 
+        // Copying the object is what nothing asks for.
         public IEntity Copy() => throw new NotSupportedException();
     }
 }

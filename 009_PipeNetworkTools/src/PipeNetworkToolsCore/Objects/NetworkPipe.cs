@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Civil.DatabaseServices;
 using LorroRen.Enums;
 using LorroRen.Interfaces;
-using RaldaTia.Modules;
 using Settings.Enums;
 using System;
 using Pipe = Autodesk.Civil.DatabaseServices.Pipe;
@@ -12,48 +11,11 @@ namespace PipeNetworkToolsCore.Objects
     /// <summary>
     /// A pipe of the drawing seen as an IPipe; every value is read from the pipe as it is now.
     /// </summary>
-    public class NetworkPipe : IPipe
+    public class NetworkPipe : DrawingCivilEntity<Pipe>, IPipe
     {
-        private readonly ObjectId pipeId;
-
-        public NetworkPipe(ObjectId pipeId)
+        public NetworkPipe(ObjectId pipeId) : base(pipeId)
         {
-            this.pipeId = pipeId;
         }
-
-        private Pipe Part(OpenMode mode = OpenMode.ForRead) => pipeId.GetObject(mode) as Pipe;
-
-        public long Handle => pipeId.Handle.Value;
-
-        public string Name
-        {
-            get { return Part().Name; }
-            set { Part(OpenMode.ForWrite).Name = value; }
-        }
-
-        public string Description
-        {
-            get { return Part().Description; }
-            set { Part(OpenMode.ForWrite).Description = value; }
-        }
-
-        public IDrawing ParentDrawing => Globals.Drawing;
-
-        public bool IsDrawn => !pipeId.IsNull && !pipeId.IsErased;
-
-        public IXData XData { get; set; }
-
-        public ReferenceType ReferenceType => ReferenceType.None;
-
-        public ILayer Layer { get; set; }
-
-        public bool IsInXRef => false;
-
-        public event EventHandler Modified;
-
-        public void Erase() => Part(OpenMode.ForWrite).Erase();
-
-        public int CompareTo(object obj) => Handle.CompareTo((obj as IEntity)?.Handle ?? long.MinValue);
 
         public double Slope => Part().Slope;
 
@@ -100,7 +62,5 @@ namespace PipeNetworkToolsCore.Objects
         public double GetElevationAtPoint(AlignMode alignMode, IPoint point) => throw new NotSupportedException();
 
         public double GetLength(PipeLengthType pipeLengthType) => throw new NotSupportedException();
-
-        public IEntity Copy() => throw new NotSupportedException();
     }
 }
