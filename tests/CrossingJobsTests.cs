@@ -137,7 +137,9 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(System.Tuple.Create(70.0, -50.0), label.Alignment.StationOffsetAtPoint(crossing.CrossingLocation));
             CysaVia.CysaVia.CrossingsCollection.Update(crossing);
             CysaVia.CysaVia.CrossingsCollection.InvalidateCache();
-            Assert.True(CysaVia.CysaVia.CrossingsCollection.OfType<PipeCrossing>().Single(c => c.Name == "C2").CrossingLabels.Single().Update());
+            var reloaded = CysaVia.CysaVia.CrossingsCollection.OfType<PipeCrossing>().Single(c => c.Name == "C2").CrossingLabels.Single();
+            Assert.Equal(new[] { "EG", "Main" }, new[] { reloaded.Surface?.Name, reloaded.Alignment?.Name });
+            Assert.True(reloaded.Update());
             Assert.Equal("SURF|120", Data(0x161, "SURF"));
             Assert.StartsWith("!!!CROSSING CONFLICT!!!", Text(0x161));
             Assert.Contains("STA. 70.00 MAIN", Text(0x161));

@@ -78,11 +78,11 @@ namespace PipeNetworkToolsCore.Objects.Labels
 
         /// <summary>
         /// The surface and alignment chosen for the label; each is written into the label's
-        /// SURF| or ALIGN| XData as it is set.
+        /// SURF| or ALIGN| XData as it is set, and read back from there.
         /// </summary>
         public ISurface Surface
         {
-            get { return surface; }
+            get { return surface ?? (surface = Globals.Drawing.Surfaces.FirstOrDefault(s => s.Handle.ToString("X") == ReferenceHandle("SURF"))); }
             set
             {
                 surface = value;
@@ -93,7 +93,7 @@ namespace PipeNetworkToolsCore.Objects.Labels
 
         public IAlignment Alignment
         {
-            get { return alignment; }
+            get { return alignment ?? (alignment = Globals.Drawing.Alignments.FirstOrDefault(a => a.Handle.ToString("X") == ReferenceHandle("ALIGN"))); }
             set
             {
                 alignment = value;
