@@ -1,5 +1,7 @@
+using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Resources;
 using System.Xml.Linq;
 using IxdaNo;
 using Microsoft.Win32;
@@ -59,6 +61,14 @@ namespace PipeNetworkTools.Tests
             string output = ConsoleHost.Run(command + "\n", home: home);
             Assert.Contains(answer, output);
             Assert.DoesNotContain("Unable to locate the program.", output);
+        }
+
+        // App.xaml starts UI/MainWindow.xaml: the compiled pages must be stored under their folder, where WPF looks.
+        [Fact]
+        public void ThePagesAreStoredWhereAppXamlLooksForThem()
+        {
+            using (var pages = new ResourceReader(typeof(NetworkData).Assembly.GetManifestResourceStream("MELMEVEX_Flexera-NetworkWhoHas.g.resources")))
+                Assert.Equal(new[] { "ui/helpwindow.baml", "ui/mainwindow.baml" }, pages.Cast<DictionaryEntry>().Select(e => (string)e.Key).OrderBy(k => k));
         }
     }
 }
