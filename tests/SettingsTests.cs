@@ -148,6 +148,15 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(new[] { "Annotative", "Clash", "Near" }, new[] { settings.ProfileDimStyle, settings.ConflictStyleName, settings.ProximityStyleName });
         }
 
+        // The Create Profile tab (and the Create Profile window, which shows the same view) picks its layer from the drawing's.
+        [Fact]
+        public void CreateProfileTabListsTheDrawingsLayers()
+        {
+            Host.Run("network.xml", "");
+            var vm = (VmSettingsCreateProfileOfPipes)TabViewModel(Get<SettingsCreateProfileOfPipes>(App.ReadSettings(false, NewFile())));
+            Assert.Equal(new[] { "0" }, vm.LayerList);
+        }
+
         // The tab control builds one tab per displayed settings class from the view and view model it names,
         // and stops at the first that is missing.
         [Fact]

@@ -158,6 +158,8 @@ namespace PipeNetworkTools.UI.ViewModels {
             }
         }
 
+        public ObservableCollection<string> LayerList => new ObservableCollection<string>(GenACADFunctions.GetLayers());
+
         public ObservableCollection<ListItem> SpecialList {
             get {
                 var SpecialList = new ObservableCollection<ListItem>();

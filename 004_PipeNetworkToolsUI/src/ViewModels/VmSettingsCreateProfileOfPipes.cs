@@ -141,6 +141,8 @@ namespace PipeNetworkTools.UI.ViewModels
             }
         }
 
+        public ObservableCollection<string> LayerList => new ObservableCollection<string>(GenACADFunctions.GetLayers());
+
         /// <summary>
         /// With no none entry in the list, an unset or stale label set shows as the first label set
         /// style.
