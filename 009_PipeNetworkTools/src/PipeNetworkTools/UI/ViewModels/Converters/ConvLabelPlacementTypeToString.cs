@@ -14,19 +14,19 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
 
         object IValueConverter.Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
-            // Any value other than Top, Middle or Bottom yields an empty string, and a null or
-            // non-enum value throws on the cast below.
+            // Any value other than Above, LevelWithByPlotHeight or Below yields an empty string, and a
+            // null or non-enum value throws on the cast below.
             string returnValue = "";
             Autodesk.Civil.StructureProfileLabelPlacementType val = (Autodesk.Civil.StructureProfileLabelPlacementType)value;
-            if (val == Autodesk.Civil.StructureProfileLabelPlacementType.Top)
+            if (val == Autodesk.Civil.StructureProfileLabelPlacementType.Above)
             {
                 returnValue = ListStrings.PlacementTop;
             }
-            if (val == Autodesk.Civil.StructureProfileLabelPlacementType.Middle)
+            if (val == Autodesk.Civil.StructureProfileLabelPlacementType.LevelWithByPlotHeight)
             {
                 returnValue = ListStrings.PlacementMiddle;
             }
-            if (val == Autodesk.Civil.StructureProfileLabelPlacementType.Bottom)
+            if (val == Autodesk.Civil.StructureProfileLabelPlacementType.Below)
             {
                 returnValue = ListStrings.PlacementBottom;
             }
@@ -39,15 +39,15 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
             // and returns null.
             if (value as string == ListStrings.PlacementTop)
             {
-                return Autodesk.Civil.StructureProfileLabelPlacementType.Top;
+                return Autodesk.Civil.StructureProfileLabelPlacementType.Above;
             }
             if (value as string == ListStrings.PlacementMiddle)
             {
-                return Autodesk.Civil.StructureProfileLabelPlacementType.Middle;
+                return Autodesk.Civil.StructureProfileLabelPlacementType.LevelWithByPlotHeight;
             }
             if (value as string == ListStrings.PlacementBottom)
             {
-                return Autodesk.Civil.StructureProfileLabelPlacementType.Bottom;
+                return Autodesk.Civil.StructureProfileLabelPlacementType.Below;
             }
             else
             {
