@@ -46,6 +46,16 @@ namespace PipeNetworkTools.Tests
             Assert.Equal("0.02", table.Cells[2, 0].TextString);
         }
 
+        // Opening services.xml while an empty drawing is active collects its connection with its main pipe, which the table reads.
+        [Fact]
+        public void ServicesTableOfAllShowsTheConnectionsCollectedAtOpen()
+        {
+            Host.Run(null, "");
+            PipeNetworkToolsCore.Objects.ServiceConnections.Connections.Clear();
+            Host.Run("services.xml", "MELMEVEX_ServicesTable\nCreate\nAll\n0,-10\n");
+            Assert.Equal("0.03", Open<Table>(0x150).Cells[2, 0].TextString);
+        }
+
         // The manager palette's Remove button (WPF) calls these for the chosen rows.
         [Fact]
         public void RemovingTheServiceXDataEndsTheConnection()

@@ -48,11 +48,11 @@ namespace PipeNetworkTools.UI
         }
 
         /// <summary>
-        /// The id of a handle given in hex; ObjectId.Null when the drawing has no such handle.
+        /// The id of a handle given in hex in db (the active drawing when none is given); ObjectId.Null when the drawing has no such handle.
         /// </summary>
-        public static ObjectId GetObjectIdFromHandle(string handle)
+        public static ObjectId GetObjectIdFromHandle(string handle, Database db = null)
         {
-            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            db = db ?? Application.DocumentManager.MdiActiveDocument.Database;
             try
             {
                 return db.GetObjectId(false, new Handle(Convert.ToInt64(handle, 16)), 0);

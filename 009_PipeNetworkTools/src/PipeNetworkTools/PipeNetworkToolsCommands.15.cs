@@ -75,9 +75,9 @@ namespace PipeNetworkTools
                             if (objectId != ObjectId.Null && GenPipeNetworkFunctions.CheckForXData(objectId, false, true, false, false, false, appDataObject.appData))
                             {
                                 // The service pipe's XData holds the handle of the associated
-                                // pipe, which is resolved to an ObjectId and used as the
+                                // pipe, which is resolved to an ObjectId in the scanned drawing and used as the
                                 // connection's property id.
-                                ObjectId propertyId = GenACADFunctions.GetObjectIdFromHandle(GenPipeNetworkFunctions.XDATAGetAssociatedPipe1Handle(objectId, true, appDataObject.appData));
+                                ObjectId propertyId = GenACADFunctions.GetObjectIdFromHandle(GenPipeNetworkFunctions.XDATAGetAssociatedPipe1Handle(objectId, true, appDataObject.appData), sourceDoc.Database);
                                 ObjectId svcId = objectId;
                                 ServiceConnection serviceConnection = new ServiceConnection(propertyId, svcId, settings, appDataObject.appData);
                                 ServiceConnections.Connections.Add(serviceConnection);
