@@ -90,6 +90,15 @@ namespace PipeNetworkTools.Tests
             Assert.All(new[] { "145", "150", "141" }, h => Assert.DoesNotContain(h, handles));
         }
 
+        // An ERASE answered No ends in the overrule's exception; the idle events still follow it, so the next ERASE asks again.
+        [Fact]
+        public void AnEraseAnsweredNoAsksAgainAtTheNextErase()
+        {
+            EraseOverrule.AskForErase = true;
+            Host.Run("serviceconnection.xml", "ERASE\n145\n\nNo\nERASE\n145\n\nYes\n");
+            Assert.All(new long[] { 0x145, 0x150 }, h => Assert.True(Id(h).IsErased));
+        }
+
         // A polyline end joins the graph when it lies within the mains tolerance of a main pipe; a piece reaching no main is dropped.
         [Theory]
         [InlineData(1.0, 1)]
