@@ -16,7 +16,7 @@ using Xunit;
 namespace PipeNetworkTools.Tests
 {
     // The service connection jobs of RenvaLia (011) on serviceconnection.xml: connection SC-1 (slope) of main M1 144 made of polyline 150,
-    // service pipe L1 145 and cleanout S1 141; unlinked polylines 160, 161 (off the main) and 162 (apart); water pipe W1 146.
+    // service pipe L1 145 and cleanout S1 141; unlinked polylines 160, 161 (off the main) and 162 (apart), lateral pipe L2 147; water pipe W1 146.
     // SelleNorApp.Initialize registers the overrules (the console-host test below); the harness test drives the overrule's Erase
     // and ProcessErase (its quiescent-state handler's work) directly, to answer the question both ways.
     public class ServiceConnectionLinkingTests
@@ -148,6 +148,19 @@ namespace PipeNetworkTools.Tests
                 var graphs = (List<ServiceConnectionGraph>)LinkingService.GetMethod("GetServiceConnectionGraphs", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
                 Assert.Empty((List<string>)args[1]);
                 Assert.Equal(Id(0x144), Assert.Single(graphs).MainPipeObjId);
+            }
+        }
+
+        // Linking "By Network" / "By Pipe Selection" takes the lateral pipes: L2 147 reaches toward main M1, so the link from the pipe
+        // is extended and its main node moved onto the main.
+        [Fact]
+        public void LinkingAPipeExtendsItToTheMain()
+        {
+            OpenWithTolerance(1.0);
+            using (Host.Database.TransactionManager.StartTransaction())
+            {
+                var graph = ((List<ServiceConnectionGraph>)Linking("GetGraphsFromObjIds", new List<ObjectId> { Id(0x147) }, Id(0x140), ObjectId.Null)).Single();
+                Assert.Equal(-0.01, graph.Graph.Single(n => n.Id == graph.MainNodeId).Location.Y, 6);
             }
         }
 

@@ -26,7 +26,6 @@ namespace RenvaLia.ServiceConnections.Linking
         /// <summary>
         /// Builds a link from an existing pipe. PipeObjId is set only here and in the model
         /// constructors. The other constructors leave it null until CheckPipe creates a pipe.
-        /// LocationA and LocationB are not set from the pipe here.
         /// </summary>
         public BranchLink(Guid graphId, Pipe pipe, BranchNode nodeA, BranchNode nodeB)
         {
@@ -46,6 +45,9 @@ namespace RenvaLia.ServiceConnections.Linking
             // The midpoint is taken half a parameter unit past StartParam, so it lands mid-pipe
             // only when the pipe's parameter span is one.
             MidPoint = pipe.GetPointAtParameter(pipe.StartParam + 0.5).ToPoint2d();
+
+            LocationA = pipe.StartPoint.ToPoint2d();
+            LocationB = pipe.EndPoint.ToPoint2d();
 
             SurfacePoints = new List<(Point3d SurfacePoint, double Station)>();
 
