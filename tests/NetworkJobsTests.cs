@@ -97,11 +97,13 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(0x116, size.Handle.Value);
         }
 
-        // The swap keeps the level of the align mode the dialog hands on: the new, larger pipe holds the old invert, crown or centre.
+        // The swap keeps the level of the align mode the dialog hands on: the new, larger pipe holds the old invert, crown, centre, top or bottom.
         [Theory]
         [InlineData(AlignMode.Invert)]
         [InlineData(AlignMode.Crown)]
         [InlineData(AlignMode.Centerline)]
+        [InlineData(AlignMode.Top)]
+        [InlineData(AlignMode.Bottom)]
         public void SwapMultipleNetworkPartsHoldsTheChosenLevel(AlignMode mode)
         {
             Host.Run("networks.xml", "");

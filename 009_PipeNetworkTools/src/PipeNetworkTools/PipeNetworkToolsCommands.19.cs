@@ -478,6 +478,7 @@ namespace PipeNetworkTools
                 // level 10.000, inner diameter 0.300 and wall 0.025
                 // give 10.000 - 0.150 - 0.025 = 9.825.
                 case AlignMode.Soffit:
+                case AlignMode.Top:
                     if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
                     {
                         acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
@@ -523,6 +524,7 @@ namespace PipeNetworkTools
                 // thickness: level 10.000, inner diameter 0.300 and
                 // wall 0.025 give 10.175.
                 case AlignMode.Obvert:
+                case AlignMode.Bottom:
                     if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
                     {
                         acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
@@ -546,6 +548,7 @@ namespace PipeNetworkTools
                 // shape branches set the same values; any other mode
                 // leaves the swapped pipe's end points as they are.
                 case AlignMode.Centre:
+                case AlignMode.Centerline:
                     if (acPipe.CrossSectionalShape == Autodesk.Civil.DatabaseServices.SweptShapeType.Circular)
                     {
                         acPipe.StartPoint = new Autodesk.AutoCAD.Geometry.Point3d
