@@ -72,6 +72,20 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(new[] { "P10", "P2", "S1" }, new[] { Open<Pipe>(0x144).Name, Open<Pipe>(0x145).Name, Open<Structure>(0x141).Name });
         }
 
+        // A name in use (S3 to S2) is reported and skipped, as Rename Parts does; P3 (the other network) becomes P2 and alone is counted.
+        [Fact]
+        public void FindReplacePartNameDescriptionsSkipsANameInUse()
+        {
+            AssertStopsAtTheDialog(Host.Run("networks.xml", "MELMEVEX_FindReplacePartNameDescriptions\nMultiple\n143 163\n\nNo\n"));
+            var settings = new SettingsFindReplaceNameDesc { FindString = "3", ReplaceString = "2", FindInDesc = false, FindInStructures = true };
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                Assert.Equal(1, Call("FindReplacePartNameDescriptions", new ObjectIdCollection(new[] { Id(0x143), Id(0x163) }), settings));
+                tr.Commit();
+            }
+            Assert.Equal(new[] { "S3", "P2" }, new[] { Open<Structure>(0x143).Name, Open<Pipe>(0x163).Name });
+        }
+
         // The dialog hands on the format; structures are named by it, the counter taking the next number.
         [Fact]
         public void RenamePartsNamesAStructureByTheFormat()

@@ -375,7 +375,16 @@ namespace PipeNetworkTools
                 if (name != part.Name || description != part.Description)
                 {
                     part.UpgradeOpen();
-                    part.Name = name;
+                    try
+                    {
+                        part.Name = name;
+                    }
+                    catch (System.Exception)
+                    {
+                        // A name already in use is reported and the part is left as it was.
+                        AutoCAD.Active.WriteMessage(Environment.NewLine + string.Format(part is Autodesk.Civil.DatabaseServices.Pipe ? ErrorMessages.ErrorRenamePipeDuplicateName : ErrorMessages.ErrorRenameStructureDuplicateName, name));
+                        continue;
+                    }
                     part.Description = description;
                     count++;
                 }
