@@ -168,6 +168,16 @@ namespace PipeNetworkTools.Tests
             Assert.Contains("1200 mm Manhole", contents);
         }
 
+        // With no surface the pipe's whole length goes to the "No Surface" column, as to Total: 40 for the 40 m P1.
+        [Fact]
+        public void PnptNetworkQuantityLblPutsAWholeNumberLengthInNoSurface()
+        {
+            AssertStopsAtTheDialog(Host.Run("network.xml", "MELMEVEX_PnptNetworkQuantityLbl\nMultiple\n144\n\nNo\n"));
+            var part = new QuantifiedPart(RaldaTia.Modules.Globals.AppData, Id(0x144));
+            part.Quantify(new SettingsNetworkQuantityLbl { PipeLengthType = PipeLengthType.Center2D, MeasurePipeDepth = AlignMode.Centerline });
+            Assert.Equal(40, part.DepthData.Last().Value, 6);
+        }
+
         // The command runs its selection to the window; with "table" chosen the view model's
         // TabulateData is written: the network's name, then a structure block and a pipe block, a row per part with its depth bands and total.
         [Fact]

@@ -566,12 +566,12 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                                 //test if pipe invert is deeper then deepest range to account for notcovered ranges
                                 if (DepthRanges[i].ID == _depthRanges.Count - 1)
                                 {
-                                    // The last sample adds only the fractional part of the
-                                    // station, not a full step. For example, a final station of
-                                    // 57.3 adds 0.3.
+                                    // The samples of the last step add only what is left of the
+                                    // pipe, not a full step. For example, with a length of 57.3
+                                    // station 57 adds 0.3 and the end station 57.3 adds nothing.
                                     if (currentSta >= _pipeLength - _depthRangeSettings.SampleFrequency)
                                     {
-                                        depths[i] = depths[i] + currentSta - Math.Truncate(currentSta);
+                                        depths[i] = depths[i] + _pipeLength - currentSta;
                                     }
                                     else
                                     {
