@@ -37,6 +37,8 @@ namespace PipeNetworkTools.Tests
             Assert.Contains("SEPARATION= 900mm", Text(0x160));
             Assert.Contains("300mm PVC FL=99.15", Text(0x160));
             Assert.Contains("300mm CONCRETE FL=97.85", Text(0x160));
+            // 161's alignment Short ends before its crossing: no station, and the update goes on.
+            Assert.Contains("STA. ???", Text(0x161));
             var table = Open<Table>(0x170);
             Assert.Equal("1", table.Cells[2, 0].TextString);
             Assert.Equal("2", table.Cells[3, 0].TextString);

@@ -373,7 +373,14 @@ namespace PipeNetworkToolsCore.Objects.Labels
             if (alignment == null) return null;
             double sta = 0, off = 0;
             Point3d at = crossing.Location;
-            alignment.StationOffset(at.X, at.Y, ref sta, ref off);
+            try
+            {
+                alignment.StationOffset(at.X, at.Y, ref sta, ref off);
+            }
+            catch (Autodesk.Civil.PointNotOnEntityException)
+            {
+                return null;
+            }
             return station ? sta : off;
         }
 
