@@ -72,7 +72,9 @@ namespace PipeNetworkTools.Tests
         [Fact]
         public void LegacyUpdateDeletesTheLabelOfPipesThatNoLongerCross()
         {
-            string output = Host.Run("crossings.xml", "MELMEVEX_Legacy_UpdatePipeCrossingLabels\nIndividual\n162 160\n\n");
+            // 162 is numbered 3 first: the removal message names that number.
+            string output = Host.Run("crossings.xml", "MELMEVEX_RenumberPipeCrossingLabels\n3\n162\n\nExit\n\nMELMEVEX_Legacy_UpdatePipeCrossingLabels\nIndividual\n162 160\n\n");
+            Assert.Contains("The crossing of P1 and W2 (label 3) was removed", output);
             Assert.Contains("1 crossing label deleted.", output);
             Assert.True(Host.Database.GetObjectId(false, new Handle(0x162), 0).IsErased);
             Assert.Contains("SEPARATION= 900mm", Text(0x160));

@@ -196,8 +196,8 @@ namespace PipeNetworkTools
                                 if (!label.PipesCross)
                                 {
                                     label.Keep = true;
-                                    label.DeleteMLeader();                                    
                                     myEditor.WriteMessage(System.Environment.NewLine + string.Format(MessageStrings.MessageCrossingRemoved, label.Pipe1.Name, label.Pipe2.Name, label.CrossingNumber));
+                                    label.DeleteMLeader();                                    
                                     deletedCrossings++;
                                     continue;
                                 }
