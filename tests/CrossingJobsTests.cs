@@ -91,6 +91,8 @@ namespace PipeNetworkTools.Tests
             var table = Open<Table>(CysaVia.CysaVia.CrossingTableCollection.OfType<PipeCrossingTable>().Single(t => t.Name != "T1").TableHandle);
             Assert.Equal(new Point3d(0, -100, 0), table.Position);
             Assert.EndsWith("FL=98.65", table.Cells[3, 4].TextString);
+            // 160 has no alignment: its station shows the column's invalid text.
+            Assert.Equal("N/A", table.Cells[3, 1].TextString);
         }
 
         // The command stops at its window (WPF); the work after it is run with the networks and options the window hands on.

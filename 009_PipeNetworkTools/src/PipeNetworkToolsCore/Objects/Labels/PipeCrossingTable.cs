@@ -108,7 +108,7 @@ namespace PipeNetworkToolsCore.Objects.Labels
                 cells[1, c] = columns[c].HeaderText;
                 for (int r = 0; r < labels.Count; r++)
                 {
-                    cells[r + 2, c] = labels[r].ProcessLabelContentString(columns[c].ColumnText);
+                    cells[r + 2, c] = labels[r].ProcessLabelContentString(columns[c].ColumnText).Replace("???", columns[c].InvalidText);
                 }
             }
             return cells;
