@@ -95,11 +95,13 @@ namespace PipeNetworkTools.Tests
             Assert.Equal("N/A", table.Cells[3, 1].TextString);
         }
 
-        // The command stops at its window (WPF); the work after it is run with the networks and options the window hands on.
+        // The command asks for the labels' surface and alignment, then stops at its window (WPF); the work after it is run with
+        // the networks and options the window hands on.
         [Fact]
         public void LabelPipeCrossingsLabelsEachNewCrossingOfTheChosenNetworks()
         {
-            Assert.Matches(@"Command: MELMEVEX_LabelPipeCrossings\s+Exception: [^\n]*'PresentationFramework,", Host.Run("crossingpipes.xml", "MELMEVEX_LabelPipeCrossings\n"));
+            Assert.Matches(@"Command: MELMEVEX_LabelPipeCrossings\s+Select the reference surface.*: 120\s+Select the reference alignment.*: 130\s+Exception: [^\n]*'PresentationFramework,",
+                Host.Run("crossingpipes.xml", "MELMEVEX_LabelPipeCrossings\n120\n130\n"));
             var settings = new SettingsCrossingPipeLabel { CountCrossings = true };
             var work = typeof(PipeNetworkToolsCommands).GetMethod("LabelPipeCrossings", BindingFlags.Instance | BindingFlags.NonPublic);
             var networks = new List<string> { "Storm", "Water" };
@@ -111,6 +113,9 @@ namespace PipeNetworkTools.Tests
             Assert.StartsWith("CROSSING 1", Text(labels[0].ID));
             Assert.Contains("300mm PVC FL=99.15", Text(labels[0].ID));
             Assert.Contains("300mm CONCRETE FL=97.85", Text(labels[0].ID));
+            // Each new label takes the surface and alignment asked for before the window.
+            Assert.Contains("STA. 30.00  MAIN", Text(labels[0].ID));
+            Assert.Equal("SURF|120", Data(labels[0].ID, "SURF"));
         }
 
         // The editor is a WPF dialog; what it hands on is a changed label, which the command writes back with Update.

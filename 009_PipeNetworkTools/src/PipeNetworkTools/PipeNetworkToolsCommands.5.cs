@@ -760,6 +760,10 @@ namespace PipeNetworkTools
                 var settingsCollection = ((PipeNetworkToolsCore.Objects.Drawing)RaldaTia.Modules.Globals.Drawing).SettingsCollection;
                 var settings = settingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeLabel)) as SettingsCrossingPipeLabel;
 
+                // The reference surface and alignment of the new labels, the ones chosen last as defaults.
+                OptionLabelSurface(AutoCAD.Active.Document, LabelCrossingDrawingSettings.TryGetValue("surface", out ObjectId surfaceId) ? surfaceId : ObjectId.Null, settingsCollection);
+                OptionLabelAlignment(AutoCAD.Active.Document, LabelCrossingDrawingSettings.TryGetValue("align", out ObjectId alignId) ? alignId : ObjectId.Null, settingsCollection);
+
                 var vm = new VmSelectNetworkForCrossings(appDataObject.appData, ref settingsCollection);
                 foreach (string networkName in GenPipeNetworkFunctions.GetPipeNetworkNamesInDwg(false))
                 {
@@ -787,7 +791,8 @@ namespace PipeNetworkTools
         /// Makes a crossing for every two pipes of the named networks that cross in plan away from
         /// their ends (closer than the end point tolerance is a joint, not a crossing) and have no
         /// crossing yet, pairs of one network and pairs of two networks as the options say; each
-        /// gets a label with the settings' style and the next crossing number. Returns how many.
+        /// gets a label with the settings' style, the next crossing number and the reference surface and
+        /// alignment last chosen. Returns how many.
         /// </summary>
         private int LabelPipeCrossings(List<string> networkNames, bool sameNetwork, bool differentNetwork, SettingsCrossingPipeLabel settings)
         {
@@ -821,6 +826,8 @@ namespace PipeNetworkTools
 
                         crossing.ID = ++lastId;
                         var label = crossing.CreateLabel(settings);
+                        label.Surface = LabelCrossingDrawingSettings.TryGetValue("surface", out ObjectId surfaceId) ? new DrawingSurface(surfaceId) : null;
+                        label.Alignment = LabelCrossingDrawingSettings.TryGetValue("align", out ObjectId alignId) ? new DrawingAlignment(alignId) : null;
                         label.CrossingNumber = GetCrossingNumber(settings);
                         label.Update();
                         crossings.Update(crossing);
