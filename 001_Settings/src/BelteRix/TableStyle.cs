@@ -361,10 +361,8 @@ namespace BelteRix
             if (style.WrapTextInColumns)
                 rb.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Wrap=" + style.WrapTextInColumns.ToString()));
 
-            // Sort 0 is skipped, and the reader then leaves the default of 1, so a stored 0 comes
-            // back as 1.
-            if (style.SortDataByColumnNumber != 0)
-                rb.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Sort=" + style.SortDataByColumnNumber.ToString()));
+            // Sort is always written, as the reader's default of 1 would turn a missing 0 into 1.
+            rb.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Sort=" + style.SortDataByColumnNumber.ToString()));
 
             if (!string.IsNullOrEmpty(style.TableHeader))
                 rb.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Header=" + style.TableHeader));
