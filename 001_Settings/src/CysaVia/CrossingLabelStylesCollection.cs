@@ -120,13 +120,21 @@ namespace CysaVia
                     // in one file also come out distinct.
                     collectibles.Add(crossingLabelStyle);
                 }
-                reader.ReadToFollowing("Expression");
-                while (reader.NodeType == XmlNodeType.Element & reader.Name == "Expression")
+                reader.MoveToContent();
+                if (reader.NodeType == XmlNodeType.Element && reader.Name == "Expressions" && reader.IsEmptyElement)
                 {
-                    // The call must consume each Expression element, or this loop repeats forever.
-                    Application.ImportExpressionsFromXml(reader, "Melmevex_PipeCrossingLabelExpressions");
+                    reader.Read();
                 }
-                reader.ReadEndElement();
+                else
+                {
+                    reader.ReadToFollowing("Expression");
+                    while (reader.NodeType == XmlNodeType.Element & reader.Name == "Expression")
+                    {
+                        // The call must consume each Expression element, or this loop repeats forever.
+                        Application.ImportExpressionsFromXml(reader, "Melmevex_PipeCrossingLabelExpressions");
+                    }
+                    reader.ReadEndElement();
+                }
                 SaveToDrawing(collectibles, collectibleKey);
             }
         }
