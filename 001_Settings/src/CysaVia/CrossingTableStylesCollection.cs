@@ -110,14 +110,15 @@ namespace CysaVia
                     
                     collectibles.Add(crossingLabelStyle);
                 }
-                reader.ReadToFollowing("Expression");
+                bool emptyExpressions = reader.MoveToContent() == XmlNodeType.Element && reader.Name == "Expressions" && reader.IsEmptyElement;
+                if (!emptyExpressions) reader.ReadToFollowing("Expression");
                 while (reader.NodeType == XmlNodeType.Element & reader.Name == "Expression")
                 {
                     // Table style expressions share the crossing label expression key, so
                     // importing here adds to the same expression set the label styles use.
                     Application.ImportExpressionsFromXml(reader, "Melmevex_PipeCrossingLabelExpressions");
                 }
-                reader.ReadEndElement();
+                if (emptyExpressions) reader.Read(); else reader.ReadEndElement();
                 SaveToDrawing(collectibles, collectibleKey);
             }
         }
