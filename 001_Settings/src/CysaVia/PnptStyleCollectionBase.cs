@@ -143,11 +143,15 @@ namespace CysaVia
                                         catch (Exception ex) { }
                                     }
                                     //Erase all data xrecords in colTypeDictionary
+                                    var xrecIds = new List<Autodesk.AutoCAD.DatabaseServices.ObjectId>();
                                     var appDictEnumerator = colTypeDict.GetEnumerator();
                                     while (appDictEnumerator.MoveNext())
                                     {
-                                        var item = appDictEnumerator.Current;
-                                        var xrec = appTransaction.GetObject(item.Value, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Xrecord;
+                                        xrecIds.Add(appDictEnumerator.Current.Value);
+                                    }
+                                    foreach (var xrecId in xrecIds)
+                                    {
+                                        var xrec = appTransaction.GetObject(xrecId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Xrecord;
                                         colTypeDict.Remove(xrec.ObjectId);
                                         xrec.Erase();
                                     }
