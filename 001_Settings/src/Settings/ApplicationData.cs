@@ -111,6 +111,7 @@ namespace Settings
                 var xmldoc = new XmlDocument();
                 xmldoc.XmlResolver = null;
                 xmldoc.Load(file);
+                file.Close();
                 if (xmldoc.ChildNodes.Count >= 1)
                 {
                     if (xmldoc.ChildNodes[xmldoc.ChildNodes.Count - 1].Attributes.Count >= 1)
