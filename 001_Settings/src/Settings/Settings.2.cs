@@ -284,10 +284,10 @@ namespace Settings
 
         public override int OrderId => 403;
         /// <summary>
-        /// Not saved, and declared without override.
+        /// Not saved.
         /// </summary>
         [XmlIgnore]
-        public string CommandName => RaldaTia.Localization.Commands.Btn_RenameParts_Text.FormatCommandName();
+        public override string CommandName => RaldaTia.Localization.Commands.Btn_RenameParts_Text.FormatCommandName();
 
         public SettingsRenameParts()
         {
@@ -574,10 +574,10 @@ namespace Settings
     public class SettingsSplitPipeWithStructure : SettingsBase
     {
         /// <summary>
-        /// Not saved, and declared without override.
+        /// Not saved.
         /// </summary>
         [XmlIgnore]
-        public string CommandName => RaldaTia.Localization.Commands.Btn_SplitPipe_Text.FormatCommandName();
+        public override string CommandName => RaldaTia.Localization.Commands.Btn_SplitPipe_Text.FormatCommandName();
         public override int OrderId => 402;
 
         public SettingsSplitPipeWithStructure()

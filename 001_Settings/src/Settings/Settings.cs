@@ -578,10 +578,10 @@ namespace Settings
         }
 
         /// <summary>
-        /// Declared without override and marked XmlIgnore, so this name is not written to the XML.
+        /// Marked XmlIgnore, so this name is not written to the XML.
         /// </summary>
         [XmlIgnore]
-        public String CommandName => GenSettingsFunctions.FormatCommandName(Commands.Btn_FindReplace_Text);
+        public override String CommandName => GenSettingsFunctions.FormatCommandName(Commands.Btn_FindReplace_Text);
 
         /// <summary>
         /// The find and replace texts are not saved, so each session starts with both empty. The
@@ -1185,9 +1185,9 @@ namespace Settings
         public Boolean ApplyMaterial { get; set; }
 
         /// <summary>
-        /// Declared without override, unlike the other classes.
+        /// Overrides the base command name, like the other classes.
         /// </summary>
-        public String CommandName => GenSettingsFunctions.FormatCommandName(Commands.Btn_ModPartStyles_Text);
+        public override String CommandName => GenSettingsFunctions.FormatCommandName(Commands.Btn_ModPartStyles_Text);
 
         public override void SetDefaults()
         {

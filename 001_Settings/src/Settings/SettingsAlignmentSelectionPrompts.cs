@@ -56,10 +56,10 @@ namespace Settings
         public ObjectIdCollection SelectedNetworkIds { get; set; }
         
         /// <summary>
-        /// Not an override, unlike the CommandName in the other settings classes.
+        /// Overrides the base command name, like the other settings classes.
         /// </summary>
         [XmlIgnore]
-        public string CommandName => GenSettingsFunctions.FormatCommandName(RaldaTia.Localization.UIStrings.SelectPartsAlongAlignment);
+        public override string CommandName => GenSettingsFunctions.FormatCommandName(RaldaTia.Localization.UIStrings.SelectPartsAlongAlignment);
 
         public SettingsAlignmentSelectionPrompts()
         {
