@@ -13,7 +13,7 @@ namespace Settings
         #region Constructors
 
         /// <summary>
-        /// Only Description is reset here. The align mode, slope mode and precision defaults come
+        /// All settings are reset here. The align mode, slope mode and precision defaults come
         /// from field initializers.
         /// </summary>
         public SettingsAdjustConnectedPipesElev()
@@ -89,6 +89,11 @@ namespace Settings
         public override void SetDefaults()
         {
             Description = null;
+            _alignMode = AlignMode.Bottom;
+            _slopeMode = default(SlopeMode);
+            _precision = 1;
+            AlignModeUseGlobals = false;
+            SlopeModeUseGlobals = false;
         }
 
         #endregion
