@@ -73,12 +73,12 @@ namespace Settings
         public override String CommandInactiveIconPath => PipeNetworkTools.Graphics.Commands.CreateProfilePipes;
 
         /// <summary>
-        /// This does not override the base SetDefaults. A call through a SettingsCreateCivilObject
-        /// reference will not reach this body, so the base constructor cannot clear ObjectSite
-        /// through it.
+        /// Overrides the base SetDefaults and runs it first, so a call through a
+        /// SettingsCreateCivilObject reference resets the layer and style and clears ObjectSite.
         /// </summary>
-        public void SetDefaults()
+        public override void SetDefaults()
         {
+            base.SetDefaults();
             Description = null;
             ObjectSite = "";
         }
@@ -551,11 +551,11 @@ namespace Settings
         public override String CommandInactiveIconPath => PipeNetworkTools.Graphics.Commands.FeatureLineFromPipes;
 
         /// <summary>
-        /// Not an override, so the same rule applies as for the profile settings: only a direct
-        /// call or the constructor reaches it.
+        /// Overrides and runs the base SetDefaults first, as for the profile settings.
         /// </summary>
-        public void SetDefaults()
+        public override void SetDefaults()
         {
+            base.SetDefaults();
             Description = null;
              LabelSet = "";
         }

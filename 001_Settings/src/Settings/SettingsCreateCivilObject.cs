@@ -40,7 +40,7 @@ namespace Settings
         /// <summary>
         /// Set Default Values for the Command
         /// </summary>
-        public void SetDefaults()
+        public override void SetDefaults()
         {
             // Layer "0" is the AutoCAD layer every drawing contains.
             _layer = "0";
