@@ -84,8 +84,8 @@ namespace RenvaLia
         }
 
         /// <summary>
-        /// Activation hooks the document again as well; ProcessDocument adds its handlers with +=
-        /// each time, so a document activated more than once gets them added more than once.
+        /// Activation hooks the document again as well; ProcessDocument removes its handlers before
+        /// adding them, so a document activated more than once still gets them only once.
         /// </summary>
         public static void DocumentManager_DocumentActivated(object sender, DocumentCollectionEventArgs e)
         {
@@ -153,7 +153,9 @@ namespace RenvaLia
             // registered.
             using (doc.LockDocument())
             {
+                doc.CommandEnded -= OnCommandEnded;
                 doc.CommandEnded += OnCommandEnded;
+                doc.Editor.EnteringQuiescentState -= OnEnteringQuiescentState;
                 doc.Editor.EnteringQuiescentState += OnEnteringQuiescentState;
                 RegisterObjectEvents(doc.Database);
             }
@@ -201,8 +203,11 @@ namespace RenvaLia
 
         public static void RegisterObjectEvents(Database db)
         {
+            db.ObjectAppended -= OnObjectAppended;
             db.ObjectAppended += OnObjectAppended;
+            db.ObjectModified -= OnObjectModified;
             db.ObjectModified += OnObjectModified;
+            db.ObjectErased -= OnObjectErased;
             db.ObjectErased += OnObjectErased;
         }
 

@@ -125,6 +125,7 @@ namespace RenvaLia
             using (doc.LockDocument())
             {
 
+                doc.CommandWillStart -= OnCommandStarted;
                 doc.CommandWillStart += OnCommandStarted;
                 doc.CommandEnded += OnCommandEnded;
                 doc.Editor.EnteringQuiescentState += OnEnteringQuiescentState;
