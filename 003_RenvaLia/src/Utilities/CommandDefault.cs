@@ -273,6 +273,7 @@ namespace RenvaLia.Utilities
 
             DBDictionary newDict = new();
             nod.SetAt(key, newDict);
+            nod.Database.TransactionManager.AddNewlyCreatedDBObject(newDict, true);
             return newDict;
         }
     }
