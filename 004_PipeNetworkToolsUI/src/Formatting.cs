@@ -5,6 +5,7 @@ using RaldaTia.Localization;
 namespace PipeNetworkTools.UI
 {
     using System;
+    using System.Globalization;
     using System.Linq;
     using System.Text.RegularExpressions;
     using Autodesk.AutoCAD.ApplicationServices;
@@ -189,9 +190,9 @@ namespace PipeNetworkTools.UI
 
             if (!double.IsNaN(valueToCheck))
             {
-                // This uses the current culture's ToString, but looks only for "." as the decimal
-                // mark.
-                val = Math.Round(valueToCheck, precision).ToString();
+                // This uses the invariant culture's ToString, so "." is the decimal
+                // mark; the current culture's decimal separator is put back on return.
+                val = Math.Round(valueToCheck, precision).ToString(CultureInfo.InvariantCulture);
 
                 if (precision > 0)
                 {
@@ -214,7 +215,7 @@ namespace PipeNetworkTools.UI
                 }
             }
 
-            return val;
+            return val.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
         }
 
         //take a value, round it to the correct precision, add zeros where necessary (7.8 with precision 2 gives 7.80)
@@ -224,7 +225,7 @@ namespace PipeNetworkTools.UI
             // "0.00".
             double.TryParse(valueToCheck, out var temp);
 
-            string val = Math.Round(temp, precision).ToString();
+            string val = Math.Round(temp, precision).ToString(CultureInfo.InvariantCulture);
 
             if (precision > 0)
             {
@@ -246,7 +247,7 @@ namespace PipeNetworkTools.UI
                 }
             }
 
-            return val;
+            return val.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
         }
 
         //take a value, pad it with leading zeros until the whole part is longer than the leading count
@@ -299,9 +300,9 @@ namespace PipeNetworkTools.UI
 
             if (leadingCount > 0)
             {
-                if (val.Contains('.'))
+                if (val.Contains(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))
                 {
-                    while (leadingCount >= val.IndexOf('.'))
+                    while (leadingCount >= val.IndexOf(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))
                     {
                         val = "0" + val;
                     }
