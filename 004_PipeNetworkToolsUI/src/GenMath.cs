@@ -201,11 +201,11 @@ namespace PipeNetworkTools.UI
                 if (pipe != null)
                 {
                     Autodesk.AutoCAD.DatabaseServices.Entity pipeLine = null;
-                    // The pipe's own base curve is used for Raw, and a flattened start-to-end line
+                    // The pipe's base curve projected to Z 0 is used for Raw, and a flattened start-to-end line
                     // for Information. Any other sub-entity type gives null.
                     if (pipe.SubEntityType == Autodesk.Civil.DatabaseServices.stylePartSubEntityType.Raw)
                     {
-                        Autodesk.AutoCAD.DatabaseServices.Curve pipecurve = pipe.BaseCurve;
+                        Autodesk.AutoCAD.DatabaseServices.Curve pipecurve = pipe.BaseCurve.GetOrthoProjectedCurve(new Plane(Point3d.Origin, Vector3d.ZAxis));
                         acBlkTblRec.AppendEntity(pipecurve);
                         acTrans.AddNewlyCreatedDBObject(pipecurve, true);
                         pipeLine = pipecurve;
@@ -278,9 +278,12 @@ namespace PipeNetworkTools.UI
                                 Autodesk.AutoCAD.DatabaseServices.Circle circle = new Autodesk.AutoCAD.DatabaseServices.Circle();
                                 circle.Center = new Point3d(structure.Location.X, structure.Location.Y, 0);
                                 // The radius is half the inner diameter, so a 1.2 inner diameter
-                                // gives a 0.6 radius. A zero diameter is not adjusted here, unlike
+                                // gives a 0.6 radius. A zero diameter gets the same tiny width as
                                 // the rectangular case.
-                                circle.Radius = structure.InnerDiameterOrWidth / 2;
+                                double circleDia = structure.InnerDiameterOrWidth;
+                                if (circleDia == 0)
+                                    circleDia = 0.001;
+                                circle.Radius = circleDia / 2;
                                 acBlkTblRec.AppendEntity(circle);
                                 acTrans.AddNewlyCreatedDBObject(circle, true);
                                 circle.IntersectWith(pipeLine, Intersect.OnBothOperands, IntersectionPoints, new IntPtr(), new IntPtr());

@@ -84,6 +84,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d GetFirstDerivative(Point3d point) => GetFirstDerivative(GetParameterAtPoint(point));
 
         public virtual void ReverseCurve() => throw new Runtime.Exception(ErrorStatus.NotApplicable);
+
+        /// The curve moved along the plane's normal onto the plane: lines, and arcs that lie parallel to it.
+        public virtual Curve GetOrthoProjectedCurve(Plane planeToProjectOn)
+        {
+            var n = planeToProjectOn.Normal;
+            Point3d onPlane(Point3d p) => p - n * (p - planeToProjectOn.Origin).DotProduct(n);
+            if (this is Line line) return new Line(onPlane(line.StartPoint), onPlane(line.EndPoint));
+            if (this is Arc arc && arc.Normal.IsParallelTo(n, Tolerance.Global)) return new Arc(onPlane(arc.Center), arc.Normal, arc.Radius, arc.StartAngle, arc.EndAngle);
+            throw new Runtime.Exception(ErrorStatus.NotApplicable);
+        }
         public virtual void Extend(bool extendStart, Point3d toPoint) => throw new Runtime.Exception(ErrorStatus.NotApplicable);
 
         /// Pieces of the curve between the given parameters (sorted, outside ones ignored).
