@@ -614,6 +614,7 @@ namespace PipeNetworkTools.UI
                         }
                     }
                 }
+                acTrans.Commit();
             }
             return cNum;
         }
@@ -678,6 +679,7 @@ namespace PipeNetworkTools.UI
                         }
                     }
                 }
+                acTrans.Commit();
             }
             return cNum;
         }
