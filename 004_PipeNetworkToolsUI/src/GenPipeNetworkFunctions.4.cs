@@ -53,10 +53,9 @@ namespace PipeNetworkTools.UI
                         if (String.Compare(type, "Depth") == 0) //Update by Depth
                         {
                             cpart.ControlSumpBy = StructureControlSumpType.SumpDepth;
-                            // This lowers the current sump elevation by depthElev. Example: sump
-                            // 95.0 and depthElev 0.5 give 94.5. A negative value raises it
-                            // instead.
-                            cpart.SumpElevation = cpart.SumpElevation - depthElev;
+                            // In Depth mode, depthElev is the sump depth below the structure's
+                            // lowest pipe invert, so repeated runs give the same result.
+                            cpart.SumpDepth = depthElev;
                             count++;
 
                         }
