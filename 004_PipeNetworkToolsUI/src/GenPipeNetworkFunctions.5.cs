@@ -279,7 +279,7 @@ namespace PipeNetworkTools.UI
 
             using (OpenCloseTransaction tr = doc.TransactionManager.StartOpenCloseTransaction())
             {
-                Pipe pipe = pipeId.GetObject(OpenMode.ForRead) as Pipe;
+                Pipe pipe = tr.GetObject(pipeId, OpenMode.ForRead) as Pipe;
 
                 switch (pipeLengthType)
                 {
@@ -314,7 +314,7 @@ namespace PipeNetworkTools.UI
 
             using (OpenCloseTransaction tr = doc.TransactionManager.StartOpenCloseTransaction())
             {
-                Structure structure = pipeId.GetObject(OpenMode.ForRead) as Structure;
+                Structure structure = tr.GetObject(pipeId, OpenMode.ForRead) as Structure;
 
                 if (structureDepthMeasureLocation == RaldaTia.Localization.ListStrings.MeasureStructureToBottom)
                 {

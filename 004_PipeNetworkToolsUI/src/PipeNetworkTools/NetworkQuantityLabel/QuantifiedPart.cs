@@ -297,7 +297,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                 using (var trans = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager
                     .StartOpenCloseTransaction())
                 {
-                    Structure str = _partId.GetObject(OpenMode.ForRead) as Structure;
+                    Structure str = trans.GetObject(_partId, OpenMode.ForRead) as Structure;
                     double structureHeight = str.RimToSumpHeight;
 
                     if (measureToBottom)
@@ -347,7 +347,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                 using (var trans = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager
                     .StartOpenCloseTransaction())
                 {
-                    Structure str = _partId.GetObject(OpenMode.ForRead) as Structure;
+                    Structure str = trans.GetObject(_partId, OpenMode.ForRead) as Structure;
                     double structureHeight = str.Height;
 
                     foreach (DepthRange range in _depthRanges)
