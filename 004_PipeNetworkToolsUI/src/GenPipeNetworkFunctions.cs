@@ -704,7 +704,7 @@ namespace PipeNetworkTools.UI
 
                     foreach (ObjectId entId in objIdColl)
                     {
-                        Autodesk.AutoCAD.DatabaseServices.Entity ent = (entId.GetObject(OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Entity);
+                        Autodesk.AutoCAD.DatabaseServices.Entity ent = (entId.GetObject(OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Entity);
                         if (ent.GetType() == typeof(Pipe))
                         {
                             pipeObjectCollectionInternal.Add(entId);
@@ -790,7 +790,7 @@ namespace PipeNetworkTools.UI
 
                 foreach (ObjectId entId in objIdColl)
                 {
-                    Autodesk.AutoCAD.DatabaseServices.Entity ent = (entId.GetObject(OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Entity);
+                    Autodesk.AutoCAD.DatabaseServices.Entity ent = (entId.GetObject(OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Entity);
                     if (ent.GetType() == typeof(Pipe))
                     {
                         Pipe pp = (Pipe)ent;
