@@ -44,9 +44,9 @@ namespace PipeNetworkTools.UI
                         {
                             KeyValuePair<ObjectId, int> kp = GetCrossingNumber(objId, appData);
                             ObjectId id = kp.Key;
-                            // Leaders without a counter give a default pair (ObjectId.Null, 0), so
-                            // at most one such key ends up in the list.
-                            if (!crossLbls.ContainsKey(id))
+                            // Leaders without a counter give a default pair (ObjectId.Null, 0), and
+                            // such pairs are skipped.
+                            if (!id.IsNull && !crossLbls.ContainsKey(id))
                             {
                                 // ContainsKey already rules out duplicates; the catch also covers
                                 // ArgumentException from Add.
