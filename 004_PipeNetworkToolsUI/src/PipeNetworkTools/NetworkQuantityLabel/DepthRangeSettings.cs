@@ -281,7 +281,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                                                 ObjectId thisRecordId = networkRecordsDictionary.GetAt(label);
                                                 // Each Xrecord is opened for write although this
                                                 // loop only reads from it.
-                                                ResultBufferEnumerator thisRecordEnumerator = (thisRecordId.GetObject(OpenMode.ForWrite) as Xrecord).Data.GetEnumerator();
+                                                ResultBufferEnumerator thisRecordEnumerator = (tr.GetObject(thisRecordId, OpenMode.ForWrite) as Xrecord).Data.GetEnumerator();
                                                 string structurePipe = "PR";
                                                 int itemId = 0;
                                                 Double min = Double.NegativeInfinity;
@@ -457,12 +457,18 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                         // Clears depth ranges data
                         if (depthRangeDict.Count > 0)
                         {
-                            // Entries are removed while the same dictionary is being enumerated.
+                            // Entries are collected first, then removed and erased.
+                            List<ObjectId> oldRecordIds = new List<ObjectId>();
                             DbDictionaryEnumerator dictionaryEnumerator = depthRangeDict.GetEnumerator();
                             while (dictionaryEnumerator.MoveNext())
                             {
                                 DBDictionaryEntry entity = dictionaryEnumerator.Current;
-                                depthRangeDict.Remove(entity.Value);
+                                oldRecordIds.Add(entity.Value);
+                            }
+                            foreach (ObjectId oldRecordId in oldRecordIds)
+                            {
+                                depthRangeDict.Remove(oldRecordId);
+                                tr.GetObject(oldRecordId, OpenMode.ForWrite).Erase();
                             }
 
                         }
@@ -474,6 +480,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                                                 new TypedValue(Convert.ToInt32(DxfCode.Real), settingsData.SampleFrequency));
                         // Add new record to the appropriate dictionary
                         depthRangeDict.SetAt(newRecordLabel, newRecord);
+                        tr.AddNewlyCreatedDBObject(newRecord, true);
 
 
 
@@ -493,6 +500,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                                                     new TypedValue(Convert.ToInt32(DxfCode.Text), "Max"+range.Max.ToString()));
                             // Add new record to the appropriate dictionary
                             depthRangeDict.SetAt(record_label, free_standing_label);
+                            tr.AddNewlyCreatedDBObject(free_standing_label, true);
                         }
                         // Structure Ranges
                         foreach (DepthRange range in settingsData.StructureRanges)
@@ -504,6 +512,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                                                     new TypedValue(Convert.ToInt32(DxfCode.Text), "Max" + range.Max.ToString()));
                             // Add new record to the appropriate dictionary
                             depthRangeDict.SetAt(record_label, free_standing_label);
+                            tr.AddNewlyCreatedDBObject(free_standing_label, true);
                         }
 
                         // Nothing is written to the drawing unless this commit runs.
