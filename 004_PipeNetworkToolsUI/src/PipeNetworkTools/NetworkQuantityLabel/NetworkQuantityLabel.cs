@@ -57,8 +57,8 @@ namespace PipeNetworkTools.NetworkQuantityLabel
         }
 
         /// <summary>
-        /// Any exception inside the try is swallowed, and the text built up to that point is
-        /// returned as it stands, so a failure shows up as a cut-off report rather than an error.
+        /// If an exception is raised inside the try, the text built up to that point is returned
+        /// followed by the exception message, so a failure is visible in the report.
         /// </summary>
         public static string FormatDataForOutput(List<QuantifiedNetwork> networks, SettingsNetworkQuantityLbl settings, FlexAppData appData)
         {
@@ -465,8 +465,9 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                     output = Localization.NetworkQuantityLabel.OutputNothingSelected;
                 }
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                output += Environment.NewLine + Environment.NewLine + ex.Message;
             }
 
             // Applied after the try, so even a partial report is upper-cased.
