@@ -52,24 +52,24 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
 
-            if (value == Keywords.KeywordTop)
+            if (Equals(value, Keywords.KeywordTop))
             {
                 return AlignMode.Top;
             }
 
-            if (value == Keywords.KeywordCrown)
+            if (Equals(value, Keywords.KeywordCrown))
             {
                 return AlignMode.Crown;
             }
-            if (value == Keywords.KeywordCenterline)
+            if (Equals(value, Keywords.KeywordCenterline))
             {
                 return AlignMode.Centerline;
             }
-            if (value == Keywords.KeywordInvert)
+            if (Equals(value, Keywords.KeywordInvert))
             {
                 return AlignMode.Invert;
             }
-            if (value == Keywords.KeywordBottom)
+            if (Equals(value, Keywords.KeywordBottom))
             {
                 return AlignMode.Bottom;
             }
@@ -180,24 +180,24 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
                 else
                 {
 
-                    if (value ==  Keywords.KeywordTop)
+                    if (Equals(value, Keywords.KeywordTop))
                     {
                         return AlignMode.Top;
                     }
 
-                    if (value == Keywords.KeywordCrown)
+                    if (Equals(value, Keywords.KeywordCrown))
                     {
                         return AlignMode.Crown;
                     }
-                    if (value == Keywords.KeywordCenterline)
+                    if (Equals(value, Keywords.KeywordCenterline))
                     {
                         return AlignMode.Centerline;
                     }
-                    if (value == Keywords.KeywordInvert)
+                    if (Equals(value, Keywords.KeywordInvert))
                     {
                         return AlignMode.Invert;
                     }
-                    if (value == Keywords.KeywordBottom)
+                    if (Equals(value, Keywords.KeywordBottom))
                     {
                         return AlignMode.Bottom;
                     }
