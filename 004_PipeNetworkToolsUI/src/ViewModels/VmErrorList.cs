@@ -76,8 +76,8 @@ namespace PipeNetworkTools.UI.ViewModels
                 saveFileDialog.Title = RaldaTia.Localization.UIStrings.WindowTitleSaveFileAs;
                 saveFileDialog.OverwritePrompt = true;
 
-                // The dialog closes with a true result after OK even if writing the file threw,
-                // because the exception is caught. Cancelling the save dialog leaves the window
+                // The dialog closes with a true result once the file is written. A write error is
+                // shown and the window stays open. Cancelling the save dialog leaves the window
                 // open.
                 if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
@@ -99,7 +99,8 @@ namespace PipeNetworkTools.UI.ViewModels
                   }
                   catch(Exception ex)
                   {
-
+                    MessageBox.Show(ex.Message, RaldaTia.Localization.UIStrings.WindowTitleErrorLog, MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
                   }
                   ((Window)x).DialogResult = true;
                   ((Window)x).Close();
