@@ -527,11 +527,13 @@ namespace PipeNetworkTools.UI.ViewModels
     /// <summary>
     /// Scans the text left to right. Where a function name starts, the first ( and ) of the
     /// remaining text are used to check for an empty or missing argument list, a nested parenthesis
-    /// before the close, and comma counts. The first error stops the scan. The method returns true
-    /// whatever it finds, and only results reports the problem.
+    /// before the close, and comma counts. The first error stops the scan. The method returns false
+    /// only for a missing or empty argument list; the other checks, which also flag valid nested
+    /// calls such as MAX(ABS(x),1), only fill results.
     /// </summary>
     private bool ValidateExpressionText(out string results)
     {
+      bool valid = true;
       results = "";
       string expressionText = this.ExpressionContent;
       while (expressionText.Length > 0)
@@ -548,6 +550,7 @@ namespace PipeNetworkTools.UI.ViewModels
             if (startIndex < 0 || endIndex < 0 || endIndex == startIndex + 1)
             {
               results = "parse error, unexpected expression end, expecting name, function, number, (, +, -, or !";
+              valid = false;
               break;
             }
 
@@ -609,7 +612,7 @@ namespace PipeNetworkTools.UI.ViewModels
         // Drops one character per pass, so the loop ends once the text is empty.
         expressionText = expressionText.Substring(1);
       }
-      return true;
+      return valid;
     }
     private bool ValidateExpressionName(out string results)
     {
