@@ -203,7 +203,9 @@ namespace PipeNetworkTools.UI.ViewModels
         /// </summary>
         public VmLabelProfileLabelStandard(LabelStandard labelStandard)
         {
-            MessageBox.Show($"1{Environment.NewLine}{labelStandard.StyleName}{Environment.NewLine}{labelStandard.AnchorVal}");
+            _entityType = labelStandard.LabelType == "Pipe"
+                ? Autodesk.Civil.DatabaseServices.PartType.Pipe
+                : Autodesk.Civil.DatabaseServices.PartType.Structure;
             GetAnchorSettingsFromDrawing();
 
             ID = labelStandard.ID;
