@@ -340,7 +340,17 @@ namespace PipeNetworkTools.UI.ViewModels
 				{
 					using StreamReader streamReader = new(Path.Combine(LabelPviewPartsPath, SelectedLabelStandardsFile));
 					XmlSerializer serializer = new(typeof(LabelStandards));
-					LabelStandards ls = (LabelStandards)serializer.Deserialize(streamReader);
+					LabelStandards ls;
+					try
+					{
+						ls = (LabelStandards)serializer.Deserialize(streamReader);
+					}
+					catch (InvalidOperationException ex)
+					{
+						UiUtility.ShowMessageBoxError(_appData.AppName,
+							string.Format(ErrorMessages.ErrorProvidedLabelStandardsFileInvalid, SelectedLabelStandardsFile), ex.Message);
+						return;
+					}
 					PipeLabelStandards.Clear();
 					StructureLabelStandards.Clear();
 
@@ -747,11 +757,13 @@ namespace PipeNetworkTools.UI.ViewModels
 					{
 						// A new row takes the next free ID and the first available style, so the
 						// style list must not be empty.
+						if (!VmItemSources.StructureLabelStyles.Any()) return;
 						VmLabelProfileLabelStandard labelStandard = new(GetStructureLabelIdsMax(), VmItemSources.StructureLabelStyles[0].ToString(), PartType.Structure);
 						StructureLabelStandards.Add(labelStandard);
 					}
 					else
 					{
+						if (!VmItemSources.PipeLabelStyles.Any()) return;
 						VmLabelProfileLabelStandard labelStandard = new(GetPipeLabelIdsMax(), VmItemSources.PipeLabelStyles[0].ToString(), PartType.Pipe);
 						PipeLabelStandards.Add(labelStandard);
 					}
