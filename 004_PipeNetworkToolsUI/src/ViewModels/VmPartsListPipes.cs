@@ -47,7 +47,7 @@ namespace PipeNetworkTools.UI.ViewModels
 
         /// <summary>
         /// Setting a new parts list raises PipePartsList so bound lists reload it;
-        /// PipePartsListView is not raised here.
+        /// PipePartsListView is raised as well.
         /// </summary>
         public ObjectId SelectedPipeNetworkPartsListId
         {
@@ -59,6 +59,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 // PipePartsList is built on every read, so this notification is what makes the
                 // binding read the new list.
                 TriggerChanged(nameof(PipePartsList));
+                TriggerChanged(nameof(PipePartsListView));
             }
         }
 
