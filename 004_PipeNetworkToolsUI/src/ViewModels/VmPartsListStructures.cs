@@ -47,7 +47,7 @@ namespace PipeNetworkTools.UI.ViewModels
 
         /// <summary>
         /// Setting a new parts list raises StructurePartsList so bound lists reload it;
-        /// StructurePartsListView is not raised here.
+        /// StructurePartsListView is raised as well.
         /// </summary>
         public ObjectId SelectedPipeNetworkPartsListId
         {
@@ -59,6 +59,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 // StructurePartsList is built on every read, so this notification is what makes
                 // the binding read the new list.
                 TriggerChanged(nameof(StructurePartsList));
+                TriggerChanged(nameof(StructurePartsListView));
             }
         }
 
