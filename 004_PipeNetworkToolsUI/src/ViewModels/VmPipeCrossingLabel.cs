@@ -50,12 +50,12 @@ namespace PipeNetworkTools.UI.ViewModels
             }
         }
         /// <summary>
-        /// Picks the check icon for a drawn label and the cross icon otherwise; the parameterless
-        /// constructor calls this with no label, which throws.
+        /// Picks the check icon for a drawn label and the cross icon otherwise, including when
+        /// there is no label.
         /// </summary>
         private void UpdateExistsImage()
         {
-            if (_crossingLabel.IsDrawn == true)
+            if (_crossingLabel?.IsDrawn == true)
             {
                 ExistsImage = new BitmapImage(new Uri("pack://application:,,,/MELMEVEX_AppCoreResources;component/Resources/ActionButtonIcon_Check_Active_96x96.png"));
             }
