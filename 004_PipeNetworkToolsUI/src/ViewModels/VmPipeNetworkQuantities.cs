@@ -42,6 +42,11 @@ namespace PipeNetworkTools.UI.ViewModels {
         private BackgroundWorker _worker;
 
         /// <summary>
+        /// Set when a run was asked for while the worker was busy; it starts once that run ends.
+        /// </summary>
+        private bool _restartPending = false;
+
+        /// <summary>
         /// Backing variable to enable the Cancel button
         /// </summary>
         private bool _cancelEnabled = false;
@@ -1113,10 +1118,11 @@ namespace PipeNetworkTools.UI.ViewModels {
                 ProgressBarCurrentValue = 0;
                 ProgressBarVisibility = Visibility.Visible;
 
-                // If a run is still busy, for example right after CancelAsync, no new run is
-                // started. The bar is still shown, and the earlier run's completion then hides it
-                // without recomputing.
-                if (!_worker.IsBusy) {
+                // If a run is still busy, for example right after CancelAsync, the new run is
+                // queued and started when the earlier run completes.
+                if (_worker.IsBusy) {
+                    _restartPending = true;
+                } else {
                     Globals.Logger.Current.Add(
                         new FenviLia.LogData("Running worker async", "StartProcess", "C:\\Users\\user\\Documents\\GitHub\\PipeNetworkTools\\src\\TorraTra\\ViewModels\\VmPipeNetworkQuantities.cs", 910));
                     // The worker gets the same _networks list reference, so replacing
@@ -1130,6 +1136,7 @@ namespace PipeNetworkTools.UI.ViewModels {
         /// </summary>
         public void CancelProcess() {
             // CancelAsync only sets a flag, so the worker may still be running when this returns.
+            _restartPending = false;
             _worker.CancelAsync();
             ProgressBarVisibility = Visibility.Hidden;
         }
@@ -1151,6 +1158,10 @@ namespace PipeNetworkTools.UI.ViewModels {
             // This sets the backing field directly, so neither ButtonApplyIsEnabled nor
             // OutOfDateText is updated here.
             _outOfDate = false;
+            if (_restartPending) {
+                _restartPending = false;
+                StartProcess();
+            }
         }
 
         /// <summary>
@@ -1324,7 +1335,7 @@ namespace PipeNetworkTools.UI.ViewModels {
                     Globals.Logger.Current.Add(new FenviLia.LogData("Update button was pressed.", "CommandUpdate", "C:\\Users\\user\\Documents\\GitHub\\PipeNetworkTools\\src\\TorraTra\\ViewModels\\VmPipeNetworkQuantities.cs", 1139));
                     Globals.Logger.Current.Add(new FenviLia.LogData("Canceling any existing running process", "CommandUpdate", "C:\\Users\\user\\Documents\\GitHub\\PipeNetworkTools\\src\\TorraTra\\ViewModels\\VmPipeNetworkQuantities.cs", 1140));
                     // Cancel is only requested; if the old run is still busy, the StartProcess
-                    // that follows does not start a new one.
+                    // that follows queues a new one for when it ends.
                     CancelProcess();
                     Globals.Logger.Current.Add(new FenviLia.LogData("Starting new process", "CommandUpdate", "C:\\Users\\user\\Documents\\GitHub\\PipeNetworkTools\\src\\TorraTra\\ViewModels\\VmPipeNetworkQuantities.cs", 1142));
                     StartProcess();
