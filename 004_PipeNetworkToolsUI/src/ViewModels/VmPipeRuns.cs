@@ -164,8 +164,7 @@ namespace PipeNetworkTools.UI.ViewModels
       WindowTitle = "Found Pipe Runs";
     }
     /// <summary>
-    /// Only the top-level runs and their direct branches are updated; deeper branch levels keep
-    /// their own SlopeMode.
+    /// The top-level runs and every level of their branch runs are updated.
     /// </summary>
     private void UpdateSlopeMode()
     {
@@ -186,12 +185,20 @@ namespace PipeNetworkTools.UI.ViewModels
 
         foreach (PipeRunDisplay childRun in pipeRun.ChildRuns)
         {
-          childRun.SlopeMode = slopeMode;
+          SetSlopeModeOnBranches(childRun, slopeMode);
         }
       }
     }
+    private void SetSlopeModeOnBranches(PipeRunDisplay run, bool slopeMode)
+    {
+      run.SlopeMode = slopeMode;
+      foreach (PipeRunDisplay childRun in run.ChildRuns)
+      {
+        SetSlopeModeOnBranches(childRun, slopeMode);
+      }
+    }
     /// <summary>
-    /// As with UpdateSlopeMode, only two levels are walked here, but each run's StructureElevJump
+    /// Only two levels are walked here, but each run's StructureElevJump
     /// setter also forwards the value to its own branches.
     /// </summary>
     private void UpdateStructureElevationJumpValues()
