@@ -105,11 +105,10 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                if (VmSettingsCollection != null && VmSettingsCollection.Count > 0)
+                if (VmSettingsCollection != null && VmSettingsCollection.Count > 1)
                 {
                     // The startup tab is taken from position 1, so it needs at least two entries;
-                    // with exactly one entry this index is out of range even though the Count > 0
-                    // check passes.
+                    // with fewer entries null is returned.
                     return (VmSettingsStartup)VmSettingsCollection[1];
                 }
                 return null;
