@@ -134,9 +134,12 @@ namespace PipeNetworkTools.UI.ViewModels
             get => (Settings as Settings.SettingsCrossingPipeTable)?.SelectedTableStyleName ?? "Standard";
             set
             {
-                var sett = ((Settings.SettingsCrossingPipeTable)Settings);
-                sett.SelectedTableStyleName = value;
-                sett.TableStyle = value;
+                var sett = Settings as Settings.SettingsCrossingPipeTable;
+                if (sett != null)
+                {
+                    sett.SelectedTableStyleName = value;
+                    sett.TableStyle = value;
+                }
                 OnPropertyChanged(nameof(SelectedTableStyle));
             }
         }
@@ -405,6 +408,10 @@ namespace PipeNetworkTools.UI.ViewModels
                                    }
 
                                    TriggerChanged(nameof(CrossingTableStyles));
+                                   if (_crossingTableStyles.Count > 0 && _crossingTableStyles.All(y => y.Name != selectedStyle))
+                                   {
+                                       selectedStyle = _crossingTableStyles[0].Name;
+                                   }
                                    SelectedTableStyle = selectedStyle;
                                    TriggerChanged(nameof(EnableRemoveButton));
                                }
