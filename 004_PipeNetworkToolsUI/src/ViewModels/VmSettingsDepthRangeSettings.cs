@@ -342,8 +342,8 @@ namespace PipeNetworkTools.UI.ViewModels
                             List<VmSettingDepthRange> items = new List<VmSettingDepthRange>();
                             foreach (object item in grid.SelectedItems) { items.Add((VmSettingDepthRange)item); }
 
-                            // Repeats the removal once per selected row; after the first pass the
-                            // later passes find no matching rows to remove.
+                            // Removes all copied rows in a single pass; the loop exits after that
+                            // pass.
                             for (int row = grid.SelectedItems.Count; row > 0; row--)
                             {
                                 if (grid.Name == "StructureDepthRangeDataGrid")
@@ -360,6 +360,7 @@ namespace PipeNetworkTools.UI.ViewModels
 
                                     TriggerChanged("PipeDepthRanges");
                                 }
+                                break;
                             }
 
                         }
