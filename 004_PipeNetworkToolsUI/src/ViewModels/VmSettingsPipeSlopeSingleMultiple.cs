@@ -295,7 +295,7 @@ namespace PipeNetworkTools.UI.ViewModels
                                     UIStrings.MessageBoxSelectedCatalogFileExists,
                                     UIStrings.MessageBoxOverwriteCatalogPrompt) == MelmevexMessageBox.MelmevexMessageBoxResults.No) performCopy = false;
                         }
-                        if(performCopy)
+                        if(performCopy && !string.Equals(Path.GetFullPath(source), Path.GetFullPath(destinationPath), StringComparison.OrdinalIgnoreCase))
                         {
                             File.Copy(source, destinationPath, true);
                             // Raising the change notice forces CatalogList to rescan the folder so
