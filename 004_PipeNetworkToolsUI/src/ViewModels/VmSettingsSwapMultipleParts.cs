@@ -52,6 +52,9 @@ namespace PipeNetworkTools.UI.ViewModels
                 if (Settings != null)
                 {
                     _settings = Settings as Settings.SettingsSwapMultipleNetworkParts;
+                }
+                if (_settings != null)
+                {
                     _settings.ElevationMode = value;
                 }
                 OnPropertyChanged("ElevationMode");
