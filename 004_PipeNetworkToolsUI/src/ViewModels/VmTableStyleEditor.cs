@@ -1,6 +1,7 @@
 using MELMEVEX_AppCoreResources.Core;
 using MELMEVEX_AppCoreResources.Localization;
 using System;
+using System.Linq;
 using System.Windows;
 
 using RaldaTia.Localization;
@@ -226,6 +227,7 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 _tableStyle = new TableStyle();
             }
+            _sortOrder = _tableStyle.SortDataByColumnNumber < 0 ? ListStrings.SortOrderDescending : ListStrings.SortOrderAscending;
             // Passed-in expressions replace the style's own; null keeps the existing ones.
             _tableStyle.Expressions = expressions ?? _tableStyle.Expressions;
             vmLabelTextEditor = new VmLabelTextEditor(_tableStyle.Properties, expressions ?? _tableStyle.Expressions);
@@ -325,9 +327,9 @@ namespace PipeNetworkTools.UI.ViewModels
                     {
                         UcTableStyleEditor ucTableStyleEditor = (UcTableStyleEditor)x;
                         VmTableStyleColumn column = new VmTableStyleColumn();
-                        // The new column's order is the count before it is added; 0 for the first
+                        // The new column's order follows the highest existing order; 0 for the first
                         // column.
-                        column.ColumnOrder = Columns.Count;
+                        column.ColumnOrder = Columns.Count == 0 ? 0 : Columns.Max(c => c.ColumnOrder) + 1;
                         // Eighteen spaces give the header a starting width in the grid.
                         column.HeaderText = new string(' ', 18);
                         column.InvalidText = "N/A";
