@@ -217,9 +217,9 @@ namespace PipeNetworkTools.UI.Views
                 {
                     foreach (VmPipeCrossingLabel vm in dg.SelectedItems)
                     {
-                        // This converts with ToString() and no "X" format, unlike the zoom and
+                        // This converts with the "X" format, like the zoom and
                         // select handlers.
-                        ids.Add(GenACADFunctions.GetObjectIdFromHandle(vm.ID.ToString()));    
+                        ids.Add(GenACADFunctions.GetObjectIdFromHandle(vm.ID.ToString("X")));    
                     }
                     GenACADFunctions.HighlightSelectedEntities(ids);
                 }
@@ -237,7 +237,7 @@ namespace PipeNetworkTools.UI.Views
                 {
                     foreach (VmPipeCrossingLabel vm in dg.SelectedItems)
                     {
-                        ids.Add(GenACADFunctions.GetObjectIdFromHandle(vm.ID.ToString()));
+                        ids.Add(GenACADFunctions.GetObjectIdFromHandle(vm.ID.ToString("X")));
                     }
                     GenACADFunctions.HighlightSelectedEntities(ids);
                 }
