@@ -93,9 +93,9 @@ namespace PipeNetworkTools.UI.Views
 
             for (int i = 0; i < DgPipeRuns.Items.Count; i++)
             {
-                // Fetching a virtualized row can scroll the grid, so calling this moves the
-                // visible position.
-                var row = GetRow(i, DgPipeRuns);
+                // Only rows that are already realized are visited, so the visible position is
+                // kept.
+                var row = (DataGridRow)DgPipeRuns.ItemContainerGenerator.ContainerFromIndex(i);
 
                 if (row == null)
                     continue;
@@ -251,11 +251,11 @@ namespace PipeNetworkTools.UI.Views
 
                 var objectIdCollection = new ObjectIdCollection();
 
-                // Walks every top-level row, so with virtualization this can scroll the grid to
-                // realize rows.
+                // Walks every realized top-level row; virtualized rows have no child grid and are
+                // skipped.
                 for (int i = 0; i < DgPipeRuns.Items.Count; i++)
                 {
-                    var row = GetRow(i, DgPipeRuns);
+                    var row = (DataGridRow)DgPipeRuns.ItemContainerGenerator.ContainerFromIndex(i);
 
                     if (row == null)
                         continue;
