@@ -49,12 +49,11 @@ namespace PipeNetworkTools.UI.Views
         }
 
         /// <summary>
-        /// NewValue.ToString() throws if the property is set to null, so callers must pass an empty
-        /// string rather than null to clear the field.
+        /// Setting the property to null clears the field, the same as passing an empty string.
         /// </summary>
         void OnCrownElevationAbbrValueChanged(DependencyPropertyChangedEventArgs e)
         {
-            CrownElevationTextBox.Text = e.NewValue.ToString();
+            CrownElevationTextBox.Text = e.NewValue?.ToString() ?? string.Empty;
         }
         #endregion
 
@@ -83,11 +82,11 @@ namespace PipeNetworkTools.UI.Views
         }
 
         /// <summary>
-        /// As with the other abbreviations, setting null throws here instead of clearing the box.
+        /// As with the other abbreviations, setting null here clears the box.
         /// </summary>
         void OnCrownWithWallAbbrValueChanged(DependencyPropertyChangedEventArgs e)
         {
-            CrownWithWallElevationTextBox.Text = e.NewValue.ToString();
+            CrownWithWallElevationTextBox.Text = e.NewValue?.ToString() ?? string.Empty;
         }
         #endregion
 
@@ -113,7 +112,7 @@ namespace PipeNetworkTools.UI.Views
 
         void OnCenterlineElevationAbbrValueChanged(DependencyPropertyChangedEventArgs e)
         {
-            CenterlineElevationTextBox.Text = e.NewValue.ToString();
+            CenterlineElevationTextBox.Text = e.NewValue?.ToString() ?? string.Empty;
         }
         #endregion
 
@@ -143,7 +142,7 @@ namespace PipeNetworkTools.UI.Views
 
         void OnInvertElevationAbbrValueChanged(DependencyPropertyChangedEventArgs e)
         {
-            InvertElevationTextBox.Text = e.NewValue.ToString();
+            InvertElevationTextBox.Text = e.NewValue?.ToString() ?? string.Empty;
         }
         #endregion
 
@@ -169,7 +168,7 @@ namespace PipeNetworkTools.UI.Views
 
         void OnInvertWithWallAbbrValueChanged(DependencyPropertyChangedEventArgs e)
         {
-            InvertWithWallElevationTextBox.Text = e.NewValue.ToString();
+            InvertWithWallElevationTextBox.Text = e.NewValue?.ToString() ?? string.Empty;
         }
         #endregion
 
