@@ -284,12 +284,12 @@ namespace PipeNetworkTools.UI.Views
         }
 
         /// <summary>
-        /// Setting the header to null throws from ToString, so callers clear it with an empty
+        /// Setting the header to null clears it, in the same way as an empty
         /// string.
         /// </summary>
         void OnCreationSettingsHeaderChanged(DependencyPropertyChangedEventArgs e)
         {
-            CreationSettingsGroupHeader.Header = e.NewValue.ToString();
+            CreationSettingsGroupHeader.Header = e.NewValue?.ToString();
         }
         #endregion
 
@@ -315,7 +315,7 @@ namespace PipeNetworkTools.UI.Views
 
         void OnSpecialListSelectLabelChanged(DependencyPropertyChangedEventArgs e)
         {
-            SpecialListLabel.Content = e.NewValue.ToString();
+            SpecialListLabel.Content = e.NewValue?.ToString();
         }
         #endregion
 
@@ -341,7 +341,7 @@ namespace PipeNetworkTools.UI.Views
 
         void OnUseCivilSettingsCheckBoxLabelChanged(DependencyPropertyChangedEventArgs e)
         {
-            UseCivilSettingsCheckBox.Content = e.NewValue.ToString();
+            UseCivilSettingsCheckBox.Content = e.NewValue?.ToString();
         }
         #endregion
 
