@@ -91,10 +91,10 @@ namespace PipeNetworkTools.UI.Views
                             specificVm = Activator.CreateInstance(vmType) as VmPNPTContainerBase;
                         }
 
-                        // Break ends the whole loop, so no later command gets a tab either.
+                        // Continue skips only this command, so later commands still get tabs.
                         if (specificVm == null || view == null)
                         {
-                            break;
+                            continue;
                         }
 
                         specificVm.Settings = item;
@@ -253,7 +253,7 @@ namespace PipeNetworkTools.UI.Views
             // Null when the template has no part named TabControlScroller; then nothing is
             // scrolled.
             var tabScrollViewer = (System.Windows.Controls.ScrollViewer)tabControlContentArea.Template.FindName("TabControlScroller",tabControlContentArea);
-            if (tabScrollViewer != null)
+            if (tabScrollViewer != null && tabControlContentArea.Items.Count > 0)
             {
                 // Scrolls in proportion to the selected index, e.g. a ScrollableHeight of 300 with
                 // 6 tabs gives 50 per tab, so index 3 scrolls to 150.
