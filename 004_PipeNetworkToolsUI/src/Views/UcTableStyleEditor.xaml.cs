@@ -273,10 +273,13 @@ namespace PipeNetworkTools.UI.Views {
                 if (Grid.GetColumn(child) == index) {
                     DataGridLayout.Children.Remove(child);
                 }
+                else if (Grid.GetColumn(child) > index) {
+                    Grid.SetColumn(child, Grid.GetColumn(child) - 1);
+                }
             }
 
-            // The column definition is removed after its children. Children in higher columns keep
-            // their Grid.Column values.
+            // The column definition is removed after its children. Children in higher columns are
+            // moved one column to the left.
             DataGridLayout.ColumnDefinitions.RemoveAt(index);
             DataGridLayout.UpdateLayout();
         }
@@ -634,6 +637,9 @@ namespace PipeNetworkTools.UI.Views {
                             // The drop column is converted to a vm.Columns index the same way as
                             // ColumnBeingDragged. Dropping on layout column 2 gives index 1.
                             int targetCol = Grid.GetColumn(child) - 1;
+                            if (targetCol < 0) {
+                                break;
+                            }
 
                             VmTableStyleEditor vm = this.DataContext as VmTableStyleEditor;
 
