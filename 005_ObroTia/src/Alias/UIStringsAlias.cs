@@ -76,10 +76,10 @@ namespace ObroTia.Alias
         /// </summary>
         public static string GetString(string key)
         {
-            // CurrentCulture is read on every call, so the result follows culture changes made
+            // CurrentUICulture is read on every call, so the result follows culture changes made
             // while the program runs. A null key makes ResourceManager throw ArgumentNullException
             // before the fallback is reached.
-            string returnString = UIStrings.ResourceManager.GetString(key, CultureInfo.CurrentCulture);
+            string returnString = UIStrings.ResourceManager.GetString(key, CultureInfo.CurrentUICulture);
 
             if (returnString == null)
             {
