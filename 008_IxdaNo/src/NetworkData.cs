@@ -299,6 +299,13 @@ namespace IxdaNo
             Registry.SetValue(REGPATH, REGNAME, newValues);
         }
 
+        private int RegistryIndexOf(Server server)
+        {
+            string regValues = (Registry.GetValue(REGPATH, REGNAME, null) ?? string.Empty).ToString();
+            List<string> entries = regValues.Split(Convert.ToChar(";")).Where(p => p.Contains("@")).ToList();
+            return entries.IndexOf(server.ToString());
+        }
+
         public static void ProcessServers(NetworkData nData, List<Server> servers)
         {
             foreach (Server server in servers)
@@ -425,9 +432,9 @@ namespace IxdaNo
                         Server svrToRemove = x as Server;
                         if (RememberServer)
                         {
-                            // This must run before Servers.Remove, because IndexOf needs the
-                            // server to still be in the list.
-                            RemoveServerFromRegistry(Servers.IndexOf(svrToRemove));
+                            // The position is looked up among the stored entries, since servers
+                            // added while RememberServer was off are not in the registry.
+                            RemoveServerFromRegistry(RegistryIndexOf(svrToRemove));
                         }
                         Servers.Remove(svrToRemove);
                         StatusUpdate = Localization.Translation.StatusUpdateRemovedServer + svrToRemove.ToString();
