@@ -91,9 +91,9 @@ namespace PipeNetworkTools
                     // root\bin becomes root\SlopeCatalogs.
                     string[] assemblyPath = Path.GetDirectoryName(Assembly.GetCallingAssembly().Location).Split('\\');
                     assemblyPath[assemblyPath.Length - 1] = "SlopeCatalogs";
-                    // Path.Combine on the split segments drops the separator after a drive letter
-                    // such as "C:", so the result is drive-relative.
-                    SlopeCatalogPath = Path.Combine(assemblyPath);
+                    // The segments are joined with the same separator they were split on, so a
+                    // drive letter such as "C:" keeps its separator and the path stays absolute.
+                    SlopeCatalogPath = string.Join("\\", assemblyPath);
                 }
             }
             catch (Exception e) { }
@@ -109,7 +109,7 @@ namespace PipeNetworkTools
                 {
                     string[] assemblyPath = Path.GetDirectoryName(Assembly.GetCallingAssembly().Location).Split('\\');
                     assemblyPath[assemblyPath.Length - 1] = "LabelProfileViewParts";
-                    LabelProfileViewPartsPath = Path.Combine(assemblyPath);
+                    LabelProfileViewPartsPath = string.Join("\\", assemblyPath);
                 }
             }
             catch (Exception e) { }
