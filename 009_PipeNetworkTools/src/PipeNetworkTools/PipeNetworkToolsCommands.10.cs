@@ -158,8 +158,9 @@ namespace PipeNetworkTools
                         }
                         else
                         {
-                            // Any other prompt status leaves the loop with whatever selNetworkId
-                            // already holds.
+                            // Any other prompt status clears selNetworkId and leaves the loop, so
+                            // the command ends below.
+                            PipeNetworkToolsGlobals.selNetworkId = ObjectId.Null;
                             break;
                         }
                     }
