@@ -626,7 +626,10 @@ namespace PipeNetworkTools
                             ResultBuffer rb = ent.GetXDataForApplication(xDataSubstring);
                             if (rb != null)
                             {
-                                ent.UpgradeOpen();
+                                if (!ent.IsWriteEnabled)
+                                {
+                                    ent.UpgradeOpen();
+                                }
                                 // In AutoCAD, assigning XData that holds only the registered
                                 // application name (group code 1001) removes that application's
                                 // extended data and leaves other applications' data alone.
