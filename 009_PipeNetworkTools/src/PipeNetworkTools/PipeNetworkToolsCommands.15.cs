@@ -423,15 +423,15 @@ namespace PipeNetworkTools
                                         List<ServiceConnection> selectedConnections = new List<ServiceConnection>();
                                         foreach (Handle handle in serviceHandles)
                                         {
-                                            // Every handle stored on the table must match a
-                                            // service pipe in ServiceConnections.Connections;
-                                            // First() throws when one does not, for example after
-                                            // the pipe was deleted or the connections were not
-                                            // collected.
-                                            selectedConnections.Add(ServiceConnections.Connections.Where(x => x.ServicePipeId.Handle == handle).First());
+                                            // A handle stored on the table that matches no
+                                            // service pipe in ServiceConnections.Connections is
+                                            // skipped, for example after the pipe was deleted or
+                                            // the connections were not collected.
+                                            if (ServiceConnections.Connections.Where(x => x.ServicePipeId.Handle == handle).Count() > 0)
+                                                selectedConnections.Add(ServiceConnections.Connections.Where(x => x.ServicePipeId.Handle == handle).First());
                                         }
                                         Table svcTable = acTrans.GetObject(svcTableId, OpenMode.ForRead) as Table;
-                                        if (svcTable != null)
+                                        if (svcTable != null && selectedConnections.Count > 0)
                                         {
                                             // The replacement table is built at the old table's
                                             // position before the old one is erased, so a
