@@ -176,9 +176,19 @@ namespace PipeNetworkTools
 
             if (FlexAppProgram.GetLicense(ref appDataObject.appData))
             {
-                // The result is not null-checked here, unlike the single command. The lookups
-                // below assume settings were read.
+                // A null collection means the settings file could not be read. The command stops
+                // before any prompt and saves nothing.
                 SettingsCollection settingsCollection = appDataObject.ReadSettings(false, "");
+
+                if (settingsCollection == null)
+                {
+                    UiUtility.ShowMessageBoxError(
+                        appDataObject.appData.AppName,
+                        Translation.Error_ReadingSettings,
+                        string.Format(Translation.Error_ReadingSettings_Resolution, appDataObject.settingsFileName),
+                        null);
+                    return;
+                }
 
                 // get the command settings from collection
                 SettingsPipeSlopeSingleMultiple settingsCommand = (SettingsPipeSlopeSingleMultiple)settingsCollection.GetSettingsByType(typeof(SettingsPipeSlopeSingleMultiple));
@@ -268,6 +278,9 @@ namespace PipeNetworkTools
                             break;
                         }
 
+                        settingsCommand.ElevationMode = holdAlignMode;
+                        settingsCommand.SlopeMode = holdSlopeMode;
+
 
 
 
@@ -320,6 +333,16 @@ namespace PipeNetworkTools
             if (FlexAppProgram.GetLicense(ref appDataObject.appData))
             {
                 SettingsCollection settingsCollection = appDataObject.ReadSettings(false, "");
+
+                if (settingsCollection == null)
+                {
+                    UiUtility.ShowMessageBoxError(
+                        appDataObject.appData.AppName,
+                        Translation.Error_ReadingSettings,
+                        string.Format(Translation.Error_ReadingSettings_Resolution, appDataObject.settingsFileName),
+                        null);
+                    return;
+                }
 
                 // get the command settings from collection
                 SettingsPipeSlopeSingleMultiple settingsCommand = (SettingsPipeSlopeSingleMultiple)settingsCollection.GetSettingsByType(typeof(SettingsPipeSlopeSingleMultiple));
