@@ -328,9 +328,9 @@ namespace PipeNetworkTools
                         // The break point is the same plan point as the structure, so the two new
                         // pipe ends meet at the structure's location.
                         pipeNetwork.BreakPipe(pipeIdToSplit, placementLocation, newStructureId, ref resultConnectionPipeId);
-                        // The structure is modified below through a read-opened object. Any
-                        // upgrade to write is left to the API properties themselves.
-                        Structure structure = newStructureId.GetObject(OpenMode.ForRead) as Structure;
+                        // The structure is opened for write, because its properties are modified
+                        // below.
+                        Structure structure = newStructureId.GetObject(OpenMode.ForWrite) as Structure;
                         if (alignmentId != ObjectId.Null)
                         {
                             structure.RefAlignmentId = alignmentId;
