@@ -165,9 +165,9 @@ namespace PipeNetworkTools
                     {
                         settingsColl.StartFrom = Keywords.KeywordStart;
                     }
-                    // Default for the network path; it changes only when the user types the Start
-                    // or End keyword at the pipe prompt.
-                    ACDB.ConnectorPositionType connectorPosType = ACDB.ConnectorPositionType.End;
+                    // Default for the network path follows the saved start-from choice; it changes
+                    // when the user types the Start or End keyword at the pipe prompt.
+                    ACDB.ConnectorPositionType connectorPosType = settingsColl.StartFrom == Keywords.KeywordEnd ? ACDB.ConnectorPositionType.Start : ACDB.ConnectorPositionType.End;
 
                     if (settingsGeneral.Keyword == Keywords.KeywordNetwork)
                     {
@@ -262,40 +262,47 @@ namespace PipeNetworkTools
                     else
                     {
                         // Keyword/selection path: the first pipe in the selection is the reference
-                        // pipe; if slot 0 is not a pipe, slot 1 is assumed to be one, so a
-                        // selection whose first two IDs are both non-pipes leaves acPipe null.
+                        // pipe; later slots are searched in order until a pipe is found, and a
+                        // selection with no pipe ends the command.
                         ACDB.Pipe acPipe = acTrans.GetObject(networkIDs[0], OpenMode.ForRead) as ACDB.Pipe;
+                        for (int k = 1; acPipe == null && k < networkIDs.Count; k++)
+                        {
+                            acPipe = acTrans.GetObject(networkIDs[k], OpenMode.ForRead) as ACDB.Pipe;
+                        }
                         if (acPipe == null)
                         {
-                            acPipe = acTrans.GetObject(networkIDs[1], OpenMode.ForRead) as ACDB.Pipe;
+                            GenACADFunctions.UnhighlightAllEntities(acTrans);
+                            acTrans.Dispose();
+                            return;
                         }
                         ACDB.Pipe lastPipe = null;
                         int i = networkIDs.Count;
                         // Walks back from the end of the selection until a pipe is found, so
-                        // lastPipe is the last pipe in selection order; this loop never ends on
-                        // its own if the selection holds no pipe at all.
+                        // lastPipe is the last pipe in selection order; a pipe is known to exist
+                        // in the selection at this point.
                         while (lastPipe == null)
                         {
                             i--;
                             lastPipe = acTrans.GetObject(networkIDs[i], OpenMode.ForRead) as ACDB.Pipe;
                         }
 
-                        // Both structure lookups assume the reference pipe is connected at both
-                        // ends; a pipe with a null StartStructureId or EndStructureId yields a
-                        // null structure and the distance test below fails.
-                        ACDB.Structure fromStr = acTrans.GetObject(acPipe.StartStructureId, OpenMode.ForRead) as ACDB.Structure;
-                        ACDB.Structure toStr = acTrans.GetObject(acPipe.EndStructureId, OpenMode.ForRead) as ACDB.Structure;
+                        // An end of the reference pipe with no structure uses the pipe end point
+                        // in the distance test below.
+                        ACDB.Structure fromStr = acPipe.StartStructureId != ObjectId.Null ? acTrans.GetObject(acPipe.StartStructureId, OpenMode.ForRead) as ACDB.Structure : null;
+                        ACDB.Structure toStr = acPipe.EndStructureId != ObjectId.Null ? acTrans.GetObject(acPipe.EndStructureId, OpenMode.ForRead) as ACDB.Structure : null;
+                        Point3d fromPt = fromStr != null ? fromStr.Location : acPipe.StartPoint;
+                        Point3d toPt = toStr != null ? toStr.Location : acPipe.EndPoint;
 
                         // Whichever end structure of the first pipe lies farther from the end
                         // point of the last pipe is passed on, together with
                         // ConnectorPositionType.End, to SwapPartEnds as the starting structure.
-                        if (fromStr.Location.DistanceTo(lastPipe.EndPoint) > toStr.Location.DistanceTo(lastPipe.EndPoint))
+                        if (fromPt.DistanceTo(lastPipe.EndPoint) > toPt.DistanceTo(lastPipe.EndPoint))
                         {
-                            updatedParts = SwapStartEndAcrossNetwork.SwapPartEnds(networkIDs, acPipe.ObjectId, fromStr.ObjectId, ACDB.ConnectorPositionType.End);
+                            updatedParts = SwapStartEndAcrossNetwork.SwapPartEnds(networkIDs, acPipe.ObjectId, acPipe.StartStructureId, ACDB.ConnectorPositionType.End);
                         }
                         else
                         {
-                            updatedParts = SwapStartEndAcrossNetwork.SwapPartEnds(networkIDs, acPipe.ObjectId, toStr.ObjectId, ACDB.ConnectorPositionType.End);
+                            updatedParts = SwapStartEndAcrossNetwork.SwapPartEnds(networkIDs, acPipe.ObjectId, acPipe.EndStructureId, ACDB.ConnectorPositionType.End);
                         }
                     }
                     GenACADFunctions.UnhighlightAllEntities(acTrans);
