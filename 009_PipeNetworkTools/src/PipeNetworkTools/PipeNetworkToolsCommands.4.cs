@@ -311,6 +311,7 @@ namespace PipeNetworkTools
 									{
 										AdjustStructureToSurfaceDaylightLocation(pipe.StartStructureId,
 										    ptStart, pt2BUpdated);
+										pipe.UpgradeOpen();
 										pipe.StartPoint = pt2BUpdated;
 										GenPipeNetworkFunctions.UpdateStructures(
 											new ObjectIdCollection() { pipe.StartStructureId });
@@ -329,6 +330,7 @@ namespace PipeNetworkTools
 									{
 										AdjustStructureToSurfaceDaylightLocation(pipe.EndStructureId, ptEnd,
 										    pt2BUpdated);
+										pipe.UpgradeOpen();
 										pipe.EndPoint = pt2BUpdated;
 										GenPipeNetworkFunctions.UpdateStructures(new ObjectIdCollection() { pipe.EndStructureId }
 										    );
