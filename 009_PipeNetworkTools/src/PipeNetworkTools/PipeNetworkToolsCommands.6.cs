@@ -218,7 +218,7 @@ namespace PipeNetworkTools
                                             // The counter only ever rises in this loop, so a later
                                             // crossing cannot move it back onto a number an
                                             // earlier crossing already holds.
-                                            while (crossing.CrossingLabels.Where(x => x.CrossingNumber == settings.LabelCounter).Any())
+                                            while (CysaVia.CysaVia.CrossingsCollection.Any(c => ((PipeCrossing)c).CrossingLabels.Any(x => x.CrossingNumber == settings.LabelCounter)))
                                             {
                                                 settings.LabelCounter++;
                                             }
@@ -519,6 +519,10 @@ namespace PipeNetworkTools
                 // The settings are read from the drawing's collection, but they are stored and
                 // saved through settingsCollection.
                 SettingsCrossingPipeLabel settings = ((Drawing)Globals.Drawing).SettingsCollection.GetSettingsByType(typeof(SettingsCrossingPipeLabel)) as SettingsCrossingPipeLabel;
+                if (settings == null)
+                {
+                    settings = new SettingsCrossingPipeLabel();
+                }
                 try
                 {
 
@@ -584,9 +588,9 @@ namespace PipeNetworkTools
                     }
                     #region ErrorHandling
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
-                    
+                    PipeNetworkToolsCore.Classes.AutoCAD.Active.WriteMessage(System.Environment.NewLine + ex.Message);
                     #endregion
                 }
                 finally
