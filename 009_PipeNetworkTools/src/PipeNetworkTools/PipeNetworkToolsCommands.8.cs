@@ -210,7 +210,7 @@ namespace PipeNetworkTools
                         edCur.WriteMessage(System.Environment.NewLine + cStrings.WarningNotImplementedForFlexSegPipe + " ");
                         return;
                     }
-                    _curve = constructLine.GetObject(OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Curve;
+                    _curve = constructLine.GetObject(OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Curve;
 
                     // The monitor must be attached before the point prompt, because it keeps
                     // finalPt on the curve and updates the preview while the cursor moves.
