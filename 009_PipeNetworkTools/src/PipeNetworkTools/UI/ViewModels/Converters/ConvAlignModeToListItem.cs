@@ -55,7 +55,7 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
             {
                 // Accepts either a ListItem or a bare keyword string and matches on the keyword
                 // text, so the keywords must be distinct.
-                if (value.GetType() == typeof(ListItem))
+                if (value != null && value.GetType() == typeof(ListItem))
                 {
                     ListItem temp = value as ListItem;
                     if (temp.Text == Keywords.KeywordTop)
@@ -81,25 +81,24 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
                 }
                 else
                 {
-                    // This compares references, since value is typed object; a string matches only
-                    // if it is the same instance as the keyword.
-                    if (value == Keywords.KeywordTop)
+                    // This compares by value, so a string matches when its text equals the keyword.
+                    if (object.Equals(value, Keywords.KeywordTop))
                     {
                         return AlignMode.Top;
                     }
-                    if (value == Keywords.KeywordCrown)
+                    if (object.Equals(value, Keywords.KeywordCrown))
                     {
                         return AlignMode.Crown;
                     }
-                    if (value == Keywords.KeywordCenterline)
+                    if (object.Equals(value, Keywords.KeywordCenterline))
                     {
                         return AlignMode.Centerline;
                     }
-                    if (value == Keywords.KeywordInvert)
+                    if (object.Equals(value, Keywords.KeywordInvert))
                     {
                         return AlignMode.Invert;
                     }
-                    if (value == Keywords.KeywordBottom)
+                    if (object.Equals(value, Keywords.KeywordBottom))
                     {
                         return AlignMode.Bottom;
                     }
