@@ -46,25 +46,25 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
         }
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Reference comparison on object; unmatched input falls through to the cast below,
+            // Value comparison on the text; unmatched input falls through to the cast below,
             // which throws unless it is already an AlignMode.
-            if (value == Keywords.KeywordTop)
+            if (object.Equals(value, Keywords.KeywordTop))
             {
                 return AlignMode.Top;
             }
-            if (value == Keywords.KeywordCrown)
+            if (object.Equals(value, Keywords.KeywordCrown))
             {
                 return AlignMode.Crown;
             }
-            if (value == Keywords.KeywordCenterline)
+            if (object.Equals(value, Keywords.KeywordCenterline))
             {
                 return AlignMode.Centerline;
             }
-            if (value == Keywords.KeywordInvert)
+            if (object.Equals(value, Keywords.KeywordInvert))
             {
                 return AlignMode.Invert;
             }
-            if (value == Keywords.KeywordBottom)
+            if (object.Equals(value, Keywords.KeywordBottom))
             {
                 return AlignMode.Bottom;
             }
