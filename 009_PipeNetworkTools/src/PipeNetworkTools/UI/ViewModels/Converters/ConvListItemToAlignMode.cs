@@ -60,17 +60,17 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
                 // value is string
                 else
                 {
-                    // With an object operand this is a reference comparison, so only the same
-                    // string instance as the keyword matches, not an equal copy.
-                    if (value == Keywords.KeywordCrown)
+                    // Compared as strings, so an equal copy of the keyword matches as well
+                    // as the same string instance.
+                    if ((value as string) == Keywords.KeywordCrown)
                     {
                         return AlignMode.Crown;
                     }
-                    if (value == Keywords.KeywordCenterline)
+                    if ((value as string) == Keywords.KeywordCenterline)
                     {
                         return AlignMode.Centerline;
                     }
-                    if (value == Keywords.KeywordInvert)
+                    if ((value as string) == Keywords.KeywordInvert)
                     {
                         return AlignMode.Invert;
                     }
