@@ -62,17 +62,16 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
                 // value is string
                 else
                 {
-                    // As object comparisons, these match only the identical keyword string
-                    // instance.
-                    if (value == Keywords.KeywordShapeCircular)
+                    // As string comparisons, these match any equal keyword text.
+                    if ((value as string) == Keywords.KeywordShapeCircular)
                     {
                         return PipeCrossShape.Circle;
                     }
-                    if (value == Keywords.KeywordShapeRectangular)
+                    if ((value as string) == Keywords.KeywordShapeRectangular)
                     {
                         return PipeCrossShape.Rectangle;
                     }
-                    if (value == Keywords.KeywordShapeEllipse)
+                    if ((value as string) == Keywords.KeywordShapeEllipse)
                     {
                         return PipeCrossShape.Ellipse;
                     }
