@@ -30,12 +30,12 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
 
         object IValueConverter.ConvertBack(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
-            // Reference comparison on object: only the identical keyword instance matches.
-            if (value == Keywords.KeywordDecimal)
+            // Value comparison: any string equal to the keyword text matches.
+            if (Equals(value, Keywords.KeywordDecimal))
             {
                 return SlopeMode.Decimal;
             }
-            if (value == Keywords.KeywordPercentage)
+            if (Equals(value, Keywords.KeywordPercentage))
             {
                 return SlopeMode.Percentage;
             }
