@@ -43,7 +43,7 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
             try
             {
                 // Try if value is ListItem
-                if (value.GetType() == typeof(ListItem))
+                if (value is ListItem)
                 {
                     ListItem lstItem = value as ListItem;
                     if (lstItem.Text == Keywords.KeywordShapeCircular)

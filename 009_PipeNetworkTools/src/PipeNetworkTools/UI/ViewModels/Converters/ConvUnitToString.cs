@@ -48,7 +48,7 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
             try
             {
                 // Try if value is ListItem
-                if (value.GetType() == typeof(ListItem))
+                if (value is ListItem)
                 {
                     ListItem lstItem = value as ListItem;
                     if (lstItem.Text == Keywords.KeywordUnitInches)
@@ -60,7 +60,7 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
                         return MeasUnitType.mm;
                     }
                 }
-                // value is string
+                // value is string or MeasUnitType
                 else
                 {
                     // Only reference comparison remains here; equal strings were already caught by
@@ -70,6 +70,14 @@ namespace PipeNetworkTools.UI.ViewModels.Converters
                         return MeasUnitType.inch;
                     }
                     if (value == Keywords.KeywordUnitMillimeter)
+                    {
+                        return MeasUnitType.mm;
+                    }
+                    if (value is MeasUnitType && (MeasUnitType)value == MeasUnitType.inch)
+                    {
+                        return MeasUnitType.inch;
+                    }
+                    if (value is MeasUnitType && (MeasUnitType)value == MeasUnitType.mm)
                     {
                         return MeasUnitType.mm;
                     }
