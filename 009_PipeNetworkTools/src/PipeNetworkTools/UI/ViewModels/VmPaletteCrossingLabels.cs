@@ -267,6 +267,10 @@ namespace PipeNetworkTools.UI.ViewModels
 				{
 					result = (this._settingsCommand = new RelayCommand(delegate (object x)
 					{
+						if (PipeNetworkToolsCommands.appDataObject == null)
+						{
+							PipeNetworkToolsCommands.appDataObject = new PipeNetworkToolsApp();
+						}
 						SettingsCollection appSettings = PipeNetworkToolsCommands.appDataObject.ReadSettings(false);
 
 						bool? flag = DialogHelper.ShowSettings(new PipeNetworkToolsApp()
