@@ -397,7 +397,19 @@ namespace PipeNetworkTools.UI.ViewModels
 
         public void OnLabelModified(object sender, PropertyChangedEventArgs e)
         {
-            UpdateCrossings();
+            bool wasModifying = _isModifyingCollection;
+            _isModifyingCollection = true;
+            try
+            {
+                using (Application.DocumentManager.MdiActiveDocument.LockDocument())
+                {
+                    UpdateCrossings();
+                }
+            }
+            finally
+            {
+                _isModifyingCollection = wasModifying;
+            }
         }
         #endregion
     }
