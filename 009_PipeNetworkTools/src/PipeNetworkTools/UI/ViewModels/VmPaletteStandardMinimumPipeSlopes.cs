@@ -239,7 +239,7 @@ namespace PipeNetworkTools.UI.ViewModels
 
         /// <summary>
         /// Falls back to the first catalog file when the saved name is not found in the folder; an
-        /// empty folder makes CatalogList[0] throw.
+        /// empty folder leaves no catalog selected.
         /// </summary>
         private void SetSelectedCatalogAtInitialize()
         {
@@ -251,21 +251,22 @@ namespace PipeNetworkTools.UI.ViewModels
                 }
                 else
                 {
-                    SelectedCatalog = CatalogList[0];
+                    SelectedCatalog = CatalogList.Count > 0 ? CatalogList[0] : "";
                 }
             }
         }
 
         /// <summary>
-        /// The new ID is the last row's ID plus one, e.g. rows with IDs 0, 1 and 2 give 3; it needs
-        /// at least one existing row, as Last() and [0] throw on an empty catalog.
+        /// The new ID is the last row's ID plus one, e.g. rows with IDs 0, 1 and 2 give 3; the
+        /// first row of an empty catalog gets ID 0 and the selected catalog's name.
         /// </summary>
         private void AddPipeDataRow()
         {
+            var contents = CatalogContents;
             var data = new PipeStandardData()
             {
-                ID = CatalogContents.Last().ID + 1,
-                Catalog = CatalogContents[0].CatalogName,
+                ID = contents.Count > 0 ? contents.Last().ID + 1 : 0,
+                Catalog = contents.Count > 0 ? contents[0].CatalogName : SelectedCatalog,
             };
 
             var catalog = new SlopeCatalogSettings();
@@ -420,7 +421,11 @@ namespace PipeNetworkTools.UI.ViewModels
                             string fileName = Path.GetFileName(sourcePath);
                             string destPath = Path.Combine(Path.Combine(AppData.AppPath, "SlopeCatalogs"), fileName);
 
-                            if (File.Exists(destPath))
+                            if (string.Equals(Path.GetFullPath(sourcePath), Path.GetFullPath(destPath), StringComparison.OrdinalIgnoreCase))
+                            {
+                                copyCatalog = false;
+                            }
+                            else if (File.Exists(destPath))
                             {
                                 var result = UiUtility.ShowMessageBoxQuestion(UIStrings.WindowTitleCatalogFileExists, UIStrings.MessageBoxSelectedCatalogFileExists, UIStrings.MessageBoxOverwriteCatalogPrompt);
 
