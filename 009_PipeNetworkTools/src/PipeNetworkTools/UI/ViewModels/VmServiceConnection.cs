@@ -174,8 +174,8 @@ namespace PipeNetworkTools.UI.ViewModels
                     // Configure slope settings
                     bool uspcent = true;
                     // SlopeModeUseGlobals picks which settings object supplies the slope mode, and
-                    // Settings must be non-null here even though the outer test lets it be null.
-                    if (_serviceConnection.Settings.SlopeModeUseGlobals)
+                    // the global slope mode is used when Settings is null.
+                    if (_serviceConnection.Settings == null || _serviceConnection.Settings.SlopeModeUseGlobals)
                     {
                         if (_serviceConnection.SettingsGlobals.SlopeMode == SlopeMode.VerticalPerUnitLength)
                             uspcent = false;
@@ -217,7 +217,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 {
                     // Configure slope settings
                     bool uspcent = true;
-                    if (_serviceConnection.Settings.SlopeModeUseGlobals)
+                    if (_serviceConnection.Settings == null || _serviceConnection.Settings.SlopeModeUseGlobals)
                     {
                         if (_serviceConnection.SettingsGlobals.SlopeMode == SlopeMode.VerticalPerUnitLength)
                             uspcent = false;
