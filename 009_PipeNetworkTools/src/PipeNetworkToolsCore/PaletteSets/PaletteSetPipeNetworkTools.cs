@@ -356,8 +356,7 @@ namespace PipeNetworkToolsCore.PaletteSets
         }
         /// <summary>
         /// Removes at most one tab and one tracked control, the last of each whose name matches.
-        /// Tracked controls are matched on the UserControl's Name, not on the view model's
-        /// PaletteName.
+        /// Tracked controls are matched on the view model's PaletteName.
         /// </summary>
         internal static void RemovePalette(string paletteName)
         {
@@ -384,7 +383,7 @@ namespace PipeNetworkToolsCore.PaletteSets
             {
                 for (int i = controls.Count - 1; i >= 0; i--)
                 {
-                    if (controls[i].Name == paletteName)
+                    if (controls[i].DataContext != null && ((dynamic)controls[i].DataContext).PaletteName == paletteName)
                     {
                         controls.RemoveAt(i);
                         break;
