@@ -68,6 +68,8 @@ namespace TelteVio
             // ribbon code samples do.
             if (ComponentManager.Ribbon == null)
                 ComponentManager.ItemInitialized += ComponentManager_ItemInitialized;
+            else
+                Application.Idle += Application_Idle;
         }
 
 
@@ -232,9 +234,10 @@ namespace TelteVio
 
                     }
                 }
-                if (!found)
+                if (!found && PnptSettings != null && PnptSettings.ShowRibbon)
                 {
                     CreateInitialRibbon();
+                    AddPanels();
                 }
                 Application.Idle -= Application_Idle;
             }
