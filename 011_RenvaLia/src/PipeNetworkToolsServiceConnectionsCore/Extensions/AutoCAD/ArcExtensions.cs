@@ -15,6 +15,8 @@ namespace PipeNetworkToolsServiceConnectionsCore.Extensions.AutoCAD
             // Bulge is the tangent of a quarter of the included angle, so a half-circle arc (π
             // radians) gives tan(π/4) = 1.
             double d = arc.EndAngle - arc.StartAngle;
+            if (d < 0.0)
+                d += 2.0 * Math.PI;
             return Math.Tan(d / 4.0);
         }
     }
