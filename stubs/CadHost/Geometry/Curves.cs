@@ -155,15 +155,15 @@ namespace Autodesk.AutoCAD.Geometry
 
     public class EllipticalArc3d : Curve3d
     {
-        public EllipticalArc3d(Point3d center, Vector3d normal, Vector3d majorAxis, double majorRadius, double minorRadius, double startAngle, double endAngle)
+        public EllipticalArc3d(Point3d center, Vector3d majorAxis, Vector3d minorAxis, double majorRadius, double minorRadius, double startAngle, double endAngle)
         {
-            Center = center; Normal = normal.GetNormal(); MajorAxis = majorAxis.GetNormal();
+            Center = center; MajorAxis = majorAxis.GetNormal(); MinorAxis = minorAxis.GetNormal();
             MajorRadius = majorRadius; MinorRadius = minorRadius; StartAngle = startAngle; EndAngle = endAngle;
         }
         public Point3d Center { get; }
-        public Vector3d Normal { get; }
+        public Vector3d Normal => MajorAxis.CrossProduct(MinorAxis).GetNormal();
         public Vector3d MajorAxis { get; }
-        public Vector3d MinorAxis => Normal.CrossProduct(MajorAxis).GetNormal();
+        public Vector3d MinorAxis { get; }
         public double MajorRadius { get; }
         public double MinorRadius { get; }
         public double StartAngle { get; }

@@ -130,7 +130,7 @@ namespace PipeNetworkToolsServiceConnectionsCore.Extensions.AutoCAD
                             return null;
                         }
                             
-                        using (var ellipticalArc3d = new EllipticalArc3d(earc.Center, earc.Normal, earc.MajorAxis,
+                        using (var ellipticalArc3d = new EllipticalArc3d(earc.Center, earc.MajorAxis, earc.MinorAxis,
                                                      earc.MajorRadius, earc.MinorRadius, earc.StartAngle, earc.EndAngle))
                             return new MELMEVEXEllipticalArc3d(ellipticalArc3d);
 
