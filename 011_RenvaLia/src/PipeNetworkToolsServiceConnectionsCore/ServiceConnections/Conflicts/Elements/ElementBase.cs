@@ -119,7 +119,7 @@ namespace PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts.El
                         {
                             if (queriedCurve == null) continue;
                             // pt1 lies on this element's edge and pt2 on the queried edge, and
-                            // Conflict receives them in that order.
+                            // Conflict receives them in reverse order, the part point first.
                             compareCurve.GetClosestPointTo(queriedCurve, out var pt1, out var pt2);
                             var dist = pt1.DistanceTo(pt2);
                             if (dist < minSoFar)
@@ -143,7 +143,7 @@ namespace PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts.El
             // placed at the closest pair found.
             if (minSoFar.IsLessThanOrEqual(conflictParams.TestDistance))
             {
-                conflicts.Add(new Conflict(partId, onPartName, Name, ObjId, minPt1, minPt2, ConflictType));
+                conflicts.Add(new Conflict(partId, onPartName, Name, ObjId, minPt2, minPt1, ConflictType));
             }
 
             return conflicts;
