@@ -138,6 +138,13 @@ namespace PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts.El
             // end after alignment.
             var seglen = StartPoint.DistanceTo(EndPoint);
 
+            // A segment whose end points coincide has no length, so it has no solid and no edges.
+            if (StartPoint.IsEqualTo(EndPoint))
+            {
+                Edges = new List<(MELMEVEXCurve3d curve3d, MELMEVEXCurve curve)>();
+                return Edges;
+            }
+
             //create a cylinder with a radius of 0.1, centered on 0,0,0 along the z axis
             var solid3d = new Solid3d();
             // CreateFrustum centres the solid on the origin with its height along Z, so it spans
