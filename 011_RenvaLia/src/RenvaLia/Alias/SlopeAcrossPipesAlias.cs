@@ -50,14 +50,14 @@ namespace RenvaLia.Alias
 
 			foreach (ObjectId id in partIDColl)
 			{
-				Entity ent = id.GetObject(OpenMode.ForRead) as Entity;
-				// The drop is computed for every id but is not used within this loop.
+				Entity ent = id.GetObject(OpenMode.ForWrite) as Entity;
+				// The drop is computed for every id and applied to the pipes after the first.
 				elev = GetStructureDrop(appData, nullJump, id);
 
 				if (ent is Pipe pipe)
 				{
-					// Only the first pipe in the collection is set. It fixes the held end at
-					// startElev and slopes it, and later pipes stay unchanged here.
+					// The first pipe in the collection fixes the held end at startElev and slopes
+					// it, and later pipes continue from the previous pipe.
 					if (firstPipeFound)
 					{
 						if (holdStart)
@@ -77,6 +77,24 @@ namespace RenvaLia.Alias
 							prevPt = pipe.StartPoint.ToPoint2d();
 						}
 						firstPipeFound = false;
+					}
+					else
+					{
+						SetPipeSlope(pipe, prevPt, slope, elevationMode, prevElevation, elev, out double endElev);
+						bool heldStart = PipeNetworkTools.UI.GenPipeNetworkFunctions.HoldStart(prevPt,
+							pipe.StartPoint.ToPoint2d(), pipe.EndPoint.ToPoint2d());
+						if (heldStart)
+						{
+							prevElevation = PipeNetworkTools.UI.GenPipeNetworkFunctions.GetPipeEndElevation(
+								pipe, elevationMode);
+							prevPt = pipe.EndPoint.ToPoint2d();
+						}
+						else
+						{
+							prevElevation = PipeNetworkTools.UI.GenPipeNetworkFunctions.GetPipeStartElevation(
+								pipe, elevationMode);
+							prevPt = pipe.StartPoint.ToPoint2d();
+						}
 					}
 				}
 			}
