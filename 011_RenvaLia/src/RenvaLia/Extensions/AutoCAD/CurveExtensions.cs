@@ -26,7 +26,7 @@ namespace RenvaLia.Extensions.AutoCAD
 
         public static double GetClosestDistanceHorizontalTo(this Curve curve, Point3d pt3d)
         {
-            var ptOnCurve = curve.GetClosestPointTo(pt3d, false);
+            var ptOnCurve = curve.GetClosestPointToProjected(pt3d);
             return ptOnCurve.ToPoint2d().GetDistanceTo(pt3d.ToPoint2d());
         }
 
