@@ -11,8 +11,7 @@ namespace RenvaLia.Extensions.AutoCAD
 {
     /// <summary>
     /// Editor selection helpers. Each returns an empty list when nothing is selected or the prompt
-    /// is cancelled, except GetPipesOrStructures and GetPipesOrPolylines, which do not guard
-    /// against a null result.
+    /// is cancelled.
     /// </summary>
     public static class EditorExtensions
     {
@@ -89,7 +88,11 @@ namespace RenvaLia.Extensions.AutoCAD
                 PromptRemoveString = $"{Environment.NewLine}{ObroTia.Alias.PromptStringsAlias.PromptRemovePolylines}: "
             };
             var objIds = PipeNetworkTools.GenSelectionPrompts.PromptForObjectsByType(ref promptData);
-            // objIds is not null-checked here, so a null result from the prompt throws.
+            // A null result from the prompt yields an empty list.
+            if (objIds == null)
+            {
+                return new List<ObjectId>();
+            }
             return objIds.OfType<ObjectId>().ToList();
         }
 
@@ -105,6 +108,10 @@ namespace RenvaLia.Extensions.AutoCAD
                 PromptRemoveString = $"{Environment.NewLine}{ObroTia.Alias.PromptStringsAlias.PromptRemovePolylines}: "
             };
             var objIds = PipeNetworkTools.GenSelectionPrompts.PromptForObjectsByType(ref promptData);
+            if (objIds == null)
+            {
+                return new List<ObjectId>();
+            }
             return objIds.OfType<ObjectId>().ToList();
         }
 
