@@ -45,6 +45,7 @@ namespace RenvaLia.Extensions.AutoCAD
 
             // Split parameters must be ascending, so the order of startPt and endPt is lost here
             // and put back by reversing below.
+            var reverse = pts[0] > pts[1];
             pts.Sort();
 
             var pars = new DoubleCollection();
@@ -78,9 +79,9 @@ namespace RenvaLia.Extensions.AutoCAD
 
                 found = true;
                 partialPoly = curve as Polyline;
-                // A piece that starts at the second split point runs the opposite way and is
+                // When startPt lies further along than endPt the piece runs the opposite way and is
                 // turned round.
-                if (curve.StartPoint.IsCloseXY(newPt2, tol))
+                if (reverse)
                 {
                     partialPoly.ReverseCurve();
                 }
