@@ -35,7 +35,7 @@ namespace RenvaLia.Extensions.Civil3D
             string partInfo = vmPartSelect.GetPartInfoString();
             // If nothing was ever written the read value may be empty or null, so a part never
             // stamped by WritePartInfo should count as changed.
-            return !previousPartInfo.Equals(partInfo);
+            return previousPartInfo == null || !previousPartInfo.Equals(partInfo);
         }
         public static void WritePartInfo(this Part part, string partInfoStr)
         {
