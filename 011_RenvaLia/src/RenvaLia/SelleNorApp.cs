@@ -112,8 +112,8 @@ namespace RenvaLia
         }
 
         /// <summary>
-        /// This runs on every creation and activation, with no guard against subscribing twice. A
-        /// document that is activated again gets its handlers added again.
+        /// This runs on every creation and activation. Handlers are removed before being added, so a
+        /// document that is activated again keeps a single subscription.
         /// </summary>
         private static void ProcessDocument(Document doc)
         {
@@ -127,7 +127,9 @@ namespace RenvaLia
 
                 doc.CommandWillStart -= OnCommandStarted;
                 doc.CommandWillStart += OnCommandStarted;
+                doc.CommandEnded -= OnCommandEnded;
                 doc.CommandEnded += OnCommandEnded;
+                doc.Editor.EnteringQuiescentState -= OnEnteringQuiescentState;
                 doc.Editor.EnteringQuiescentState += OnEnteringQuiescentState;
 
                 RegisterObjectEvents(doc.Database);
@@ -179,8 +181,11 @@ namespace RenvaLia
 
         public static void RegisterObjectEvents(Database db)
         {
+            db.ObjectAppended -= OnObjectAppended;
             db.ObjectAppended += OnObjectAppended;
+            db.ObjectModified -= OnObjectModified;
             db.ObjectModified += OnObjectModified;
+            db.ObjectErased -= OnObjectErased;
             db.ObjectErased += OnObjectErased;
 
         }
