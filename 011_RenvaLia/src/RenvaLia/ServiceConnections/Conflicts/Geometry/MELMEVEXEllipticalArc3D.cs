@@ -42,7 +42,7 @@ namespace RenvaLia.ServiceConnections.Conflicts.Geometry
         /// </summary>
         public override Curve3d GetCurve3d()
         {
-            return new EllipticalArc3d(Center, Normal, MajorAxis, MajorRadius, MinorRadius, StartAngle, EndAngle);
+            return new EllipticalArc3d(Center, MajorAxis, Normal.CrossProduct(MajorAxis), MajorRadius, MinorRadius, StartAngle, EndAngle);
         }
     }
 }
