@@ -448,13 +448,12 @@ namespace RenvaLia.ServiceConnections.Linking
                 try
                 {
                     // Curved links become curve pipes through the arc midpoint of the polyline.
-                    // Both ends use NodeA's centerline elevation, while straight pipes use each
-                    // node's own elevation.
+                    // Each end uses its own node's centerline elevation, as straight pipes do.
                     if (Bulge != 0)
                     {
                         using (var polyline = GetPolyline(Utils.DebugDrawPolyline))
                         {
-                            var pipeCurveGeom = new PipeCurveGeometry(LocationA.ToPoint3d(NodeA.PipeCenterlineElevation), polyline.GetPointAtParameter(0.5).ToPoint2d(), LocationB.ToPoint3d(NodeA.PipeCenterlineElevation));
+                            var pipeCurveGeom = new PipeCurveGeometry(LocationA.ToPoint3d(NodeA.PipeCenterlineElevation), polyline.GetPointAtParameter(0.5).ToPoint2d(), LocationB.ToPoint3d(NodeB.PipeCenterlineElevation));
                             PipeObjId = network.AddCurvePipe(pipeSelect.PartFamily.PartFamilyId.ToObjectId(), pipeSelect.PartSize.PartSizeId.ToObjectId(), pipeCurveGeom, false);
                         }
                     }
