@@ -264,7 +264,7 @@ namespace RenvaLia.ServiceConnections.Linking
                 // Reconnect pipes to structure...
                 foreach (var kvp in pipeDict)
                 {
-                    var pipe = kvp.Key.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Pipe;
+                    var pipe = kvp.Key.GetObject(OpenMode.ForWrite) as Autodesk.Civil.DatabaseServices.Pipe;
                     if (pipe == null)
                     {
                         System.Diagnostics.Debug.WriteLine("Unable to get connected pipe for structure move reconnection.");
@@ -838,7 +838,8 @@ namespace RenvaLia.ServiceConnections.Linking
                     continue;
 
                 Links.Remove(link);
-                link.NodeA.DeleteBranch(branchId, visitedNodes);
+                i--;
+                link.GetOppositeNode(this).DeleteBranch(branchId, visitedNodes);
             }
 
             visitedNodes[Id] = (Links.Count == 0);
@@ -958,14 +959,14 @@ namespace RenvaLia.ServiceConnections.Linking
                 // Extend link to main pipe (by altering node locations)
                 if (isStart)
                 {
-                    link.LocationA = Location.ToPoint2d();
+                    link.LocationA = polyline.StartPoint.ToPoint2d();
                     link.NodeA.OriginalSourceLocation = link.NodeA.Location.ToPoint2d();
                     link.NodeA.HasBeenAdjustedForMainNode = true;
                     link.NodeA.Location = Location = polyline.StartPoint;
                 }
                 else
                 {
-                    link.LocationB = Location.ToPoint2d();
+                    link.LocationB = polyline.EndPoint.ToPoint2d();
                     link.NodeB.OriginalSourceLocation = link.NodeB.Location.ToPoint2d();
                     link.NodeB.HasBeenAdjustedForMainNode = true;
                     link.NodeB.Location = polyline.EndPoint;
@@ -1030,6 +1031,7 @@ namespace RenvaLia.ServiceConnections.Linking
         // - -
         private void AddCompareNodesAndLinks(HashSet<Guid> visitedCompareNodeIds, Guid graphId, Guid branchId, BranchNode compareNode, Guid compareBranchId, List<BranchNode> graphNodesToAdd)
         {
+            BranchNode currentNode = this;
             while (compareNode.TryGetNextLink(compareBranchId, visitedCompareNodeIds, out BranchLink compareLink) && compareLink != null)
             {
                 BranchNode nodeForward = compareLink.GetOppositeNode(compareNode);
@@ -1039,12 +1041,13 @@ namespace RenvaLia.ServiceConnections.Linking
                 BranchNode branchNodeNew = new(nodeForward.Location, nodeForward.IsVertex);
                 graphNodesToAdd.Add(branchNodeNew);
 
-                // The link gets this node as one end, and the new node as the other.
-                BranchLink branchLinkNew = new(graphId, branchId, compareLink, this, branchNodeNew);
+                // The link gets the current node as one end, and the new node as the other.
+                BranchLink branchLinkNew = new(graphId, branchId, compareLink, currentNode, branchNodeNew);
                 branchNodeNew.Links.Add(branchLinkNew);
-                compareNode.Links.Add(branchLinkNew);
+                currentNode.Links.Add(branchLinkNew);
 
                 compareNode = nodeForward;
+                currentNode = branchNodeNew;
             }
         }
 
