@@ -544,9 +544,10 @@ namespace RenvaLia.ServiceConnections.Linking
                 mainBranchPolyline.GetPartialPolyline(connectionStructureData.Node.Location, mainBranchPolyline.EndPoint) :
                 mainBranchPolyline.GetPartialPolyline(mainBranchPolyline.StartPoint, connectionStructureData.Node.Location))
             {
-                if (intermediateStructure.Slope > 0)
+                if (!(intermediateStructure.Slope > 0))
                 {
-                    // Only the positive-slope path is reversed before surface sampling.
+                    // Only the path that ends at the connection structure is reversed before
+                    // surface sampling, so station 0 always lies at the connection structure.
                     path.ReverseCurve();
                 }
                 // The temporary polyline has to be in the database so the surface can be sampled
@@ -628,12 +629,12 @@ namespace RenvaLia.ServiceConnections.Linking
                 return false;
             }
 
-            // With AddPipe off or no connection structure, any old pipe is removed and false is
-            // returned even though the end node was placed.
+            // With AddPipe off or no connection structure, any old pipe is removed and true is
+            // returned, since the end node was placed.
             if (!endStructure.AddPipe || connectionStructureData == null)
             {
                 DeletePipe();
-                return false;
+                return true;
             }
 
             if (connectionStructureData.Part is not VmStructure connectedStructureVm)
@@ -716,14 +717,15 @@ namespace RenvaLia.ServiceConnections.Linking
 
                     return true;
                 // The centerline is set EndCover below the ground at the last branch node. With no
-                // valid surface, the branch node's current SurfaceElevation is used.
+                // valid TIN surface, the branch node's current SurfaceElevation is used.
                 case SCSettings.Enums.EndStructureElevationMode.MinStructureCover:
                     var testStructure = mainBranch.StartNode.GetLastBranchNode(new HashSet<Guid>(), mainBranch.Id);
 
                     if (surfObjId.IsValid())
                     {
                         var surface = surfObjId.GetObject(OpenMode.ForRead) as TinSurface;
-                        testStructure.SurfaceElevation = surface.GetSurfaceElevationAtPoint(testStructure.Location);
+                        if (surface != null)
+                            testStructure.SurfaceElevation = surface.GetSurfaceElevationAtPoint(testStructure.Location);
                     }
 
                     if (Node == null)
