@@ -580,6 +580,7 @@ namespace RenvaLia.ServiceConnections.Linking
                         // Only the shorter children are added here; the longest one is already
                         // merged into currentBranch, which is added next, after its children.
                         foundBranches.AddRange(newBranchesSorted.Skip(1));
+                        currentBranch.UpdateLength();
                         foundBranches.Add(currentBranch);
                         break;
                     }
@@ -685,8 +686,8 @@ namespace RenvaLia.ServiceConnections.Linking
                         // Assign id to a new guid like the every other branch that wasn;t the same as the currentBranch
                         if (branch0.Id != currentBranch.Item2.Id)
                         {
-                            var (isNew1, branch1) = newAndExistingBranches2Sorted.Where(b => b.Item2.Id != currentBranch.Item2.Id).FirstOrDefault();
-                            branch1.StartNode.AdjustBranchIds(new HashSet<Guid>(), Guid.NewGuid(), branch1.Id);
+                            var (isNew1, branch1) = newAndExistingBranches2Sorted.Where(b => b.Item2.Id == currentBranch.Item2.Id).FirstOrDefault();
+                            branch1?.StartNode.AdjustBranchIds(new HashSet<Guid>(), branch1.Id, Guid.NewGuid());
                         }
                         // The longest child inherits the current branch id, so an existing branch
                         // keeps its identity across updates when it stays the longest run.
@@ -776,7 +777,7 @@ namespace RenvaLia.ServiceConnections.Linking
                         }
                     case VmTemplateSlope tempSlope:
                         {
-                            var (outerPipeSizeDiameter, innerPipeSizeDiameter) = tempSlope.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempSlope.PipeSelect.PartSize) : (0, 0);
+                            var (innerPipeSizeDiameter, outerPipeSizeDiameter) = tempSlope.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempSlope.PipeSelect.PartSize) : (0, 0);
                             var startTopPipeElev = tempSlope.GetStartTopPipeElevation(MainPipeCenterElevation, MainPipeDiameterOrHeight, MainPipeWallThickness, outerPipeSizeDiameter, innerPipeSizeDiameter, out var _);
 
                             Utils.WriteDebugMessage($"Slope_Crown: {startTopPipeElev:0.000} Slope: {tempSlope.Slope:0.000000}");
@@ -822,6 +823,8 @@ namespace RenvaLia.ServiceConnections.Linking
                                 }
                             }
                             GetConflictsTestValues(template.ConflictParams, pipeCurves, potentialConflicts, out var minVertConflictAboveCustom, out var minVertConflictBelowCustom);
+                            testValues.ConflictAbove = minVertConflictAboveCustom;
+                            testValues.ConflictBelow = minVertConflictBelowCustom;
                             Utils.WriteDebugMessage($"TestValues_Custom: {template.Name} {testValues.ToDebugString()}");
                             break;
                         }
@@ -1553,6 +1556,8 @@ namespace RenvaLia.ServiceConnections.Linking
                     {
                         Graph.Remove(node);
                     }
+                    Branches.RemoveAt(i);
+                    continue;
                 }
                 else
                 {
