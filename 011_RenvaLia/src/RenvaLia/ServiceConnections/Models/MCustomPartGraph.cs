@@ -56,10 +56,12 @@ namespace RenvaLia.ServiceConnections.Models
 
 
         /// <summary>
-        /// Id and MainNodeId are not copied here, so Id stays Guid.Empty and MainNodeId stays null.
+        /// Id and MainNodeId are copied from the linking graph.
         /// </summary>
         public MCustomPartGraph(ServiceConnectionGraph graph, Guid templateId, string templateName)
         {
+            Id = graph.Id;
+            MainNodeId = graph.MainNodeId;
             var mBranchLinksProcessed = new Dictionary<Guid, MBranchLink>();
             BranchNodes = graph.Graph.Select(n => new MBranchNode(n, mBranchLinksProcessed)).ToList();
             BranchLinks = mBranchLinksProcessed.Values.ToList();
