@@ -319,9 +319,9 @@ namespace RenvaLia.Utilities
                 return dbDict;
 
             dbDict = new DBDictionary();
-            // The new dictionary is not passed to AddNewlyCreatedDBObject. Callers depend on the
-            // transaction state for it.
+            // The new dictionary is added to the top transaction of the dictionary's database.
             nod.SetAt(key, dbDict);
+            nod.Database.TransactionManager.AddNewlyCreatedDBObject(dbDict, true);
             return dbDict;
         }
     }
