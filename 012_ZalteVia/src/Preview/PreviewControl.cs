@@ -32,8 +32,8 @@ namespace ZalteVia.Preview
 				ReAdjust = false;
 				// Setting a template refreshes the bounds but keeps the current Adjustment,
 				// because ReAdjust is cleared first; only ZoomToExtents recomputes it. A null
-				// value throws here.
-				AdjustDeviation(value.Parts);
+				// value skips the bounds refresh.
+				AdjustDeviation(value?.Parts);
 			}
 		}
 
@@ -91,8 +91,8 @@ namespace ZalteVia.Preview
 			//Draw surface
 			var surfacePoint1 = new VmPoint2d(Template.VmCanvas.MainPipeLocation.X - 10, Template.VmCanvas.SurfaceElevation);
 			// The surface runs from 10 units left of the main pipe to 10 units past the rightmost
-			// structure. Max throws when Parts holds no VmStructure.
-			var surfacePoint2 = new VmPoint2d(Template.Parts.Where(x => x is ZalteVia.ViewModels.Settings.Templates.VmStructure).Select(x => (x as ZalteVia.ViewModels.Settings.Templates.VmStructure).Location.X).Max() + 10, Template.VmCanvas.SurfaceElevation);
+			// structure, or past the main pipe when Parts holds no VmStructure.
+			var surfacePoint2 = new VmPoint2d(Template.Parts.Where(x => x is ZalteVia.ViewModels.Settings.Templates.VmStructure).Select(x => (x as ZalteVia.ViewModels.Settings.Templates.VmStructure).Location.X).DefaultIfEmpty(Template.VmCanvas.MainPipeLocation.X).Max() + 10, Template.VmCanvas.SurfaceElevation);
 
 			GraphicItems.Add(new ZalteVia.Preview.LineObject(null, surfacePoint1, surfacePoint2, System.Windows.Media.Colors.Gray, 0.15));
 
