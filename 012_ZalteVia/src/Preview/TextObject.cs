@@ -96,10 +96,10 @@ namespace ZalteVia.Preview
 		#region Dependency Properties
 
 		/// <summary>
-		/// Owner type is TextObject, not this class.
+		/// Owner type is this class.
 		/// </summary>
 		public static readonly DependencyProperty LocationPointProperty =
-			DependencyProperty.Register(nameof(LocationPoint), typeof(Point), typeof(TextObject),
+			DependencyProperty.Register(nameof(LocationPoint), typeof(Point), typeof(TextObjectLegend),
 				new FrameworkPropertyMetadata(default(Point), FrameworkPropertyMetadataOptions.AffectsRender));
 
 		public Point LocationPoint
@@ -109,7 +109,7 @@ namespace ZalteVia.Preview
 		}
 
 		public static readonly DependencyProperty TextProperty =
-			DependencyProperty.Register(nameof(Text), typeof(string), typeof(TextObject),
+			DependencyProperty.Register(nameof(Text), typeof(string), typeof(TextObjectLegend),
 				new FrameworkPropertyMetadata("", FrameworkPropertyMetadataOptions.AffectsRender));
 
 		public string Text
@@ -119,7 +119,7 @@ namespace ZalteVia.Preview
 		}
 
 		public static readonly DependencyProperty ColorProperty =
-			DependencyProperty.Register(nameof(Color), typeof(Color), typeof(TextObject),
+			DependencyProperty.Register(nameof(Color), typeof(Color), typeof(TextObjectLegend),
 				new FrameworkPropertyMetadata(Colors.Gray, FrameworkPropertyMetadataOptions.AffectsRender));
 
 		public Color Color
