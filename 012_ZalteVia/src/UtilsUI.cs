@@ -43,9 +43,9 @@ namespace ZalteVia {
         /// <returns>Resulting 2d point.</returns>
         public static VmPoint2d GetIntersectionPoint(VmPoint2d location1, double slope1, VmPoint2d location2, double slope2, out string error) {
             // Equal slopes have no single crossing point, so the origin is returned only as a
-            // placeholder and callers must check error first. Two infinite slopes also compare
-            // equal here, so two vertical lines end up in this branch.
-            if (slope1 == slope2) {
+            // placeholder and callers must check error first. Two infinite slopes of either sign
+            // are also taken as parallel, so two vertical lines end up in this branch.
+            if (slope1 == slope2 || (double.IsInfinity(slope1) && double.IsInfinity(slope2))) {
                 error = RCR.ErrorSlopesAreParallel;
                 return new VmPoint2d(0, 0);
             } else {
