@@ -163,9 +163,9 @@ namespace ZalteVia.ViewModels.ServiceConnections
             #region Start Structure
             if (name.Contains("<[Start Structure]>"))
             {
-                // This throws when there are no branches, unlike the End Structure token, which
-                // falls back to an empty string.
-                name = name.Replace("<[Start Structure]>", Branches.FirstOrDefault().StartNode.StructureName);
+                // When there are no branches this falls back to an empty string, like the End
+                // Structure token.
+                name = name.Replace("<[Start Structure]>", Branches.FirstOrDefault()?.StartNode?.StructureName ?? "");
             }
             #endregion
 
