@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using SCSettings.Enums;
 using SCSettings.Extensions;
 using System.Text.RegularExpressions;
@@ -60,9 +61,9 @@ namespace ZalteVia.ViewModels.Settings.RuleSets
                 foreach (var variable in variables)
                 {                    
                     // Word boundaries stop a key such as D from matching inside another word. The
-                    // value is written with the current culture, so a comma decimal separator can
-                    // break the expression.
-                    parsedExpression = Regex.Replace(parsedExpression, @"\b" + variable.Key + @"\b", variable.Value.ToString());
+                    // value is written with the invariant culture, so the decimal separator is
+                    // always a point.
+                    parsedExpression = Regex.Replace(parsedExpression, @"\b" + variable.Key + @"\b", variable.Value.ToString(CultureInfo.InvariantCulture));
                 }               
                 
                 // Evaluate the expression using DataTable.Compute
