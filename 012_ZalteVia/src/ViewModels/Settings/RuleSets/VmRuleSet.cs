@@ -82,7 +82,7 @@ namespace ZalteVia.ViewModels.Settings.RuleSets
             var index = Condition == null ? 0 : Conditions.IndexOf(Condition);
             // When the last condition is selected, the new one goes before it, so a catch-all at
             // the end stays last.
-            if (index == Conditions.Count - 1)
+            if (index >= Conditions.Count - 1)
                 index--;
 
             var newCondition = new VmCondition(this)
