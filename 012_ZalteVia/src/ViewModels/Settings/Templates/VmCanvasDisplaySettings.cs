@@ -347,6 +347,8 @@ namespace ZalteVia.ViewModels.Settings.Templates
                 StructureSelectedColor = StructureSelected.Color.ToString(),
                 StructureOmitSelectedColor = StructureOmitSelected.Color.ToString(),
                 StructureOmitUnselectedColor = StructureOmitUnselected.Color.ToString(),
+                StructureOmitDiameterMultiplierSelected = StructureOmitDiameterMultiplierSelected,
+                StructureOmitDiameterMultiplierUnselected = StructureOmitDiameterMultiplierUnselected,
                 StructureDiameterMultiplierSelected = StructureDiameterMultiplierSelected,
                 StructureDiameterMultiplierUnselected = StructureDiameterMultiplierUnselected,
                 StructurePipeUnselectedColor = StructurePipeUnselected.Color.ToString(),
