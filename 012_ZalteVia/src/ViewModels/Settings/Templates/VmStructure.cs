@@ -476,15 +476,15 @@ namespace ZalteVia.ViewModels.Settings.Templates
                 Error = UIStringsAlias.ErrorEndStructureCannotBeSlope;
                 return;
             }
-            // The slopes are passed as ratios, for example 2 % becomes 0.02. Location is assigned
-            // before the error check, so a failed intersection still replaces Location with
-            // whatever the call returned.
-            Location = UtilsUI.GetIntersectionPoint(ConnectionStructure.Location, this.Slope / 100, ConnectionStructureIntersectionPoint.Location, SlopeIntersection / 100, out string err);
+            // The slopes are passed as ratios, for example 2 % becomes 0.02. Location is only
+            // replaced after a successful calculation.
+            VmPoint2d pt = UtilsUI.GetIntersectionPoint(ConnectionStructure.Location, this.Slope / 100, ConnectionStructureIntersectionPoint.Location, SlopeIntersection / 100, out string err);
             if (!string.IsNullOrEmpty(err))
             {
                 Error = err;
                 return;
             }
+            Location = pt;
             // Slope is not recomputed here, because it is an input of the intersection.
             UpdateDeltaXDeltaYAngleDistanceSlopeByIntersectionLocation(Location);
         }
@@ -507,7 +507,7 @@ namespace ZalteVia.ViewModels.Settings.Templates
                 Error = err;
                 return;
             }
-            // Unlike in the intersection case, Location is only replaced after a successful
+            // As in the intersection case, Location is only replaced after a successful
             // calculation, and the deltas are taken against the connection structure before
             // Location is set.
             UpdateDeltaXDeltaYAngleDistanceSlopeByIntersectionLocation(pt);
