@@ -262,6 +262,11 @@ namespace ZalteVia.ViewModels.Settings.Templates
                 Errors = UIStringsAlias.ErrorCannotMoveTheStartStructure;
                 return;
             }
+            // The End structure stays last, so it cannot move up.
+            if (Part.PartType == ServiceConnectionPartType.End)
+            {
+                return;
+            }
             // Index 1 cannot move up, since that would take the Start structure's place.
             if (partIndex == 1)
             {
@@ -286,8 +291,8 @@ namespace ZalteVia.ViewModels.Settings.Templates
                 Errors = UIStringsAlias.ErrorCannotMoveTheStartStructure;
                 return;
             }
-            // The last part has nothing below it to swap with.
-            if (partIndex == Parts.Count - 1)
+            // The last part has nothing below it to swap with, and no part may move below the End structure.
+            if (partIndex == Parts.Count - 1 || Parts[partIndex + 1].PartType == ServiceConnectionPartType.End)
             {
                 return;
             }
