@@ -105,11 +105,11 @@ namespace ZalteVia.ViewModels.Settings
             }
             // Sets the field directly so a matched saved size keeps its identity; the setter only
             // runs for the fallback.
-            _partSize = PartFamily.PartSizes.FirstOrDefault(x => x.PartSizeName == mPartSelect.PartSizeName);
+            _partSize = PartFamily?.PartSizes.FirstOrDefault(x => x.PartSizeName == mPartSelect.PartSizeName);
             if (_partSize == null)
             {
                 Parent.Parent.Parent.ServiceConnectionService.WriteMessage(UIStringsAlias.VmPartSelectPartsPartSizeNotFound + ": " + mPartSelect.PartSizeName);
-                PartSize = PartFamily.PartSizes.FirstOrDefault();
+                PartSize = PartFamily?.PartSizes.FirstOrDefault();
             }
         }
 
