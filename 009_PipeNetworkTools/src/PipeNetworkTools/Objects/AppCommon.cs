@@ -71,8 +71,8 @@ namespace PipeNetworkTools.Objects
          string specialThanks = "Special thanks to Example Partners Consulting for their expertise and assistance in development of this set of tools.";
          string specialThanksUrlLink = "https://partner.example/";
 
-         // An unknown feature code with a non-null appData matches no branch. software then stays
-         // null, and the update check below would throw.
+         // An unknown feature code with a non-null appData matches no branch and gets the general
+         // description below, as a missing appData does.
          if (appData != null)
          {
             // The three feature branches differ only in feature code, title, description, video
@@ -141,7 +141,7 @@ namespace PipeNetworkTools.Objects
                      AppIconPath = Graphics.UiOther.About_Logo_NetworkQuantitiesLabel
                   };
          }
-         else
+         if (software == null)
             software = new SoftwareDefinition
                (
                string.Empty, string.Empty, string.Empty, String.Empty, string.Empty, new Version(), "",

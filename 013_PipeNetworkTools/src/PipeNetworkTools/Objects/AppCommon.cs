@@ -121,7 +121,7 @@ namespace PipeNetworkTools.Objects
 					};
 				}
 			}
-			else
+			if (this.software == null)
 			{
                 this.software = new SoftwareDefinition(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, 
 					new Version(), "", dllFilesToLoad, acadDllsToLoad, loadOnDemand, thanksMsg, websiteLink, false, "", false, "")
