@@ -5,6 +5,7 @@ using PipeNetworkTools.UI.ViewModels;
 using PipeNetworkToolsCore.Classes;
 using MELMEVEX_AppCoreResources.Core;
 using RaldaTia.Localization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Autodesk.AutoCAD.Geometry;
@@ -267,7 +268,7 @@ namespace PipeNetworkTools.UI.Views
 
 				if (dg.SelectedItems.Count > 0)
 				{
-					foreach (VmPipeCrossingLabel item in dg.SelectedItems)
+					foreach (VmPipeCrossingLabel item in dg.SelectedItems.OfType<VmPipeCrossingLabel>())
 					{
 						// This uses the numeric ID directly rather than the hex handle lookup the
 						// menu handlers use.
