@@ -36,8 +36,8 @@ namespace PipeNetworkTools.UI.Views
         }
         private void PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            // Each keystroke is checked alone, so a typed "." fails the pattern and is blocked.
-            e.Handled = !IsNumberOnly(e.Text);
+            // Each keystroke is checked alone, and a typed "." is let through so decimal values can be typed.
+            e.Handled = !IsNumberOnly(e.Text) && e.Text != ".";
         }
         private void TextBoxPasting(object sender, DataObjectPastingEventArgs e)
         {
