@@ -33,11 +33,11 @@ namespace PipeNetworkStructureReport.Extensions
                     return structure.Position.X;
                 case "Northing":
                     return structure.Position.Y;
-                // One wall thickness is added, not two.
+                // The wall thickness is added on both faces.
                 case "OuterDiameterOrWidth":
-                    return structure.InnerDiameterOrWidth + structure.WallThickness;
+                    return structure.InnerDiameterOrWidth + structure.WallThickness * 2;
                 case "OuterLength":
-                    return structure.InnerLength + structure.WallThickness;
+                    return structure.InnerLength + structure.WallThickness * 2;
             }
 
             // Other names are read by reflection; a missing property gives null.
