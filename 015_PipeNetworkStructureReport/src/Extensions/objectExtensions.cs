@@ -40,7 +40,7 @@ namespace PipeNetworkStructureReport.Extensions
                 var doc = CivilApplication.ActiveDocument;
 
                 return ReportFormat.FormatDistance(
-                    (x.ToString() ?? string.Empty).ToDouble(),
+                    Convert.ToDouble(x),
                     doc.Settings.DrawingSettings.AmbientSettings.Distance.Unit.Value,
                     doc.Settings.DrawingSettings.AmbientSettings.Distance.Precision.Value,
                     doc.Settings.DrawingSettings.AmbientSettings.Distance.Rounding.Value,

@@ -766,15 +766,15 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
             try
             {
                 // The new value follows the type of the current value. String properties receive
-                // text. Numeric ones receive the value parsed as a double. Any other type is left
-                // unchanged.
+                // text. Numeric ones receive a number as a double, or text parsed as a double. Any
+                // other type is left unchanged.
                 if (dynBlckRefProp.Value is string)
                 {
                     dynBlckRefProp.Value = value ?? "";
                 }
                 else if (dynBlckRefProp.Value.IsNumeric())
                 {
-                    dynBlckRefProp.Value = isAngle ? ((value ?? "").ToString()).ToDouble() : ((value ?? "").ToString()).ToDouble();
+                    dynBlckRefProp.Value = value.IsNumeric() ? Convert.ToDouble(value) : ((value ?? "").ToString()).ToDouble();
                 }
             }
             catch (Exception ex)
