@@ -35,7 +35,7 @@ namespace PipeNetworkStructureReport.PrecastBarrels
             // Unused sizes give an empty string so they add nothing to the report.
             if (Count == 0) { return ""; }
             else
-                return Count.ToString() + " pieces of " + HeightMMorInch.ToString() + " " + (Utilities.ReportConverter.IsMetric ? " mm " : " ft ") + "<BR>";
+                return Count.ToString() + " pieces of " + HeightMMorInch.ToString() + " " + (Utilities.ReportConverter.IsMetric ? " mm " : " in ") + "<BR>";
         }
 
         #region Settings
