@@ -608,6 +608,7 @@ namespace PipeNetworkStructureReport.StructureReport
             else return;
             //get the list of structures
             var structures = GetStructures(objIds);
+            numReports = (int)Math.Ceiling((structures.Count / (double)structPerBorder));
 
             //start of basepoint for viewport generation used later
             var startBasePt = basePt;
