@@ -79,9 +79,9 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels.Blocks
                 {
                     Dynamics.Add(dyn);
                 }
-                // A block with dynamic properties but no attribute definitions returns before
-                // setting the flag, so a later call adds its dynamic properties again.
-                if (!btr.HasAttributeDefinitions) return;
+                // A block with dynamic properties but no attribute definitions sets the flag and
+                // returns here, as there is nothing more to collect.
+                if (!btr.HasAttributeDefinitions) { HasCollectedAtts = true; return; }
                 // Only attribute definitions are kept; other entities in the definition are
                 // skipped by their object class before being opened.
                 foreach (ObjectId id in btr.Cast<ObjectId>().Where(x => x.ObjectClass.IsDerivedFrom(RXClass.GetClass(typeof(AttributeDefinition)))))
