@@ -11,6 +11,7 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels
     public class VmSheetSet : BaseViewModel<SettingsSRSheetSet>
     {
         private VmSubSet _subSet;
+        private SettingsSRSheetSet _pendingSetting;
         /// <summary>
         /// Name of the first entry in SubSets, standing for the sheet set root rather than a real
         /// subset.
@@ -49,6 +50,8 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels
             LoopThroughSheetSetForSubSets(subSetNameDict, compEnum);
             SubSet = SubSets.FirstOrDefault();
             IsSubSetsLoaded = true;
+            if (_pendingSetting?.SubSet is not null) ApplySettings(_pendingSetting);
+            _pendingSetting = null;
         }
 
         private void LoopThroughSheetSetForSubSets(Dictionary<string, int> subSetNameDict, IAcSmEnumComponent compEnum)
@@ -125,6 +128,7 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels
         public override void ApplySettings(SettingsSRSheetSet setting)
         {
             if (setting is null) return;
+            if (!IsSubSetsLoaded) _pendingSetting = setting;
             // Matches on name only, ignoring case, so with duplicate names the first one is taken;
             // an unknown name falls back to the first entry.
             SubSet = setting.SubSet is not null 
