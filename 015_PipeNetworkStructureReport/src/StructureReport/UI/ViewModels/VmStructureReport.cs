@@ -56,7 +56,7 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels
             // Names taken from both base entity types are removed from every property list below,
             // along with the names removed after this.
             var objTypeProps = typeof(Entity).GetProperties().Select(x => x.Name).ToList();
-            objTypeProps.AddRange(typeof(Civil.DatabaseServices.Entity).GetProperties().Select(x => x.Name));
+            objTypeProps = objTypeProps.Union(typeof(Civil.DatabaseServices.Entity).GetProperties().Select(x => x.Name)).ToList();
             objTypeProps.Remove("FolderId");
             objTypeProps.Remove("StyleName");
             objTypeProps.Remove("Description");
