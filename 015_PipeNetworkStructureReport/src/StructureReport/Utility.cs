@@ -136,10 +136,11 @@ namespace PipeNetworkStructureReport.StructureReport
 
                                 ObjectIdCollection idsToClone = new ObjectIdCollection { sourceBTRId };
                                 IdMapping mapping = new IdMapping();
-                                // Replace only matters for a record that already exists under the
-                                // same name, and the check above already rules that out for the
-                                // block itself.
-                                sourceDb.WblockCloneObjects(idsToClone, targetDb.BlockTableId, mapping, DuplicateRecordCloning.Replace, false);
+                                // Ignore keeps any record that already exists under the same name,
+                                // so the drawing's own layers, linetypes and nested blocks stay as
+                                // they are; the check above already rules that out for the block
+                                // itself.
+                                sourceDb.WblockCloneObjects(idsToClone, targetDb.BlockTableId, mapping, DuplicateRecordCloning.Ignore, false);
 
                                 // The mapping pairs each source id with its clone in the target
                                 // database.

@@ -11,7 +11,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum DwgVersion { Newest = 1 }
     public enum FileOpenMode { OpenForReadAndAllShare = 3 }
-    public enum DuplicateRecordCloning { Replace = 2 }
+    public enum DuplicateRecordCloning { Ignore = 1, Replace = 2 }
 
     public class Database : RXObject
     {
