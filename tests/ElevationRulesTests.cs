@@ -148,5 +148,22 @@ namespace PipeNetworkTools.Tests
         {
             Assert.Equal(text, Formatting.ConvertToStation(station, precision));
         }
+
+        // Under a comma culture the zeros are added after the culture's own decimal mark.
+        [Fact]
+        public void CorrectPrecisionUnderACommaCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("7,80", Formatting.CorrectPrecision(7.8, 2));
+                Assert.Equal("7,80", Formatting.CorrectPrecision("7,8", 2));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
