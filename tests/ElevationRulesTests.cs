@@ -149,7 +149,7 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(text, Formatting.ConvertToStation(station, precision));
         }
 
-        // Under a comma culture the zeros are added after the culture's own decimal mark.
+        // Under a comma culture the zeros are added around the culture's own decimal mark.
         [Fact]
         public void CorrectPrecisionUnderACommaCulture()
         {
@@ -159,6 +159,7 @@ namespace PipeNetworkTools.Tests
             {
                 Assert.Equal("7,80", Formatting.CorrectPrecision(7.8, 2));
                 Assert.Equal("7,80", Formatting.CorrectPrecision("7,8", 2));
+                Assert.Equal("07,80", Formatting.LeadingDigits("7,80", 1));
             }
             finally
             {
