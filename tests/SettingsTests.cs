@@ -158,7 +158,7 @@ namespace PipeNetworkTools.Tests
         }
 
         // The tab control builds one tab per displayed settings class from the view and view model it names,
-        // and stops at the first that is missing.
+        // and skips one that is missing.
         [Fact]
         public void EverySettingsTabNamesItsViewAndViewModel()
         {
