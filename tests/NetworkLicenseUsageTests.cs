@@ -33,6 +33,15 @@ namespace PipeNetworkTools.Tests
                 data.RemoveServer.Execute(data.Servers[0]);
                 Assert.Equal(";27001@lic2", Registry.GetValue(Key, Name, null));
                 Assert.Equal("27001@lic2", new NetworkData().Servers.Single().ToString());
+
+                // A server added while Remember was off is not stored: removing it keeps the stored ones.
+                var unsaved = new Server("lic3", "27003");
+                var saved = new Server("lic4", "27004");
+                data.Servers.Add(unsaved);
+                data.Servers.Add(saved);
+                data.SaveServerToRegistry(saved);
+                data.RemoveServer.Execute(unsaved);
+                Assert.Equal(";27001@lic2;27004@lic4", Registry.GetValue(Key, Name, null));
             }
             finally
             {
