@@ -148,6 +148,16 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(new[] { "Annotative", "Clash", "Near" }, new[] { settings.ProfileDimStyle, settings.ConflictStyleName, settings.ProximityStyleName });
         }
 
+        // The crossing table tab's style editor keeps a descending sort when the sort column is picked.
+        [Fact]
+        public void TableStyleEditorKeepsADescendingSort()
+        {
+            Host.Run("network.xml", "");
+            var style = new BelteRix.TableStyle { SortDataByColumnNumber = -2 };
+            new VmTableStyleEditor(style).SortOrderIndex = 3;
+            Assert.Equal(-3, style.SortDataByColumnNumber);
+        }
+
         // The Create Profile tab (and the Create Profile window, which shows the same view) picks its layer from the drawing's.
         [Fact]
         public void CreateProfileTabListsTheDrawingsLayers()
