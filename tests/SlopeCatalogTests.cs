@@ -79,6 +79,15 @@ namespace PipeNetworkTools.Tests
         }
 
         [Fact]
+        public void AddItemGivesAnEmptyCatalogItsFirstRow()
+        {
+            File.WriteAllText(Path.Combine(folder, "Empty.xml"), "<Standards />");
+            vm.SelectedCatalog = "Empty.xml";
+            vm.CommandAddItem.Execute(new object());
+            Assert.Equal(new[] { 0 }, Ids());
+        }
+
+        [Fact]
         public void DeleteCatalogRemovesTheFileAndSelectsTheNextOne()
         {
             string deleted = vm.SelectedCatalog;
