@@ -146,6 +146,14 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(new[] { Id(0x143), Id(0x142), Id(0x142), Id(0x141) }, new[] { p2.StartStructureId, p2.EndStructureId, p1.StartStructureId, p1.EndStructureId });
         }
 
+        // The End choice saved by the first run holds the picked pipe at its end, as typing End does: the run already flows to S3.
+        [Fact]
+        public void SwitchPipeStartEndCoordsHoldsThePipeAtTheSavedEnd()
+        {
+            Host.Run("network.xml", "MELMEVEX_SwitchPipeStartEndCoords\nNetwork\n144\n\nNo\nEnd\n*Cancel*\nMELMEVEX_SwitchPipeStartEndCoords\nNetwork\n144\n\nNo\n145 90,50\n");
+            Assert.Equal(new[] { 10.0, 90.0 }, new[] { Get<Pipe>(0x144).StartPoint.X, Get<Pipe>(0x145).EndPoint.X });
+        }
+
         [Fact]
         public void FeatureLineFromPipesDrawsALineAlongEachPipe()
         {
