@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Civil.DatabaseServices;
 using PipeNetworkTools.UI;
@@ -54,6 +56,17 @@ namespace PipeNetworkTools.Tests
             PipeNetworkToolsCore.Objects.ServiceConnections.Connections.Clear();
             Host.Run("services.xml", "MELMEVEX_ServicesTable\nCreate\nAll\n0,-10\n");
             Assert.Equal("0.03", Open<Table>(0x150).Cells[2, 0].TextString);
+        }
+
+        // The table of L1 and L2 is rebuilt after L2 was deleted, with L1 alone.
+        [Fact]
+        public void ServicesTableUpdateSkipsADeletedServicePipe()
+        {
+            string saved = Path.GetTempFileName();
+            Host.Run("services.xml", "MELMEVEX_ServiceConnectionElev\n144\n145\n\n0.2\n0.02\nMELMEVEX_ServicesTable\nCreate\nMultiple\n145 146\n\n0,-10\nSAVEAS " + saved + "\n");
+            File.WriteAllText(saved, Regex.Replace(File.ReadAllText(saved), "<Pipe Handle=\"146\".*?</Pipe>", "", RegexOptions.Singleline));
+            PipeNetworkToolsCore.Objects.ServiceConnections.Connections.Clear();
+            Assert.Contains("1 service table updated.", Host.Run(saved, "MELMEVEX_ServicesTable\nUpdate\nAll\n"));
         }
 
         // The manager palette's Remove button (WPF) calls these for the chosen rows.
