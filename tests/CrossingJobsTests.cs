@@ -80,6 +80,22 @@ namespace PipeNetworkTools.Tests
             Assert.Contains("SEPARATION= 900mm", Text(0x160));
         }
 
+        // Uncounted crossings numbered from 5: C1's label, renumbered to 0, skips 5 (C3) and 6 (C2), whatever the crossings' order.
+        [Fact]
+        public void LegacyUpdateGivesAnUncountedLabelANumberNotInUse()
+        {
+            Host.Run("crossings.xml", "");
+            var settings = PipeNetworkToolsCommands.appDataObject.ReadSettings(true, "");
+            byte[] saved = File.ReadAllBytes(settings.FileName);
+            var label = (SettingsCrossingPipeLabel)settings.GetSettingsByType(typeof(SettingsCrossingPipeLabel));
+            label.LabelCounter = 5;
+            label.CountCrossings = label.AddUncountedCrossings = true;
+            settings.WriteSettingsFile();
+            try { Host.Run("crossings.xml", "MELMEVEX_RenumberPipeCrossingLabels\n5\n162 161\n\nExit\n\nMELMEVEX_RenumberPipeCrossingLabels\n0\n160\n\nExit\n\nMELMEVEX_Legacy_UpdatePipeCrossingLabels\nIndividual\n160\n\n"); }
+            finally { File.WriteAllBytes(settings.FileName, saved); }
+            Assert.Equal("COUNT|7", Data(0x160, "COUNT"));
+        }
+
         // The table lists every label by number (162 without one first); Water lowered 0.5 m moves W1's invert at 160 to 98.65.
         [Fact]
         public void CrossingLabelsTableDrawsATableThatUpdateCrossingTablesRewrites()
