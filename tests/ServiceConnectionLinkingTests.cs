@@ -164,6 +164,18 @@ namespace PipeNetworkTools.Tests
             }
         }
 
+        // The extended link starts where its main node was moved, on the main.
+        [Fact]
+        public void LinkingAPipeStartsTheExtendedLinkAtTheMovedMainNode()
+        {
+            OpenWithTolerance(1.0);
+            using (Host.Database.TransactionManager.StartTransaction())
+            {
+                var graph = ((List<ServiceConnectionGraph>)Linking("GetGraphsFromObjIds", new List<ObjectId> { Id(0x147) }, Id(0x140), ObjectId.Null)).Single();
+                Assert.Equal(-0.01, graph.Graph.Single(n => n.Id == graph.MainNodeId).Links.Single().LocationA.Y, 6);
+            }
+        }
+
         // Linking skips the curves and pipes already held by a saved connection.
         [Fact]
         public void ExistingConnectionsHoldTheirCurvesAndPipes()
