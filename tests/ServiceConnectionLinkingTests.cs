@@ -5,7 +5,9 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using CadHost;
+using RenvaLia.Extensions.AutoCAD;
 using RenvaLia.ServiceConnections;
 using RenvaLia.ServiceConnections.Linking;
 using RenvaLia.ServiceConnections.Models;
@@ -174,6 +176,16 @@ namespace PipeNetworkTools.Tests
                 var graph = ((List<ServiceConnectionGraph>)Linking("GetGraphsFromObjIds", new List<ObjectId> { Id(0x147) }, Id(0x140), ObjectId.Null)).Single();
                 Assert.Equal(-0.01, graph.Graph.Single(n => n.Id == graph.MainNodeId).Links.Single().LocationA.Y, 6);
             }
+        }
+
+        // A branch's piece of a polyline runs from the first point asked toward the second, also against the polyline's direction.
+        [Fact]
+        public void APartialPolylineRunsFromItsStartPoint()
+        {
+            var poly = new Polyline();
+            poly.AddVertexAt(0, new Point2d(0, 0), 0, 0, 0);
+            poly.AddVertexAt(1, new Point2d(20, 0), 0, 0, 0);
+            Assert.Equal(15, poly.GetPartialPolyline(new Point3d(15, 0, 0), new Point3d(5, 0, 0)).StartPoint.X, 6);
         }
 
         // Linking skips the curves and pipes already held by a saved connection.
