@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using CadHost;
@@ -14,6 +16,7 @@ using RenvaLia.ServiceConnections.Models;
 using RenvaLia.Services;
 using SCSettings.Enums;
 using Xunit;
+using ZalteVia.ViewModels.Settings.RuleSets;
 
 namespace PipeNetworkTools.Tests
 {
@@ -186,6 +189,16 @@ namespace PipeNetworkTools.Tests
             poly.AddVertexAt(0, new Point2d(0, 0), 0, 0, 0);
             poly.AddVertexAt(1, new Point2d(20, 0), 0, 0, 0);
             Assert.Equal(15, poly.GetPartialPolyline(new Point3d(15, 0, 0), new Point3d(5, 0, 0)).StartPoint.X, 6);
+        }
+
+        // A rule condition with a decimal is checked alike where the decimal separator is a comma.
+        [Fact]
+        public void RuleConditionsEvaluateUnderACommaDecimalCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Equal(EvaluatorStatus.Success, new ExpressionEvaluator(2.5, 10, 0, 0, 0, 0, 0, 0).Evaluate("D > 2.4")); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         // Linking skips the curves and pipes already held by a saved connection.
