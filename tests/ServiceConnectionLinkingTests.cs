@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using CadHost;
 using RenvaLia.Extensions.AutoCAD;
+using RenvaLia.Extensions.Civil3D;
 using RenvaLia.ServiceConnections;
 using RenvaLia.ServiceConnections.Linking;
 using RenvaLia.ServiceConnections.Models;
@@ -199,6 +200,19 @@ namespace PipeNetworkTools.Tests
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try { Assert.Equal(EvaluatorStatus.Success, new ExpressionEvaluator(2.5, 10, 0, 0, 0, 0, 0, 0).Evaluate("D > 2.4")); }
             finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        // A conflict of water pipe W1 with main M1 (10 apart in plan) gives the point on W1 as the part's point and the one on M1 as the conflict's.
+        [Fact]
+        public void AConflictPutsThePartPointOnThePart()
+        {
+            Host.Run("serviceconnection.xml", "");
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                var w1 = (Autodesk.Civil.DatabaseServices.Pipe)tr.GetObject(Id(0x146), OpenMode.ForRead);
+                var conflict = w1.GetConflicts(new ZalteVia.ViewModels.VmConflictParameters { TestDistance = 11, UseGravityNetworks = true }, Guid.Empty, ObjectId.Null).Single();
+                Assert.Equal(new[] { 10.0, 0.0 }, new[] { conflict.OnPartPoint.Y, conflict.OnConflictPoint.Y }.Select(y => Math.Round(y)));
+            }
         }
 
         // Linking skips the curves and pipes already held by a saved connection.
