@@ -189,5 +189,24 @@ namespace PipeNetworkTools.Tests
                 StylesCollections.CrossingLabelStylesCollection.Select(s => s.Name));
             Assert.Equal(new[] { "Standard", "Standard - (1)" }, StylesCollections.CrossingTableStylesCollection.Select(s => s.Name));
         }
+
+        // A file exported from a drawing without label expressions holds an empty Expressions element.
+        [Fact]
+        public void CrossingStylesImportAFileWithoutExpressions()
+        {
+            Host.Run("crossings.xml", "");
+            string labels = Path.GetTempFileName(), tables = Path.GetTempFileName();
+            Assert.True(StylesCollections.CrossingLabelStylesCollection.ExportAsXML(labels));
+            Assert.True(StylesCollections.CrossingTableStylesCollection.ExportAsXML(tables));
+            foreach (var file in new[] { labels, tables })
+                File.WriteAllText(file, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(file), "<Expressions>.*</Expressions>", "<Expressions />", System.Text.RegularExpressions.RegexOptions.Singleline));
+            using (var sr = new StreamReader(labels))
+                StylesCollections.CrossingLabelStylesCollection = new XmlSerializer(typeof(CrossingLabelStylesCollection)).Deserialize(sr) as CrossingLabelStylesCollection;
+            using (var sr = new StreamReader(tables))
+                StylesCollections.CrossingTableStylesCollection = new XmlSerializer(typeof(CrossingTableStylesCollection)).Deserialize(sr) as CrossingTableStylesCollection;
+            StylesCollections.LoadCollections();
+            Assert.Contains("Standard - (1)", StylesCollections.CrossingLabelStylesCollection.Select(s => s.Name));
+            Assert.Contains("Standard - (1)", StylesCollections.CrossingTableStylesCollection.Select(s => s.Name));
+        }
     }
 }
