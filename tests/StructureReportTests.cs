@@ -95,6 +95,7 @@ namespace PipeNetworkTools.Tests
         // P1's size in mm and its outer bottom (97.85 - 0.15 - 0.05) in a drawing in metres.
         [Theory]
         [InlineData("CreateStructureReport\n141 142\n\n0,0\n")]
+        [InlineData("CreateStructureReport\n141 142 141 142 141 142\n\n0,0\n")]
         [InlineData("(CreateStructureReportApi (ssget))\n141 142\n\n0,0\n")]
         [InlineData("MELMEVEX_StructureDetailReport\nMultiple\n141 142\n\nNo\n0,0\n")]
         public void CreateStructureReportDrawsTheSheetsWithTheSettingsStoredInTheDrawing(string input)
