@@ -190,6 +190,18 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(new[] { "Standard", "Standard - (1)" }, StylesCollections.CrossingTableStylesCollection.Select(s => s.Name));
         }
 
+        // A crossing table style set to no sorting (column 0) keeps it when stored in the drawing and read back.
+        [Fact]
+        public void CrossingTableStyleWithoutSortingIsReadBackUnsorted()
+        {
+            Host.Run("crossings.xml", "");
+            var style = StylesCollections.CrossingTableStylesCollection.OfType<BelteRix.TableStyle>().First();
+            style.SortDataByColumnNumber = 0;
+            StylesCollections.CrossingTableStylesCollection.Update(style);
+            StylesCollections.CrossingTableStylesCollection.InvalidateCache();
+            Assert.Equal(0, StylesCollections.CrossingTableStylesCollection.OfType<BelteRix.TableStyle>().First().SortDataByColumnNumber);
+        }
+
         // A file exported from a drawing without label expressions holds an empty Expressions element.
         [Fact]
         public void CrossingStylesImportAFileWithoutExpressions()
