@@ -80,6 +80,22 @@ namespace PipeNetworkTools.Tests
             Assert.Contains("SEPARATION= 900mm", Text(0x160));
         }
 
+        // Uncounted crossings numbered from 5: C1's label, renumbered to 0, skips 5 (C3) and 6 (C2), whatever the crossings' order.
+        [Fact]
+        public void LegacyUpdateGivesAnUncountedLabelANumberNotInUse()
+        {
+            Host.Run("crossings.xml", "");
+            var settings = PipeNetworkToolsCommands.appDataObject.ReadSettings(true, "");
+            byte[] saved = File.ReadAllBytes(settings.FileName);
+            var label = (SettingsCrossingPipeLabel)settings.GetSettingsByType(typeof(SettingsCrossingPipeLabel));
+            label.LabelCounter = 5;
+            label.CountCrossings = label.AddUncountedCrossings = true;
+            settings.WriteSettingsFile();
+            try { Host.Run("crossings.xml", "MELMEVEX_RenumberPipeCrossingLabels\n5\n162 161\n\nExit\n\nMELMEVEX_RenumberPipeCrossingLabels\n0\n160\n\nExit\n\nMELMEVEX_Legacy_UpdatePipeCrossingLabels\nIndividual\n160\n\n"); }
+            finally { File.WriteAllBytes(settings.FileName, saved); }
+            Assert.Equal("COUNT|7", Data(0x160, "COUNT"));
+        }
+
         // The table lists every label by number (162 without one first); Water lowered 0.5 m moves W1's invert at 160 to 98.65.
         [Fact]
         public void CrossingLabelsTableDrawsATableThatUpdateCrossingTablesRewrites()
@@ -172,6 +188,37 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(new[] { "Standard", "Conflict", "Proximity", "Standard - (1)", "Conflict - (1)", "Proximity - (1)" },
                 StylesCollections.CrossingLabelStylesCollection.Select(s => s.Name));
             Assert.Equal(new[] { "Standard", "Standard - (1)" }, StylesCollections.CrossingTableStylesCollection.Select(s => s.Name));
+        }
+
+        // A crossing table style set to no sorting (column 0) keeps it when stored in the drawing and read back.
+        [Fact]
+        public void CrossingTableStyleWithoutSortingIsReadBackUnsorted()
+        {
+            Host.Run("crossings.xml", "");
+            var style = StylesCollections.CrossingTableStylesCollection.OfType<BelteRix.TableStyle>().First();
+            style.SortDataByColumnNumber = 0;
+            StylesCollections.CrossingTableStylesCollection.Update(style);
+            StylesCollections.CrossingTableStylesCollection.InvalidateCache();
+            Assert.Equal(0, StylesCollections.CrossingTableStylesCollection.OfType<BelteRix.TableStyle>().First().SortDataByColumnNumber);
+        }
+
+        // A file exported from a drawing without label expressions holds an empty Expressions element.
+        [Fact]
+        public void CrossingStylesImportAFileWithoutExpressions()
+        {
+            Host.Run("crossings.xml", "");
+            string labels = Path.GetTempFileName(), tables = Path.GetTempFileName();
+            Assert.True(StylesCollections.CrossingLabelStylesCollection.ExportAsXML(labels));
+            Assert.True(StylesCollections.CrossingTableStylesCollection.ExportAsXML(tables));
+            foreach (var file in new[] { labels, tables })
+                File.WriteAllText(file, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(file), "<Expressions>.*</Expressions>", "<Expressions />", System.Text.RegularExpressions.RegexOptions.Singleline));
+            using (var sr = new StreamReader(labels))
+                StylesCollections.CrossingLabelStylesCollection = new XmlSerializer(typeof(CrossingLabelStylesCollection)).Deserialize(sr) as CrossingLabelStylesCollection;
+            using (var sr = new StreamReader(tables))
+                StylesCollections.CrossingTableStylesCollection = new XmlSerializer(typeof(CrossingTableStylesCollection)).Deserialize(sr) as CrossingTableStylesCollection;
+            StylesCollections.LoadCollections();
+            Assert.Contains("Standard - (1)", StylesCollections.CrossingLabelStylesCollection.Select(s => s.Name));
+            Assert.Contains("Standard - (1)", StylesCollections.CrossingTableStylesCollection.Select(s => s.Name));
         }
     }
 }

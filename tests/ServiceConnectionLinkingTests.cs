@@ -1,17 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using CadHost;
+using RenvaLia.Extensions.AutoCAD;
+using RenvaLia.Extensions.Civil3D;
 using RenvaLia.ServiceConnections;
 using RenvaLia.ServiceConnections.Linking;
 using RenvaLia.ServiceConnections.Models;
 using RenvaLia.Services;
 using SCSettings.Enums;
 using Xunit;
+using ZalteVia.ViewModels.Settings.RuleSets;
 
 namespace PipeNetworkTools.Tests
 {
@@ -161,6 +167,51 @@ namespace PipeNetworkTools.Tests
             {
                 var graph = ((List<ServiceConnectionGraph>)Linking("GetGraphsFromObjIds", new List<ObjectId> { Id(0x147) }, Id(0x140), ObjectId.Null)).Single();
                 Assert.Equal(-0.01, graph.Graph.Single(n => n.Id == graph.MainNodeId).Location.Y, 6);
+            }
+        }
+
+        // The extended link starts where its main node was moved, on the main.
+        [Fact]
+        public void LinkingAPipeStartsTheExtendedLinkAtTheMovedMainNode()
+        {
+            OpenWithTolerance(1.0);
+            using (Host.Database.TransactionManager.StartTransaction())
+            {
+                var graph = ((List<ServiceConnectionGraph>)Linking("GetGraphsFromObjIds", new List<ObjectId> { Id(0x147) }, Id(0x140), ObjectId.Null)).Single();
+                Assert.Equal(-0.01, graph.Graph.Single(n => n.Id == graph.MainNodeId).Links.Single().LocationA.Y, 6);
+            }
+        }
+
+        // A branch's piece of a polyline runs from the first point asked toward the second, also against the polyline's direction.
+        [Fact]
+        public void APartialPolylineRunsFromItsStartPoint()
+        {
+            var poly = new Polyline();
+            poly.AddVertexAt(0, new Point2d(0, 0), 0, 0, 0);
+            poly.AddVertexAt(1, new Point2d(20, 0), 0, 0, 0);
+            Assert.Equal(15, poly.GetPartialPolyline(new Point3d(15, 0, 0), new Point3d(5, 0, 0)).StartPoint.X, 6);
+        }
+
+        // A rule condition with a decimal is checked alike where the decimal separator is a comma.
+        [Fact]
+        public void RuleConditionsEvaluateUnderACommaDecimalCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Equal(EvaluatorStatus.Success, new ExpressionEvaluator(2.5, 10, 0, 0, 0, 0, 0, 0).Evaluate("D > 2.4")); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        // A conflict of water pipe W1 with main M1 (10 apart in plan) gives the point on W1 as the part's point and the one on M1 as the conflict's.
+        [Fact]
+        public void AConflictPutsThePartPointOnThePart()
+        {
+            Host.Run("serviceconnection.xml", "");
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                var w1 = (Autodesk.Civil.DatabaseServices.Pipe)tr.GetObject(Id(0x146), OpenMode.ForRead);
+                var conflict = w1.GetConflicts(new ZalteVia.ViewModels.VmConflictParameters { TestDistance = 11, UseGravityNetworks = true }, Guid.Empty, ObjectId.Null).Single();
+                Assert.Equal(new[] { 10.0, 0.0 }, new[] { conflict.OnPartPoint.Y, conflict.OnConflictPoint.Y }.Select(y => Math.Round(y)));
             }
         }
 

@@ -73,12 +73,12 @@ namespace Settings
         public override String CommandInactiveIconPath => PipeNetworkTools.Graphics.Commands.CreateProfilePipes;
 
         /// <summary>
-        /// This does not override the base SetDefaults. A call through a SettingsCreateCivilObject
-        /// reference will not reach this body, so the base constructor cannot clear ObjectSite
-        /// through it.
+        /// Overrides the base SetDefaults and runs it first, so a call through a
+        /// SettingsCreateCivilObject reference resets the layer and style and clears ObjectSite.
         /// </summary>
-        public void SetDefaults()
+        public override void SetDefaults()
         {
+            base.SetDefaults();
             Description = null;
             ObjectSite = "";
         }
@@ -551,11 +551,11 @@ namespace Settings
         public override String CommandInactiveIconPath => PipeNetworkTools.Graphics.Commands.FeatureLineFromPipes;
 
         /// <summary>
-        /// Not an override, so the same rule applies as for the profile settings: only a direct
-        /// call or the constructor reaches it.
+        /// Overrides and runs the base SetDefaults first, as for the profile settings.
         /// </summary>
-        public void SetDefaults()
+        public override void SetDefaults()
         {
+            base.SetDefaults();
             Description = null;
              LabelSet = "";
         }
@@ -578,10 +578,10 @@ namespace Settings
         }
 
         /// <summary>
-        /// Declared without override and marked XmlIgnore, so this name is not written to the XML.
+        /// Marked XmlIgnore, so this name is not written to the XML.
         /// </summary>
         [XmlIgnore]
-        public String CommandName => GenSettingsFunctions.FormatCommandName(Commands.Btn_FindReplace_Text);
+        public override String CommandName => GenSettingsFunctions.FormatCommandName(Commands.Btn_FindReplace_Text);
 
         /// <summary>
         /// The find and replace texts are not saved, so each session starts with both empty. The
@@ -1185,9 +1185,9 @@ namespace Settings
         public Boolean ApplyMaterial { get; set; }
 
         /// <summary>
-        /// Declared without override, unlike the other classes.
+        /// Overrides the base command name, like the other classes.
         /// </summary>
-        public String CommandName => GenSettingsFunctions.FormatCommandName(Commands.Btn_ModPartStyles_Text);
+        public override String CommandName => GenSettingsFunctions.FormatCommandName(Commands.Btn_ModPartStyles_Text);
 
         public override void SetDefaults()
         {
