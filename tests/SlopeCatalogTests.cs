@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PipeNetworkTools.Tests
 {
-    // The slope catalog palette's buttons (issue 18), through its view model on a catalog folder of its own.
+    // The slope catalog palette's buttons, through its view model on a catalog folder of its own.
     // The palette itself is WPF: the import dialog and the rows grid cannot run under Mono, so those tests
     // take up the work after them (the copied file; the row ID the grid hands on).
     public class SlopeCatalogTests : IDisposable

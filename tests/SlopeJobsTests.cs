@@ -11,7 +11,7 @@ using Xunit;
 
 namespace PipeNetworkTools.Tests
 {
-    // Prompt-only commands (issue 9) and the slope, flow direction, feature line and hydraulic jobs (issue 10).
+    // Prompt-only commands and the slope, flow direction, feature line and hydraulic jobs.
     // network.xml: S1 141, S2 142, S3 143, P1 144, P2 145. slopes.xml (feet): S1..S5 141..145, P1..P4 151..154,
     // S2 with its own drop 0.1, S3 marked to skip drops.
     public class SlopeJobsTests
