@@ -148,7 +148,7 @@ namespace PipeNetworkTools
 
                 if (pipe != Autodesk.AutoCAD.DatabaseServices.ObjectId.Null)
                 {
-                    string metamorph = null;
+                    string labelText = null;
                     Autodesk.Civil.DatabaseServices.Pipe pip = (pipe.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Pipe);
                     pipeStrt = pip.StartPoint;
                     pipeEnd = pip.EndPoint;
@@ -157,9 +157,9 @@ namespace PipeNetworkTools
                     pipeSlope = Math.Abs(pip.Slope);
                     // The construction curve is built flat at zero elevation so that cursor picks,
                     // which also land at zero elevation, can be projected onto it in plan view.
-                    Point3d premoval = new Point3d(pip.StartPoint.X, pip.StartPoint.Y, 0);
-                    Point3d fremoval = new Point3d(pip.EndPoint.X, pip.EndPoint.Y, 0);
-                    pipeStrtFlat = premoval;
+                    Point3d flatStart = new Point3d(pip.StartPoint.X, pip.StartPoint.Y, 0);
+                    Point3d flatEnd = new Point3d(pip.EndPoint.X, pip.EndPoint.Y, 0);
+                    pipeStrtFlat = flatStart;
 
 
                     Autodesk.AutoCAD.DatabaseServices.ObjectId constructLine = Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
@@ -168,7 +168,7 @@ namespace PipeNetworkTools
                     // warning and ends the command without creating a construction curve.
                     if (pip.SubEntityType == SubEntityType.Line)
                     {
-                        constructLine = GenACADFunctions.AddLine(premoval, fremoval);
+                        constructLine = GenACADFunctions.AddLine(flatStart, flatEnd);
                         isArc = false;
                     }
                     else if (pip.SubEntityType == SubEntityType.Arc)
@@ -178,7 +178,7 @@ namespace PipeNetworkTools
                         // The midpoint of the pipe's 2D curve gives a third point, so the first
                         // arc passes through the same three points as the pipe in plan.
                         Point3d mid = new Point3d(sample.EvaluatePoint(0.5).X, sample.EvaluatePoint(0.5).Y, 0);
-                        constructLine = GenACADFunctions.AddArcBy3Pts(premoval, mid, fremoval);
+                        constructLine = GenACADFunctions.AddArcBy3Pts(flatStart, mid, flatEnd);
 
                         Autodesk.AutoCAD.DatabaseServices.Arc arc = constructLine.GetObject(OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Arc;
 
@@ -186,8 +186,8 @@ namespace PipeNetworkTools
                         // is (5,0); if the centre is at (5,-5) and the radius is 7.07, the helper
                         // line is 5 long and the next point lies 2.07 beyond the chord midpoint,
                         // on the far side from the centre. That point is the arc's own midpoint.
-                        double lineLength = Math.Sqrt(Math.Pow(premoval.X - fremoval.X, 2) + Math.Pow(premoval.Y - fremoval.Y, 2));
-                        double x = premoval.X / 2 + fremoval.X / 2, y = premoval.Y / 2 + fremoval.Y / 2;
+                        double lineLength = Math.Sqrt(Math.Pow(flatStart.X - flatEnd.X, 2) + Math.Pow(flatStart.Y - flatEnd.Y, 2));
+                        double x = flatStart.X / 2 + flatEnd.X / 2, y = flatStart.Y / 2 + flatEnd.Y / 2;
 
                         // A temporary line from the arc centre to the chord midpoint supplies the
                         // direction from the centre through the middle of the arc.
@@ -196,7 +196,7 @@ namespace PipeNetworkTools
                         Point3d next = GenACADFunctions.PolarPoints3D(new Point3d(x, y, 0), templ.Angle, arc.Radius - templ.Length);
                         // The arc is rebuilt through the ends and the computed middle point, and
                         // this second arc becomes the curve that picks are projected onto.
-                        constructLine = GenACADFunctions.AddArcBy3Pts(premoval, next, fremoval);
+                        constructLine = GenACADFunctions.AddArcBy3Pts(flatStart, next, flatEnd);
 
                         // Both helper entities are erased once the final arc exists, so only the
                         // construction curve remains until the pick ends.
@@ -433,23 +433,23 @@ namespace PipeNetworkTools
 
 
                     int prec = comSettings.Precision;
-                    string extractor = null;
+                    string numberFormat = null;
 
                     // The format string follows the precision; a precision outside 1 to 4 leaves
                     // the format null, which prints the value in its default form.
                     switch (prec)
                     {
                         case 1:
-                            extractor = "0.0";
+                            numberFormat = "0.0";
                             break;
                         case 2:
-                            extractor = "0.00";
+                            numberFormat = "0.00";
                             break;
                         case 3:
-                            extractor = "0.000";
+                            numberFormat = "0.000";
                             break;
                         case 4:
-                            extractor = "0.0000";
+                            numberFormat = "0.0000";
                             break;
                     }
 
@@ -457,18 +457,18 @@ namespace PipeNetworkTools
                     // elevation, each separated by a newline.
                     if (comSettings.LabelSurfaceElevation == true)
                     {
-                        metamorph = cKeywords.KeywordSurface + " " +
+                        labelText = cKeywords.KeywordSurface + " " +
                             cKeywords.KeywordElevation + ": " +
-                            (!double.IsNaN(surfaceElev) ? Math.Round(surfaceElev, prec).ToString(extractor) : "") +
+                            (!double.IsNaN(surfaceElev) ? Math.Round(surfaceElev, prec).ToString(numberFormat) : "") +
                             System.Environment.NewLine;
                     }
 
                     if (comSettings.LabelAlignmentStation == true)
                     {
-                        metamorph += alignmentString + System.Environment.NewLine;
+                        labelText += alignmentString + System.Environment.NewLine;
                     }
 
-                    metamorph += ConvertPipeElevation(configSettings);
+                    labelText += ConvertPipeElevation(configSettings);
 
                     Autodesk.AutoCAD.Geometry.Point3dCollection orig = new Autodesk.AutoCAD.Geometry.Point3dCollection();
 
@@ -479,14 +479,14 @@ namespace PipeNetworkTools
                     // and station text are upper-cased too.
                     if (comSettings.AllCaps == true)
                     {
-                        metamorph = metamorph.ToUpper();
+                        labelText = labelText.ToUpper();
                     }
 
                     Autodesk.AutoCAD.DatabaseServices.ObjectId text;
 
                     if (comSettings.UseMLeader == true)
                     {
-                        Autodesk.AutoCAD.DatabaseServices.MLeaderStyle xstyr = dbCur.MLeaderstyle.GetObject(OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.MLeaderStyle;
+                        Autodesk.AutoCAD.DatabaseServices.MLeaderStyle mleaderStyle = dbCur.MLeaderstyle.GetObject(OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.MLeaderStyle;
                         Autodesk.AutoCAD.Geometry.Point3dCollection pointArray = new Autodesk.AutoCAD.Geometry.Point3dCollection();
                         double ArrowLengthEst = 1d;
                         // A non-annotative leader style has its landing distance divided by the
@@ -506,11 +506,11 @@ namespace PipeNetworkTools
                         pointArray.Add(GenACADFunctions.PolarPoints3D(pPtIntPnt, Math.PI / 4, ArrowLengthEst));
 
 
-                        text = GenACADFunctions.CreateMultileader(orig, pointArray, xstyr.Name, metamorph, layerForText.Name);
+                        text = GenACADFunctions.CreateMultileader(orig, pointArray, mleaderStyle.Name, labelText, layerForText.Name);
                     }
                     else
                     {
-                        text = GenACADFunctions.CreateMTEXT(pPtIntPnt, metamorph, Autodesk.AutoCAD.DatabaseServices.ObjectId.Null, null, 0);
+                        text = GenACADFunctions.CreateMTEXT(pPtIntPnt, labelText, Autodesk.AutoCAD.DatabaseServices.ObjectId.Null, null, 0);
                     }
 
                     trans.Commit();
@@ -567,54 +567,54 @@ namespace PipeNetworkTools
         /// </summary>
         private static string ConvertPipeElevation(SettingsPipeLabel settings)
         {
-            string metamorph = null;
+            string elevationText = null;
 
             int prec = settings.Precision;
 
-            string extractor = null;
+            string numberFormat = null;
 
             switch (prec)
             {
                 case 1:
-                    extractor = "0.0";
+                    numberFormat = "0.0";
                     break;
                 case 2:
-                    extractor = "0.00";
+                    numberFormat = "0.00";
                     break;
                 case 3:
-                    extractor = "0.000";
+                    numberFormat = "0.000";
                     break;
                 case 4:
-                    extractor = "0.0000";
+                    numberFormat = "0.0000";
                     break;
             }
 
 
             if (settings.ElevationMode == Settings.Enums.AlignMode.Centerline)
             {
-                metamorph = settings.AbbreviationCenterline + Math.Round(finalElev, prec).ToString(extractor);
+                elevationText = settings.AbbreviationCenterline + Math.Round(finalElev, prec).ToString(numberFormat);
             }
             if (settings.ElevationMode == Settings.Enums.AlignMode.Top)
             {
                 // For example, a centre of 100 with inner height 0.6 and wall 0.05 gives 100.35
                 // for the Top mode, 100.3 for Crown, 99.7 for Invert and 99.65 for Bottom.
-                metamorph = settings.AbbreviationCrownWithWall + Math.Round(finalElev + pipeInnerDia / 2.0F + pipeWallThk, prec).ToString(extractor);
+                elevationText = settings.AbbreviationCrownWithWall + Math.Round(finalElev + pipeInnerDia / 2.0F + pipeWallThk, prec).ToString(numberFormat);
             }
             if (settings.ElevationMode == Settings.Enums.AlignMode.Crown)
             {
-                metamorph = settings.AbbreviationCrown + Math.Round(finalElev + pipeInnerDia / 2.0F, prec).ToString(extractor);
+                elevationText = settings.AbbreviationCrown + Math.Round(finalElev + pipeInnerDia / 2.0F, prec).ToString(numberFormat);
             }
             if (settings.ElevationMode == Settings.Enums.AlignMode.Invert)
             {
-                metamorph = settings.AbbreviationInvert + Math.Round(finalElev - pipeInnerDia / 2.0F, prec).ToString(extractor);
+                elevationText = settings.AbbreviationInvert + Math.Round(finalElev - pipeInnerDia / 2.0F, prec).ToString(numberFormat);
             }
             if (settings.ElevationMode == Settings.Enums.AlignMode.Bottom)
             {
-                metamorph = settings.AbbreviationInvertWithWall + Math.Round(finalElev - pipeInnerDia / 2.0F - pipeWallThk, prec).ToString(extractor);
+                elevationText = settings.AbbreviationInvertWithWall + Math.Round(finalElev - pipeInnerDia / 2.0F - pipeWallThk, prec).ToString(numberFormat);
             }
             // A mode that matches none of the branches returns null, which shows as no elevation
             // text.
-            return metamorph;
+            return elevationText;
         }
 
         private static void StartPointMonitor_LabelElevation(Editor ed)
