@@ -620,14 +620,14 @@ namespace PipeNetworkTools
             {
                 string dll = "RenvaLia";
                 string proxy = "RenvaLia";
-                string namesapace = "RenvaLia.Command.ServiceConnections";
+                string typeName = "RenvaLia.Command.ServiceConnections";
                 string method = "RunCommand";
 
                 object[] apiparams = new object[] { apiParameter };
 
                 // The command is started by loading it by assembly, type and method name through
                 // ProxyApiCaller, with the encrypted parameter as its only argument.
-                ProxyApiCaller.Call(dll, proxy, namesapace, method, apiparams);
+                ProxyApiCaller.Call(dll, proxy, typeName, method, apiparams);
 
             }
         }
@@ -646,12 +646,12 @@ namespace PipeNetworkTools
             {
                 string dll = "RenvaLia";
                 string proxy = "RenvaLia";
-                string namesapace = "RenvaLia.Command.ServiceConnections";
+                string typeName = "RenvaLia.Command.ServiceConnections";
                 string method = "RunManagerCommand";
 
                 object[] apiparams = new object[] { apiParameter };
 
-                ProxyApiCaller.Call(dll, proxy, namesapace, method, apiparams);
+                ProxyApiCaller.Call(dll, proxy, typeName, method, apiparams);
             }
         }
         [CommandMethod("Melmevex_BetaServiceConnectionsUpdate")]
@@ -666,12 +666,12 @@ namespace PipeNetworkTools
             {
                 string dll = "RenvaLia";
                 string proxy = "RenvaLia";
-                string namesapace = "RenvaLia.Command.ServiceConnections";
+                string typeName = "RenvaLia.Command.ServiceConnections";
                 string method = "RunUpdateCommand";
 
                 object[] apiparams = new object[] { apiParameter };
 
-                ProxyApiCaller.Call(dll, proxy, namesapace, method, apiparams);
+                ProxyApiCaller.Call(dll, proxy, typeName, method, apiparams);
             }
         }
         [CommandMethod("Melmevex_BetaServiceConnectionsToggleDeletePrompt")]
@@ -686,12 +686,12 @@ namespace PipeNetworkTools
             {
                 string dll = "RenvaLia";
                 string proxy = "RenvaLia";
-                string namesapace = "RenvaLia.Command.ServiceConnections";
+                string typeName = "RenvaLia.Command.ServiceConnections";
                 string method = "RunToggleDeletePromptCommand";
 
                 object[] apiparams = new object[] { apiParameter };
 
-                ProxyApiCaller.Call(dll, proxy, namesapace, method, apiparams);
+                ProxyApiCaller.Call(dll, proxy, typeName, method, apiparams);
             }
         }
         #endregion
