@@ -162,23 +162,23 @@ namespace PipeNetworkTools
                         return;
                     }
                     SettingsGeneral settingsGeneral = (SettingsGeneral)currSettingsCollection.GetSettingsByType(typeof(SettingsGeneral));
-                    SettingsPartSelectionHelper settingsTest = (SettingsPartSelectionHelper)currSettingsCollection.GetSettingsByType(typeof(SettingsPartSelectionHelper));
+                    SettingsPartSelectionHelper settingsPartSelection = (SettingsPartSelectionHelper)currSettingsCollection.GetSettingsByType(typeof(SettingsPartSelectionHelper));
                     SettingsGlobals settingsGlobals = (SettingsGlobals)currSettingsCollection.GetSettingsByType(typeof(SettingsGlobals));
                     // A missing settings object is created with defaults and stored, so the later
                     // casts and assignments always have an object to use.
-                    if (settingsTest == null)
+                    if (settingsPartSelection == null)
                     {
-                        settingsTest = new();
-                        currSettingsCollection.ReplaceSettings(settingsTest);
+                        settingsPartSelection = new();
+                        currSettingsCollection.ReplaceSettings(settingsPartSelection);
                     }
 
-                    if (settingsTest != null)
+                    if (settingsPartSelection != null)
                     {
                         // The stored keyword and filter for this command are copied into the
                         // general settings. Empty values then fall back to the global defaults
                         // below.
-                        settingsGeneral.Keyword = settingsTest.Keyword;
-                        settingsGeneral.FilterKey = settingsTest.FilterKey;
+                        settingsGeneral.Keyword = settingsPartSelection.Keyword;
+                        settingsGeneral.FilterKey = settingsPartSelection.FilterKey;
                         // An empty Keyword defaults either to the global prompt mode or to
                         // Network. An empty FilterKey becomes Yes only when filtering is prompted
                         // for and enabled; in every other case it becomes No.
@@ -336,9 +336,9 @@ namespace PipeNetworkTools
                         }
                         // Settings are saved only after a non-empty highlight. Each cancel path
                         // returns before reaching this point.
-                        settingsTest.Keyword = settingsGeneral.Keyword;
-                        settingsTest.FilterKey = settingsGeneral.FilterKey;
-                        currSettingsCollection.ReplaceSettings(new SettingsBase[] { settingsTest, settingsGeneral });
+                        settingsPartSelection.Keyword = settingsGeneral.Keyword;
+                        settingsPartSelection.FilterKey = settingsGeneral.FilterKey;
+                        currSettingsCollection.ReplaceSettings(new SettingsBase[] { settingsPartSelection, settingsGeneral });
                         GenSettingsFunctions.SaveSettings(appDataObject.appData, currSettingsCollection);
                     }
                 }
