@@ -93,7 +93,7 @@ namespace PipeNetworkTools
 
             using (Transaction trans = doc.TransactionManager.StartTransaction())
             {
-                var sslque = new SelectionHelperData
+                var selData = new SelectionHelperData
                 {
                     myDwg = doc,
                     myEd = ed,
@@ -114,9 +114,9 @@ namespace PipeNetworkTools
                 };
                 // The helper can change the keyword and filter through the ref data. They are
                 // copied back so the user's latest choice is what gets saved.
-                selPartIdColl = SelectionHelper.PrimarySelectionHelper(ref sslque);
-                settingsGeneral.Keyword = sslque.kwordname;
-                settingsGeneral.FilterKey = sslque.fwordname;
+                selPartIdColl = SelectionHelper.PrimarySelectionHelper(ref selData);
+                settingsGeneral.Keyword = selData.kwordname;
+                settingsGeneral.FilterKey = selData.fwordname;
                 // A null result means the selection was cancelled or empty, so the transaction is
                 // aborted before the dialog opens.
                 if (selPartIdColl == null)

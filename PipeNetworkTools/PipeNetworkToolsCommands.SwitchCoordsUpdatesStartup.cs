@@ -95,7 +95,7 @@ namespace PipeNetworkTools
                 int updatedParts = 0;
                 using (Transaction acTrans = acDoc.TransactionManager.StartTransaction())
                 {
-                    SelectionHelperData selLogic = new SelectionHelperData
+                    SelectionHelperData selData = new SelectionHelperData
                     {
                         myDwg = acDoc,
                         myEd = acDocEd,
@@ -117,9 +117,9 @@ namespace PipeNetworkTools
 
                     // A null return means the user cancelled; an empty list is handled separately
                     // further down.
-                    var networkIDs = SelectionHelper.PrimarySelectionHelper(ref selLogic);
-                    settingsGeneral.Keyword = selLogic.kwordname;
-                    settingsGeneral.FilterKey = selLogic.fwordname;
+                    var networkIDs = SelectionHelper.PrimarySelectionHelper(ref selData);
+                    settingsGeneral.Keyword = selData.kwordname;
+                    settingsGeneral.FilterKey = selData.fwordname;
 
                     if (networkIDs == null)
                     {
