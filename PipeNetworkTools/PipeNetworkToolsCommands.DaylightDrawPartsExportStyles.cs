@@ -66,12 +66,12 @@ namespace PipeNetworkTools
                 return;
             }
 
-			SettingsDaylightPipeToSurface settings1 = (SettingsDaylightPipeToSurface)settings.GetSettingsByType(typeof(SettingsDaylightPipeToSurface));
-			SettingsGlobals settings2 = (SettingsGlobals)settings.GetSettingsByType(typeof(SettingsGlobals));
-			if (settings1 == null)
+			SettingsDaylightPipeToSurface settingsDaylight = (SettingsDaylightPipeToSurface)settings.GetSettingsByType(typeof(SettingsDaylightPipeToSurface));
+			SettingsGlobals settingsGlobals = (SettingsGlobals)settings.GetSettingsByType(typeof(SettingsGlobals));
+			if (settingsDaylight == null)
 			{
-				settings1 = new SettingsDaylightPipeToSurface();
-				settings.ReplaceSettings(settings1);
+				settingsDaylight = new SettingsDaylightPipeToSurface();
+				settings.ReplaceSettings(settingsDaylight);
 			}
 
 			PipeNetworkToolsGlobals.m_cursorPos = Point3d.Origin;
@@ -138,8 +138,8 @@ namespace PipeNetworkTools
 								Point2d ptEnd = new Point2d(pipe.EndPoint.X, pipe.EndPoint.Y);
 								Point3d deltaLength = Point3d.Origin;
 
-								double adjStartZ = GenPipeNetworkFunctions.CalculatePipeOutputElevation(pipe, pipe.StartPoint.Z, settings1.AlignModeUseGlobals ? settings2.AlignPipesMode : settings1.ElevationMode);
-								double adjEndZ = GenPipeNetworkFunctions.CalculatePipeOutputElevation(pipe, pipe.EndPoint.Z, settings1.AlignModeUseGlobals ? settings2.AlignPipesMode : settings1.ElevationMode);
+								double adjStartZ = GenPipeNetworkFunctions.CalculatePipeOutputElevation(pipe, pipe.StartPoint.Z, settingsDaylight.AlignModeUseGlobals ? settingsGlobals.AlignPipesMode : settingsDaylight.ElevationMode);
+								double adjEndZ = GenPipeNetworkFunctions.CalculatePipeOutputElevation(pipe, pipe.EndPoint.Z, settingsDaylight.AlignModeUseGlobals ? settingsGlobals.AlignPipesMode : settingsDaylight.ElevationMode);
 
 								Point3d ptStart3d = new Autodesk.AutoCAD.Geometry.Point3d(pipe.StartPoint.X,
 								    pipe.StartPoint.Y, adjStartZ);
@@ -303,7 +303,7 @@ namespace PipeNetworkTools
 								// is converted back with the input elevation rule, using the same
 								// alignment mode, before being written to the pipe.
 								Point3d pt2BUpdated = new Point3d(pt2BAdded.X, pt2BAdded.Y,
-									GenPipeNetworkFunctions.CalculatePipeInputElevation(pipe, pt2BAdded.Z, settings1.AlignModeUseGlobals ? settings2.AlignPipesMode : settings1.ElevationMode));
+									GenPipeNetworkFunctions.CalculatePipeInputElevation(pipe, pt2BAdded.Z, settingsDaylight.AlignModeUseGlobals ? settingsGlobals.AlignPipesMode : settingsDaylight.ElevationMode));
 
 								if (cursorPos2d.GetDistanceTo(ptStart) < cursorPos2d.GetDistanceTo(ptEnd))
 								{
@@ -409,7 +409,7 @@ namespace PipeNetworkTools
 
 			if (!daylightDone) return;
 
-			settings.ReplaceSettings(settings1);
+			settings.ReplaceSettings(settingsDaylight);
 			GenSettingsFunctions.SaveSettings(appDataObject.appData, settings);
 		}
 
@@ -471,9 +471,9 @@ namespace PipeNetworkTools
                 return;
             }
 
-			SettingsGeneral settings1 = (SettingsGeneral)settings.GetSettingsByType(typeof(SettingsGeneral));
+			SettingsGeneral settingsGeneral = (SettingsGeneral)settings.GetSettingsByType(typeof(SettingsGeneral));
 			SettingsDrawPartsInPView localSettings = (SettingsDrawPartsInPView)settings.GetSettingsByType(typeof(SettingsDrawPartsInPView));
-			SettingsGlobals settings3 = (SettingsGlobals)settings.GetSettingsByType(typeof(SettingsGlobals));
+			SettingsGlobals settingsGlobals = (SettingsGlobals)settings.GetSettingsByType(typeof(SettingsGlobals));
 			if (localSettings == null)
 			{
 				localSettings = new SettingsDrawPartsInPView();
@@ -483,39 +483,39 @@ namespace PipeNetworkTools
 			// Keyword and filter come from the saved per-command settings. An empty value falls
 			// back to the global selection defaults: the mode is prompted for or "network", and
 			// filtering is yes or no only when filtering is prompted for.
-			settings1.Keyword = localSettings.Keyword;
-			settings1.FilterKey = localSettings.FilterKey;
+			settingsGeneral.Keyword = localSettings.Keyword;
+			settingsGeneral.FilterKey = localSettings.FilterKey;
 
-			if (settings1.Keyword == "" || settings1.FilterKey == "")
+			if (settingsGeneral.Keyword == "" || settingsGeneral.FilterKey == "")
 			{
-				if (settings1.Keyword == "")
+				if (settingsGeneral.Keyword == "")
 				{
-					if (settings3.PromptForSelectionMode)
+					if (settingsGlobals.PromptForSelectionMode)
 					{
-						settings1.Keyword = settings3.PromptSelectionMode.ToString();
+						settingsGeneral.Keyword = settingsGlobals.PromptSelectionMode.ToString();
 					}
 					else
 					{
-						settings1.Keyword = Keywords.KeywordNetwork;
+						settingsGeneral.Keyword = Keywords.KeywordNetwork;
 					}
 				}
 
-				if (settings1.FilterKey == "")
+				if (settingsGeneral.FilterKey == "")
 				{
-					if (settings3.PromptForSelectionFiltering)
+					if (settingsGlobals.PromptForSelectionFiltering)
 					{
-						if (settings3.SelectionFiltering == Settings.Enums.YesNo.Yes)
+						if (settingsGlobals.SelectionFiltering == Settings.Enums.YesNo.Yes)
 						{
-							settings1.FilterKey = Keywords.KeywordYes;
+							settingsGeneral.FilterKey = Keywords.KeywordYes;
 						}
 						else
 						{
-							settings1.FilterKey = Keywords.KeywordNo;
+							settingsGeneral.FilterKey = Keywords.KeywordNo;
 						}
 					}
 					else
 					{
-						settings1.FilterKey = Keywords.KeywordNo;
+						settingsGeneral.FilterKey = Keywords.KeywordNo;
 					}
 				}
 			}
@@ -527,8 +527,8 @@ namespace PipeNetworkTools
 				{
 					myDwg = doc,
 					myEd = ed,
-					kwordname = settings1.Keyword,
-					fwordname = settings1.FilterKey,
+					kwordname = settingsGeneral.Keyword,
+					fwordname = settingsGeneral.FilterKey,
 					pipeOnly = false,
 					structureOnly = false,
 					pipeOrStructure = true,
@@ -540,15 +540,15 @@ namespace PipeNetworkTools
 					inclMultiple = true,
 					SettingsType = typeof(SettingsDrawPartsInPView),
 					settingsCollection = settings,
-					inclFilter = settings3.PromptForSelectionFiltering
+					inclFilter = settingsGlobals.PromptForSelectionFiltering
 				};
 
 
 				// The helper may change the keyword and filter the user chose. They are copied
 				// back so they are stored for the next run.
 				var acSSPrompt = SelectionHelper.PrimarySelectionHelper(ref selHelperData);
-				settings1.Keyword = selHelperData.kwordname;
-				settings1.FilterKey = selHelperData.fwordname;
+				settingsGeneral.Keyword = selHelperData.kwordname;
+				settingsGeneral.FilterKey = selHelperData.fwordname;
 
 				if (acSSPrompt == null)
 				{
@@ -591,11 +591,11 @@ namespace PipeNetworkTools
 				acTrans.Commit();
 			}
 
-			localSettings.Keyword = settings1.Keyword;
-			localSettings.FilterKey = settings1.FilterKey;
+			localSettings.Keyword = settingsGeneral.Keyword;
+			localSettings.FilterKey = settingsGeneral.FilterKey;
 			// The chosen keyword and filter are saved back to this command's settings so the next
 			// run starts with them.
-			settings.ReplaceSettings(localSettings, settings1);
+			settings.ReplaceSettings(localSettings, settingsGeneral);
 			GenSettingsFunctions.SaveSettings(appDataObject.appData, settings);
 		}
 
@@ -626,13 +626,13 @@ namespace PipeNetworkTools
                 return;
             }
 
-			SettingsGeneral settings1 = (SettingsGeneral)settings.GetSettingsByType(typeof(SettingsGeneral));
-			SettingsCreateProfileOfPipes settings2 = (SettingsCreateProfileOfPipes)settings.GetSettingsByType(typeof(SettingsCreateProfileOfPipes));
-			SettingsGlobals settings3 = (SettingsGlobals)settings.GetSettingsByType(typeof(SettingsGlobals));
-			if (settings2 == null)
+			SettingsGeneral settingsGeneral = (SettingsGeneral)settings.GetSettingsByType(typeof(SettingsGeneral));
+			SettingsCreateProfileOfPipes settingsProfile = (SettingsCreateProfileOfPipes)settings.GetSettingsByType(typeof(SettingsCreateProfileOfPipes));
+			SettingsGlobals settingsGlobals = (SettingsGlobals)settings.GetSettingsByType(typeof(SettingsGlobals));
+			if (settingsProfile == null)
 			{
-				settings2 = new SettingsCreateProfileOfPipes();
-				settings.ReplaceSettings(settings2);
+				settingsProfile = new SettingsCreateProfileOfPipes();
+				settings.ReplaceSettings(settingsProfile);
 			}
 		}
 
