@@ -468,11 +468,11 @@ namespace PipeNetworkToolsCore.PaletteSets
                     }
                     Drawing drw = (Drawing)Globals.Drawing;
                     SettingsCollection allSettings = drw.SettingsCollection;
-                    var settings1 = allSettings.GetSettingsByType(typeof(SettingsCrossingPipeLabel)) as SettingsCrossingPipeLabel;
-                    var settings2 = allSettings.GetSettingsByType(typeof(SettingsGlobals)) as SettingsGlobals;
+                    var settingsCrossingLabel = allSettings.GetSettingsByType(typeof(SettingsCrossingPipeLabel)) as SettingsCrossingPipeLabel;
+                    var settingsGlobals = allSettings.GetSettingsByType(typeof(SettingsGlobals)) as SettingsGlobals;
                     // The global settings come first and the crossing label settings second;
                     // either one is null when the drawing lacks it.
-                    var allSpecSettings = new SettingsBase[] { settings2, settings1 };
+                    var allSpecSettings = new SettingsBase[] { settingsGlobals, settingsCrossingLabel };
                     var vm = new VmPalettePipeCrossings(UIStrings.PaletteNameCrossingLabels, pipeCrossings, allSpecSettings);
                     var control = new UcPaletteCrossingLabels();
                     control.DataContext = vm;
