@@ -327,11 +327,11 @@ namespace PipeNetworkToolsCore.PaletteSets
                 var vm = Activator.CreateInstance(paletteVmType, new object[] { paletteName, RootCatalogPath }) as VmPaletteStandardMinimumPipeSlopes;
                 if (vm != null)
                 {
-                    (vm as VmPaletteStandardMinimumPipeSlopes).PaletteName = paletteName;
-                    (vm as VmPaletteStandardMinimumPipeSlopes).RootCatalogPath = RootCatalogPath;
+                    vm.PaletteName = paletteName;
+                    vm.RootCatalogPath = RootCatalogPath;
                     try
                     {
-                        (vm as VmPaletteStandardMinimumPipeSlopes).AppData = Globals.AppData;
+                        vm.AppData = Globals.AppData;
                     }
                     catch (Exception ex) { }
                     var control = Activator.CreateInstance(paletteControlType) as UserControl;
@@ -515,7 +515,7 @@ namespace PipeNetworkToolsCore.PaletteSets
                     if (vm != null && vm.PaletteName == UIStrings.PaletteNameCrossingLabels)
                     {
 
-                        try { (vm as VmPalettePipeCrossings).RefreshData(); }
+                        try { vm.RefreshData(); }
                         catch (Exception ex) { }
                     }
                 }
@@ -540,16 +540,16 @@ namespace PipeNetworkToolsCore.PaletteSets
                             try
                             {
 
-                                (control.DataContext as VmPaletteServiceConnectionManager).ServiceConnections.Clear();
+                                vm.ServiceConnections.Clear();
                                 foreach (ServiceConnection connection in connectionsList)
                                 {
-                                    (control.DataContext as VmPaletteServiceConnectionManager).ServiceConnections.Add(new VmServiceConnection(connection));
+                                    vm.ServiceConnections.Add(new VmServiceConnection(connection));
                                 }
                             }
 
                             catch (Exception ex) { }
                         }
-                        try { (control.DataContext as VmPaletteServiceConnectionManager).RefreshData(); }
+                        try { vm.RefreshData(); }
                         catch (Exception ex) { }
                     }
                 }
