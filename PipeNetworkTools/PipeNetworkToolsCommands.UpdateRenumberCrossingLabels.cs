@@ -448,9 +448,9 @@ namespace PipeNetworkTools
             
             // The label is found by matching its ID to the selected object's handle value. If the
             // id is not found, the method returns false and changes nothing.
-            var crossings = CysaVia.CysaVia.CrossingsCollection.FirstOrDefault(c => ((PipeCrossing)c).CrossingLabels.Any(l => l.ID.Equals(selId.Handle.Value))) as IPipeCrossing;
-            if (crossings is null) return false;
-            var mleader = (crossings as IPipeCrossing).CrossingLabels.FirstOrDefault(l => l.ID.Equals(selId.Handle.Value));
+            var crossing = CysaVia.CysaVia.CrossingsCollection.FirstOrDefault(c => ((PipeCrossing)c).CrossingLabels.Any(l => l.ID.Equals(selId.Handle.Value))) as IPipeCrossing;
+            if (crossing is null) return false;
+            var mleader = crossing.CrossingLabels.FirstOrDefault(l => l.ID.Equals(selId.Handle.Value));
 
             if(mleader is null) { return false; }
 
@@ -492,7 +492,7 @@ namespace PipeNetworkTools
                     nextNumberInUse = false;        
                 }                
                 mleader.Update();
-                CysaVia.CysaVia.CrossingsCollection.Update(crossings);
+                CysaVia.CysaVia.CrossingsCollection.Update(crossing);
             }
 
             // value is not in use - go ahead an change the Mleader crossing number.
