@@ -431,8 +431,7 @@ namespace PipeNetworkTools
             var commandDir = Directory.GetParent(openDir.FullName);
 
             var helpFile = Path.Combine(commandDir.FullName, "Resources", "WelvaRen.html");
-            var uri = new Uri(helpFile);
-            return uri;
+            return new Uri(helpFile);
         }
 
         [CommandMethod("MELMEVEX_ImportCrossingLabelStyles")]

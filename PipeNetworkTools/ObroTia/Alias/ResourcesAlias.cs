@@ -14,9 +14,7 @@ namespace ObroTia.Alias
             try
             {
                 // The embedded resource is read through the generated Resources class.
-                string settings_json = ObroTia.Properties.Resources.DefaultSettings;
-
-                return settings_json;
+                return ObroTia.Properties.Resources.DefaultSettings;
             }
             catch (Exception e)
             {
