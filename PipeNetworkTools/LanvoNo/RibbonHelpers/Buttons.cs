@@ -48,14 +48,14 @@ namespace LanvoNo.RibbonHelpers
         /// Builds a standard-size split button; the orientation passed in is overridden to
         /// Horizontal further down.
         /// </summary>
-        public static RibbonSplitButton CreateRibbonSplitButton(string btnInitialText, bool btnIsSychronized, Orientation btnOrientation, RibbonImageSize btnSize, ImageSource btnLargeImage, ImageSource btnSmallImage, ImageSource btnLargeHoverImage, ImageSource btnSmallHoverImage, Collection<RibbonItem> btnSubItems, Uri helpSource = null)
+        public static RibbonSplitButton CreateRibbonSplitButton(string btnInitialText, bool btnIsSynchronized, Orientation btnOrientation, RibbonImageSize btnSize, ImageSource btnLargeImage, ImageSource btnSmallImage, ImageSource btnLargeHoverImage, ImageSource btnSmallHoverImage, Collection<RibbonItem> btnSubItems, Uri helpSource = null)
         {
             RibbonSplitButton splitButton = new RibbonSplitButton();
             splitButton.ShowImage = true;
             splitButton.ShowText = true;
             splitButton.Text = CmdInclReturns(btnInitialText);
             splitButton.IsSplit = true;
-            splitButton.IsSynchronizedWithCurrentItem = btnIsSychronized;
+            splitButton.IsSynchronizedWithCurrentItem = btnIsSynchronized;
             splitButton.Orientation = btnOrientation;
             splitButton.ListImageSize = btnSize;
             splitButton.LargeImage = btnLargeImage;
@@ -88,14 +88,14 @@ namespace LanvoNo.RibbonHelpers
         /// Same as CreateRibbonSplitButton but Large in size, and helpSource is assigned even when
         /// null.
         /// </summary>
-        public static RibbonSplitButton CreateLargeRibbonSplitButton(string btnInitialText, bool btnIsSychronized, Orientation btnOrientation, RibbonImageSize btnSize, ImageSource btnLargeImage, ImageSource btnSmallImage, ImageSource btnLargeHoverImage, ImageSource btnSmallHoverImage, Collection<RibbonItem> btnSubItems, Uri helpSource)
+        public static RibbonSplitButton CreateLargeRibbonSplitButton(string btnInitialText, bool btnIsSynchronized, Orientation btnOrientation, RibbonImageSize btnSize, ImageSource btnLargeImage, ImageSource btnSmallImage, ImageSource btnLargeHoverImage, ImageSource btnSmallHoverImage, Collection<RibbonItem> btnSubItems, Uri helpSource)
         {
             RibbonSplitButton splitButton = new RibbonSplitButton();
             splitButton.ShowImage = true;
             splitButton.ShowText = true;
             splitButton.Text = CmdInclReturns(btnInitialText);
             splitButton.IsSplit = true;
-            splitButton.IsSynchronizedWithCurrentItem = btnIsSychronized;
+            splitButton.IsSynchronizedWithCurrentItem = btnIsSynchronized;
             splitButton.Orientation = btnOrientation;
             splitButton.ListImageSize = btnSize;
             splitButton.LargeImage = btnLargeImage;
