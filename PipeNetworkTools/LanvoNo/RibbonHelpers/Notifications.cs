@@ -109,7 +109,7 @@ namespace LanvoNo.RibbonHelpers
         /// nothing changes, including ShowCommandUpdates. On success the flag is recomputed, so it
         /// ends up true only if at least one listed button was highlighted.
         /// </summary>
-        private static void ToggleCommandUpdates(string AssemblyDirectory, string ProductName, RibbonTab ribTabId, ref bool ShowCommandUpdates)
+        private static void ToggleCommandUpdates(string AssemblyDirectory, string ProductName, RibbonTab ribTab, ref bool ShowCommandUpdates)
         {
             string xmlFile = "VersionUpdates.xml";
             string xmlFolder = Directory.GetParent(AssemblyDirectory).FullName;
@@ -124,7 +124,7 @@ namespace LanvoNo.RibbonHelpers
                     MelmevexMessageBox.Show(ProductName, MELMEVEX_AppCoreResources.Localization.Translation.Error_ReadingVersionUpdates);
                     return;
                 }
-                if (ribTabId == null)
+                if (ribTab == null)
                 {
                     MelmevexMessageBox.Show(ProductName, MELMEVEX_AppCoreResources.Localization.Translation.Error_CannotFindRibbonTab);
                     return;
@@ -135,7 +135,7 @@ namespace LanvoNo.RibbonHelpers
                 {
                     // rpanel receives the panel that hosts the found item. The lookup helpers
                     // below depend on it being set.
-                    RibbonItem rbitt = ribTabId.FindItem(cu.Global, ref rpanel, true);
+                    RibbonItem rbitt = ribTab.FindItem(cu.Global, ref rpanel, true);
 
                     if (rbitt != null)
                     {
@@ -150,12 +150,12 @@ namespace LanvoNo.RibbonHelpers
                             // A panel drop-down is detected when the command sits as a direct
                             // button in a row panel of the hosting panel. Its title bar is then
                             // highlighted so the hidden button gets noticed.
-                            dropFound = FindHostingSpPanelDropDown(ribTabId, rpanel, cu.Global, out rpDrop);
+                            dropFound = FindHostingSpPanelDropDown(ribTab, rpanel, cu.Global, out rpDrop);
 
                             //See if it is in a split button...
                             RibbonSplitButton rSplit;
                             bool splitFound = false;
-                            splitFound = FindHostingSplitButton(ribTabId, rpanel, cu.Global, out rSplit);
+                            splitFound = FindHostingSplitButton(ribTab, rpanel, cu.Global, out rSplit);
 
                             if (ShowCommandUpdates)
                             {
@@ -247,7 +247,7 @@ namespace LanvoNo.RibbonHelpers
         /// Reports whether any listed command's button currently shows a New or Updated highlight.
         /// A missing file, unreadable XML or null tab all give false.
         /// </summary>
-        public static bool AreCommandUpdatesOn(string AssemblyDirectory, string ProductName, RibbonTab ribTabId)
+        public static bool AreCommandUpdatesOn(string AssemblyDirectory, string ProductName, RibbonTab ribTab)
         {
             string xmlFile = "VersionUpdates.xml";
             string xmlFolder = Directory.GetParent(AssemblyDirectory).FullName;
@@ -262,7 +262,7 @@ namespace LanvoNo.RibbonHelpers
                 {
                     return false;
                 }
-                if (ribTabId == null)
+                if (ribTab == null)
                 {
                     return false;
                 }
@@ -271,7 +271,7 @@ namespace LanvoNo.RibbonHelpers
                 foreach (Command cu in CommandUpdates.CommandList)
                 {
 
-                    var retpair = ribTabId.FindItem(cu.Global, ref rpanel, true);
+                    var retpair = ribTab.FindItem(cu.Global, ref rpanel, true);
                     if (retpair != null)
                     {
                         Type type = retpair.GetType();
@@ -300,9 +300,9 @@ namespace LanvoNo.RibbonHelpers
         /// is a substring of CommandParameter, so an Id can also match longer command names. This
         /// throws if parentPanel or a CommandParameter is null.
         /// </summary>
-        private static bool FindHostingSplitButton(RibbonTab ribTabId, RibbonPanel parentPanel, string Id, out RibbonSplitButton rsb)
+        private static bool FindHostingSplitButton(RibbonTab ribTab, RibbonPanel parentPanel, string Id, out RibbonSplitButton rsb)
         {
-            foreach (RibbonPanel rp in ribTabId.Panels)
+            foreach (RibbonPanel rp in ribTab.Panels)
             {
                 if (rp.Source.Name == parentPanel.Source.Name)
                 {
@@ -343,10 +343,10 @@ namespace LanvoNo.RibbonHelpers
         /// Returns the hosting panel when the command is a direct button in one of its row panels.
         /// It uses the same substring matching and null assumptions as FindHostingSplitButton.
         /// </summary>
-        private static bool FindHostingSpPanelDropDown(RibbonTab ribTabId, RibbonPanel parentPanel, string Id, out RibbonPanel rsp)
+        private static bool FindHostingSpPanelDropDown(RibbonTab ribTab, RibbonPanel parentPanel, string Id, out RibbonPanel rsp)
         {
   
-            foreach (RibbonPanel rp in ribTabId.Panels)
+            foreach (RibbonPanel rp in ribTab.Panels)
             {
                 if (rp.Source.Name == parentPanel.Source.Name)
                 {
