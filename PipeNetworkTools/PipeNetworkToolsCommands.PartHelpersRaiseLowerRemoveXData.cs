@@ -635,7 +635,7 @@ namespace PipeNetworkTools
                                 // extended data and leaves other applications' data alone.
                                 // UpgradeOpen must come first because the entity was opened for
                                 // read.
-                                ent.XData = new ResultBuffer(new TypedValue(1001, xDataSubstring));
+                                ent.XData = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, xDataSubstring));
                                 rb.Dispose();
                                 myEd.WriteMessage(string.Concat(System.Environment.NewLine, MessageStrings.MessageXDataRemoved));
                                 continue;

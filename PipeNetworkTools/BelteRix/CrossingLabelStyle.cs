@@ -226,33 +226,33 @@ namespace BelteRix
 
             // Every entry is stored as a group 1000 string in "Key=value" form, and the reader
             // parses by key prefix, not by position.
-            style_data.Add(new TypedValue(1000, "ID=" + style.ID.ToString()));
+            style_data.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "ID=" + style.ID.ToString()));
 
-            style_data.Add(new TypedValue(1000, "Name=" + style.Name));
+            style_data.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Name=" + style.Name));
 
             if (!string.IsNullOrEmpty(style.Description) && style.Description.Length > 0)
-                style_data.Add(new TypedValue(1000, "Desc=" + style.Description));
+                style_data.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Desc=" + style.Description));
 
-            style_data.Add(new TypedValue(1000, "Type=" + ((int)style.StyleType).ToString()));
+            style_data.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Type=" + ((int)style.StyleType).ToString()));
 
             if (!string.IsNullOrEmpty(style.AcadObjectStyleName) && style.AcadObjectStyleName.Length > 0)
-                style_data.Add(new TypedValue(1000, "ObjStyle=" + style.AcadObjectStyleName));
+                style_data.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "ObjStyle=" + style.AcadObjectStyleName));
 
             // Rotation is written with the current culture's number format, and the reader parses
             // with the current culture too, so a record made under one decimal separator may read
             // as 0 under another.
             if (style.LabelRotation != 0)
-                style_data.Add(new TypedValue(1000, "Rotation=" + style.LabelRotation.ToString()));
+                style_data.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Rotation=" + style.LabelRotation.ToString()));
 
             if (!string.IsNullOrEmpty(style.LabelContent) && style.LabelContent.Length > 0)
-                style_data.Add(new TypedValue(1000, "Content=" + style.LabelContent));
+                style_data.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Content=" + style.LabelContent));
 
             if (!string.IsNullOrEmpty(style.LabelLayerName) && style.LabelLayerName != "0")
-                style_data.Add(new TypedValue(1000, "Layer=" + style.LabelLayerName));
+                style_data.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Layer=" + style.LabelLayerName));
 
             // Color is an object and is compared by its string form, so a null Color throws here.
             if (style.Color.ToString() != "ByLayer")
-                style_data.Add(new TypedValue(1000, "Color=" + style.Color.ToString()));
+                style_data.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Color=" + style.Color.ToString()));
 
             dataXrecord.Data = style_data;
 

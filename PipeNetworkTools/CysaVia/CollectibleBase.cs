@@ -45,7 +45,7 @@ namespace CysaVia
         /// </summary>
         public virtual object ToXRecord()
         {
-            return new Xrecord { Data = new ResultBuffer(new TypedValue(1000, "ID=" + ID), new TypedValue(1000, "Name=" + Name), new TypedValue(1000, "Description=" + Description)) };
+            return new Xrecord { Data = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "ID=" + ID), new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Name=" + Name), new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Description=" + Description)) };
         }
 
         public virtual object Clone()

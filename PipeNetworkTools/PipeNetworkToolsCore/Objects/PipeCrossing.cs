@@ -66,11 +66,11 @@ namespace PipeNetworkToolsCore.Objects
             return new Xrecord
             {
                 Data = new ResultBuffer(
-                    new TypedValue(1000, "ID=" + ID),
-                    new TypedValue(1000, "Name=" + Name),
-                    new TypedValue(1000, "Pipe1=" + Pipe1Handle.ToString("X")),
-                    new TypedValue(1000, "Pipe2=" + Pipe2Handle.ToString("X")),
-                    new TypedValue(1000, "Labels=" + string.Join(";", CrossingLabels.OfType<CrossingLabel>().Select(l => l.ID.ToString("X") + (l.ChosenStyleName == null ? "" : ":" + l.ChosenStyleName)))))
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "ID=" + ID),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Name=" + Name),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Pipe1=" + Pipe1Handle.ToString("X")),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Pipe2=" + Pipe2Handle.ToString("X")),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Labels=" + string.Join(";", CrossingLabels.OfType<CrossingLabel>().Select(l => l.ID.ToString("X") + (l.ChosenStyleName == null ? "" : ":" + l.ChosenStyleName)))))
             };
         }
 

@@ -39,11 +39,11 @@ namespace PipeNetworkToolsCore.Objects.Labels
             return new Xrecord
             {
                 Data = new ResultBuffer(
-                    new TypedValue(1000, "ID=" + ID),
-                    new TypedValue(1000, "Name=" + Name),
-                    new TypedValue(1000, "Description=" + Description),
-                    new TypedValue(1000, "ExpressionString=" + ExpressionString),
-                    new TypedValue(1000, "FormatResultAs=" + FormatResultAs))
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "ID=" + ID),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Name=" + Name),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Description=" + Description),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "ExpressionString=" + ExpressionString),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "FormatResultAs=" + FormatResultAs))
             };
         }
 

@@ -45,11 +45,11 @@ namespace PipeNetworkToolsCore.Objects.Labels
             return new Xrecord
             {
                 Data = new ResultBuffer(
-                    new TypedValue(1000, "ID=" + ID),
-                    new TypedValue(1000, "Name=" + Name),
-                    new TypedValue(1000, "Table=" + TableHandle.ToString("X")),
-                    new TypedValue(1000, "Style=" + styleName),
-                    new TypedValue(1000, "Labels=" + string.Join(";", labelHandles.Select(h => h.ToString("X")))))
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "ID=" + ID),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Name=" + Name),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Table=" + TableHandle.ToString("X")),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Style=" + styleName),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Labels=" + string.Join(";", labelHandles.Select(h => h.ToString("X")))))
             };
         }
 
