@@ -54,36 +54,36 @@ namespace PipeNetworkToolsCore.PaletteSets
                     LanvoNo.RibbonHelpers.RibbonImageProvider.GetIcon("VelsaBex_16x16");
 
                 // The third constructor argument is an empty string for all three tabs.
-                VmPaletteSupport go1 = new VmPaletteSupport(UIStrings.PaletteNameWebsite, "http://www.pipetools.example/", "");
-                VmPaletteSupport go2 = new VmPaletteSupport(UIStrings.PaletteNameSupport, "https://helpdesk.example/widgets/feedback_widget/new?&widgetType=embedded&screenshot=No", "");
+                VmPaletteSupport websiteVm = new VmPaletteSupport(UIStrings.PaletteNameWebsite, "http://www.pipetools.example/", "");
+                VmPaletteSupport supportVm = new VmPaletteSupport(UIStrings.PaletteNameSupport, "https://helpdesk.example/widgets/feedback_widget/new?&widgetType=embedded&screenshot=No", "");
                 // The video address comes from the software settings rather than a fixed link.
-                VmPaletteSupport go3 = new VmPaletteSupport(UIStrings.PaletteNameTrainingVideos, appCommon.software.VideoLink, "");
+                VmPaletteSupport videosVm = new VmPaletteSupport(UIStrings.PaletteNameTrainingVideos, appCommon.software.VideoLink, "");
 
-                UcPaletteSupport cloudItem1 = new UcPaletteSupport(go1);
-                UcPaletteSupport cloudItem2 = new UcPaletteSupport(go2);
-                UcPaletteSupport cloudItem3 = new UcPaletteSupport(go3);
+                UcPaletteSupport websiteControl = new UcPaletteSupport(websiteVm);
+                UcPaletteSupport supportControl = new UcPaletteSupport(supportVm);
+                UcPaletteSupport videosControl = new UcPaletteSupport(videosVm);
 
                 // Each WPF control needs its own ElementHost to sit inside the WinForms-based
                 // palette.
-                ElementHost host1 = new ElementHost();
-                ElementHost host2 = new ElementHost();
-                ElementHost host3 = new ElementHost();
-                host1.AutoSize = true;
-                host1.Dock = System.Windows.Forms.DockStyle.Fill;
-                host1.Child = cloudItem1;
+                ElementHost websiteHost = new ElementHost();
+                ElementHost supportHost = new ElementHost();
+                ElementHost videosHost = new ElementHost();
+                websiteHost.AutoSize = true;
+                websiteHost.Dock = System.Windows.Forms.DockStyle.Fill;
+                websiteHost.Child = websiteControl;
 
-                host2.AutoSize = true;
-                host2.Dock = System.Windows.Forms.DockStyle.Fill;
-                host2.Child = cloudItem2;
+                supportHost.AutoSize = true;
+                supportHost.Dock = System.Windows.Forms.DockStyle.Fill;
+                supportHost.Child = supportControl;
 
-                host3.AutoSize = true;
-                host3.Dock = System.Windows.Forms.DockStyle.Fill;
-                host3.Child = cloudItem3;
+                videosHost.AutoSize = true;
+                videosHost.Dock = System.Windows.Forms.DockStyle.Fill;
+                videosHost.Child = videosControl;
 
                 // Tabs appear in the order they are added: website, support, then videos.
-                SupportPaletteSet.Add(go1.PaletteName, host1);
-                SupportPaletteSet.Add(go2.PaletteName, host2);
-                SupportPaletteSet.Add(go3.PaletteName, host3);
+                SupportPaletteSet.Add(websiteVm.PaletteName, websiteHost);
+                SupportPaletteSet.Add(supportVm.PaletteName, supportHost);
+                SupportPaletteSet.Add(videosVm.PaletteName, videosHost);
 
                 // Called after all three tabs are added, so the forced resize lays out the hosted
                 // WPF content.
