@@ -530,7 +530,7 @@ namespace PipeNetworkTools
 
 
                     // find network to merge into
-                    Network n2keep = null;
+                    Network destNetwork = null;
 
 
                     List<string> myKeywords = new List<string>();
@@ -614,7 +614,7 @@ namespace PipeNetworkTools
                     }
 
                     // we now have the destination Network
-                    n2keep = PipeNetworkToolsGlobals.selNetworkId.GetObject(OpenMode.ForRead) as Network;
+                    destNetwork = PipeNetworkToolsGlobals.selNetworkId.GetObject(OpenMode.ForRead) as Network;
 
 
 
@@ -652,7 +652,7 @@ namespace PipeNetworkTools
                         // this cast gives null. MoveParts then goes to one id at a time, because
                         // objidsToMerge only ever holds the current part.
                         Network srcNetwork = srcNetworkId.GetObject(OpenMode.ForWrite) as Network;
-                        srcNetwork.MoveParts(objidsToMerge, n2keep.ObjectId);
+                        srcNetwork.MoveParts(objidsToMerge, destNetwork.ObjectId);
 
                         // They are not allowed to have zero parts .. delete
                         if (srcNetwork.GetPipeIds().Count == 0 && srcNetwork.GetStructureIds().Count == 0)
@@ -670,7 +670,7 @@ namespace PipeNetworkTools
                     // cleared before the commit. The early return on a dialog cancel also clears
                     // them.
                     GenACADFunctions.UnhighlightAllEntities(tr);
-                    ed.WriteMessage(Environment.NewLine + string.Format(MessageStrings.MessagePartsMergedIntoName, mergeCount, n2keep.Name) + " ");
+                    ed.WriteMessage(Environment.NewLine + string.Format(MessageStrings.MessagePartsMergedIntoName, mergeCount, destNetwork.Name) + " ");
 
                     // Committ the transaction
                     tr.Commit();
