@@ -418,24 +418,24 @@ namespace PipeNetworkTools
         {
             // The error list is shown only when something failed. Its one menu button
             // exports the same errorItems list that was built above.
-            MELMEVEX_AppCoreResources.Core.VmEntitySelector _vmt = new MELMEVEX_AppCoreResources.Core.VmEntitySelector(appDataObject.appData.AppName, RaldaTia.Localization.UIStrings.TitleErrorReporting, errorItems, Graphics.Icons.ErrorComment);
-            _vmt.WindowIconPath = Graphics.Ui.AppLogo;
-            _vmt.CommandIconPath = Graphics.Ui.AppLogo;
-            _vmt.HideButtonCancel = true;
-            _vmt.MenuVisibility = false;
-            _vmt.ButtonApplyText = MELMEVEX_AppCoreResources.Localization.Translation.Label_Ok;
+            MELMEVEX_AppCoreResources.Core.VmEntitySelector vmEntSel = new MELMEVEX_AppCoreResources.Core.VmEntitySelector(appDataObject.appData.AppName, RaldaTia.Localization.UIStrings.TitleErrorReporting, errorItems, Graphics.Icons.ErrorComment);
+            vmEntSel.WindowIconPath = Graphics.Ui.AppLogo;
+            vmEntSel.CommandIconPath = Graphics.Ui.AppLogo;
+            vmEntSel.HideButtonCancel = true;
+            vmEntSel.MenuVisibility = false;
+            vmEntSel.ButtonApplyText = MELMEVEX_AppCoreResources.Localization.Translation.Label_Ok;
             // MenuVisibility is set twice, and the later value, true, is the one that
             // takes effect.
-            _vmt.MenuVisibility = true;
-            _vmt.MenuButton1Text = RaldaTia.Localization.Keywords.KeywordExport;
-            _vmt.MenuButton1Click = MenuExportClick;
-            _vmt.MenuButton2Text = "";
-            _vmt.MenuButton2Click = null;
-            _vmt.MenuButton3Text = "";
-            _vmt.MenuButton3Click = null;
+            vmEntSel.MenuVisibility = true;
+            vmEntSel.MenuButton1Text = RaldaTia.Localization.Keywords.KeywordExport;
+            vmEntSel.MenuButton1Click = MenuExportClick;
+            vmEntSel.MenuButton2Text = "";
+            vmEntSel.MenuButton2Click = null;
+            vmEntSel.MenuButton3Text = "";
+            vmEntSel.MenuButton3Click = null;
             MELMEVEX_AppCoreResources.UI.Dlg_Container objDlg = new MELMEVEX_AppCoreResources.UI.Dlg_Container(
                 new MELMEVEX_AppCoreResources.UI.UC_ObjectListBox(),
-                _vmt
+                vmEntSel
             );
             Application.ShowModalWindow(Application.MainWindow.Handle, objDlg, true);
         }
