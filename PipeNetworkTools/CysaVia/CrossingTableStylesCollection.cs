@@ -95,20 +95,20 @@ namespace CysaVia
                     style.ReadXml(reader);
                     _styles.Add(style);
                 }
-                foreach (TableStyle crossingLabelStyle in _styles)
+                foreach (TableStyle tableStyle in _styles)
                 {
                     int i = 0;
-                    string newName = crossingLabelStyle.Name;
+                    string newName = tableStyle.Name;
                     // Clashing names get " - (n)" with the smallest free n; adding each style
                     // before the next check also separates duplicates inside one import.
                     while (collectibles.Any(x => x.Name == newName))
                     {
                         i++;
-                        newName = crossingLabelStyle.Name + string.Format(" - ({0})", i);
+                        newName = tableStyle.Name + string.Format(" - ({0})", i);
                     }
-                    if (i > 0) { crossingLabelStyle.Name = newName; }
+                    if (i > 0) { tableStyle.Name = newName; }
                     
-                    collectibles.Add(crossingLabelStyle);
+                    collectibles.Add(tableStyle);
                 }
                 bool emptyExpressions = reader.MoveToContent() == XmlNodeType.Element && reader.Name == "Expressions" && reader.IsEmptyElement;
                 if (!emptyExpressions) reader.ReadToFollowing("Expression");
