@@ -487,7 +487,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                         // Pipe Ranges
                         foreach(DepthRange range in settingsData.PipeRanges)
                         {
-                            Xrecord free_standing_label = new Xrecord();
+                            Xrecord rangeRecord = new Xrecord();
                             // The key is built from the ID, so two ranges in the same list with
                             // the same ID overwrite each other and only the last is kept.
                             string record_label = "PR" + range.ID.ToString();
@@ -495,24 +495,24 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                             // "Min3" and "Max12"; positive infinity is written as its culture
                             // string, which the reader may fail to parse and then maps back to
                             // infinity.
-                            free_standing_label.Data = new ResultBuffer(new TypedValue(Convert.ToInt32(DxfCode.Text), record_label),
+                            rangeRecord.Data = new ResultBuffer(new TypedValue(Convert.ToInt32(DxfCode.Text), record_label),
                                                     new TypedValue(Convert.ToInt32(DxfCode.Text), "Min"+range.Min.ToString()),
                                                     new TypedValue(Convert.ToInt32(DxfCode.Text), "Max"+range.Max.ToString()));
                             // Add new record to the appropriate dictionary
-                            depthRangeDict.SetAt(record_label, free_standing_label);
-                            tr.AddNewlyCreatedDBObject(free_standing_label, true);
+                            depthRangeDict.SetAt(record_label, rangeRecord);
+                            tr.AddNewlyCreatedDBObject(rangeRecord, true);
                         }
                         // Structure Ranges
                         foreach (DepthRange range in settingsData.StructureRanges)
                         {
-                            Xrecord free_standing_label = new Xrecord();
+                            Xrecord rangeRecord = new Xrecord();
                             string record_label = "SR" + range.ID.ToString();
-                            free_standing_label.Data = new ResultBuffer(new TypedValue(Convert.ToInt32(DxfCode.Text), record_label),
+                            rangeRecord.Data = new ResultBuffer(new TypedValue(Convert.ToInt32(DxfCode.Text), record_label),
                                                     new TypedValue(Convert.ToInt32(DxfCode.Text), "Min" + range.Min.ToString()),
                                                     new TypedValue(Convert.ToInt32(DxfCode.Text), "Max" + range.Max.ToString()));
                             // Add new record to the appropriate dictionary
-                            depthRangeDict.SetAt(record_label, free_standing_label);
-                            tr.AddNewlyCreatedDBObject(free_standing_label, true);
+                            depthRangeDict.SetAt(record_label, rangeRecord);
+                            tr.AddNewlyCreatedDBObject(rangeRecord, true);
                         }
 
                         // Nothing is written to the drawing unless this commit runs.
