@@ -657,7 +657,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
         /// </summary>
         private double GetPipeEndInsideSta(Pipe pipe)
         {
-            double startSta = 0;
+            double endSta = 0;
 
             try
             {
@@ -667,7 +667,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
 
                     if (endStr != null)
                     {
-                        startSta = endStr.InnerDiameterOrWidth / 2;
+                        endSta = endStr.InnerDiameterOrWidth / 2;
                     }
                 }
             }
@@ -675,7 +675,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
             {
             }
 
-            return startSta;
+            return endSta;
         }
 
         /// <summary>
