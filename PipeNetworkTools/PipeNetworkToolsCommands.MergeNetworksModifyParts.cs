@@ -206,14 +206,14 @@ namespace PipeNetworkTools
                                 // Structures are added before pipes; MoveParts receives all of
                                 // them in one call so connected pipes and structures move
                                 // together.
-                                ObjectIdCollection __NetworkParts = new ObjectIdCollection();
+                                ObjectIdCollection networkParts = new ObjectIdCollection();
                                 foreach (ObjectId stId in network.GetStructureIds())
                                 {
-                                    __NetworkParts.Add(stId);
+                                    networkParts.Add(stId);
                                 }
                                 foreach (ObjectId plId in network.GetPipeIds())
                                 {
-                                    __NetworkParts.Add(plId);
+                                    networkParts.Add(plId);
                                 }
                                 try
                                 {
@@ -221,7 +221,7 @@ namespace PipeNetworkTools
                                     // If MoveParts throws InvalidOperationException, the network
                                     // stays as it was, the count is not raised and the loop goes
                                     // on.
-                                    network.MoveParts(__NetworkParts, dwgNewNet.ObjectId);
+                                    network.MoveParts(networkParts, dwgNewNet.ObjectId);
                                     network.Erase();
                                     count++;
                                 }
