@@ -135,14 +135,14 @@ namespace LanvoNo.RibbonHelpers
                 {
                     // rpanel receives the panel that hosts the found item. The lookup helpers
                     // below depend on it being set.
-                    RibbonItem rbitt = ribTab.FindItem(cu.Global, ref rpanel, true);
+                    RibbonItem foundItem = ribTab.FindItem(cu.Global, ref rpanel, true);
 
-                    if (rbitt != null)
+                    if (foundItem != null)
                     {
-                        Type type = rbitt.GetType();
+                        Type type = foundItem.GetType();
                         if (type == typeof(RibbonButton))
                         {
-                            RibbonButton rbutton = (RibbonButton)rbitt;
+                            RibbonButton rbutton = (RibbonButton)foundItem;
 
                             //See if it is in panel drop down...
                             RibbonPanel rpDrop;
@@ -271,13 +271,13 @@ namespace LanvoNo.RibbonHelpers
                 foreach (Command cu in CommandUpdates.CommandList)
                 {
 
-                    var retpair = ribTab.FindItem(cu.Global, ref rpanel, true);
-                    if (retpair != null)
+                    var foundItem = ribTab.FindItem(cu.Global, ref rpanel, true);
+                    if (foundItem != null)
                     {
-                        Type type = retpair.GetType();
+                        Type type = foundItem.GetType();
                         if (type == typeof(RibbonButton))
                         {
-                            RibbonButton rbutton = (RibbonButton)retpair;
+                            RibbonButton rbutton = (RibbonButton)foundItem;
                             if (rbutton != null)
                             {
                                 if (rbutton.Highlight == HighlightMode.New || rbutton.Highlight == HighlightMode.Updated)
