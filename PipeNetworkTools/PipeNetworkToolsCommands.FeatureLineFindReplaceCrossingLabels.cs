@@ -160,27 +160,27 @@ namespace PipeNetworkTools
                     {
                         createASolids = false;
                         string promptString = Environment.NewLine + RaldaTia.Localization.PromptStrings.PromptTrimFeatureLineInsideStructure;
-                        PromptKeywordOptions keywordOptions2 = new PromptKeywordOptions("")
+                        PromptKeywordOptions keywordOptions = new PromptKeywordOptions("")
                         {
                             Message = promptString
                         };
-                        keywordOptions2.Keywords.Add(RaldaTia.Localization.Keywords.KeywordYes);
-                        keywordOptions2.Keywords.Add(RaldaTia.Localization.Keywords.KeywordNo);
+                        keywordOptions.Keywords.Add(RaldaTia.Localization.Keywords.KeywordYes);
+                        keywordOptions.Keywords.Add(RaldaTia.Localization.Keywords.KeywordNo);
 
                         // Check and set default value
-                        if (GenSelectionPrompts.CheckKeyWordListForValue(keywordOptions2.Keywords, RaldaTia.Localization.Keywords.KeywordYes))
+                        if (GenSelectionPrompts.CheckKeyWordListForValue(keywordOptions.Keywords, RaldaTia.Localization.Keywords.KeywordYes))
                         {
-                            keywordOptions2.Keywords.Default = RaldaTia.Localization.Keywords.KeywordYes;
+                            keywordOptions.Keywords.Default = RaldaTia.Localization.Keywords.KeywordYes;
                         }
                         else
                         {
                             // Fallback for when the Yes keyword is not in the list: the first
                             // keyword added becomes the default.
-                            keywordOptions2.Keywords.Default = keywordOptions2.Keywords[0].DisplayName;
+                            keywordOptions.Keywords.Default = keywordOptions.Keywords[0].DisplayName;
                         }
-                        keywordOptions2.AllowNone = false;
+                        keywordOptions.AllowNone = false;
 
-                        PromptResult getTrimFLkeyword = acDoc.Editor.GetKeywords(keywordOptions2);
+                        PromptResult getTrimFLkeyword = acDoc.Editor.GetKeywords(keywordOptions);
 
                         if (getTrimFLkeyword.Status == PromptStatus.OK && getTrimFLkeyword.StringResult == RaldaTia.Localization.Keywords.KeywordNo)
                         {
