@@ -477,8 +477,8 @@ namespace PipeNetworkTools
             // ordinary tables in the drawing are not picked up. On success the selection goes into
             // the shared acSSet, replacing any earlier one.
             TypedValue[] svcTableSelectionFilterArray = new TypedValue[2] { new TypedValue(Convert.ToInt32(DxfCode.Start), "ACAD_TABLE"), new TypedValue(Convert.ToInt32(DxfCode.ExtendedDataRegAppName), appDataObject.appData.AppName) };
-            SelectionFilter selectionFilter2 = new SelectionFilter(svcTableSelectionFilterArray);
-            PromptSelectionResult psr = acEd.SelectAll(selectionFilter2);
+            SelectionFilter selectionFilter = new SelectionFilter(svcTableSelectionFilterArray);
+            PromptSelectionResult psr = acEd.SelectAll(selectionFilter);
             if (psr.Status == PromptStatus.OK)
             {
                 PipeNetworkToolsCore.PipeNetworkToolsGlobals.acSSet = psr.Value;
