@@ -657,17 +657,17 @@ namespace PipeNetworkTools
                                     // pipes; null there means nothing was picked.
                                     SelectionHelper.PickServiceConnOnly();
 
-                                    double conSlope = GenSelectionPrompts.PromptForElevationAdjustment(doc, System.Environment.NewLine + PromptStrings.PromptConnectionPipeElevAdjustment + ": ", settingsServiceConnections.ConnectionElevDefault);
+                                    double connectionElevAdjustment = GenSelectionPrompts.PromptForElevationAdjustment(doc, System.Environment.NewLine + PromptStrings.PromptConnectionPipeElevAdjustment + ": ", settingsServiceConnections.ConnectionElevDefault);
                                     // -999999999.0 is the cancel value returned by the elevation
                                     // prompt; the transaction is aborted and settings are not
                                     // saved.
-                                    if (conSlope == -999999999.0)
+                                    if (connectionElevAdjustment == -999999999.0)
                                     {
                                         ed.WriteMessage(System.Environment.NewLine + StringResources.CommandCancelled);
                                         acTransNew.Abort();
                                         return;
                                     }
-                                    settingsServiceConnections.ConnectionElevDefault = conSlope;
+                                    settingsServiceConnections.ConnectionElevDefault = connectionElevAdjustment;
                                     double pipeSlope = 0.0;
                                     // NaN is passed as the default when the stored slope should
                                     // not be offered.
@@ -679,20 +679,20 @@ namespace PipeNetworkTools
                                     {
                                         pipeSlope = settingsServiceConnections.ServicePipeSlopeDefault;
                                     }
-                                    string result1 = GenSelectionPrompts.PromptForSlope(doc, PromptStrings.PromptEnterTypicalServiceSlope + ": ",
+                                    string slopeAnswer = GenSelectionPrompts.PromptForSlope(doc, PromptStrings.PromptEnterTypicalServiceSlope + ": ",
                                         settingsServiceConnections.SlopeModeUseGlobals ? settingsGlobals.SlopeMode : settingsServiceConnections.SlopeMode, true, pipeSlope,
                                         settingsServiceConnections.UsePipeSlopeDefault);
                                     // The prompt returns either the Ignore keyword or a number as
                                     // text. Only a numeric answer is kept as the new default
                                     // slope.
-                                    if (result1 != Keywords.KeywordIgnore)
+                                    if (slopeAnswer != Keywords.KeywordIgnore)
                                     {
-                                        settingsServiceConnections.ServicePipeSlopeDefault = Convert.ToDouble(result1);
+                                        settingsServiceConnections.ServicePipeSlopeDefault = Convert.ToDouble(slopeAnswer);
                                     }
                                     double svcPipeSlope = 0.0;
                                     // If the answer does not parse as a number, slope defaults are
                                     // turned off for the next run; svcPipeSlope is then 0.
-                                    if (double.TryParse(result1, out svcPipeSlope) == false)
+                                    if (double.TryParse(slopeAnswer, out svcPipeSlope) == false)
                                     {
                                         settingsServiceConnections.UsePipeSlopeDefault = false;
                                     }
@@ -727,7 +727,7 @@ namespace PipeNetworkTools
                                                     // which outlives this command.
                                                     ServiceConnection connectSvc = new ServiceConnection(pipeId, svcPipeId, settingsCollection, appDataObject.appData);
 
-                                                    if (result1 == Keywords.KeywordIgnore)
+                                                    if (slopeAnswer == Keywords.KeywordIgnore)
                                                     {
                                                         connectSvc.IgnoreSlope = true;
                                                     }
@@ -736,7 +736,7 @@ namespace PipeNetworkTools
                                                         connectSvc.IgnoreSlope = false;
                                                         connectSvc.SetServiceSlope = svcPipeSlope;
                                                     }
-                                                    connectSvc.ConnectionAdjustment = conSlope;
+                                                    connectSvc.ConnectionAdjustment = connectionElevAdjustment;
                                                     ServiceConnections.Add(connectSvc);
                                                     connectionsAssigned++;
                                                 }
