@@ -415,18 +415,18 @@ namespace PipeNetworkTools
 
         private static void OnCommandWillStart(object sender, Autodesk.AutoCAD.ApplicationServices.CommandEventArgs e)
         {
-            string s1 = e.GlobalCommandName;
+            string commandName = e.GlobalCommandName;
             // The check is case-insensitive and matches any command whose global name contains
             // "save", such as SAVEAS or QSAVE.
-            if (s1.ToLower().Contains("save"))
+            if (commandName.ToLower().Contains("save"))
             {
             }
         }
 
         private static void OnCommandEnded(object sender, Autodesk.AutoCAD.ApplicationServices.CommandEventArgs e)
         {
-            string s1 = e.GlobalCommandName;
-            s1 = s1.ToLower();
+            string commandName = e.GlobalCommandName;
+            commandName = commandName.ToLower();
         }
 
         #region AutoCAD events
