@@ -322,10 +322,10 @@ namespace RenvaLia.Services
             return subGraphsWithMainNode;
         }
 
-        public static (double innerDimension, double totalDimension) GetPartSizeDimensions(VmPartsListPartSizeWrapper vmPartSize)
+        public static (double wallThickness, double innerDiameterOrHeight) GetPartSizeDimensions(VmPartsListPartSizeWrapper vmPartSize)
         {
             if (PartSizeDimensions == null) PartSizeDimensions = new Dictionary<ObjectId, (double, double)>();
-            if (PartSizeDimensions.TryGetValue(vmPartSize.PartSizeId.ToObjectId(), out (double wallThickness, double innerDimension) tuple))
+            if (PartSizeDimensions.TryGetValue(vmPartSize.PartSizeId.ToObjectId(), out (double wallThickness, double innerDiameterOrHeight) tuple))
             {
                 return tuple;
             }

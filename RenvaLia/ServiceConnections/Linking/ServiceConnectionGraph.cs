@@ -758,15 +758,15 @@ namespace RenvaLia.ServiceConnections.Linking
                 {
                     case VmTemplateElevation tempElev:
                         {
-                            var (outerPipeSizeDiameter, innerPipeSizeDiameter) = tempElev.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempElev.PipeSelect.PartSize) : (0, 0);
-                            var startTopPipeElev = tempElev.GetStartTopPipeElevation(MainPipeCenterElevation, MainPipeDiameterOrHeight, MainPipeWallThickness, innerPipeSizeDiameter, outerPipeSizeDiameter, out var _);
+                            var (pipeWallThickness, pipeInnerDiameterOrHeight) = tempElev.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempElev.PipeSelect.PartSize) : (0, 0);
+                            var startTopPipeElev = tempElev.GetStartTopPipeElevation(MainPipeCenterElevation, MainPipeDiameterOrHeight, MainPipeWallThickness, pipeInnerDiameterOrHeight, pipeWallThickness, out var _);
                             // The elevation template fixes the end elevation, so slope is rise
                             // over main-branch length as a ratio. Example: start 97.2, target
                             // 98.2, length 50 gives 0.02.
                             var slope = (tempElev.Elevation - startTopPipeElev) / testValues.Length;
 
                             Utils.WriteDebugMessage($"Elev_Crown: {startTopPipeElev:0.000} Slope: {slope:0.000000}");
-                            UpdateMinMaxCoverBySlope(startTopPipeElev, slope, ref minCover, ref maxCover, pipeCurves, innerPipeSizeDiameter + outerPipeSizeDiameter * 2, surface);
+                            UpdateMinMaxCoverBySlope(startTopPipeElev, slope, ref minCover, ref maxCover, pipeCurves, pipeInnerDiameterOrHeight + pipeWallThickness * 2, surface);
                             GetConflictsTestValues(template.ConflictParams, pipeCurves, potentialConflicts, out var minVertConflictAbove, out var minVertConflictBelow);
                             testValues.ConflictAbove = minVertConflictAbove;
                             testValues.ConflictBelow = minVertConflictBelow;
@@ -777,13 +777,13 @@ namespace RenvaLia.ServiceConnections.Linking
                         }
                     case VmTemplateSlope tempSlope:
                         {
-                            var (innerPipeSizeDiameter, outerPipeSizeDiameter) = tempSlope.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempSlope.PipeSelect.PartSize) : (0, 0);
-                            var startTopPipeElev = tempSlope.GetStartTopPipeElevation(MainPipeCenterElevation, MainPipeDiameterOrHeight, MainPipeWallThickness, outerPipeSizeDiameter, innerPipeSizeDiameter, out var _);
+                            var (pipeWallThickness, pipeInnerDiameterOrHeight) = tempSlope.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempSlope.PipeSelect.PartSize) : (0, 0);
+                            var startTopPipeElev = tempSlope.GetStartTopPipeElevation(MainPipeCenterElevation, MainPipeDiameterOrHeight, MainPipeWallThickness, pipeInnerDiameterOrHeight, pipeWallThickness, out var _);
 
                             Utils.WriteDebugMessage($"Slope_Crown: {startTopPipeElev:0.000} Slope: {tempSlope.Slope:0.000000}");
                             // The slope template holds a percent, so it is divided by 100 to get
                             // the same ratio the elevation case uses.
-                            UpdateMinMaxCoverBySlope(startTopPipeElev, tempSlope.Slope / 100, ref minCover, ref maxCover, pipeCurves, outerPipeSizeDiameter + innerPipeSizeDiameter * 2, surface);
+                            UpdateMinMaxCoverBySlope(startTopPipeElev, tempSlope.Slope / 100, ref minCover, ref maxCover, pipeCurves, pipeInnerDiameterOrHeight + pipeWallThickness * 2, surface);
                             GetConflictsTestValues(template.ConflictParams, pipeCurves, potentialConflicts, out var minVertConflictAbove, out var minVertConflictBelow);
                             testValues.ConflictAbove = minVertConflictAbove;
                             testValues.ConflictBelow = minVertConflictBelow;
@@ -969,7 +969,7 @@ namespace RenvaLia.ServiceConnections.Linking
             {
                 case VmTemplateElevation tempElev:
                     {
-                        var (outerPipeSizeDiameter, innerPipeSizeDiameter) = tempElev.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempElev.PipeSelect.PartSize) : (0, 0);
+                        var (pipeWallThickness, pipeInnerDiameterOrHeight) = tempElev.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempElev.PipeSelect.PartSize) : (0, 0);
                         // Only the main branch's start node gets a centreline elevation from the
                         // main pipe; other branches start from nodes that earlier branches reach.
                         Branches[0].StartNode.PipeCenterlineElevation = tempElev.GetStartCenterlinePipeElevation(MainPipeCenterElevation, MainPipeDiameterOrHeight, MainPipeWallThickness);
@@ -1021,7 +1021,7 @@ namespace RenvaLia.ServiceConnections.Linking
                     }
                 case VmTemplateSlope tempSlope:
                     {
-                        var (innerPipeSizeDiameter, outerPipeSizeDiameter) = tempSlope.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempSlope.PipeSelect.PartSize) : (0, 0);
+                        var (pipeWallThickness, pipeInnerDiameterOrHeight) = tempSlope.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempSlope.PipeSelect.PartSize) : (0, 0);
                         Branches[0].StartNode.PipeCenterlineElevation = tempSlope.GetStartCenterlinePipeElevation(MainPipeCenterElevation, MainPipeDiameterOrHeight, MainPipeWallThickness);
                         var vmServConn = new VmServiceConnectionSlope(new ServiceConnectionService(), vmSetting, vmRuleSet, tempSlope, lateralNetwork.ObjectId.ToAcadObjectId(), surfObjId.ToAcadObjectId())
                         {
@@ -1162,7 +1162,7 @@ namespace RenvaLia.ServiceConnections.Linking
                             Utils.WriteErrorMessage(UIStringsAlias.WriteMessageTemplateTypeMismatch);
                             return;
                         }
-                        var (innerPipeSizeDiameter, outerPipeSizeDiameter) = tempElev.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempElev.PipeSelect.PartSize) : (0, 0);
+                        var (pipeWallThickness, pipeInnerDiameterOrHeight) = tempElev.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempElev.PipeSelect.PartSize) : (0, 0);
                         Branches[0].StartNode.PipeCenterlineElevation = vmServConnElev.Template.GetStartCenterlinePipeElevation(MainPipeCenterElevation, MainPipeDiameterOrHeight, MainPipeWallThickness);
                         foreach (var branch in Branches)
                         {
@@ -1187,7 +1187,7 @@ namespace RenvaLia.ServiceConnections.Linking
                             Utils.WriteErrorMessage(UIStringsAlias.WriteMessageTemplateTypeMismatch);
                             return;
                         }
-                        var (innerPipeSizeDiameter, outerPipeSizeDiameter) = tempSlope.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempSlope.PipeSelect.PartSize) : (0, 0);
+                        var (pipeWallThickness, pipeInnerDiameterOrHeight) = tempSlope.PipeSelect.PartSize != null ? ServiceConnectionsLinkingService.GetPartSizeDimensions(tempSlope.PipeSelect.PartSize) : (0, 0);
                         Branches[0].StartNode.PipeCenterlineElevation = vmServConnSlope.Template.GetStartCenterlinePipeElevation(MainPipeCenterElevation, MainPipeDiameterOrHeight, MainPipeWallThickness);
                         foreach (var branch in Branches)
                         {
