@@ -114,8 +114,7 @@ namespace RenvaLia.Services
                 }
                 try
                 {
-                    var values = readText.FromXML<SettingsServiceConnectionSettings>();
-                    return values;
+                    return readText.FromXML<SettingsServiceConnectionSettings>();
                 }
                 catch (Exception ex)
                 {

@@ -38,8 +38,7 @@ namespace RenvaLia.Extensions.AutoCAD
         {
             var plane = new Plane(new Point3d(0, 0, 0), Vector3d.ZAxis);
             var planeNormal = plane.Normal;
-            var ptOnCurve = curve.GetClosestPointTo(pt3d, planeNormal, false);
-            return ptOnCurve;
+            return curve.GetClosestPointTo(pt3d, planeNormal, false);
         }
 
         /// <summary>

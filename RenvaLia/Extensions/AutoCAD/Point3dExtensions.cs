@@ -28,8 +28,7 @@ namespace RenvaLia.Extensions.AutoCAD
             distance = point3d.ToPoint2d().GetDistanceTo(testPt.ToPoint2d());
 
             // return true if the distance is less than the tolerance
-            var bResult = distance < tolerance;
-            return bResult;
+            return distance < tolerance;
         }
 
         public static Autodesk.AutoCAD.Geometry.Point3d ToElev(this Autodesk.AutoCAD.Geometry.Point3d point,

@@ -45,20 +45,17 @@ namespace RenvaLia.Extensions.VmServiceConnections {
 
         public static ServiceConnectionGraph ToServiceConnectionGraph(this VmServiceConnectionSlope vmServConn) {
             MServiceConnectionSlope slope = new MServiceConnectionSlope(vmServConn);
-            ServiceConnectionGraph graph = new ServiceConnectionGraph(slope, vmServConn);
-            return graph;
+            return new ServiceConnectionGraph(slope, vmServConn);
         }
 
         public static ServiceConnectionGraph ToServiceConnectionGraph(this VmServiceConnectionElevation vmServConn) {
             MServiceConnectionElevation elevation = new MServiceConnectionElevation(vmServConn);
-            ServiceConnectionGraph graph = new ServiceConnectionGraph(elevation, vmServConn);
-            return graph;
+            return new ServiceConnectionGraph(elevation, vmServConn);
         }
 
         public static ServiceConnectionGraph ToServiceConnectionGraph(this VmServiceConnectionCustom vmServConn) {
             MServiceConnectionCustom profile = new MServiceConnectionCustom(vmServConn);
-            ServiceConnectionGraph graph = new ServiceConnectionGraph(profile, vmServConn);
-            return graph;
+            return new ServiceConnectionGraph(profile, vmServConn);
         }
 
         /// <summary>
