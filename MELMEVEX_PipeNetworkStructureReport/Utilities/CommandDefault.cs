@@ -67,8 +67,7 @@ namespace PipeNetworkStructureReport.Utilities
             // Opening or creating the parent before the child keeps the two-level path in place
             // even on a drawing that has never stored a value.
             var dictCommand = GetOrCreateChildDictionary(tr, nod, GlobalRegistryKeyName);
-            var dictOAModeler = GetOrCreateChildDictionary(tr, dictCommand, ApplicationNODKey);
-            return dictOAModeler;
+            return GetOrCreateChildDictionary(tr, dictCommand, ApplicationNODKey);
         }
 
         /// <summary>
@@ -224,8 +223,7 @@ namespace PipeNetworkStructureReport.Utilities
                 bytes.AddRange((byte[])current.Value);
 
             }
-            var result = bytes.ToArray();
-            return result;
+            return bytes.ToArray();
         }
 
         /// <summary>
