@@ -202,8 +202,7 @@ namespace IxdaNo
             _rememberServer = Properties.Settings.Default.RememberServer;
             // Servers are loaded only after the update check, so an update message box appears
             // before any server is listed.
-            List<Server> temp = GetServers();
-            ProcessServers(this, temp);
+            ProcessServers(this, GetServers());
         }
 
         /// <summary>
