@@ -24,10 +24,10 @@ namespace ZalteVia.Views {
             // Closing the window clears every cache held by CachingContentControl, so the next
             // window starts with fresh content.
             CachingContentControl.ClearAllCaches();
-            if (this.DataContext is VmServiceConnectionsManager vmSewerDimensioningSettings) {
+            if (this.DataContext is VmServiceConnectionsManager vmManager) {
                 // Only a VmServiceConnectionsManager data context reaches the service cleanup; any
                 // other DataContext skips this step.
-                vmSewerDimensioningSettings.ServiceConnService.AppClearCacheWindow(this);
+                vmManager.ServiceConnService.AppClearCacheWindow(this);
             }
         }
     }

@@ -25,8 +25,8 @@ namespace ZalteVia.Views {
             // Closing the window clears every CachingContentControl cache; after that, the service
             // is asked to clean up only if the DataContext is still a VmServiceConnections.
             CachingContentControl.ClearAllCaches();
-            if (this.DataContext is VmServiceConnections vmSewerDimensioningSettings) {
-                vmSewerDimensioningSettings.ServiceConnService.AppClearCacheWindow(this);
+            if (this.DataContext is VmServiceConnections vmServiceConnections) {
+                vmServiceConnections.ServiceConnService.AppClearCacheWindow(this);
             }
         }
     }
