@@ -115,19 +115,19 @@ namespace PipeNetworkStructureReport.PrecastBarrels
 
             // Exports each named block definition to its own DWG in the chosen folder; layouts,
             // anonymous blocks, xrefs and the model and paper space blocks are skipped.
-            using (FolderBrowserDialog acFolderBrope = new FolderBrowserDialog())
+            using (FolderBrowserDialog acFolderBrowser = new FolderBrowserDialog())
             {
-                acFolderBrope.Description = "Select Output Folder for Block DWGs";
-                acFolderBrope.ShowNewFolderButton = true;
+                acFolderBrowser.Description = "Select Output Folder for Block DWGs";
+                acFolderBrowser.ShowNewFolderButton = true;
 
-                DialogResult result = acFolderBrope.ShowDialog();
-                if (result != DialogResult.OK || string.IsNullOrEmpty(acFolderBrope.SelectedPath))
+                DialogResult result = acFolderBrowser.ShowDialog();
+                if (result != DialogResult.OK || string.IsNullOrEmpty(acFolderBrowser.SelectedPath))
                 {
                     Utils.WriteMessage("No folder selected. Command cancelled.");
                     return;
                 }
 
-                ExportAllBlocks(acFolderBrope.SelectedPath);
+                ExportAllBlocks(acFolderBrowser.SelectedPath);
             }
         }
 
