@@ -72,7 +72,7 @@ namespace RenvaLia.Extensions.Civil3D
 
             // Otherwise, create a new network
             CivilDocument civDoc = CivilApplication.ActiveDocument;
-            string networkName = ((ListItem)networkItem).Text;
+            string networkName = networkItem.Text;
             // Network.Create may change the name passed by ref, so the item's text is refreshed
             // with the name actually used.
             Autodesk.AutoCAD.DatabaseServices.ObjectId networkId = Network.Create(civDoc, ref networkName);

@@ -297,7 +297,7 @@ namespace ZalteVia.ViewModels.ServiceConnections
 
             // When the source is custom, its drawn objects are deleted and the custom parts are
             // cleared from the shared branches, which the source also holds.
-            if ((source as VmServiceConnectionCustom)is VmServiceConnectionCustom vmSrc)
+            if (source is VmServiceConnectionCustom vmSrc)
             {
                 vmSrc.DeleteServiceConnection();
                 foreach (var branch in target.Branches)
@@ -307,11 +307,11 @@ namespace ZalteVia.ViewModels.ServiceConnections
 
             }
 
-            if ((target as VmServiceConnectionElevation) is VmServiceConnectionElevation vmEl)
+            if (target is VmServiceConnectionElevation vmEl)
             {
                 vmEl.Elevation = (vmTemplate as VmTemplateElevation).Elevation;
             }
-            else if ((target as VmServiceConnectionSlope) is VmServiceConnectionSlope vmSl)
+            else if (target is VmServiceConnectionSlope vmSl)
             {
                 vmSl.Slope = (vmTemplate as VmTemplateSlope).Slope;
             }
