@@ -57,7 +57,7 @@ namespace PipeNetworkStructureReport.StructureReport
                         catch (Exception ex2)
                         {
                             Utils.WriteMessage($"\nLayout not added to sheet set \n");
-                            ((IAcSmDatabase)pDb).UnlockDb(pDb, true);
+                            pDb.UnlockDb(pDb, true);
 
                             // Stops at the first layout that fails; sheets added for earlier ids
                             // stay in the sheet set.
@@ -69,7 +69,7 @@ namespace PipeNetworkStructureReport.StructureReport
             }
             catch (Exception ex)
             {
-                ((IAcSmDatabase)pDb).UnlockDb(pDb, true);
+                pDb.UnlockDb(pDb, true);
                 Utils.WriteErrorMessage(ex, "AddLayoutsToSSM");
                 return false;
             }
