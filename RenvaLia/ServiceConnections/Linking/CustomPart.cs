@@ -457,7 +457,7 @@ namespace RenvaLia.ServiceConnections.Linking
             // Slopes are stored as percentages and turned into ratios here. Example: Slope 2 and
             // SlopeIntersection -1.5 give line gradients 0.02 and -0.015.
             lastStaElev =
-                UtilsUI.GetIntersectionPoint(connectionStaElev, (double)intermediateStructure.Slope / 100, connectionIntersectionStaElev, (double)intermediateStructure.SlopeIntersection / 100,
+                UtilsUI.GetIntersectionPoint(connectionStaElev, intermediateStructure.Slope / 100, connectionIntersectionStaElev, intermediateStructure.SlopeIntersection / 100,
                 out error).ToPoint2d();
 
             Utils.WriteDebugMessage("lastStaElev " + lastStaElev, "TryGetIntersectionPoint");
@@ -561,7 +561,7 @@ namespace RenvaLia.ServiceConnections.Linking
                 // the tests below use this to skip segments the line cannot cross.
                 bool descending = connectionStructElev < connectionStructureData.Node.PipeCenterlineElevation;
                 // Example: a 40-unit path at Slope 2 from centerline 100.00 ends at 100.80.
-                var endElev = path.Length * ((double)intermediateStructure.Slope / 100) + connectionStructureData.Node.PipeCenterlineElevation;
+                var endElev = path.Length * (intermediateStructure.Slope / 100) + connectionStructureData.Node.PipeCenterlineElevation;
                 // Slope line in profile space, with X as station along the path and Y as
                 // elevation, so it can be intersected with each surface segment in the same space.
                 using (var newLine = new Line(new Point3d(0, connectionStructureData.Node.PipeCenterlineElevation, 0), new Point3d(path.Length, endElev, 0)))
@@ -574,7 +574,7 @@ namespace RenvaLia.ServiceConnections.Linking
                         var endData = surfaceData[i + 1];
                         // Elevation of the slope line at the far end of the current surface
                         // segment.
-                        var endSlopeElev = endData.station * ((double)intermediateStructure.Slope / 100) + connectionStructureData.Node.PipeCenterlineElevation;
+                        var endSlopeElev = endData.station * (intermediateStructure.Slope / 100) + connectionStructureData.Node.PipeCenterlineElevation;
 
                         // The slope line touches the surface exactly at a sample point, which then
                         // becomes the node.
