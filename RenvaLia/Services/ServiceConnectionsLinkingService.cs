@@ -450,9 +450,7 @@ namespace RenvaLia.Services
                     return default(T);
                 }
 
-                var servConn = json.FromXML<T>();
-
-                return servConn;
+                return json.FromXML<T>();
             }
             catch (Exception ex)
             {

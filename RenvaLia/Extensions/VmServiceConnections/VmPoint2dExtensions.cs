@@ -10,16 +10,12 @@ namespace RenvaLia.Extensions.VmServiceConnections
         /// </summary>
         public static Point3d ToPoint3d(this VmPoint2d vmPoint2d)
         {
-            var point3d = new Point3d(vmPoint2d.X, vmPoint2d.Y, 0);
-
-            return point3d;
+            return new Point3d(vmPoint2d.X, vmPoint2d.Y, 0);
         }
 
         public static Point2d ToPoint2d(this VmPoint2d vmPoint2d)
         {
-            var point2d = new Point2d(vmPoint2d.X, vmPoint2d.Y);
-
-            return point2d;
+            return new Point2d(vmPoint2d.X, vmPoint2d.Y);
         }
     }
 }

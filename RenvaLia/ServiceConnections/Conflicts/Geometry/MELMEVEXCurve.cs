@@ -65,9 +65,7 @@ namespace RenvaLia.ServiceConnections.Conflicts.Geometry
         /// </summary>
         public override Curve GetCurve()
         {
-            var curve = (Curve)new Polyline3d(Poly3dType.SimplePoly, new Point3dCollection(Point3Ds.ToArray()), false);
-
-            return curve;
+            return new Polyline3d(Poly3dType.SimplePoly, new Point3dCollection(Point3Ds.ToArray()), false);
         }
     }
 }
