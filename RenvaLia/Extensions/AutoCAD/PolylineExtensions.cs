@@ -245,10 +245,10 @@ namespace RenvaLia.Extensions.AutoCAD
                 switch (poly.GetSegmentType(i))
                 {
                     case SegmentType.Line:
-                        curves.Add((Curve3d)poly.GetLineSegmentAt(i));
+                        curves.Add(poly.GetLineSegmentAt(i));
                         break;
                     case SegmentType.Arc:
-                        curves.Add((Curve3d)poly.GetArcSegmentAt(i));
+                        curves.Add(poly.GetArcSegmentAt(i));
                         break;
                     case SegmentType.Arc3Points:
                         break;
