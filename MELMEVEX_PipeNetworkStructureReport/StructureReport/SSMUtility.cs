@@ -85,9 +85,7 @@ namespace PipeNetworkStructureReport.StructureReport
             Document acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
 
             HostApplicationServices pHostAppService = HostApplicationServices.Current;
-            string filePath = pHostAppService.FindFile(acDoc.Name, acDoc.Database, FindFileHint.Default);
-
-            return filePath;
+            return pHostAppService.FindFile(acDoc.Name, acDoc.Database, FindFileHint.Default);
         }
     }
 }
