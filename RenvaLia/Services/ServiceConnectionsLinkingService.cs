@@ -391,14 +391,14 @@ namespace RenvaLia.Services
         {
             mServConns = new List<T>();
 
-            string json = CommandDefault.ReadDrawingLongString(key, string.Empty);
+            string xml = CommandDefault.ReadDrawingLongString(key, string.Empty);
 
-            if (string.IsNullOrEmpty(json))
+            if (string.IsNullOrEmpty(xml))
             {
                 return;
             }
 
-            var servConnIds = json.FromXML<List<Guid>>();
+            var servConnIds = xml.FromXML<List<Guid>>();
 
             foreach (Guid id in servConnIds)
             {
@@ -443,14 +443,14 @@ namespace RenvaLia.Services
                              typeof(T) == typeof(MServiceConnectionElevation) ? ServiceConnElevKey :
                              ServiceConnSlopeKey;
 
-                string json = CommandDefault.ReadDrawingLongString(key + id.ToString(), string.Empty);
+                string xml = CommandDefault.ReadDrawingLongString(key + id.ToString(), string.Empty);
 
-                if (string.IsNullOrEmpty(json))
+                if (string.IsNullOrEmpty(xml))
                 {
                     return default(T);
                 }
 
-                return json.FromXML<T>();
+                return xml.FromXML<T>();
             }
             catch (Exception ex)
             {
@@ -464,15 +464,15 @@ namespace RenvaLia.Services
         /// </summary>
         public static void GetServiceConnectionsIdsFromDrawing(string key, out List<Guid> servConnCustomIds)
         {
-            string json = CommandDefault.ReadDrawingLongString(key, string.Empty);
+            string xml = CommandDefault.ReadDrawingLongString(key, string.Empty);
 
-            if (string.IsNullOrEmpty(json))
+            if (string.IsNullOrEmpty(xml))
             {
                 servConnCustomIds = new List<Guid>();
                 return;
             }
 
-            servConnCustomIds = json.FromXML<List<Guid>>();
+            servConnCustomIds = xml.FromXML<List<Guid>>();
         }
 
         /// <summary>

@@ -212,9 +212,9 @@ namespace RenvaLia.Extensions.AutoCAD
         /// </summary>
         public static (double distance, Point2d pt1, Point2d pt2) GetClosestPoints(this Polyline poly1, Polyline poly2)
         {
-            var firstClosestPair = (distance: double.MaxValue, pt1: Point2d.Origin, pt2: Point2d.Origin);
+            var closestPair = (distance: double.MaxValue, pt1: Point2d.Origin, pt2: Point2d.Origin);
             if (poly1 == null || poly2 == null)
-                return firstClosestPair;
+                return closestPair;
             // Segments of other types are skipped and take no part in the search.
             var poly1Curves = poly1.GetCurve3dSegments();
             var poly2Curves = poly2.GetCurve3dSegments();
@@ -224,15 +224,15 @@ namespace RenvaLia.Extensions.AutoCAD
                 {
                     var points = curve1.GetClosestPointTo(curve2);
                     var distance = points[0].Point.DistanceTo(points[1].Point);
-                    if (!(distance < firstClosestPair.distance))
+                    if (!(distance < closestPair.distance))
                         continue;
-                    firstClosestPair.distance = distance;
-                    firstClosestPair.pt1 = points[0].Point.ToPoint2d();
-                    firstClosestPair.pt2 = points[1].Point.ToPoint2d();
+                    closestPair.distance = distance;
+                    closestPair.pt1 = points[0].Point.ToPoint2d();
+                    closestPair.pt2 = points[1].Point.ToPoint2d();
                 }
             }
 
-            return firstClosestPair;
+            return closestPair;
         }
 
         public static List<Curve3d> GetCurve3dSegments(this Polyline poly)

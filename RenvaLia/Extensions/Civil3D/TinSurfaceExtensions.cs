@@ -78,7 +78,7 @@ namespace RenvaLia.Extensions.Civil3D
         /// </summary>
         public static List<(Point3d loc, double station)> GetSurfaceDataAlongPolyline(this TinSurface surface, ObjectId polylinePathObjId)
         {
-            var alignStationAndPointsNew = new List<(Point3d point, double alignStation)>();
+            var pointsAndStations = new List<(Point3d point, double station)>();
             var path = polylinePathObjId.GetObject(OpenMode.ForRead) as Polyline;
             try
             {
@@ -88,7 +88,7 @@ namespace RenvaLia.Extensions.Civil3D
                     // Sampled points carry surface Z, so the station is found from the plan
                     // projection onto the path, not from a 3D closest point.
                     Point3d ptOnCurve = path.GetClosestPointToProjected(pnt); 
-                    alignStationAndPointsNew.Add((pnt, path.GetDistAtPoint(ptOnCurve)));
+                    pointsAndStations.Add((pnt, path.GetDistAtPoint(ptOnCurve)));
                 }
             }
             catch (Exception) 
@@ -101,11 +101,11 @@ namespace RenvaLia.Extensions.Civil3D
                     // 5, ... 45.
                     double atDist = (i / 10.0) * path.Length; 
                     Point3d ptOnPath = path.GetPointAtDist(atDist);
-                    alignStationAndPointsNew.Add((new Point3d(ptOnPath.X, ptOnPath.Y, GetSurfaceElevationAtPoint(surface, ptOnPath)), atDist)); 
+                    pointsAndStations.Add((new Point3d(ptOnPath.X, ptOnPath.Y, GetSurfaceElevationAtPoint(surface, ptOnPath)), atDist)); 
                 }
 
             }
-            return alignStationAndPointsNew;
+            return pointsAndStations;
         }
     }
 }
