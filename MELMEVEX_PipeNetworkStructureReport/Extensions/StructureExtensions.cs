@@ -72,25 +72,25 @@ namespace PipeNetworkStructureReport.Extensions
                     var angle = structure.Rotation;
                     // Walks around the box: first from the center out half the width along the
                     // rotation, then turning 90 degrees after each side.
-                    var navPoint = structure.Location.GetPolarPoint(structure.InnerDiameterOrWidth / 2 + extraWall, angle);
+                    var sideMidPoint = structure.Location.GetPolarPoint(structure.InnerDiameterOrWidth / 2 + extraWall, angle);
                     angle += Math.PI / 2;
                     // The walk reaches the first corner; that point becomes the first vertex.
-                    var northWallPoint = navPoint.GetPolarPoint(structure.InnerLength / 2 + extraWall, angle);
+                    var firstCorner = sideMidPoint.GetPolarPoint(structure.InnerLength / 2 + extraWall, angle);
                     angle += Math.PI / 2;
-                    var nawPoint = northWallPoint.GetPolarPoint(structure.InnerDiameterOrWidth + extraWall * 2, angle);
+                    var secondCorner = firstCorner.GetPolarPoint(structure.InnerDiameterOrWidth + extraWall * 2, angle);
                     angle += Math.PI / 2;
                     // Full sides include the wall on both faces, e.g. inner length 4 and wall 0.5
                     // give 5.
-                    var wallPoint = nawPoint.GetPolarPoint(structure.InnerLength + extraWall * 2, angle);
+                    var thirdCorner = secondCorner.GetPolarPoint(structure.InnerLength + extraWall * 2, angle);
                     angle += Math.PI / 2;
                     // The fourth corner; the polyline closes back to the first.
-                    var sawPoint = wallPoint.GetPolarPoint(structure.InnerDiameterOrWidth + extraWall * 2, angle);
+                    var fourthCorner = thirdCorner.GetPolarPoint(structure.InnerDiameterOrWidth + extraWall * 2, angle);
 
                     var polyline = new Polyline();
-                    polyline.AddVertexAt(0, new Point2d(northWallPoint.X, northWallPoint.Y), 0, 0, 0);
-                    polyline.AddVertexAt(1, new Point2d(nawPoint.X, nawPoint.Y), 0, 0, 0);
-                    polyline.AddVertexAt(2, new Point2d(wallPoint.X, wallPoint.Y), 0, 0, 0);
-                    polyline.AddVertexAt(3, new Point2d(sawPoint.X, sawPoint.Y), 0, 0, 0);
+                    polyline.AddVertexAt(0, new Point2d(firstCorner.X, firstCorner.Y), 0, 0, 0);
+                    polyline.AddVertexAt(1, new Point2d(secondCorner.X, secondCorner.Y), 0, 0, 0);
+                    polyline.AddVertexAt(2, new Point2d(thirdCorner.X, thirdCorner.Y), 0, 0, 0);
+                    polyline.AddVertexAt(3, new Point2d(fourthCorner.X, fourthCorner.Y), 0, 0, 0);
                     polyline.Closed = true;
                     return polyline;
                 }
@@ -99,21 +99,21 @@ namespace PipeNetworkStructureReport.Extensions
                 {
                     var angle = structure.Rotation;
                     // Headwall outline uses the base width and overall length, with no wall added.
-                    var northPt = structure.Location.GetPolarPoint(structure.HeadwallBaseWidth / 2, angle);
+                    var sideMidPoint = structure.Location.GetPolarPoint(structure.HeadwallBaseWidth / 2, angle);
                     angle += Math.PI / 2;
-                    var navPoint = northPt.GetPolarPoint(structure.Length / 2, angle);
+                    var firstCorner = sideMidPoint.GetPolarPoint(structure.Length / 2, angle);
                     angle += Math.PI / 2;
-                    var nawPoint = navPoint.GetPolarPoint(structure.HeadwallBaseWidth, angle);
+                    var secondCorner = firstCorner.GetPolarPoint(structure.HeadwallBaseWidth, angle);
                     angle += Math.PI / 2;
-                    var wallPoint = nawPoint.GetPolarPoint(structure.Length, angle);
+                    var thirdCorner = secondCorner.GetPolarPoint(structure.Length, angle);
                     angle += Math.PI / 2;
-                    var sawPoint = wallPoint.GetPolarPoint(structure.HeadwallBaseWidth, angle);
+                    var fourthCorner = thirdCorner.GetPolarPoint(structure.HeadwallBaseWidth, angle);
 
                     var polyline = new Polyline();
-                    polyline.AddVertexAt(0, new Point2d(navPoint.X, navPoint.Y), 0, 0, 0);
-                    polyline.AddVertexAt(1, new Point2d(nawPoint.X, nawPoint.Y), 0, 0, 0);
-                    polyline.AddVertexAt(2, new Point2d(wallPoint.X, wallPoint.Y), 0, 0, 0);
-                    polyline.AddVertexAt(3, new Point2d(sawPoint.X, sawPoint.Y), 0, 0, 0);
+                    polyline.AddVertexAt(0, new Point2d(firstCorner.X, firstCorner.Y), 0, 0, 0);
+                    polyline.AddVertexAt(1, new Point2d(secondCorner.X, secondCorner.Y), 0, 0, 0);
+                    polyline.AddVertexAt(2, new Point2d(thirdCorner.X, thirdCorner.Y), 0, 0, 0);
+                    polyline.AddVertexAt(3, new Point2d(fourthCorner.X, fourthCorner.Y), 0, 0, 0);
                     polyline.Closed = true;
                     return polyline;
                 }
