@@ -15,7 +15,7 @@ namespace PipeNetworkStructureReport.Extensions
             try
             {
                 var type = network.GetType();
-                var propInfo = network.GetType().GetProperty(propertyName);
+                var propInfo = type.GetProperty(propertyName);
 
                 if (propInfo == null)
                     return null;

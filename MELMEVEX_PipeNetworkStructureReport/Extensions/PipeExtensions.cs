@@ -64,7 +64,7 @@ namespace PipeNetworkStructureReport.Extensions
             try
             {
                 var type = pipe.GetType();
-                var propInfo = pipe.GetType().GetProperty(propertyName);
+                var propInfo = type.GetProperty(propertyName);
                 
                 if (propInfo == null)
                     return null;

@@ -44,7 +44,7 @@ namespace PipeNetworkStructureReport.Extensions
             try
             {
                 var type = structure.GetType();
-                var propInfo = structure.GetType().GetProperty(propertyName);
+                var propInfo = type.GetProperty(propertyName);
                 if (propInfo == null)
                     return null;
 
