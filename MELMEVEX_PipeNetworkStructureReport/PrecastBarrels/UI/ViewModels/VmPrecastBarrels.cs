@@ -93,10 +93,10 @@ namespace PipeNetworkStructureReport.PrecastBarrels.UI.ViewModels
         return;
       }
 
-      var ntb = new Barrel(vm.Distance);
-      TopBarrelSizes.Add(ntb);
+      var newBarrel = new Barrel(vm.Distance);
+      TopBarrelSizes.Add(newBarrel);
       // The new height becomes the current selection so the user sees it straight away.
-      TopBarrelSize = ntb;
+      TopBarrelSize = newBarrel;
     }
 
     #endregion
@@ -143,8 +143,8 @@ namespace PipeNetworkStructureReport.PrecastBarrels.UI.ViewModels
       }
 
       // New middle barrels start checked, so they are used to build the structure at once.
-      var ntb = new Barrel(vm.Distance) { IsSelected = true };
-      MiddleBarrelSizes.Add(ntb);
+      var newBarrel = new Barrel(vm.Distance) { IsSelected = true };
+      MiddleBarrelSizes.Add(newBarrel);
     }
 
     #endregion
@@ -184,9 +184,9 @@ namespace PipeNetworkStructureReport.PrecastBarrels.UI.ViewModels
         return;
       }
 
-      var ntb = new Barrel(vm.Distance);
-      BottomBarrelSizes.Add(ntb);
-      BottomBarrelSize = ntb;
+      var newBarrel = new Barrel(vm.Distance);
+      BottomBarrelSizes.Add(newBarrel);
+      BottomBarrelSize = newBarrel;
     }
 
     #endregion
