@@ -170,14 +170,14 @@ namespace ZalteVia.ViewModels.Settings
         public void OnSaveSettings()
         {
             var message = UIStringsAlias.SettingsSaved;
-            if (Parent as VmServiceConnections is VmServiceConnections vmSC)
+            if (Parent is VmServiceConnections vmSC)
             {
                 vmSC.ServiceConnService.WriteSettings(ToModel() as SettingsServiceConnectionSettings);
                 vmSC.ServiceConnService.WriteMessage(message);
                 return;
             }
 
-            if (Parent as VmServiceConnectionsManager is VmServiceConnectionsManager vmSCM)
+            if (Parent is VmServiceConnectionsManager vmSCM)
             {
                 vmSCM.ServiceConnService.WriteSettings(ToModel() as SettingsServiceConnectionSettings);
                 vmSCM.ServiceConnService.WriteMessage(message);
@@ -206,7 +206,7 @@ namespace ZalteVia.ViewModels.Settings
                 var sSettings = parentVmSCM.ServiceConnService.ReadSettings();
                 parentVmSCM.Settings = sSettings == null ? new VmServiceConnectionsSettings(this.Parent, this.ServiceConnectionService, this.PartsLists) : new VmServiceConnectionsSettings(this.Parent, this.ServiceConnectionService, sSettings, this.PartsLists);
             }
-            else if (Parent as VmServiceConnections is VmServiceConnections parentVmSC)
+            else if (Parent is VmServiceConnections parentVmSC)
             {
                 var sSettings = parentVmSC.ServiceConnService.ReadSettings();
                 parentVmSC.Settings = sSettings == null ? new VmServiceConnectionsSettings(this.Parent, this.ServiceConnectionService, this.PartsLists) : new VmServiceConnectionsSettings(this.Parent, this.ServiceConnectionService, sSettings, this.PartsLists);
@@ -330,13 +330,13 @@ namespace ZalteVia.ViewModels.Settings
             // The returned path is appended straight onto the saved message.
             var message = UIStringsAlias.SettingsSaved + path;
 
-            if (Parent as VmServiceConnections is VmServiceConnections vmSC)
+            if (Parent is VmServiceConnections vmSC)
             {
                 vmSC.ServiceConnService.WriteMessage(message);
                 return;
             }
 
-            if (Parent as VmServiceConnectionsManager is VmServiceConnectionsManager vmSCM)
+            if (Parent is VmServiceConnectionsManager vmSCM)
             {
                 vmSCM.ServiceConnService.WriteMessage(message);
                 return;
