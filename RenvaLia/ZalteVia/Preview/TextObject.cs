@@ -39,8 +39,8 @@ namespace ZalteVia.Preview
 			drawingContext.PushTransform(rotateTransform);
 
 			// Mirror text horizontally
-			ScaleTransform scP2 = new ScaleTransform(-1, 1);
-			drawingContext.PushTransform(scP2);
+			ScaleTransform mirrorTransform = new ScaleTransform(-1, 1);
+			drawingContext.PushTransform(mirrorTransform);
 
 
 			// After the rotate and mirror, Y is negated to place the text in the turned frame; the
@@ -84,8 +84,8 @@ namespace ZalteVia.Preview
 			drawingContext.PushTransform(rotateTransform);
 
 			// Mirror text horizontally
-			ScaleTransform scP2 = new ScaleTransform(-1, 1);
-			drawingContext.PushTransform(scP2);
+			ScaleTransform mirrorTransform = new ScaleTransform(-1, 1);
+			drawingContext.PushTransform(mirrorTransform);
 
 			drawingContext.DrawText(text, new Point { X = origin.X, Y = -(origin.Y - 1) });
 
