@@ -45,12 +45,11 @@ namespace RenvaLia.ServiceConnections.Models
             var mBranchLinksProcessed = new Dictionary<Guid, MBranchLink>();
             BranchNodes = vmCustomPartGraph.Graph.Select(x => new MBranchNode(x, mBranchLinksProcessed)).ToList();
             BranchLinks = mBranchLinksProcessed.Values.ToList();
-            // The parent must be a VmServiceConnectionBase with a template; the cast throws
-            // otherwise.
+            // The parent and its template must be set; a null one throws.
             Branches = vmCustomPartGraph.Branches.Select(
                 x => new MBranch(x, 
-                ((VmServiceConnectionBase)(vmCustomPartGraph.Parent)).Template.Id,
-                ((VmServiceConnectionBase)(vmCustomPartGraph.Parent)).Template.Name)).ToList();
+                vmCustomPartGraph.Parent.Template.Id,
+                vmCustomPartGraph.Parent.Template.Name)).ToList();
 
         }
 

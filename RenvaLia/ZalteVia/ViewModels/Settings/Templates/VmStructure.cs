@@ -296,8 +296,8 @@ namespace ZalteVia.ViewModels.Settings.Templates
         {
             ImageSource = PipeNetworkTools.Graphics.Icons.Structure_PartList; 
             Location = new VmPoint2d();
-            StructurePartSelect = new VmPartSelect((VmTemplateBase)Parent, true);
-            PipePartSelect = new VmPartSelect((VmTemplateBase)Parent, false);
+            StructurePartSelect = new VmPartSelect(Parent, true);
+            PipePartSelect = new VmPartSelect(Parent, false);
 
             PartType = partType;
             // This is set through the field, so no recalculation or parent update runs while the
