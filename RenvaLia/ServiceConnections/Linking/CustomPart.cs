@@ -1385,23 +1385,23 @@ namespace RenvaLia.ServiceConnections.Linking
             var dist = PipeGraph.Branches[0].Length;
             var slope = (customPartEnd.Node.PipeCenterlineElevation -
                       customPartStart.Node.PipeCenterlineElevation) / dist;
-            // Without a part size, wall thickness and inner diameter are 0, so cover is measured from
-            // the centerline itself.
+            // Without a part size, wall thickness and inner diameter or height are 0, so cover is
+            // measured from the centerline itself.
             double wallThickness;
-            double innerDiameter;
+            double innerDiameterOrHeight;
             if (pipePartSelect.PartSize != null)
             {
-                (wallThickness, innerDiameter) = ServiceConnectionsLinkingService.GetPartSizeDimensions(pipePartSelect.PartSize);
+                (wallThickness, innerDiameterOrHeight) = ServiceConnectionsLinkingService.GetPartSizeDimensions(pipePartSelect.PartSize);
             }
             else
             {
                 wallThickness = 0;
-                innerDiameter = 0;
+                innerDiameterOrHeight = 0;
             }
-            // The start elevation is raised by one inner diameter, and the width passed is the inner
-            // diameter plus twice the wall thickness. Example: inner diameter 0.20 and wall thickness
+            // The start elevation is raised by one inner diameter or height, and the width passed is
+            // that plus twice the wall thickness. Example: inner diameter 0.20 and wall thickness
             // 0.05 give a start of centerline + 0.20 and a width of 0.30.
-            PipeGraph.Branches[0].StartNode.UpdateMinMaxCoverBySlope(new HashSet<Guid>(), PipeGraph.Branches[0].Id, customPartStart.Node.PipeCenterlineElevation + innerDiameter, slope, ref minCover, ref maxCover, pipeCurves, innerDiameter + wallThickness * 2, tinSurface);
+            PipeGraph.Branches[0].StartNode.UpdateMinMaxCoverBySlope(new HashSet<Guid>(), PipeGraph.Branches[0].Id, customPartStart.Node.PipeCenterlineElevation + innerDiameterOrHeight, slope, ref minCover, ref maxCover, pipeCurves, innerDiameterOrHeight + wallThickness * 2, tinSurface);
         }
 
         /// <summary>
