@@ -96,7 +96,7 @@ namespace PipeNetworkTools.UI.ViewModels
                     newSetting.SlopeCatalogName = value;
 
                     var settings = PipeNetworkToolsCommands.appDataObject.ReadSettings();
-                    settings.ReplaceSettings((SettingsBase)newSetting);
+                    settings.ReplaceSettings(newSetting);
                     GenSettingsFunctions.SaveSettings(PipeNetworkToolsCommands.appDataObject.appData, settings);
 
                     OnPropertyChanged("SelectedCatalog");

@@ -67,7 +67,7 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 // When no crossing-label settings object is attached, the getter reports true,
                 // which differs from the false used when the stored value is null.
-                if ((Settings as SettingsCrossingPipeLabel) is SettingsCrossingPipeLabel settings) return settings.AddUncountedCrossings.GetValueOrDefault(false);
+                if (Settings is SettingsCrossingPipeLabel settings) return settings.AddUncountedCrossings.GetValueOrDefault(false);
                 return true;
             }
             set
@@ -84,7 +84,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 // NextLabelNumber is used whenever settings exist. The count of existing crossing
                 // labels is consulted only when there is no settings object, and it is fetched
                 // twice.
-                if ((Settings as SettingsCrossingPipeLabel) is SettingsCrossingPipeLabel settings) return settings.NextLabelNumber;
+                if (Settings is SettingsCrossingPipeLabel settings) return settings.NextLabelNumber;
                 else if (PipeCrossingLabels.GetAllCrossingLabels(AppData, true).Count > 0) return PipeCrossingLabels.GetAllCrossingLabels(AppData, true).Count;
                 return 0;
             }
@@ -105,7 +105,7 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 // Same fallback as StartingNumber, but it reads the renumbering start value
                 // instead.
-                if ((Settings as SettingsCrossingPipeLabel) is SettingsCrossingPipeLabel settings) return settings.NextRenumberLabelNumber;
+                if (Settings is SettingsCrossingPipeLabel settings) return settings.NextRenumberLabelNumber;
                 else if (PipeCrossingLabels.GetAllCrossingLabels(AppData, true).Count > 0) return PipeCrossingLabels.GetAllCrossingLabels(AppData, true).Count;
                 return 0;
             }
@@ -547,7 +547,7 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             // All loading is skipped when the plan style name is empty. In that case the selected
             // styles and the dimension fields all stay at their defaults.
-            if ((Settings as SettingsCrossingPipeLabel) is SettingsCrossingPipeLabel settings && !string.IsNullOrEmpty(settings.LabelStyleName))
+            if (Settings is SettingsCrossingPipeLabel settings && !string.IsNullOrEmpty(settings.LabelStyleName))
             {
                 _selectedPlanStyle = settings.LabelStyleName;
                 // Because of the outer check, the plan style name is never empty at this point, so

@@ -31,7 +31,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 // A failed cast throws rather than yielding null, so only a null Settings reaches
                 // the fallback value.
                 SettingsGlobals setting = (SettingsGlobals)Settings;
-                if (setting != null) { return ((SettingsGlobals)Settings).PromptForSelectionMode; }
+                if (setting != null) { return setting.PromptForSelectionMode; }
                 return true;
             }
 
@@ -40,7 +40,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 SettingsGlobals setting = (SettingsGlobals)Settings;
                 if (setting != null)
                 {
-                    ((SettingsGlobals)Settings).PromptForSelectionMode = value;
+                    setting.PromptForSelectionMode = value;
                     OnPropertyChanged("PromptForSelectionMode");
                     // Also raised for IsSelectionModeDefaultEnabled, which is derived from this
                     // value, so the default picker enables or disables with the checkbox.
@@ -85,7 +85,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 SettingsGlobals setting = (SettingsGlobals)Settings;
                 if (setting != null)
                 {
-                    ((SettingsGlobals)Settings).PromptSelectionMode = value;
+                    setting.PromptSelectionMode = value;
                     OnPropertyChanged("SelectedSelectionModeValue");
                 }
             }
@@ -96,7 +96,7 @@ namespace PipeNetworkTools.UI.ViewModels
             get
             {
                 SettingsGlobals setting = (SettingsGlobals)Settings;
-                if (setting != null) { return ((SettingsGlobals)Settings).PromptForSelectionFiltering; }
+                if (setting != null) { return setting.PromptForSelectionFiltering; }
                 return true;
             }
 
@@ -105,7 +105,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 SettingsGlobals setting = (SettingsGlobals)Settings;
                 if (setting != null)
                 {
-                    ((SettingsGlobals)Settings).PromptForSelectionFiltering = value;
+                    setting.PromptForSelectionFiltering = value;
                     OnPropertyChanged("PromptForSelectionFilter");
                     // Keeps IsSelectionFilterDefaultEnabled in step with this checkbox.
                     OnPropertyChanged("IsSelectionFilterDefaultEnabled");
@@ -144,7 +144,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 SettingsGlobals setting = (SettingsGlobals)Settings;
                 if (setting != null)
                 {
-                    ((SettingsGlobals)Settings).SelectionFiltering = value;
+                    setting.SelectionFiltering = value;
                     OnPropertyChanged("SelectedFilterPromptValue");
                 }
             }
@@ -175,7 +175,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 SettingsGlobals setting = (SettingsGlobals)Settings;
                 // The notification fires even when settings are null, unlike the other setters in
                 // this class.
-                if(setting != null) { ((SettingsGlobals)Settings).FilterPartDescriptionMode = value; }
+                if(setting != null) { setting.FilterPartDescriptionMode = value; }
                 OnPropertyChanged("SelectedFilterPartDescriptionModeValue");
             }
         }

@@ -68,7 +68,7 @@ namespace PipeNetworkTools.UI.ViewModels
             get 
             {
                 SettingsSetPipeDepthFromRim setting = (SettingsSetPipeDepthFromRim)Settings;
-                if (setting != null) { return ((SettingsSetPipeDepthFromRim)Settings).AlignModeUseGlobals; }
+                if (setting != null) { return setting.AlignModeUseGlobals; }
                 return false;
             }
 
@@ -87,7 +87,7 @@ namespace PipeNetworkTools.UI.ViewModels
             get
             {
                 SettingsSetPipeDepthFromRim setting = (SettingsSetPipeDepthFromRim)Settings;
-                if (setting != null) { return ((SettingsSetPipeDepthFromRim)Settings).SlopeModeUseGlobals; }
+                if (setting != null) { return setting.SlopeModeUseGlobals; }
                 return false;
             }
 
