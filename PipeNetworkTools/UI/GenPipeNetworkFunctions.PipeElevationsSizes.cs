@@ -682,9 +682,7 @@ namespace PipeNetworkTools.UI
         /// <returns></returns>
         public static string GetPipeSize(Pipe pipe)
         {
-            string retName = pipe.PartSizeName;
-
-            return retName;
+            return pipe.PartSizeName;
         }
 
 

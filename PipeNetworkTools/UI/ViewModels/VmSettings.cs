@@ -155,9 +155,7 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 // Falls back to C:\ when the key or value is missing, so callers never get null or
                 // an empty string here.
-                string result = GetPathFromRegistry("SettingsImport");
-
-                return result;
+                return GetPathFromRegistry("SettingsImport");
             }
             set
             {
@@ -174,9 +172,7 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                string result = GetPathFromRegistry("SettingsExport");
-
-                return result;
+                return GetPathFromRegistry("SettingsExport");
             }
             set
             {

@@ -666,9 +666,7 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 if (Settings is SettingsServicesTable settings)
                 {
-                    string tableStyle = settings.TableStyle;
-
-                    return tableStyle;
+                    return settings.TableStyle;
                 }
                 else
                     return "Standard";
@@ -696,9 +694,7 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 if (Settings is SettingsServicesTable settings)
                 {
-                    string tableLayer = settings.TableLayer;
-
-                    return tableLayer;
+                    return settings.TableLayer;
                 }
                 else
                     return "0";

@@ -30,10 +30,9 @@ namespace PipeNetworkTools.UI.Views
       /// </summary>
       private void PipeSlopeData_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
       {
-         var test = e.AddedCells;
          ObjectIdCollection ids = new ObjectIdCollection();
 
-         foreach (DataGridCellInfo item in test)
+         foreach (DataGridCellInfo item in e.AddedCells)
          {
             var pipe = item.Item as VmPalettePipeSlopes;
             // Each cell of a row adds that row's pipe again, so one pipe can appear several times
