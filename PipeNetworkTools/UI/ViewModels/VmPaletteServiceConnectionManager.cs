@@ -270,16 +270,16 @@ namespace PipeNetworkTools.UI.ViewModels
             ServiceConnections.Clear();
             foreach (ServiceConnection connection in PipeNetworkToolsCore.Objects.ServiceConnections.Connections)
             {
-                bool cont = false;
+                bool listed = false;
                 foreach (VmServiceConnection vmSer in ServiceConnections)
                 {
                     if (vmSer.ID == connection.ConnectionId)
                     {
-                        cont = true;
+                        listed = true;
                     }
                 }
 
-                if (cont == false)
+                if (listed == false)
                 {
                     ServiceConnections.Add(new VmServiceConnection(connection));
                 }
@@ -414,35 +414,35 @@ namespace PipeNetworkTools.UI.ViewModels
                             {
                                 if (_settings != null)
                                 {
-                                    // m stays true unless the active slope mode is Percent; the
-                                    // global mode is used when the settings ask for it.
-                                    bool m = true;
+                                    // notPercent stays true unless the active slope mode is Percent;
+                                    // the global mode is used when the settings ask for it.
+                                    bool notPercent = true;
 
                                     if (_settings.SlopeModeUseGlobals)
                                     {
                                         if (_settingsGlobal.SlopeMode == Settings.Enums.SlopeMode.Percent)
                                         {
-                                            m = false;
+                                            notPercent = false;
                                         }
                                     }
                                     else
                                     {
                                         if (_settings.SlopeMode == Settings.Enums.SlopeMode.Percent)
                                         {
-                                            m = false;
+                                            notPercent = false;
                                         }
                                     }
 
-                                    double val2 = SetServiceSlope;
+                                    double slope = SetServiceSlope;
 
-                                    if (!m)
+                                    if (!notPercent)
                                     {
                                         // Percent input is converted to a decimal slope before it
                                         // is stored.
-                                        val2 = GenMath.ConvertSlopeToDecimal(SetServiceSlope, Settings.Enums.SlopeMode.Decimal);
+                                        slope = GenMath.ConvertSlopeToDecimal(SetServiceSlope, Settings.Enums.SlopeMode.Decimal);
                                     }
 
-                                    c.ServiceSlopeValue = val2.ToString();
+                                    c.ServiceSlopeValue = slope.ToString();
                                 }
                                 else
                                 {
