@@ -47,23 +47,23 @@ namespace PipeNetworkTools.UI
                 {
                     // The value is split into hundreds and remainder. For example, 1234.56 gives
                     // 12+34.56 and 1205 with precision 0 gives 12+05.
-                    double dbl = val / 100;
+                    double hundreds = val / 100;
 
-                    double itm = Math.Truncate(dbl);
+                    double wholeHundreds = Math.Truncate(hundreds);
 
                     // The remainder is rounded to 2 places first, so any precision above 2 only
                     // pads with zeros.
-                    double left = Math.Round((dbl - itm) * 100, 2);
+                    double remainder = Math.Round((hundreds - wholeHundreds) * 100, 2);
 
                     // A zero is added to keep the remainder two digits wide. Negative values still
                     // give a remainder below 10, so they get a leading zero too.
-                    if (left >= 10)
+                    if (remainder >= 10)
                     {
-                        station = itm + "+" + string.Format("{0:F" + precision + "}", Math.Round(left, precision));
+                        station = wholeHundreds + "+" + string.Format("{0:F" + precision + "}", Math.Round(remainder, precision));
                     }
                     else
                     {
-                        station = itm + "+0" + string.Format("{0:F" + precision + "}", Math.Round(left, precision));
+                        station = wholeHundreds + "+0" + string.Format("{0:F" + precision + "}", Math.Round(remainder, precision));
                     }
                 }
             }

@@ -145,8 +145,8 @@ namespace PipeNetworkTools.UI
 
             using (Transaction tr = doc.TransactionManager.StartTransaction())
             {
-                Structure sru = partID.GetObject(OpenMode.ForRead) as Structure;
-                ObjectId ruleId = sru.RuleSetStyleId;
+                Structure structure = partID.GetObject(OpenMode.ForRead) as Structure;
+                ObjectId ruleId = structure.RuleSetStyleId;
                 RuleSetStyle ruleSet = ruleId.GetObject(OpenMode.ForRead) as RuleSetStyle;
             }   
             return dropVal;

@@ -500,10 +500,10 @@ namespace PipeNetworkTools.UI
         {
             int structCnt = 0;
 
-            var doc = ACApp.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            var db = ACApp.Core.Application.DocumentManager.MdiActiveDocument.Database;
             var civilDoc = CivilApplication.ActiveDocument;
 
-            using (var acTrans = doc.TransactionManager.StartTransaction())
+            using (var acTrans = db.TransactionManager.StartTransaction())
             {
                 foreach (AC.DatabaseServices.ObjectId networkId in civilDoc.GetPipeNetworkIds())
                 {
@@ -524,10 +524,10 @@ namespace PipeNetworkTools.UI
         {
             int pipeCnt = 0;
 
-            var doc = ACApp.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            var db = ACApp.Core.Application.DocumentManager.MdiActiveDocument.Database;
             var civilDoc = CivilApplication.ActiveDocument;
 
-            using (var acTrans = doc.TransactionManager.StartTransaction())
+            using (var acTrans = db.TransactionManager.StartTransaction())
             {
                 foreach (AC.DatabaseServices.ObjectId networkId in civilDoc.GetPipeNetworkIds())
                 {
@@ -552,9 +552,9 @@ namespace PipeNetworkTools.UI
             int cNum = 0;
             int cCnt = 0;
 
-            var doc = ACApp.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            var db = ACApp.Core.Application.DocumentManager.MdiActiveDocument.Database;
 
-            using (var acTrans = doc.TransactionManager.StartTransaction())
+            using (var acTrans = db.TransactionManager.StartTransaction())
             {
                 var acSSObj = structId.GetObject(AC.DatabaseServices.OpenMode.ForWrite) as Structure;
 
@@ -628,9 +628,9 @@ namespace PipeNetworkTools.UI
             int cNum = 0;
             int cCnt = 0;
 
-            var doc = ACApp.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            var db = ACApp.Core.Application.DocumentManager.MdiActiveDocument.Database;
 
-            using (var acTrans = doc.TransactionManager.StartTransaction())
+            using (var acTrans = db.TransactionManager.StartTransaction())
             {
                 var acSSObj = pipeId.GetObject(AC.DatabaseServices.OpenMode.ForWrite) as Pipe;
 
