@@ -479,7 +479,7 @@ namespace PipeNetworkTools.UI
 
             using (var acTrans = ACApp.Core.Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
             {
-                var acSSObj = acTrans.GetObject(structureId, AC.DatabaseServices.OpenMode.ForRead) as AC.DatabaseServices.DBObject;
+                var acSSObj = acTrans.GetObject(structureId, AC.DatabaseServices.OpenMode.ForRead);
 
                 if (acSSObj.GetType() == typeof(Structure))
                 {

@@ -21,7 +21,7 @@ namespace PipeNetworkTools.UI.ViewModels
 
         public object Data
         {
-            get { return (object)GetValue(DataProperty); }
+            get { return GetValue(DataProperty); }
             set { SetValue(DataProperty, value); }
         }
     }

@@ -223,7 +223,7 @@ namespace PipeNetworkTools.UI.ViewModels
       get
       {
         return _findAndReplaceCommand ??
-            (_findAndReplaceCommand = new RelayCommand((Action<object>)(_ =>
+            (_findAndReplaceCommand = new RelayCommand(_ =>
             {
               //save the settings
               if (madeSettingsInternally)
@@ -239,7 +239,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 window.DialogResult = true;
                 window.Close();
               }
-            })));
+            }));
 
       }
     }

@@ -306,7 +306,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 else
                     crossingsUpdated[item.ID] = countUpdates + 1;
 
-                Globals.Drawing.PipeCrossings.Update(item as ICollectible);
+                Globals.Drawing.PipeCrossings.Update(item);
             }
         }
         #endregion

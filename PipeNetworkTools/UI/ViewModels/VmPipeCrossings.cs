@@ -166,7 +166,7 @@ namespace PipeNetworkTools.UI.ViewModels {
             set {
                 // The "none" list entry and empty input are both stored as "", so the getter falls
                 // back to the first list entry; assumes SurfacesWithNone has at least one item.
-                if (string.IsNullOrEmpty(value) || value == (string)UIStrings.FilterListItemNone) {
+                if (string.IsNullOrEmpty(value) || value == UIStrings.FilterListItemNone) {
                     value = "";
                 }
                 _selectedSurfaceValue = value;
@@ -188,7 +188,7 @@ namespace PipeNetworkTools.UI.ViewModels {
             set {
                 // Same rule as the surface: "none" or empty is stored as "", and the getter then
                 // returns AlignmentsWithNone[0].
-                if (string.IsNullOrEmpty(value) || value == (string)UIStrings.FilterListItemNone) {
+                if (string.IsNullOrEmpty(value) || value == UIStrings.FilterListItemNone) {
                     value = "";
                 }
                 _selectedAlignmentValue = value;
@@ -236,7 +236,7 @@ namespace PipeNetworkTools.UI.ViewModels {
             HideButtonNext = true;
             WindowWidth = 1200;
             WindowMinWidth = 600;
-            WindowTitle = AppData.AppName + " | " + (string)UIStrings.WindowTitleCrossingLabelsEditor;
+            WindowTitle = AppData.AppName + " | " + UIStrings.WindowTitleCrossingLabelsEditor;
             CommandName = UIStrings.WindowTitleCrossingLabelsEditor;
             WindowIconPath = PipeNetworkTools.Graphics.Ui.AppLogo;
             CommandIconPath = PipeNetworkTools.Graphics.Commands.PipeCrossingLabelManager;

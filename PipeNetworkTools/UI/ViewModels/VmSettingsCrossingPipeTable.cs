@@ -428,7 +428,7 @@ namespace PipeNetworkTools.UI.ViewModels
                                if (x == null) return;
                                // Throws if the selected name is not in the list; the copy command
                                // relies on a valid selection.
-                               ITableStyle tableStyle = (_crossingTableStyles.First(y => y.Name == SelectedStyleInListBox) as ICloneable).Clone() as ITableStyle;
+                               ITableStyle tableStyle = _crossingTableStyles.First(y => y.Name == SelectedStyleInListBox).Clone() as ITableStyle;
 
                                // Finds the first free copy suffix: "Pipe" becomes "Pipe - Copy
                                // (1)", and if a name containing that already exists the count
@@ -577,7 +577,7 @@ namespace PipeNetworkTools.UI.ViewModels
                            {
                                if (x == null) return;
                                Window ownerWindow = (Window)x;
-                               IExpression expression = (_crossingLabelExpressions.First(y => y.Name == SelectedExpressionInListBox) as ICloneable).Clone() as IExpression;
+                               IExpression expression = _crossingLabelExpressions.First(y => y.Name == SelectedExpressionInListBox).Clone() as IExpression;
 
                                // Same copy-suffix search as for table styles, run over expression
                                // names.

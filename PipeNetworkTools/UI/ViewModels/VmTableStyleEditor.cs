@@ -53,12 +53,12 @@ namespace PipeNetworkTools.UI.ViewModels
         }
         public string Name
         {
-            get { if(_tableStyle !=null) { return ((IStyle)_tableStyle).Name; } return ""; }
+            get { if(_tableStyle !=null) { return _tableStyle.Name; } return ""; }
             set
             {
-                if (((IStyle)_tableStyle).Name != value)
+                if (_tableStyle.Name != value)
                 {
-                    ((IStyle)_tableStyle).Name = value;
+                    _tableStyle.Name = value;
                     OnPropertyChanged("Name");
                 }
             }

@@ -25,8 +25,6 @@ namespace PipeNetworkTools.UI.ViewModels
         }
         /// <summary>
         /// Lists each entry as "(key:value)" on its own line, and a null value gives "(key:)".
-        /// ResultBufferData must be a List&lt;KeyValuePair&lt;string, object&gt;&gt; or the cast
-        /// throws.
         /// </summary>
         public string ResultBuffer
         {
@@ -34,7 +32,7 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 string rbs = "";
                 if (xr != null)
-                    foreach (var d in (List<KeyValuePair<string, object>>)xr.ResultBufferData)
+                    foreach (var d in xr.ResultBufferData)
                     {
                         rbs += "(" + d.Key + ":" + d.Value?.ToString() + ")" + System.Environment.NewLine;
                     }
@@ -56,7 +54,7 @@ namespace PipeNetworkTools.UI.ViewModels
             get {
                 var children = new List<INode>();
                 if (xr != null)
-                    foreach (var d in (List<KeyValuePair<string, object>>)xr.ResultBufferData)
+                    foreach (var d in xr.ResultBufferData)
                     {
                         children.Add(new VmNode("(" + d.Key + ":" + d.Value?.ToString() + ")"));
                     }
