@@ -304,17 +304,16 @@ namespace PipeNetworkTools.UI
         }
 
         /// <summary>
-        /// The id is opened as a Structure despite its parameter name. Any location string other
-        /// than the two listed ones returns 0.
+        /// Any location string other than the two listed ones returns 0.
         /// </summary>
-        public static double GetStructureHeight(ObjectId pipeId, string structureDepthMeasureLocation)
+        public static double GetStructureHeight(ObjectId structureId, string structureDepthMeasureLocation)
         {
             double height = 0;
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
 
             using (OpenCloseTransaction tr = doc.TransactionManager.StartOpenCloseTransaction())
             {
-                Structure structure = tr.GetObject(pipeId, OpenMode.ForRead) as Structure;
+                Structure structure = tr.GetObject(structureId, OpenMode.ForRead) as Structure;
 
                 if (structureDepthMeasureLocation == RaldaTia.Localization.ListStrings.MeasureStructureToBottom)
                 {
