@@ -391,10 +391,10 @@ namespace PipeNetworkTools.UI
                     acTrans.AddNewlyCreatedDBObject(regRec, true);
                 }
 
-                ResultBuffer rb = new ResultBuffer(new TypedValue(1001, appData.AppName));
+                ResultBuffer rb = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, appData.AppName));
                 foreach (ServiceConnection serviceConnection in serviceConnections)
                 {
-                    rb.Add(new TypedValue(1000, @"Service" + "|" + serviceConnection.ServicePipeId.Handle.ToString()));
+                    rb.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, @"Service" + "|" + serviceConnection.ServicePipeId.Handle.ToString()));
                 }
                 ent.XData = rb;
 

@@ -574,22 +574,22 @@ namespace PipeNetworkTools.UI
                     // Code 1001 must come first and names the owning application. The 1000 entries
                     // that follow are the strings. Assigning XData replaces the existing entries
                     // under this application name.
-                    o.XData = new ResultBuffer(new TypedValue(1001, appData.AppName),
-                        new TypedValue(1000, "Pipe1|" + pipe1Handle),
-                        new TypedValue(1000, "Pipe2|" + pipe2Handle),
-                        new TypedValue(1000, "PVIEW|" + pviewHandle),
-                        new TypedValue(1000, "SURF|" + surfHandle),
-                        new TypedValue(1000, "ALIGN|" + alignHandle)
+                    o.XData = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, appData.AppName),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Pipe1|" + pipe1Handle),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Pipe2|" + pipe2Handle),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "PVIEW|" + pviewHandle),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "SURF|" + surfHandle),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "ALIGN|" + alignHandle)
                         );
                 }
                 else {
-                    o.XData = new ResultBuffer(new TypedValue(1001, appData.AppName),
-                        new TypedValue(1000, "Pipe1|" + pipe1Handle),
-                        new TypedValue(1000, "Pipe2|" + pipe2Handle),
-                        new TypedValue(1000, "PVIEW|" + pviewHandle),
-                        new TypedValue(1000, "SURF|" + surfHandle),
-                        new TypedValue(1000, "ALIGN|" + alignHandle),
-                        new TypedValue(1000, "COUNT|" + counter.ToString())
+                    o.XData = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, appData.AppName),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Pipe1|" + pipe1Handle),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Pipe2|" + pipe2Handle),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "PVIEW|" + pviewHandle),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "SURF|" + surfHandle),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "ALIGN|" + alignHandle),
+                        new TypedValue((int)DxfCode.ExtendedDataAsciiString, "COUNT|" + counter.ToString())
                         );
                 }
                 tr.Commit();
@@ -626,12 +626,12 @@ namespace PipeNetworkTools.UI
                     tr.AddNewlyCreatedDBObject(ratr, true);
                 }
                 o.XData = new ResultBuffer(
-                    new TypedValue(1001, appData.AppName + "-PipeCasing"),
-                    new TypedValue(1000, "Pipe1|" + pipe1Handle),
-                    new TypedValue(1000, "Method|" + calcMethod),
-                    new TypedValue(1000, "Length|" + length),
-                    new TypedValue(1010, strtPt),
-                    new TypedValue(1010, endPt)
+                    new TypedValue((int)DxfCode.ExtendedDataRegAppName, appData.AppName + "-PipeCasing"),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Pipe1|" + pipe1Handle),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Method|" + calcMethod),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Length|" + length),
+                    new TypedValue((int)DxfCode.ExtendedDataXCoordinate, strtPt),
+                    new TypedValue((int)DxfCode.ExtendedDataXCoordinate, endPt)
                     );
                 tr.Commit();
             }
@@ -686,8 +686,8 @@ namespace PipeNetworkTools.UI
                     tr.AddNewlyCreatedDBObject(ratr, true);
                 }
                 o.XData = new ResultBuffer(
-                    new TypedValue(1001, appData.AppName + "-StructureDrop"),
-                    new TypedValue(1000, "Drop|" + dropVal)
+                    new TypedValue((int)DxfCode.ExtendedDataRegAppName, appData.AppName + "-StructureDrop"),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Drop|" + dropVal)
                     );
                 tr.Commit();
             }
@@ -719,8 +719,8 @@ namespace PipeNetworkTools.UI
                     tr.AddNewlyCreatedDBObject(ratr, true);
                 }
                 o.XData = new ResultBuffer(
-                    new TypedValue(1001, appData.AppName + "-PipeSlope"),
-                    new TypedValue(1000, "PipeSlope|" + pipeSlopeDec)
+                    new TypedValue((int)DxfCode.ExtendedDataRegAppName, appData.AppName + "-PipeSlope"),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "PipeSlope|" + pipeSlopeDec)
                     );
                 tr.Commit();
             }

@@ -41,10 +41,10 @@ namespace PipeNetworkTools.UI
                 // "Pipe1|2A4F" reads back as "2A4F", so a value that itself contains '|' comes
                 // back cut at that character.
                 ent.XData = new ResultBuffer(
-                    new TypedValue(1001, appData.AppName + @"-WyePipe"),
-                    new TypedValue(1000, @"Pipe1" + "|" + pipe1Handle),
-                    new TypedValue(1000, @"ConnAdj" + "|" + connAdj),
-                    new TypedValue(1000, @"ConnMode" + "|" + connMode));                
+                    new TypedValue((int)DxfCode.ExtendedDataRegAppName, appData.AppName + @"-WyePipe"),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, @"Pipe1" + "|" + pipe1Handle),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, @"ConnAdj" + "|" + connAdj),
+                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, @"ConnMode" + "|" + connMode));                
 
                 acTrans.Commit();
             }
@@ -77,8 +77,8 @@ namespace PipeNetworkTools.UI
                 // This replaces any earlier StructureSkip section on the entity rather than adding
                 // a second marker.
                 ent.XData = new ResultBuffer(
-                                    new TypedValue(1001, appData.AppName + @"-StructureSkip"),
-                                    new TypedValue(1000, "Skip"));
+                                    new TypedValue((int)DxfCode.ExtendedDataRegAppName, appData.AppName + @"-StructureSkip"),
+                                    new TypedValue((int)DxfCode.ExtendedDataAsciiString, "Skip"));
 
                 acTrans.Commit();
             }

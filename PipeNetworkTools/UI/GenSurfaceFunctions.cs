@@ -91,7 +91,7 @@ namespace PipeNetworkTools.UI
                         // Only string entries (type code 1000) that contain "SURF" count, and the
                         // handle is the text after the first '|'. For example, "SURF|2A3" gives
                         // "2A3".
-                        if (entry.TypeCode == 1000 && entry.Value.ToString().Contains("SURF"))
+                        if (entry.TypeCode == (int)DxfCode.ExtendedDataAsciiString && entry.Value.ToString().Contains("SURF"))
                         {
                             // When several entries match, the last one wins. An entry without '|'
                             // throws IndexOutOfRangeException.
@@ -132,7 +132,7 @@ namespace PipeNetworkTools.UI
                     while (xdataValues.MoveNext())
                     {
                         TypedValue entry = xdataValues.Current;  // Type: TypedValue
-                        if (entry.TypeCode == 1000 && entry.Value.ToString().Contains("SURF"))
+                        if (entry.TypeCode == (int)DxfCode.ExtendedDataAsciiString && entry.Value.ToString().Contains("SURF"))
                         {
                             // As above, the last matching entry wins and the value must contain
                             // '|'.
