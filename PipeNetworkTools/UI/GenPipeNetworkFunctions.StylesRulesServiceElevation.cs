@@ -194,7 +194,7 @@ namespace PipeNetworkTools.UI
             // the point change.
             using (var trans = db.TransactionManager.StartOpenCloseTransaction())
             {
-                Entity mainPipe = trans.GetObject(servicePipeId, OpenMode.ForRead) as Entity;
+                Entity servicePipe = trans.GetObject(servicePipeId, OpenMode.ForRead) as Entity;
                 Entity ent = trans.GetObject(mainPipeId, OpenMode.ForRead) as Entity;
 
                 // An exact type check: any main that is not exactly a gravity Pipe ends the call
@@ -205,7 +205,7 @@ namespace PipeNetworkTools.UI
                 ObjectIdCollection structuresToUpdate = new ObjectIdCollection();
                 //Set up an if statement in case a Pressure Pipe selected
 
-                if (mainPipe.GetType() == typeof(Pipe))
+                if (servicePipe.GetType() == typeof(Pipe))
                 {
                     //Promote the pipe to Write so the START and END points can be updated
                     Pipe cPipe = trans.GetObject(servicePipeId, OpenMode.ForWrite) as Pipe;
@@ -275,7 +275,7 @@ namespace PipeNetworkTools.UI
 
             using (var trans = db.TransactionManager.StartOpenCloseTransaction())
             {
-                Entity mainPipe = trans.GetObject(servicePipeId, OpenMode.ForRead) as Entity;
+                Entity servicePipe = trans.GetObject(servicePipeId, OpenMode.ForRead) as Entity;
                 Entity ent = trans.GetObject(mainPipeId, OpenMode.ForRead) as Entity;
 
                 // A main that is not exactly a gravity Pipe ends the call without a change.
@@ -284,7 +284,7 @@ namespace PipeNetworkTools.UI
                 Pipe mPipe = ent as Pipe;
                 ObjectIdCollection structuresToUpdate = new ObjectIdCollection();
 
-                if (mainPipe.GetType() == typeof(Pipe))
+                if (servicePipe.GetType() == typeof(Pipe))
                 {
                     //Promote the pipe to Write so the START and END points can be updated
                     Pipe cPipe = trans.GetObject(servicePipeId, OpenMode.ForWrite) as Pipe;
