@@ -345,13 +345,13 @@ namespace PipeNetworkTools.UI.ViewModels
                 {
                     if (x != null)
                     {
-                        var structureData = x as DataGrid;
+                        var crossingLabelGrid = x as DataGrid;
                         _isModifyingCollection = true;
                         using (Application.DocumentManager.MdiActiveDocument.LockDocument())
                         {
-                            foreach (var structure in structureData.SelectedItems)
+                            foreach (var crossingLabel in crossingLabelGrid.SelectedItems)
                             {
-                                ((VmPipeCrossingLabel)structure).ChangeSurfaceAndAlignment(SelectedSurfaceValue, SelectedAlignmentValue);
+                                ((VmPipeCrossingLabel)crossingLabel).ChangeSurfaceAndAlignment(SelectedSurfaceValue, SelectedAlignmentValue);
                             }
                             UpdateCrossings();
                         }
