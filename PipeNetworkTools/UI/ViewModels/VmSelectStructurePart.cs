@@ -26,9 +26,9 @@ namespace PipeNetworkTools.UI.ViewModels
     {
         private ObjectId _selectedPipeId;
         private string _selectedPipeNetworkPartsList;
-        private ListItem _selectedSurfaceNameName;
-        private ListItem _selectedAlignmentNameName;
-        private ListItem _selectedRuleSetNameName;
+        private ListItem _selectedSurface;
+        private ListItem _selectedAlignment;
+        private ListItem _selectedRuleSet;
         private bool _runRuleSet;
         private string _selectedPartName;
         private ObjectId _selectedPipeNetworkPartsListId;
@@ -156,11 +156,11 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                if (_selectedSurfaceNameName == null)
+                if (_selectedSurface == null)
                 {
                     return Surfaces[0].Text;
                 }
-                return _selectedSurfaceNameName.Text;
+                return _selectedSurface.Text;
             }
             set
             {
@@ -169,7 +169,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 var item = Surfaces.Where(x => x.Text == value);
                 if (item.Any())
                 {
-                    _selectedSurfaceNameName = item.First();
+                    _selectedSurface = item.First();
                     OnPropertyChanged(MethodBase.GetCurrentMethod().DeclaringType.GetProperty("SelectedSurfaceName").Name);
                 }
             }
@@ -182,18 +182,18 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                if (_selectedAlignmentNameName == null)
+                if (_selectedAlignment == null)
                 {
                     return Alignments[0].Text;
                 }
-                return _selectedAlignmentNameName.Text;
+                return _selectedAlignment.Text;
             }
             set
             {
                 var item = Alignments.Where(x => x.Text == value);
                 if (item.Any())
                 {
-                    _selectedAlignmentNameName = item.First();
+                    _selectedAlignment = item.First();
                     OnPropertyChanged(MethodBase.GetCurrentMethod().DeclaringType.GetProperty("SelectedAlignmentName").Name);
                 }
             }
@@ -206,18 +206,18 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                if (_selectedRuleSetNameName == null)
+                if (_selectedRuleSet == null)
                 {
                     return RuleSets[0].Text;
                 }
-                return _selectedRuleSetNameName.Text;
+                return _selectedRuleSet.Text;
             }
             set
             {
                 var item = RuleSets.Where(x => x.Text == value);
                 if (item.Any())
                 {
-                    _selectedRuleSetNameName = item.First();
+                    _selectedRuleSet = item.First();
                     OnPropertyChanged(MethodBase.GetCurrentMethod().DeclaringType.GetProperty("SelectedRuleSetName").Name);
                 }
             }
