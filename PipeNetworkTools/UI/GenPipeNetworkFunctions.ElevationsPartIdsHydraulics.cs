@@ -287,14 +287,14 @@ namespace PipeNetworkTools.UI
                 netNameFormat = netNameFormat + " - (" + cntr + ")";
                 netName = netNameFormat.Replace(cntr, num.ToString());
             }
-            ObjectId someId = ObjectId.Null;
+            ObjectId newNetworkId = ObjectId.Null;
              using (Transaction trans = db.TransactionManager.StartTransaction())
             {
                 List<string> allExistingNetworkNames = new List<string>();
-                ObjectIdCollection pipeIdColl = civDoc.GetPipeNetworkIds();
-                foreach (ObjectId pipeId in pipeIdColl)
+                ObjectIdCollection networkIds = civDoc.GetPipeNetworkIds();
+                foreach (ObjectId networkId in networkIds)
                 {
-                    Network network = trans.GetObject(pipeId, OpenMode.ForRead) as Network;
+                    Network network = trans.GetObject(networkId, OpenMode.ForRead) as Network;
                     allExistingNetworkNames.Add(network.Name);
                 }
                 allExistingNetworkNames.Sort();
@@ -313,15 +313,15 @@ namespace PipeNetworkTools.UI
                 try
                 {
                     // The name is passed by ref, so netName holds whatever name Create ends up
-                    // using. Any exception is swallowed and someId stays ObjectId.Null.
-                    someId = Network.Create(civDoc, ref netName);
+                    // using. Any exception is swallowed and newNetworkId stays ObjectId.Null.
+                    newNetworkId = Network.Create(civDoc, ref netName);
                 }
                 catch (Exception)
                 {
                 }
                 trans.Commit();
             }
-            return someId;
+            return newNetworkId;
         }
         /// <summary>
         /// The out values are set only on a match. found is only ever set to true, so the caller
