@@ -43,10 +43,10 @@ namespace PipeNetworkTools.UI
             // Start a transaction
             using (Transaction acTrans = acDocCur.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.ProfileStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.ProfileStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.ProfileStyle objStyle
-                                        = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.ProfileStyle;
+                                        = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.ProfileStyle;
                     lstProfiles.Add(objStyle.Name);
                 }
 
@@ -94,10 +94,10 @@ namespace PipeNetworkTools.UI
             bool hasStyle = false;
             using (Transaction acTrans = acDoc.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.ProfileStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.ProfileStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.ProfileStyle objStyle
-                                            = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.ProfileStyle;
+                                            = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.ProfileStyle;
                     if (objStyle.Name == name)
                     {
                         hasStyle = true;
@@ -117,19 +117,19 @@ namespace PipeNetworkTools.UI
         {
             Autodesk.AutoCAD.ApplicationServices.Document acDocCur = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             civApp.CivilDocument vCivDoc = civApp.CivilApplication.ActiveDocument;
-            List<string> lstSurfaces = new List<string>();
+            List<string> lstStyles = new List<string>();
             using (Transaction acTrans = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.FeatureLineStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.FeatureLineStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.FeatureLineStyle objStyle
-                                            = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.FeatureLineStyle;
-                    lstSurfaces.Add(objStyle.Name);
+                                            = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.FeatureLineStyle;
+                    lstStyles.Add(objStyle.Name);
                 }
 
             }
-            lstSurfaces.Sort();
-            return lstSurfaces;
+            lstStyles.Sort();
+            return lstStyles;
         }
 
 
@@ -194,10 +194,10 @@ namespace PipeNetworkTools.UI
 
             using (Transaction acTrans = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.LabelStyles.StructureLabelStyles.LabelStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.LabelStyles.StructureLabelStyles.LabelStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.LabelStyle objStyle
-                                            = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
+                                            = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
                     // If theres a prefix to filter -- do both prefix formatting and postfix
                     if (filPre && filSuf && objStyle.Name.StartsWith(filPrefix) && objStyle.Name.EndsWith(filSuffix))
                     {
@@ -243,10 +243,10 @@ namespace PipeNetworkTools.UI
 
             using (Transaction acTrans = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.LabelStyles.StructureLabelStyles.LabelStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.LabelStyles.StructureLabelStyles.LabelStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.LabelStyle objStyle
-                                            = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
+                                            = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
                     if (objStyle.Name == name)
                     {
                         foundId = objStyle.ObjectId;
@@ -350,10 +350,10 @@ namespace PipeNetworkTools.UI
 
             using (Transaction acTrans = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.LabelStyles.PipeLabelStyles.PlanProfileLabelStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.LabelStyles.PipeLabelStyles.PlanProfileLabelStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.LabelStyle objStyle
-                                            = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
+                                            = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
                     // If theres a prefix to filter -- do both prefix formatting and postfix
                     if (filPre && filSuf && objStyle.Name.StartsWith(filPrefix) && objStyle.Name.EndsWith(filSuffix))
                     {
@@ -394,10 +394,10 @@ namespace PipeNetworkTools.UI
             ObjectId foundId = ObjectId.Null;
             using (Transaction acTrans = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.LabelStyles.PipeLabelStyles.PlanProfileLabelStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.LabelStyles.PipeLabelStyles.PlanProfileLabelStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.LabelStyle objStyle
-                                            = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
+                                            = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
                     if (objStyle.Name == name)
                     {
                         foundId = objStyle.ObjectId;
@@ -454,10 +454,10 @@ namespace PipeNetworkTools.UI
 
             using (Transaction acTrans = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.LabelStyles.PipeLabelStyles.CrossProfileLabelStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.LabelStyles.PipeLabelStyles.CrossProfileLabelStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.LabelStyle objStyle
-                                            = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
+                                            = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
                     styleList.Add(objStyle.Name);
                 }
             }
@@ -476,10 +476,10 @@ namespace PipeNetworkTools.UI
 
             using (Transaction acTrans = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.LabelStyles.PipeLabelStyles.CrossProfileLabelStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.LabelStyles.PipeLabelStyles.CrossProfileLabelStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.LabelStyle objStyle
-                                            = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
+                                            = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.LabelStyle;
                     if (objStyle.Name == name)
                     {
                         return objStyle.ObjectId;
@@ -497,10 +497,10 @@ namespace PipeNetworkTools.UI
             bool hasStyle = false;
             using (Transaction acTrans = acDoc.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.FeatureLineStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.FeatureLineStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.FeatureLineStyle objStyle
-                                            = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.FeatureLineStyle;
+                                            = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.FeatureLineStyle;
                     if (objStyle.Name == name)
                     {
                         hasStyle = true;
@@ -523,10 +523,10 @@ namespace PipeNetworkTools.UI
             // Start a transaction
             using (Transaction acTrans = acDocCur.TransactionManager.StartOpenCloseTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.LabelSetStyles.ProfileLabelSetStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.LabelSetStyles.ProfileLabelSetStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.ProfileLabelSetStyle objStyle
-                                        = acTrans.GetObject(objStyleSurf, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.ProfileLabelSetStyle;
+                                        = acTrans.GetObject(styleId, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.ProfileLabelSetStyle;
                     lstLabelStyles.Add(objStyle.Name);
                 }
 
@@ -542,10 +542,10 @@ namespace PipeNetworkTools.UI
             bool hasStyle = false;
             using (Transaction acTrans = acDoc.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.LabelSetStyles.ProfileLabelSetStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.LabelSetStyles.ProfileLabelSetStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.ProfileLabelSetStyle objStyle
-                                            = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.ProfileLabelSetStyle;
+                                            = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.ProfileLabelSetStyle;
                     if (objStyle.Name == name)
                     {
                         hasStyle = true;
@@ -592,10 +592,10 @@ namespace PipeNetworkTools.UI
             // Start a transaction
             using (Transaction acTrans = acDocCur.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId objStyleSurf in vCivDoc.Styles.SurfaceStyles)
+                foreach (ObjectId styleId in vCivDoc.Styles.SurfaceStyles)
                 {
                     Autodesk.Civil.DatabaseServices.Styles.SurfaceStyle objStyle
-                                        = objStyleSurf.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.SurfaceStyle;
+                                        = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.SurfaceStyle;
                     lstSurfaces.Add(objStyle.Name);
                 }
 
@@ -666,9 +666,9 @@ namespace PipeNetworkTools.UI
             civApp.CivilDocument civDoc = civApp.CivilApplication.ActiveDocument;
             using (Transaction acTrans = db.TransactionManager.StartTransaction())
             {
-                foreach (ObjectId surfaceId in civDoc.Styles.StructureRuleSetStyles)
+                foreach (ObjectId ruleSetId in civDoc.Styles.StructureRuleSetStyles)
                 {
-                    Autodesk.Civil.DatabaseServices.Styles.StructureRuleSetStyle ruleset = surfaceId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.StructureRuleSetStyle;
+                    Autodesk.Civil.DatabaseServices.Styles.StructureRuleSetStyle ruleset = ruleSetId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.StructureRuleSetStyle;
                     ruleSetList.Add(ruleset.Name);
                 }
                 if (includeSelect)
@@ -694,9 +694,9 @@ namespace PipeNetworkTools.UI
             using (Transaction acTrans = db.TransactionManager.StartTransaction())
 
             {
-                foreach (ObjectId surfaceId in civDoc.Styles.PipeRuleSetStyles)
+                foreach (ObjectId ruleSetId in civDoc.Styles.PipeRuleSetStyles)
                 {
-                    Autodesk.Civil.DatabaseServices.Styles.PipeRuleSetStyle ruleset = surfaceId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.PipeRuleSetStyle;
+                    Autodesk.Civil.DatabaseServices.Styles.PipeRuleSetStyle ruleset = ruleSetId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.PipeRuleSetStyle;
                     ruleSetList.Add(ruleset.Name);
                 }
                 if (includeSelect)
