@@ -39,7 +39,7 @@ namespace PipeNetworkTools.UI
         {
             Autodesk.AutoCAD.ApplicationServices.Document acDocCur = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             civApp.CivilDocument vCivDoc = civApp.CivilApplication.ActiveDocument;
-            List<string> lstProfiles = new List<string>();
+            List<string> lstStyles = new List<string>();
             // Start a transaction
             using (Transaction acTrans = acDocCur.TransactionManager.StartTransaction())
             {
@@ -47,12 +47,12 @@ namespace PipeNetworkTools.UI
                 {
                     Autodesk.Civil.DatabaseServices.Styles.ProfileStyle objStyle
                                         = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.ProfileStyle;
-                    lstProfiles.Add(objStyle.Name);
+                    lstStyles.Add(objStyle.Name);
                 }
 
             }
-            lstProfiles.Sort();
-            return lstProfiles;
+            lstStyles.Sort();
+            return lstStyles;
         }
 
 
@@ -588,7 +588,7 @@ namespace PipeNetworkTools.UI
         {
             Autodesk.AutoCAD.ApplicationServices.Document acDocCur = Application.DocumentManager.MdiActiveDocument;
             Autodesk.Civil.ApplicationServices.CivilDocument vCivDoc = Autodesk.Civil.ApplicationServices.CivilApplication.ActiveDocument;
-            List<string> lstSurfaces = new List<string>();
+            List<string> lstStyles = new List<string>();
             // Start a transaction
             using (Transaction acTrans = acDocCur.TransactionManager.StartTransaction())
             {
@@ -596,12 +596,12 @@ namespace PipeNetworkTools.UI
                 {
                     Autodesk.Civil.DatabaseServices.Styles.SurfaceStyle objStyle
                                         = styleId.GetObject(OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Styles.SurfaceStyle;
-                    lstSurfaces.Add(objStyle.Name);
+                    lstStyles.Add(objStyle.Name);
                 }
 
             }
-            lstSurfaces.Sort();
-            return lstSurfaces;
+            lstStyles.Sort();
+            return lstStyles;
         }
 
 
