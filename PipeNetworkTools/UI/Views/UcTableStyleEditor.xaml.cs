@@ -323,9 +323,9 @@ namespace PipeNetworkTools.UI.Views {
                 // Grid.GetColumn and Grid.GetRow calls below return layout-grid coordinates.
                 foreach (UIElement element in DataGridLayout.Children) {
                     if (element is Grid) {
-                        var grid2 = (Grid)element;
-                        if (grid2.Children.Contains(source)) {
-                            source = grid2;
+                        var cellGrid = (Grid)element;
+                        if (cellGrid.Children.Contains(source)) {
+                            source = cellGrid;
                             break;
                         }
                     }
@@ -498,7 +498,7 @@ namespace PipeNetworkTools.UI.Views {
 
                         labelsVm.LabelText = vm.Columns[vm.SelectedColumn - 1].ColumnText;
 
-                        Dlg_Container x = new Dlg_Container(
+                        Dlg_Container dialog = new Dlg_Container(
                             new UcLabelTextEditor {
                                 DataContext = labelsVm
                             },
@@ -506,7 +506,7 @@ namespace PipeNetworkTools.UI.Views {
 
                         // The new text is written back only when the dialog returns true. A null
                         // or false result leaves the column unchanged.
-                        if (x.ShowDialog().GetValueOrDefault()) {
+                        if (dialog.ShowDialog().GetValueOrDefault()) {
                             vm.Columns[vm.SelectedColumn - 1].ColumnText = labelsVm.LabelText;
                             block.UpdateLayout();
                         }
