@@ -146,9 +146,9 @@ namespace PipeNetworkTools.UI.ViewModels
       this.StructureElevJump = 0d;
       this.SlopeForm = slopeForm;
       // SlopeForm's setter already does this loop; repeating it leaves the result unchanged.
-      foreach (PipeRunDisplay pipeRunObjectId in pipeRunsObjectIds)
+      foreach (PipeRunDisplay pipeRun in pipeRunsObjectIds)
       {
-        pipeRunObjectId.SlopeForm = slopeForm;
+        pipeRun.SlopeForm = slopeForm;
       }
       this.SetDefaultValues();
     }
