@@ -337,10 +337,10 @@ namespace PipeNetworkTools
                             {
                                 if (pipeInt2.Count == 2)
                                 {
-                                    // The end structure's two intersections are also
-                                    // compared by distance from the pipe's start point,
-                                    // not its end point, and the farther one is taken.
-                                    if (pipeInt2[0].DistanceTo(pipe.StartPoint) < pipeInt2[1].DistanceTo(pipe.StartPoint))
+                                    // The end structure's two intersections are compared
+                                    // by distance from the pipe's end point, and the
+                                    // farther one, the wall the pipe reaches first, is taken.
+                                    if (pipeInt2[0].DistanceTo(pipe.EndPoint) < pipeInt2[1].DistanceTo(pipe.EndPoint))
                                     {
                                         al.StationOffset(pipeInt2[1].X, pipeInt2[1].Y, ref endStation, ref endOffset);
                                         endElevation = GenPipeNetworkFunctions.GetElevOnMainAtPoint

@@ -388,7 +388,7 @@ namespace PipeNetworkTools
             // On success the counter is written into settings.StructureStartNumber plus one, so
             // the next structure starts after it. Example: start 5 gives "5" here, and the next
             // call starts at 6. The sentinel -100000 turns the name into "ERROR - 100000", which
-            // the caller checks for and skips.
+            // the caller checks for and skips; the start number is then left as it was.
             if (structName.Contains("<[Next Counter]>"))
             {
                 counter = GenPipeNetworkFunctions.AttemptToRenameStructure(totalStructures, structureId, structName, settings.StructureStartNumber, settings.StructureIncrement,
@@ -396,15 +396,12 @@ namespace PipeNetworkTools
                 if (counter != -100000)
                 {
                     structName = structName.Replace("<[Next Counter]>", string.Format(GetPadding(settings.StructureNumberFormat), counter));
+                    settings.StructureStartNumber = counter += 1;
                 }
                 else
                 {
                     structName = "ERROR - 100000";
                 }
-                // This runs even when the counter came back as -100000, so a failed lookup leaves
-                // StructureStartNumber at -99999 for the following parts and for the saved
-                // settings.
-                settings.StructureStartNumber = counter += 1;
             }
 
             return structName;
@@ -450,17 +447,17 @@ namespace PipeNetworkTools
             {
                 counter = GenPipeNetworkFunctions.AttemptToRenamePipe(totalPipes, pipeId, pipeName, settings.PipeStartNumber, settings.PipeIncrement,
                 GetPadding(settings.PipeNumberFormat));
+                // Same rule as for structures: PipeStartNumber moves to one past the counter used,
+                // and stays as it was after the -100000 sentinel.
                 if (counter != -100000)
                 {
                     pipeName = pipeName.Replace("<[Next Counter]>", string.Format(GetPadding(settings.PipeNumberFormat), counter));
+                    settings.PipeStartNumber = counter += 1;
                 }
                 else
                 {
                     pipeName = "ERROR - 100000";
                 }
-                // Same rule as for structures: PipeStartNumber moves to one past the counter used,
-                // including after the -100000 sentinel.
-                settings.PipeStartNumber = counter += 1;
             }
 
             return pipeName;

@@ -156,6 +156,23 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(new[] { 97.9955, 97.7045, 97.6955, 97.4045 }, pvis.Select(p => Math.Round(p[1], 6)));
         }
 
+        // A pipe that runs through its end structure (P2 ending at 91, past S3's centre) ends the profile at the wall it reaches first.
+        [Fact]
+        public void CreateProfileOfPipesEndsAtTheNearWallOfAnEndStructureThePipeRunsThrough()
+        {
+            Host.Run("network.xml", "");
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                ((Pipe)tr.GetObject(Id(0x145), OpenMode.ForWrite)).EndPoint = new Autodesk.AutoCAD.Geometry.Point3d(91, 50, 97.55);
+                var parts = new ObjectIdCollection(new[] { Id(0x141), Id(0x144), Id(0x142), Id(0x145), Id(0x143) });
+                Assert.True((bool)Call("CreateProfileOfPipes", Application.DocumentManager.MdiActiveDocument.Editor, tr, tr.GetObject(Id(0x132), OpenMode.ForRead),
+                    tr.GetObject(Id(0x130), OpenMode.ForRead), parts, "Storm", "0", "Existing Ground", "Standard", new SettingsCreateProfileOfPipes(), new SettingsGlobals()));
+                tr.Commit();
+            }
+            var stations = Saved().Elements("Profile").Single(e => (string)e.Attribute("Name") == "Storm").Elements("PVI").Select(e => Math.Round((double)e.Attribute("Station"), 6));
+            Assert.Equal(new[] { 10.6, 49.4, 50.6, 89.4 }, stations);
+        }
+
         // networks.xml: the Sanitary network's parts are not yet in the profile view; the host's ADDNETWORKPARTSTOPROF draws them.
         [Fact]
         public void DrawPartsInPViewAddsTheNetworksPartsToTheProfileView()

@@ -97,6 +97,18 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(5, settings.StructureStartNumber);
         }
 
+        // When no counter gives a free name (S2 and P2 are taken, and no other number may be tried), the part gets the error
+        // name and the start numbers stay as they were.
+        [Fact]
+        public void RenamePartsKeepsTheStartNumbersWhenNoNameIsFree()
+        {
+            Host.Run("network.xml", "");
+            var settings = new SettingsRenameParts { StructureFormat = "S<[Next Counter]>", StructureStartNumber = 2, PipeFormat = "P<[Next Counter]>", PipeStartNumber = 2 };
+            Assert.Equal("ERROR - 100000", Call("ComposeStructureName", new object[] { settings, null, 0, Id(0x141) }));
+            Assert.Equal("ERROR - 100000", Call("ComposePipeName", new object[] { settings, null, 0, Id(0x144) }));
+            Assert.Equal(new[] { 2, 2 }, new[] { settings.StructureStartNumber, settings.PipeStartNumber });
+        }
+
         // The structure part comes from the dialog; the command runs its profile view, pipe, station and match prompts to it,
         // then looks the size the dialog hands on up in the pipe's network (a later size of the family here).
         [Fact]

@@ -37,19 +37,39 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(3, GenPipeNetworkFunctions.AttemptToRenamePipe(2, Id(0x144), "P<[Next Counter]>", 2, 1, "{0:0}"));
         }
 
-        // Pipes are measured along their length in depth bands below the surface; structures count once in the band of their height.
+        // A new network's name takes the counter after those in use, counted as numbers: (11) after (1) to (10).
         [Fact]
-        public void QuantifiedNetworkTotalsPipeLengthsAndStructureDepths()
+        public void NewNetworkNameTakesTheCounterAfterTheNamesInUse()
         {
             Host.Run("network.xml", "");
-            var settings = new Settings.SettingsNetworkQuantityLbl { Surface = "EG", PipeLengthType = Settings.Enums.PipeLengthType.Center2D, MeasurePipeDepth = Settings.Enums.AlignMode.Centerline };
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                for (int i = 1; i <= 10; i++)
+                {
+                    string name = "Network - (" + i + ")";
+                    Network.Create(Autodesk.Civil.ApplicationServices.CivilApplication.ActiveDocument, ref name);
+                }
+                tr.Commit();
+            }
+            Assert.Equal("Network - (11)", NetworkJobsTests.Open<Network>(GenPipeNetworkFunctions.CreateNetwork("").Handle.Value).Name);
+        }
+
+        // Pipes are measured along their length in depth bands below the surface (centre to centre, or between the structures'
+        // inside walls: 40 - 1.2 each); structures count once in the band of their height.
+        [Theory]
+        [InlineData(PipeLengthType.Center2D, 80)]
+        [InlineData(PipeLengthType.InsideEdge2D, 77.6)]
+        public void QuantifiedNetworkTotalsPipeLengthsAndStructureDepths(PipeLengthType lengthType, double length)
+        {
+            Host.Run("network.xml", "");
+            var settings = new Settings.SettingsNetworkQuantityLbl { Surface = "EG", PipeLengthType = lengthType, MeasurePipeDepth = Settings.Enums.AlignMode.Centerline };
             var network = new QuantifiedNetwork(Id(0x140), RaldaTia.Modules.Globals.AppData);
             foreach (long h in new long[] { 0x141, 0x142, 0x143, 0x144, 0x145 })
                 network.Add(new QuantifiedPart(RaldaTia.Modules.Globals.AppData, Id(h)));
             network.QuantifyParts(settings);
             Assert.Equal(3, network.Structures.Count);
-            Assert.Equal(80, network.Pipes.Sum(p => p.Length), 6);
-            Assert.Equal(80, network.Pipes.Sum(p => p.DepthData.Sum(d => d.Value)), 6);
+            Assert.Equal(length, network.Pipes.Sum(p => p.Length), 6);
+            Assert.Equal(length, network.Pipes.Sum(p => p.DepthData.Sum(d => d.Value)), 6);
             Assert.All(network.Structures, s => Assert.Equal(1, s.DepthData.Where(d => d.Key.Min == 3).Sum(d => d.Value)));
         }
 

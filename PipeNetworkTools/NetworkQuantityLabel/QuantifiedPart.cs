@@ -400,7 +400,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
         }
 
         /// <summary>
-        /// This samples the pipe every SampleFrequency units from the start station up to the pipe
+        /// This samples the pipe every SampleFrequency units from the start station over the pipe
         /// length. At each sample it adds the sample step to every range that contains the cover
         /// depth, which is the surface elevation minus the measured pipe elevation. Any exception
         /// leaves DepthData as it was before the call.
@@ -458,6 +458,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                 {
                     double currentSta = startSta;
                     double previousSta = startSta;
+                    double endSta = startSta + _pipeLength;
                     Surface surface = null;
 
                     if (_quantitySettings.Surface != null)
@@ -466,7 +467,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                         surface = surfaceId.GetObject(OpenMode.ForRead) as Surface;
                     }
 
-                    while (currentSta <= _pipeLength)
+                    while (currentSta <= endSta)
                     {
                         // GetPointAtDist returns the origin when the station is past the end of
                         // the curve. The elevation check then reads the surface at that point.
@@ -569,9 +570,9 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                                     // The samples of the last step add only what is left of the
                                     // pipe, not a full step. For example, with a length of 57.3
                                     // station 57 adds 0.3 and the end station 57.3 adds nothing.
-                                    if (currentSta >= _pipeLength - _depthRangeSettings.SampleFrequency)
+                                    if (currentSta >= endSta - _depthRangeSettings.SampleFrequency)
                                     {
-                                        depths[i] = depths[i] + _pipeLength - currentSta;
+                                        depths[i] = depths[i] + endSta - currentSta;
                                     }
                                     else
                                     {
@@ -581,11 +582,11 @@ namespace PipeNetworkTools.NetworkQuantityLabel
                             }
                             else
                             {
-                                // The sample at station 0 is skipped, so the first interval is
-                                // counted at the end of its step.
-                                if (DepthRanges[i].IsWithinRange(ex - iv) && currentSta > 0)
+                                // The sample at the start station is skipped, so the first interval
+                                // is counted at the end of its step.
+                                if (DepthRanges[i].IsWithinRange(ex - iv) && currentSta > startSta)
                                 {
-                                    if (currentSta == _pipeLength)
+                                    if (currentSta == endSta)
                                     {
                                         depths[i] = depths[i] + currentSta - previousSta;
                                     }
@@ -603,9 +604,9 @@ namespace PipeNetworkTools.NetworkQuantityLabel
 
                         // This clamps the last step to the pipe end so the tail of the pipe is
                         // sampled once. Stepping further past the end then makes the loop stop.
-                        if (currentSta >= _pipeLength && currentSta < _pipeLength + _depthRangeSettings.SampleFrequency)
+                        if (currentSta >= endSta && currentSta < endSta + _depthRangeSettings.SampleFrequency)
                         {
-                            currentSta = _pipeLength;
+                            currentSta = endSta;
                         }
                     }
 
@@ -708,7 +709,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
 
             try
             {
-                Curve curve = plineId.GetObject(OpenMode.ForRead) as Curve;
+                Curve curve = plineId.GetObject(OpenMode.ForWrite) as Curve;
 
                 try
                 {

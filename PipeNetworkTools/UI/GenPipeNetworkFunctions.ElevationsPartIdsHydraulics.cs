@@ -297,7 +297,8 @@ namespace PipeNetworkTools.UI
                     Network network = trans.GetObject(networkId, OpenMode.ForRead) as Network;
                     allExistingNetworkNames.Add(network.Name);
                 }
-                allExistingNetworkNames.Sort();
+                // Shorter names sort first, so the counters run in number order: (2) before (10).
+                allExistingNetworkNames.Sort((x, y) => x.Length != y.Length ? x.Length.CompareTo(y.Length) : string.CompareOrdinal(x, y));
                 // The candidate only moves on when a sorted name equals it, so the names are
                 // checked in sorted order. Each name is compared once. Example: with "Network -
                 // (1)" and "Network - (2)" present, the first match gives (2) and the second gives

@@ -966,15 +966,12 @@ namespace PipeNetworkTools.UI
             Document pipeDoc = Application.DocumentManager.MdiActiveDocument;
             try
             {
-                using (Autodesk.AutoCAD.DatabaseServices.Transaction pipeTrans = pipeDoc.TransactionManager.StartOpenCloseTransaction())
-                {
-                    //Get object
-                    Entity ent = (pipeTrans.GetObject(pipeId, OpenMode.ForRead) as Entity);
+                //Get object, in the caller's transaction so that the pipe returned stays open
+                Entity ent = (pipeId.GetObject(OpenMode.ForRead) as Entity);
 
-                    if (ent.GetType() == typeof(Pipe))//Pipe
-                    {
-                        return (Pipe)ent;
-                    }
+                if (ent.GetType() == typeof(Pipe))//Pipe
+                {
+                    return (Pipe)ent;
                 }
             }
 

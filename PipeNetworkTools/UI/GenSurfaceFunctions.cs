@@ -326,24 +326,21 @@ namespace PipeNetworkTools.UI
             Database db = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
             CivilDocument cDoc = CivilDocument.GetCivilDocument(db);
 
-            // The surface returned was opened in a transaction that is disposed before return, so
-            // callers should not rely on it staying open.
+            // The surfaces are opened in the caller's transaction, so the surface returned stays
+            // open while the caller reads it.
             Surface surface = null;
 
-            using (var t = db.TransactionManager.StartTransaction())
+            // Loop through each surface in the drawing and compare the names
+            ObjectIdCollection idsSurfaces = cDoc.GetSurfaceIds();
+            foreach (ObjectId idSurf in idsSurfaces)
             {
-                // Loop through each surface in the drawing and compare the names
-                ObjectIdCollection idsSurfaces = cDoc.GetSurfaceIds();
-                foreach (ObjectId idSurf in idsSurfaces)
+                Surface tmpSurf = idSurf.GetObject(OpenMode.ForRead) as Surface;
+                // All surfaces are scanned, so when names are duplicated the last match is
+                // returned. As above, fnd is only set to true here.
+                if (tmpSurf.Name.ToString() == name)
                 {
-                    Surface tmpSurf = idSurf.GetObject(OpenMode.ForRead) as Surface;
-                    // All surfaces are scanned, so when names are duplicated the last match is
-                    // returned. As above, fnd is only set to true here.
-                    if (tmpSurf.Name.ToString() == name)
-                    {
-                        surface = tmpSurf;
-                        fnd = true;
-                    }
+                    surface = tmpSurf;
+                    fnd = true;
                 }
             }
 

@@ -183,8 +183,8 @@ namespace PipeNetworkTools.UI.ViewModels
         }
 
         /// <summary>
-        /// Here the stored value is converted with the slope mode before it is kept, and it is only
-        /// set when mode settings exist; otherwise it stays 0.
+        /// The stored decimal value is kept as it is, as the getters convert it to the slope mode;
+        /// it is only set when mode settings exist, otherwise it stays 0.
         /// </summary>
         public VmPalettePipeSlopes(ObjectId pipeId, SettingsAssignPipeSlopeValues settings)
         {
@@ -203,7 +203,6 @@ namespace PipeNetworkTools.UI.ViewModels
 
                     if(_SAPSettings != null)
                     {
-                        pSlope = GenMath.ConvertDecimalToSlope(pSlope, _SAPSettings.SlopeMode);
                         _assignedSlope = pSlope;
                     }
                 }
@@ -220,7 +219,7 @@ namespace PipeNetworkTools.UI.ViewModels
         }
 
         /// <summary>
-        /// Unlike the other constructor, the stored string is kept as the decimal value with no
+        /// As in the other constructor, the stored string is kept as the decimal value with no
         /// conversion.
         /// </summary>
         public VmPalettePipeSlopes(ObjectId pipeId, SettingsPipeSlopeSingleMultiple settings)

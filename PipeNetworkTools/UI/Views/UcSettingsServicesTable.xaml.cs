@@ -46,27 +46,27 @@ namespace PipeNetworkTools.UI.Views
 					// column matches only if it holds the very same header instance.
 					if (column.Header == viewModel.ShowServicePipeElevationColumnHeader)
 					{
-						column.DisplayIndex = viewModel.ShowMainPipeNameColumnIndex;
+						column.DisplayIndex = viewModel.ShowServicePipeElevationColumnIndex;
 					}
 					else if (column.Header == viewModel.ShowMainPipeElevationColumnHeader)
 					{
-						column.DisplayIndex = viewModel.ShowServicePipeNameColumnIndex;
+						column.DisplayIndex = viewModel.ShowMainPipeElevationColumnIndex;
 					}
 					else if (column.Header == viewModel.ShowElevationAdjustmentColumnHeader)
 					{
-						column.DisplayIndex = viewModel.ShowServicePipeElevationColumnIndex;
+						column.DisplayIndex = viewModel.ShowElevationAdjustmentColumnIndex;
 					}
 					else if (column.Header == viewModel.ShowActualServiceSlopeColumnHeader)
 					{
-						column.DisplayIndex = viewModel.ShowMainPipeElevationColumnIndex;
+						column.DisplayIndex = viewModel.ShowServiceActualSlopeColumnIndex;
 					}
 					else if (column.Header == viewModel.ShowServicePipeColumnHeader)
 					{
-						column.DisplayIndex = viewModel.ShowElevationAdjustmentColumnIndex;
+						column.DisplayIndex = viewModel.ShowServicePipeNameColumnIndex;
 					}
 					else if (column.Header == viewModel.ShowMainPipeColumnHeader)
 					{
-						column.DisplayIndex = viewModel.ShowServiceActualSlopeColumnIndex;
+						column.DisplayIndex = viewModel.ShowMainPipeNameColumnIndex;
 					}
 					else if (column.Header == viewModel.ShowAssignedServiceSlopeColumnHeader)
 					{
