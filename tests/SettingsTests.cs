@@ -70,6 +70,27 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(7, Get<SettingsGeneral>(App.ReadSettings(true, file)).CurrentTab);
         }
 
+        // A settings class the serializer cannot write (a dictionary).
+        public class SettingsNotWritable : SettingsBase { public Dictionary<string, string> Values { get; set; } }
+
+        // A write that fails leaves the settings file as it was and says so; a file that is not well-formed reaches
+        // the import error message (a WPF message box, which stops the read here).
+        [Fact]
+        public void AFailedWriteKeepsTheFileAndAMalformedFileReachesTheErrorMessage()
+        {
+            string file = NewFile();
+            var settings = new SettingsCollection { FileName = file };
+            settings.ReplaceSettings(new SettingsGlobals());
+            Assert.True(settings.WriteSettingsFile());
+            string written = File.ReadAllText(file);
+            settings.ReplaceSettings(new SettingsNotWritable());
+            Assert.False(settings.WriteSettingsFile());
+            Assert.Equal(written, File.ReadAllText(file));
+
+            File.WriteAllText(file, written.Substring(0, written.Length / 2));
+            Assert.Contains("PresentationFramework", Record.Exception(() => new SettingsCollection(file)).Message);
+        }
+
         [Fact]
         public void SettingsCollectionWritesAndReadsEveryCommandsSettings()
         {

@@ -64,21 +64,22 @@ namespace Settings
                         Directory.CreateDirectory(Directory.GetParent(fileName).ToString());
                     }
 
-                    // File.Create truncates an existing file, so a failed serialisation still
-                    // leaves an empty file behind.
+                    // The settings are serialised before File.Create truncates an existing file, so a
+                    // failed serialisation leaves the file as it was.
+                    string xml = WriteSettings();
                     using (var file = File.Create(fileName))
                     {
                         using (StreamWriter writer = new StreamWriter(file))
                         {
-                            writer.Write(WriteSettings());
+                            writer.Write(xml);
                         }
                     }
                 }
             }
-            catch (Exception) { Debugger.Break(); }
+            catch (Exception) { Debugger.Break(); return false; }
 
             // The result only says a file exists at that path, not that this call wrote it; a
-            // skipped bundle path or an old file both return true.
+            // skipped bundle path returns true.
             return File.Exists(fileName);
         }
 
@@ -219,8 +220,11 @@ namespace Settings
             using (StringReader stream = new StringReader(settingsData))
             {
                 // First pass collects the root's child element names so that each can be bound to
-                // a settings type before deserialising.
-                var nodes = XDocument.Load(stream).Root.Elements().Select(element => element.Name).ToList();
+                // a settings type before deserialising. A file that is not well-formed gives no
+                // names here; the serializer below then reports its error to the user.
+                List<XName> nodes;
+                try { nodes = XDocument.Load(stream).Root.Elements().Select(element => element.Name).ToList(); }
+                catch (System.Xml.XmlException) { nodes = new List<XName>(); }
 
                 var atts = new XmlAttributes();
 
