@@ -168,5 +168,21 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(new Point3d(x2, y2, 0), second);
             Assert.Equal(new Point3d(x2 + 2, y2 + 3, 0), placements.GetStructureBlockLocation(second, 0));
         }
+
+        // Placements made without stored settings go the first direction (rows, left to right); stored settings that hold
+        // fewer locations than structures per report set the ones they hold and leave the others.
+        [Fact]
+        public void PlacementsStartInTheFirstDirectionAndTakeFewerStoredLocations()
+        {
+            Host.Run("network.xml", "");
+            var placements = new VmPlacements(null, Host.Database) { NumberPerDirection = 2 };
+            Assert.Equal("Number of rows: ", placements.DirectionString);
+            Assert.Equal(new Point3d(100, 0, 0), placements.GetNextBasePt(Point3d.Origin, Point3d.Origin, 50, 100));
+            var setting = placements.ToSetting();
+            setting.NumberOfStructuresPerReport = 2;
+            setting.StructureLocations = new[] { new Pipe_Network_Structure_Report_Settings.SettingsSRStructureLocation { XOffset = 7 } };
+            placements.ApplySettings(setting);
+            Assert.Equal(new[] { 7.0, 100.0 }, placements.StructureLocations.Select(l => l.XOffset));
+        }
     }
 }

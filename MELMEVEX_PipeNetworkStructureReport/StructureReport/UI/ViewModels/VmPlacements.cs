@@ -203,9 +203,9 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels {
             RD_RightLeftTopDown,
             RD_RightLeftBottomUp
          };
-         // Assigned through the field, so the property setter does not run here and the direction
-         // factors stay 0 until ReportDirection is set.
-         _reportDirection = ReportDirections[0];
+         // Assigned through the property, so the setter gives the first direction its label and
+         // factors.
+         ReportDirection = ReportDirections[0];
          LayoutTabs = new ObservableCollection<VmLayoutTab>(db.GetLayouts(this));
          CurrentRow = 0;
          CurrentColumn = 0;
@@ -334,7 +334,7 @@ namespace PipeNetworkStructureReport.StructureReport.UI.ViewModels {
          int i = 0;
          // The loop counts in Order sequence but indexes the stored array by position, so entries
          // are copied in stored order.
-         foreach(var sl in setting.StructureLocations.OrderBy(sl => sl.Order)) {
+         foreach(var sl in setting.StructureLocations.OrderBy(sl => sl?.Order)) {
             if(i < StructureLocations.Count) {
                StructureLocations[i].ApplySettings(setting.StructureLocations[i]);
             } else {
