@@ -17,6 +17,7 @@ using RenvaLia.ServiceConnections.Models;
 using RenvaLia.Services;
 using SCSettings.Enums;
 using Xunit;
+using ZalteVia.ViewModels.ServiceConnections;
 using ZalteVia.ViewModels.Settings.RuleSets;
 
 namespace PipeNetworkTools.Tests
@@ -212,6 +213,39 @@ namespace PipeNetworkTools.Tests
                 var w1 = (Autodesk.Civil.DatabaseServices.Pipe)tr.GetObject(Id(0x146), OpenMode.ForRead);
                 var conflict = w1.GetConflicts(new ZalteVia.ViewModels.VmConflictParameters { TestDistance = 11, UseGravityNetworks = true }, Guid.Empty, ObjectId.Null).Single();
                 Assert.Equal(new[] { 10.0, 0.0 }, new[] { conflict.OnPartPoint.Y, conflict.OnConflictPoint.Y }.Select(y => Math.Round(y)));
+            }
+        }
+
+        // A stored link's conflicts are read back with it (the hand-written record holds no plan points; a stored link has them).
+        [Fact]
+        public void AStoredLinkIsReadBackWithItsConflicts()
+        {
+            Host.Run("serviceconnection.xml", "");
+            using (Host.Database.TransactionManager.StartTransaction())
+            {
+                var record = MServiceConnectionBase.GetMServiceConnection(Sc1, ServiceConnectionType.Slope);
+                var stored = record.BranchLinks[0];
+                stored.MidPoint = stored.LocationA = stored.LocationB = new MPoint2d();
+                stored.Conflicts.Add(new PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Models.MConflict { ConflictHandle = "146", OnPartPoint = new MPoint3d(), OnConflictPoint = new MPoint3d() });
+                var link = stored.ToVmBranchLink(record.BranchNodes, record.BranchLinks, new Dictionary<Guid, VmBranchNode>(), new Dictionary<Guid, VmBranchLink>());
+                Assert.Equal("146", Assert.Single(link.Conflicts).ConflictHandle);
+            }
+        }
+
+        // The conflict tree built from the drawing holds every segment of a 3D polyline (an element each, under the polyline's id).
+        [Fact]
+        public void TheBuiltConflictTreeHoldsEverySegmentOfA3dPolyline()
+        {
+            Host.Run("serviceconnection.xml", "");
+            using (var tr = Host.Database.TransactionManager.StartTransaction())
+            {
+                var space = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(Host.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+                var poly = new Polyline3d(Poly3dType.SimplePoly, new Point3dCollection(new[] { new Point3d(30, -5, 99), new Point3d(30, 5, 99), new Point3d(35, 10, 99) }), false);
+                space.AppendEntity(poly);
+                tr.AddNewlyCreatedDBObject(poly, true);
+                var tree = PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts.MutableSTRtree.CreateFromDatabase(Host.Database);
+                var found = tree.Query(new NetTopologySuite.Geometries.Envelope(29, 36, -6, 11), new ZalteVia.ViewModels.VmConflictParameters { UsePolyline3d = true }, ObjectId.Null, ObjectId.Null, ObjectId.Null);
+                Assert.Equal(new[] { 0, 1 }, found.OfType<PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts.Elements.ElementSegment3d>().Select(s => s.Segment).OrderBy(s => s));
             }
         }
 

@@ -69,6 +69,16 @@ namespace PipeNetworkTools.Tests
             Assert.Contains("1 service table updated.", Host.Run(saved, "MELMEVEX_ServicesTable\nUpdate\nAll\n"));
         }
 
+        // A manager palette row of a connection whose settings have no global settings shows its values with two decimals.
+        [Fact]
+        public void AServiceConnectionRowWithoutGlobalSettingsShowsTwoDecimals()
+        {
+            Host.Run("services.xml", "");
+            var connection = new PipeNetworkToolsCore.Objects.ServiceConnection(Open<Pipe>(0x144).ObjectId, Open<Pipe>(0x146).ObjectId, PipeNetworkToolsCommands.appDataObject.ReadSettings(false, ""), Globals.AppData) { SettingsGlobals = null };
+            var row = new PipeNetworkTools.UI.ViewModels.VmServiceConnection(connection);
+            Assert.Equal(new[] { "99.40", "0.10", "0.02" }, new[] { row.MainPipeElevation, row.ConnectionAdjustment, row.ServiceSlopeValue });
+        }
+
         // The manager palette's Remove button (WPF) calls these for the chosen rows.
         [Fact]
         public void RemovingTheServiceXDataEndsTheConnection()

@@ -86,9 +86,8 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 string sretval;
 
-                // Either settings object passes this test, but the branch then reads
-                // SettingsGlobals, so SettingsGlobals must be set whenever Settings is.
-                if (_serviceConnection.Settings != null || _serviceConnection.SettingsGlobals != null)
+                // The branch reads SettingsGlobals, so without them the default precision is used.
+                if (_serviceConnection.SettingsGlobals != null)
                 {
                     // Correct Length, add zeros
                     sretval = Formatting.LeadingDigits(Formatting.CorrectPrecision(_serviceConnection.ServiceElevationAtMain, _serviceConnection.SettingsGlobals.Precision), _serviceConnection.SettingsGlobals.LeadingZeros);
@@ -109,7 +108,7 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 string sretval;
 
-                if (_serviceConnection.Settings != null || _serviceConnection.SettingsGlobals != null)
+                if (_serviceConnection.SettingsGlobals != null)
                 {
                     // Correct Length, add zeros
                     sretval = Formatting.LeadingDigits(Formatting.CorrectPrecision(_serviceConnection.MainPipeElevation, _serviceConnection.SettingsGlobals.Precision), _serviceConnection.SettingsGlobals.LeadingZeros);
@@ -128,7 +127,7 @@ namespace PipeNetworkTools.UI.ViewModels
         {
             get
             {
-                if (_serviceConnection.Settings != null || _serviceConnection.SettingsGlobals != null)
+                if (_serviceConnection.SettingsGlobals != null)
                 {
                     // Correct Length, add zeros
                     return Formatting.LeadingDigits(Formatting.CorrectPrecision(_serviceConnection.ConnectionAdjustment, _serviceConnection.SettingsGlobals.Precision), _serviceConnection.SettingsGlobals.LeadingZeros);
@@ -169,7 +168,7 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 string sretval;
 
-                if (_serviceConnection.Settings != null || _serviceConnection.SettingsGlobals != null)
+                if (_serviceConnection.SettingsGlobals != null)
                 {
                     // Configure slope settings
                     bool uspcent = true;
@@ -213,7 +212,7 @@ namespace PipeNetworkTools.UI.ViewModels
             {
                 double dretval;
 
-                if (_serviceConnection.Settings != null || _serviceConnection.SettingsGlobals != null)
+                if (_serviceConnection.SettingsGlobals != null)
                 {
                     // Configure slope settings
                     bool uspcent = true;
@@ -302,7 +301,7 @@ namespace PipeNetworkTools.UI.ViewModels
                 }
                 else
                 {
-                    if (_serviceConnection.Settings != null)
+                    if (_serviceConnection.Settings != null && _serviceConnection.SettingsGlobals != null)
                     {
                         // Configure slope settings
                         bool uspcent = true;

@@ -1027,7 +1027,7 @@ namespace RenvaLia.ServiceConnections.Linking
         public bool TryGetMinMaxCoverPart(Guid graphId, Polyline mainBranchPolyline, Branch mainBranch,
             VmPartSelect structureIntermediateSelect, ObjectId surfObjId, ref Dictionary<Guid, CustomPart> structureCustomData,
             VmTemplateCustom templateCustom, List<Guid> visitedPartIds,
-            double minCover, double maxCover, VmConflictParameters conflictParams, ObjectId mainPipeObjId,
+            ref double minCover, ref double maxCover, VmConflictParameters conflictParams, ObjectId mainPipeObjId,
             List<ObjectId> visitedConflictObjIds, List<(Curve3d pipeCurve, Curve3d pipeArea, Polyline connectedLinkPolyline)> pipeCurves, TinSurface tinSurface)
         {
             if (Part == null)
@@ -1046,13 +1046,13 @@ namespace RenvaLia.ServiceConnections.Linking
                     return TryGetMinMaxCoverStructureStart(mainBranch, ref structureCustomData);
 
                 case SCSettings.Enums.ServiceConnectionPartType.StructureIntermediate:
-                    return TryGetMinMaxCoverStructureIntermediate(graphId, mainBranchPolyline, mainBranch, surfObjId, structureIntermediateSelect, ref structureCustomData, templateCustom, visitedPartIds, minCover, maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface);
+                    return TryGetMinMaxCoverStructureIntermediate(graphId, mainBranchPolyline, mainBranch, surfObjId, structureIntermediateSelect, ref structureCustomData, templateCustom, visitedPartIds, ref minCover, ref maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface);
 
                 case SCSettings.Enums.ServiceConnectionPartType.StructureEnd:
-                    return TryGetMinMaxCoverStructureEnd(graphId, mainBranch, mainBranchPolyline, structureIntermediateSelect, ref structureCustomData, templateCustom, surfObjId, visitedPartIds, minCover, maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface);
+                    return TryGetMinMaxCoverStructureEnd(graphId, mainBranch, mainBranchPolyline, structureIntermediateSelect, ref structureCustomData, templateCustom, surfObjId, visitedPartIds, ref minCover, ref maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface);
 
                 case SCSettings.Enums.ServiceConnectionPartType.Pipe:
-                    return TryGetMinMaxCoverPipe(graphId, mainBranch, mainBranchPolyline, structureIntermediateSelect, ref structureCustomData, templateCustom, visitedPartIds, surfObjId, minCover, maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface);
+                    return TryGetMinMaxCoverPipe(graphId, mainBranch, mainBranchPolyline, structureIntermediateSelect, ref structureCustomData, templateCustom, visitedPartIds, surfObjId, ref minCover, ref maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface);
             }
             return false;
         }
@@ -1072,7 +1072,7 @@ namespace RenvaLia.ServiceConnections.Linking
 
         private bool TryGetMinMaxCoverStructureIntermediate(Guid graphId, Polyline mainBranchPolyline, Branch mainBranch,
             ObjectId surfObjId, VmPartSelect structureIntermediateSelect, ref Dictionary<Guid, CustomPart> structureCustomData,
-            VmTemplateCustom templateCustom, List<Guid> visitedPartIds, double minCover, double maxCover, 
+            VmTemplateCustom templateCustom, List<Guid> visitedPartIds, ref double minCover, ref double maxCover, 
             VmConflictParameters conflictParams, ObjectId mainPipeObjId, List<ObjectId> visitedConflictObjIds,
             List<(Curve3d pipeCurve, Curve3d pipeArea, Polyline connectedLinkPolyline)> pipeCurves, TinSurface tinSurface)
         {
@@ -1115,14 +1115,14 @@ namespace RenvaLia.ServiceConnections.Linking
 
                         var customPart = new CustomPart(structure);
 
-                        if (!customPart.TryGetMinMaxCoverPart(graphId, mainBranchPolyline, mainBranch, structureIntermediateSelect, surfObjId, ref structureCustomData, templateCustom, visitedPartIds, minCover, maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface))
+                        if (!customPart.TryGetMinMaxCoverPart(graphId, mainBranchPolyline, mainBranch, structureIntermediateSelect, surfObjId, ref structureCustomData, templateCustom, visitedPartIds, ref minCover, ref maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface))
                         {
                             Utils.WriteMessage(UIStringsAlias.WriteMessageConnectionStructureNotCalculated, intermediateStructure.Name);
                             return false;
                         }
 
                         //try again
-                        return TryGetMinMaxCoverStructureIntermediate(graphId, mainBranchPolyline, mainBranch, surfObjId, structureIntermediateSelect, ref structureCustomData, templateCustom, visitedPartIds, minCover, maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface);
+                        return TryGetMinMaxCoverStructureIntermediate(graphId, mainBranchPolyline, mainBranch, surfObjId, structureIntermediateSelect, ref structureCustomData, templateCustom, visitedPartIds, ref minCover, ref maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface);
                     }
 
                     if (structureCustomData[intermediateStructure.ConnectionStructure.Id].Node == null)
@@ -1163,7 +1163,7 @@ namespace RenvaLia.ServiceConnections.Linking
                         return false;
                     }
 
-                    GetMinMaxCoverPipes(graphId, intermediateStructure.PipePartSelect, mainBranchPolyline, structureCustomData[intermediateStructure.ConnectionStructure.Id], this, minCover, maxCover, pipeCurves, tinSurface);
+                    GetMinMaxCoverPipes(graphId, intermediateStructure.PipePartSelect, mainBranchPolyline, structureCustomData[intermediateStructure.ConnectionStructure.Id], this, ref minCover, ref maxCover, pipeCurves, tinSurface);
                     return true;
 
                 case SCSettings.Enums.StructureGeometryType.Surface:
@@ -1206,7 +1206,7 @@ namespace RenvaLia.ServiceConnections.Linking
                         return false;
                     }
 
-                    GetMinMaxCoverPipes(graphId, intermediateStructure.PipePartSelect, mainBranchPolyline, connectionStructureDataSurf, this, minCover, maxCover, pipeCurves, tinSurface);
+                    GetMinMaxCoverPipes(graphId, intermediateStructure.PipePartSelect, mainBranchPolyline, connectionStructureDataSurf, this, ref minCover, ref maxCover, pipeCurves, tinSurface);
                     return true;
 
                 // Station-elevation parts only get their node placed in the cover check; no pipe
@@ -1233,7 +1233,7 @@ namespace RenvaLia.ServiceConnections.Linking
         }
 
         private bool TryGetMinMaxCoverStructureEnd(Guid graphId, Branch mainBranch, Polyline mainBranchPolyline, VmPartSelect structureIntermediateSelect, ref Dictionary<Guid, CustomPart> structureCustomData, VmTemplateCustom templateCustom, ObjectId surfObjId, List<Guid> visitedPartIds, 
-            double minCover, double maxCover, VmConflictParameters conflictParams, ObjectId mainPipeObjId, List<ObjectId> visitedConflictObjIds,
+            ref double minCover, ref double maxCover, VmConflictParameters conflictParams, ObjectId mainPipeObjId, List<ObjectId> visitedConflictObjIds,
             List<(Curve3d pipeCurve, Curve3d pipeArea, Polyline connectedLinkPolyline)> pipeCurves, TinSurface tinSurface)
         {
             if (Part is not VmStructure endStructure)
@@ -1263,11 +1263,11 @@ namespace RenvaLia.ServiceConnections.Linking
                 return true;
             }
 
-            GetMinMaxCoverPipes(graphId, endStructure.PipePartSelect, mainBranchPolyline, connectionStructureData, this, minCover, maxCover, pipeCurves, tinSurface);
+            GetMinMaxCoverPipes(graphId, endStructure.PipePartSelect, mainBranchPolyline, connectionStructureData, this, ref minCover, ref maxCover, pipeCurves, tinSurface);
             return true;
         }
 
-        private bool TryGetMinMaxCoverPipe(Guid graphId, Branch mainBranch, Polyline mainBranchPolyline, VmPartSelect structureIntermediateSelect, ref Dictionary<Guid, CustomPart> structureCustomData, VmTemplateCustom templateCustom, List<Guid> visitedIds, ObjectId surfObjId, double minCover, double maxCover, VmConflictParameters conflictParams, ObjectId mainPipeObjId, List<ObjectId> visitedConflictObjIds, List<(Curve3d pipeCurve, Curve3d pipeArea, Polyline connectedLinkPolyline)> pipeCurves, TinSurface tinSurface)
+        private bool TryGetMinMaxCoverPipe(Guid graphId, Branch mainBranch, Polyline mainBranchPolyline, VmPartSelect structureIntermediateSelect, ref Dictionary<Guid, CustomPart> structureCustomData, VmTemplateCustom templateCustom, List<Guid> visitedIds, ObjectId surfObjId, ref double minCover, ref double maxCover, VmConflictParameters conflictParams, ObjectId mainPipeObjId, List<ObjectId> visitedConflictObjIds, List<(Curve3d pipeCurve, Curve3d pipeArea, Polyline connectedLinkPolyline)> pipeCurves, TinSurface tinSurface)
         {
             if (Part is not VmPipe pipe)
             {
@@ -1291,7 +1291,7 @@ namespace RenvaLia.ServiceConnections.Linking
                 }
                 var customPart = new CustomPart(structure);
 
-                if (!customPart.TryGetMinMaxCoverPart(graphId, mainBranchPolyline, mainBranch, structureIntermediateSelect, surfObjId, ref structureCustomData, templateCustom, visitedIds, minCover, maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface))
+                if (!customPart.TryGetMinMaxCoverPart(graphId, mainBranchPolyline, mainBranch, structureIntermediateSelect, surfObjId, ref structureCustomData, templateCustom, visitedIds, ref minCover, ref maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface))
                 {
                     Utils.WriteMessage(UIStringsAlias.WriteMessageUnableToCreatePipe, UIStringsAlias.WriteMessageStartStructureNotFound, UIStringsAlias.WriteMessagePartName, Part.Name);
                     return false;
@@ -1310,7 +1310,7 @@ namespace RenvaLia.ServiceConnections.Linking
                 }
                 var customPart = new CustomPart(structure);
 
-                if (!customPart.TryGetMinMaxCoverPart(graphId, mainBranchPolyline, mainBranch, structureIntermediateSelect, surfObjId, ref structureCustomData, templateCustom, visitedIds, minCover, maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface))
+                if (!customPart.TryGetMinMaxCoverPart(graphId, mainBranchPolyline, mainBranch, structureIntermediateSelect, surfObjId, ref structureCustomData, templateCustom, visitedIds, ref minCover, ref maxCover, conflictParams, mainPipeObjId, visitedConflictObjIds, pipeCurves, tinSurface))
                 {
                     Utils.WriteMessage(UIStringsAlias.WriteMessageUnableToCreatePipe, UIStringsAlias.WriteMessageStartStructureNotFound, UIStringsAlias.WriteMessagePartName, Part.Name);
                     return false;
@@ -1336,7 +1336,7 @@ namespace RenvaLia.ServiceConnections.Linking
                 return false;
             }
 
-            GetMinMaxCoverPipes(graphId, pipe.PipePartSelect, mainBranchPolyline, startCustom, endCustom, minCover, maxCover, pipeCurves, tinSurface);
+            GetMinMaxCoverPipes(graphId, pipe.PipePartSelect, mainBranchPolyline, startCustom, endCustom, ref minCover, ref maxCover, pipeCurves, tinSurface);
             return true;
         }
 
@@ -1346,7 +1346,7 @@ namespace RenvaLia.ServiceConnections.Linking
         /// </summary>
         private void GetMinMaxCoverPipes(Guid graphId, VmPartSelect pipePartSelect, Polyline polyline,
             CustomPart customPartStart, CustomPart customPartEnd,
-            double minCover, double maxCover, List<(Curve3d pipeCurve, Curve3d pipeArea, Polyline connectedLinkPolyline)> pipeCurves, TinSurface tinSurface)
+            ref double minCover, ref double maxCover, List<(Curve3d pipeCurve, Curve3d pipeArea, Polyline connectedLinkPolyline)> pipeCurves, TinSurface tinSurface)
         {
             if (PipeGraph == null)
             {

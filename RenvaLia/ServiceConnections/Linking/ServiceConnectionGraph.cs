@@ -811,7 +811,7 @@ namespace RenvaLia.ServiceConnections.Linking
                                     var newPart = new CustomPart(part);
                                     var minCoverPart = double.MaxValue;
                                     var maxCoverPart = double.MinValue;
-                                    newPart.TryGetMinMaxCoverPart(Id, poly, mainBranch, tempCustom.StructureIntermediateSelect, tinSurfaceObjId, ref conflictIds, tempCustom, processedPartIds, minCoverPart, maxCoverPart, template.ConflictParams, MainPipeObjId, new List<ObjectId>(), pipeCurves, surface);
+                                    newPart.TryGetMinMaxCoverPart(Id, poly, mainBranch, tempCustom.StructureIntermediateSelect, tinSurfaceObjId, ref conflictIds, tempCustom, processedPartIds, ref minCoverPart, ref maxCoverPart, template.ConflictParams, MainPipeObjId, new List<ObjectId>(), pipeCurves, surface);
                                     if (minCoverPart < testValues.MinimumCover)
                                     {
                                         testValues.MinimumCover = minCoverPart;

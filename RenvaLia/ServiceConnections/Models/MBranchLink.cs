@@ -99,7 +99,8 @@ namespace RenvaLia.ServiceConnections.Models
                 LocationA = new VmPoint2d(LocationA.X, LocationA.Y),
                 LocationB = new VmPoint2d(LocationB.X, LocationB.Y),
                 ParamA = ParamA,
-                ParamB = ParamB
+                ParamB = ParamB,
+                Conflicts = new System.Collections.ObjectModel.ObservableCollection<ZalteVia.ViewModels.Linking.VmConflict>(Conflicts.Select(c => c.ToVmConflict()))
             };
             // The link is registered before its end nodes are resolved, so a node that reaches
             // back to this link through its LinkIds reuses it instead of recursing without end.

@@ -25,13 +25,14 @@ namespace PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts
 
         /// <summary>
         /// Elements already read from the drawing since the last Rebuild, kept so later queries and
-        /// Rebuild do not read them again.
+        /// Rebuild do not read them again. An object can give several elements (the segments of a
+        /// polyline), so each id keeps a list.
         /// </summary>
-        private Dictionary<ObjectId, (Envelope Envelope, ElementBase element)> pendingInserts =
-            new Dictionary<ObjectId, (Envelope Envelope, ElementBase element)>();
+        private Dictionary<ObjectId, List<(Envelope Envelope, ElementBase element)>> pendingInserts =
+            new Dictionary<ObjectId, List<(Envelope Envelope, ElementBase element)>>();
 
-        private Dictionary<ObjectId, (Envelope Envelope, ElementBase element)> pendingUpdates =
-            new Dictionary<ObjectId, (Envelope Envelope, ElementBase element)>();
+        private Dictionary<ObjectId, List<(Envelope Envelope, ElementBase element)>> pendingUpdates =
+            new Dictionary<ObjectId, List<(Envelope Envelope, ElementBase element)>>();
 
 
         /// <summary>
@@ -124,8 +125,8 @@ namespace PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts
                                                   && !pendingUpdates.ContainsKey(x.element.ObjId)),
                                               pendingInserts
                                     .Where(i => !pendingUpdates.ContainsKey(i.Key))
-                                    .Select(x => (x.Value.Item1, x.Value.Item2)))
-                             .Concat(pendingUpdates.Select(x => (x.Value.Item1, x.Value.Item2)))
+                                    .SelectMany(x => x.Value))
+                             .Concat(pendingUpdates.SelectMany(x => x.Value))
                              .ToList();
             foreach (var (envelope, element) in nextItems)
             {
@@ -171,22 +172,23 @@ namespace PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts
         }
 
         private static void HandlePendingObjIds(STRtree<ElementBase> tempTree,
-                                                ref Dictionary<ObjectId, (Envelope Envelope, ElementBase element)> pendingDictionary,
+                                                ref Dictionary<ObjectId, List<(Envelope Envelope, ElementBase element)>> pendingDictionary,
                                                 ref HashSet<ObjectId> pendingObjIds)
         {
-            foreach (var objIdEnvelopeElem in pendingDictionary)
+            foreach (var objIdEnvelopeElem in pendingDictionary.Values.SelectMany(x => x))
             {
-                tempTree.Insert(objIdEnvelopeElem.Value.Envelope, objIdEnvelopeElem.Value.element);
+                tempTree.Insert(objIdEnvelopeElem.Envelope, objIdEnvelopeElem.element);
             }
 
-            // Reads each pending id, which may yield several elements; each is cached by its own
-            // ObjId and added to the tree. Ids that fail validity or creation are dropped.
+            // Reads each pending id, which may yield several elements; all are cached under that id
+            // and added to the tree. Ids that fail validity or creation are dropped.
             foreach (var objId in pendingObjIds.Where(o => o.IsValid()))
             {
                 if (!ElementBase.TryCreateFromObjectId(objId, out var elements))
                 {
                     continue;
                 }
+                pendingDictionary[objId] = new List<(Envelope Envelope, ElementBase element)>();
 
                 foreach (var element in elements)
                 {
@@ -194,8 +196,7 @@ namespace PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts
                     // slightly apart are still found.
                     var envelope = element.GetEnvelope2D(0.1);
 
-                    pendingDictionary[element.ObjId] =
-                        (envelope, element);
+                    pendingDictionary[objId].Add((envelope, element));
                     tempTree.Insert(envelope, element);
                 }
             }
@@ -225,12 +226,12 @@ namespace PipeNetworkToolsServiceConnectionsCore.ServiceConnections.Conflicts
                 element.Dispose();
             }
 
-            foreach (var (_, element) in pendingInserts.Values)
+            foreach (var (_, element) in pendingInserts.Values.SelectMany(x => x))
             {
                 element.Dispose();
             }
 
-            foreach (var (_, element) in pendingUpdates.Values)
+            foreach (var (_, element) in pendingUpdates.Values.SelectMany(x => x))
             {
                 element.Dispose();
             }

@@ -193,8 +193,6 @@ namespace ZalteVia.ViewModels.Settings.Templates
             _mainWallThickness = mCanvas.MainWallThickness;
             _structureDiameter = mCanvas.StructureDiameter;
             _showLabels = mCanvas.ShowLabels;
-            // Labels always start shown, whatever the stored ShowLabels value.
-            _showLabels = true;
         }
 
         /// <summary>

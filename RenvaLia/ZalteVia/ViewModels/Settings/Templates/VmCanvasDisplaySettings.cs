@@ -297,13 +297,13 @@ namespace ZalteVia.ViewModels.Settings.Templates
         }
         
         /// <summary>
-        /// Called by a colour after it changes. For any colour other than the background the
-        /// adjustment runs without asking; only a background change shows the yes/no dialog.
+        /// Called by a colour after it changes. Only a background change shows the yes/no dialog
+        /// and, when the user agrees, adjusts the other colours; any other colour is left as chosen.
         /// </summary>
         public void AskUserIfCanvasBackground(VmColor activeColor)
         {
             //Ask user:
-            bool tryAllMatchBackgroundColor = activeColor != CanvasBackground || Parent.ServiceConnectionService.ShowTaskDialogYesNo(Parent.Parent.Window, "Canvas Background", "Should other colors automatically adjust for contrast with the new background?", "Changing the canvas background color may affect visibility.", false);
+            bool tryAllMatchBackgroundColor = activeColor == CanvasBackground && Parent.ServiceConnectionService.ShowTaskDialogYesNo(Parent.Parent.Window, "Canvas Background", "Should other colors automatically adjust for contrast with the new background?", "Changing the canvas background color may affect visibility.", false);
             // CanvasBackground itself is not in the list below, so it is never adjusted against
             // itself.
             if (tryAllMatchBackgroundColor)
