@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Civil.DatabaseServices;
 using PipeNetworkTools.NetworkQuantityLabel;
@@ -71,6 +74,31 @@ namespace PipeNetworkTools.Tests
             Assert.Equal(length, network.Pipes.Sum(p => p.Length), 6);
             Assert.Equal(length, network.Pipes.Sum(p => p.DepthData.Sum(d => d.Value)), 6);
             Assert.All(network.Structures, s => Assert.Equal(1, s.DepthData.Where(d => d.Key.Min == 3).Sum(d => d.Value)));
+        }
+
+        // A curved pipe below zero: P1 bent through (30,55) at -2 under the surface moved to 1.5 lies 3.5 deep all along.
+        [Fact]
+        public void ACurvedPipeBelowZeroIsMeasuredAlongItsOwnArc()
+        {
+            string drawing = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "network.xml"));
+            drawing = Regex.Replace(drawing, @"<Point P=""(\d+),(\d+),\d+""", "<Point P=\"$1,$2,1.5\"").Replace("Start=\"10,50,98.15\" End=\"50,50,97.85\"", "Start=\"10,50,-2\" End=\"50,50,-2\" Mid=\"30,55,0\"");
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, drawing);
+            Host.Run(path, "");
+            var part = new QuantifiedPart(RaldaTia.Modules.Globals.AppData, Id(0x144));
+            part.Quantify(new Settings.SettingsNetworkQuantityLbl { Surface = "EG", PipeLengthType = PipeLengthType.Center2D, MeasurePipeDepth = Settings.Enums.AlignMode.Centerline });
+            Assert.Equal(part.Length, part.DepthData.Where(d => d.Key.IsWithinRange(3.5)).Sum(d => d.Value), 6);
+        }
+
+        // A pipe quantified against a surface that is not in the drawing keeps the error and is not marked quantified.
+        [Fact]
+        public void APipeThatCannotBeMeasuredIsNotMarkedQuantified()
+        {
+            Host.Run("network.xml", "");
+            var part = new QuantifiedPart(RaldaTia.Modules.Globals.AppData, Id(0x144));
+            part.Quantify(new Settings.SettingsNetworkQuantityLbl { Surface = "Gone", PipeLengthType = PipeLengthType.Center2D, MeasurePipeDepth = Settings.Enums.AlignMode.Centerline });
+            Assert.False(part.IsQuantified);
+            Assert.NotNull(part.QuantifyError);
         }
 
         static long[] Handles(ObjectIdCollection ids) => ids.Cast<ObjectId>().Select(id => id.Handle.Value).ToArray();

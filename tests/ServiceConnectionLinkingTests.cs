@@ -249,6 +249,28 @@ namespace PipeNetworkTools.Tests
             }
         }
 
+        // The linking window's Apply Rule Set and Update Conflicts pass by a selected connection whose template has no type, as no
+        // graph is built for it, and go on with the rest of the selection: no error is written.
+        [Fact]
+        public void ApplyRuleSetAndUpdateConflictsPassByAConnectionWithoutAGraph()
+        {
+            Host.Run("serviceconnection.xml", "");
+            var untyped = (VmServiceConnectionSlope)FormatterServices.GetUninitializedObject(typeof(VmServiceConnectionSlope));
+            untyped.Template = (ZalteVia.ViewModels.Settings.Templates.VmTemplateSlope)FormatterServices.GetUninitializedObject(typeof(ZalteVia.ViewModels.Settings.Templates.VmTemplateSlope));
+            var selected = new List<VmServiceConnectionBase> { untyped };
+            var service = (ZalteVia.Services.IServiceConnectionsLinkingService)Activator.CreateInstance(LinkingService, true);
+            var output = new StringWriter();
+            var oldOut = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                service.ApplyRuleSet(new System.Collections.ObjectModel.ObservableCollection<VmServiceConnectionBase>(selected), selected, service);
+                service.UpdateConflicts(selected);
+            }
+            finally { Console.SetOut(oldOut); }
+            Assert.Equal("", output.ToString());
+        }
+
         // Linking skips the curves and pipes already held by a saved connection.
         [Fact]
         public void ExistingConnectionsHoldTheirCurvesAndPipes()

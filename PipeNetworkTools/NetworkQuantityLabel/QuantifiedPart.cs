@@ -403,7 +403,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
         /// This samples the pipe every SampleFrequency units from the start station over the pipe
         /// length. At each sample it adds the sample step to every range that contains the cover
         /// depth, which is the surface elevation minus the measured pipe elevation. Any exception
-        /// leaves DepthData as it was before the call.
+        /// leaves DepthData as it was before the call and goes on to Quantify, which keeps it.
         /// </summary>
         private void CheckPipeDepth()
         {
@@ -622,6 +622,7 @@ namespace PipeNetworkTools.NetworkQuantityLabel
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -698,12 +699,14 @@ namespace PipeNetworkTools.NetworkQuantityLabel
             else if (pipe.SubEntityType == SubEntityType.Arc)
             {
                 Curve2d c2d = pipe.Curve2d;
+                // The middle of the plan curve's parameter range is the middle of the arc.
+                Point2d midPt = c2d.EvaluatePoint((c2d.GetInterval().LowerBound + c2d.GetInterval().UpperBound) / 2);
                 // For an arc pipe, the middle point takes the elevation halfway between the end
                 // elevations. For example, ends at 100 and 96 give 98.
-                double midPtZ = Math.Abs(pipeEnd.Z + ((pipeStart.Z - pipeEnd.Z) / 2));
+                double midPtZ = pipeEnd.Z + ((pipeStart.Z - pipeEnd.Z) / 2);
 
                 plineId = AddArcBy3Pts(pipeStart,
-                    new Point3d(c2d.EvaluatePoint(0.5).X, c2d.EvaluatePoint(0.5).Y, midPtZ),
+                    new Point3d(midPt.X, midPt.Y, midPtZ),
                     pipeEnd);
             }
 

@@ -737,6 +737,7 @@ namespace RenvaLia.Services
                         foreach (VmServiceConnectionBase vmServiceConnection in vmSelectedServConns)
                         {
                             ServiceConnectionGraph graph = vmServiceConnection.ToServiceConnectionGraph();
+                            if (graph == null) continue;
 
                             foreach (Branch branch in graph.Branches)
                             {
@@ -829,6 +830,7 @@ namespace RenvaLia.Services
                         foreach (VmServiceConnectionBase vmServiceConnection in vmSelectedServConns)
                         {
                             ServiceConnectionGraph graph = vmServiceConnection.ToServiceConnectionGraph();
+                            if (graph == null) continue;
 
                             graph.UpdateConflicts(vmServiceConnection);
                         }

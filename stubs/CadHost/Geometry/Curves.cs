@@ -13,8 +13,8 @@ namespace Autodesk.AutoCAD.Geometry
     public class Interval : RXObject
     {
         internal Interval(double lower, double upper) { LowerBound = lower; UpperBound = upper; }
-        internal double LowerBound { get; }
-        internal double UpperBound { get; }
+        public double LowerBound { get; }
+        public double UpperBound { get; }
         public double Length => UpperBound - LowerBound;
     }
 
@@ -224,7 +224,9 @@ namespace Autodesk.AutoCAD.Geometry
 
     public abstract class Curve2d : Entity2d
     {
+        internal virtual double StartParam => 0;
         internal abstract double EndParam { get; }
+        public Interval GetInterval() => new Interval(Math.Min(StartParam, EndParam), Math.Max(StartParam, EndParam));
         public abstract Point2d EvaluatePoint(double param);
         public Point2d EndPoint => EvaluatePoint(EndParam);
     }
@@ -256,6 +258,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d Center { get; private set; }
         public double Radius { get; }
         public bool IsClockWise { get; }
+        internal override double StartParam => startAngle;
         internal override double EndParam => endAngle;
         public override Point2d EvaluatePoint(double t) => new Point2d(Center.X + Radius * Math.Cos(t), Center.Y + Radius * Math.Sin(t));
         public override Entity2d RotateBy(double a, Point2d c) { Center = Rotate(Center, a, c); startAngle += a; endAngle += a; return this; }
